@@ -1,0 +1,6 @@
+namespace VelbeTo.Agent
+{
+    public static partial class RequestHandler
+    {
+    }
+}

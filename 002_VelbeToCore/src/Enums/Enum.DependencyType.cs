@@ -1,0 +1,14 @@
+namespace VelbeTo.Core.Enums
+{
+    public enum ToolkitObjectType
+    {
+        /// <summary>
+        /// Numbering starts at 1, so an unset value of 0 is not a valid type.
+        /// </summary>
+        KenticoObject = 1,
+        KenticoCustomTableItem = 2,
+        KenticoPage = 3,
+        DatabaseObject = 4,
+        File = 5
+    }
+}

@@ -1,0 +1,221 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.IO;
+
+using CMS.Base;
+using CMS.DocumentEngine;
+using CMS.Helpers;
+
+namespace VelbeTo.Core
+{
+    public static class SearchResultInfoProvider
+    {
+        public static RequestResponseSearch GetSearchResultsResponse(CompareProfile Profile)
+        {
+            return new RequestResponseSearch(GetResults(Profile));
+        }
+
+        /// <summary>
+        /// Checks every compared object three times, once per type tag (.CT, .CUST, .DOC), so one
+        /// object can yield up to three hits.
+        /// </summary>
+        private static List<SearchResultInfo> GetResults(CompareProfile Profile)
+        {
+            List<SearchResultInfo> results = new List<SearchResultInfo>();
+
+            List<CompareObjectInfo> objectList = CompareObjectInfoProvider.GetCompareObjects(Profile, true).CompareList;
+            objectList.ForEach(rowItem =>
+            {
+                // The terms are split on single spaces only, so two spaces in a row give an empty
+                // term.
+                AddToResults(ref results, Profile.SearchTerms.Split(new char[] {' '}), ".CT", rowItem.LastModifiedWhen, rowItem.CodeName, rowItem.DisplayName, rowItem.SourceSerializedObject, "(None)","(None)");
+                AddToResults(ref results, Profile.SearchTerms.Split(new char[] { ' ' }), ".CUST", rowItem.LastModifiedWhen, rowItem.CodeName, rowItem.DisplayName, rowItem.SourceSerializedObject, "(None)", "(None)");
+                // Only the .DOC pass looks up a full document name and passes a culture code. The
+                // other two pass "(None)" for both.
+                AddToResults(ref results, Profile.SearchTerms.Split(new char[] { ' ' }), ".DOC", rowItem.LastModifiedWhen, rowItem.CodeName, rowItem.DisplayName, rowItem.SourceSerializedObject, PageInfoProvider.GetFullDocumentName(rowItem.NodeGUID, rowItem.CultureCode), rowItem.CultureCode);
+            });
+
+            return results;
+        }
+
+        /// <summary>
+        /// Adds at most one hit. An exact phrase match comes first; otherwise every term must
+        /// appear, which counts as "(And)".
+        /// </summary>
+        private static void AddToResults(ref List<SearchResultInfo> results, string[] prevSearchTerms, string typeFilter, DateTime timestamp, string fieldName, string filedDisplayName, string serializedObject, string fullname, string cultureCode)
+        {
+            // Empty or blank source data can never match.
+            if (String.IsNullOrWhiteSpace(serializedObject))
+            {
+                return;
+            }
+
+            SearchResultInfo result = null;
+            bool found = false;
+            string searchTerms = prevSearchTerms.Join(" ");
+
+            // The test is "> 0", so a match at index 0 counts as not found. A term that only
+            // occurs at the very start is missed.
+            int startIndex = serializedObject.IndexOf(searchTerms, 0, StringComparison.CurrentCultureIgnoreCase);
+            if (startIndex > 0)
+            {
+                result = GetResultIfFound("(Exact)", fieldName, filedDisplayName, serializedObject, startIndex, prevSearchTerms);
+            }
+            else
+            {
+                startIndex = serializedObject.IndexOf(prevSearchTerms[0], 0, StringComparison.CurrentCultureIgnoreCase);
+                if (startIndex > 0)
+                {
+                    found = true;
+                    if (prevSearchTerms.Length > 1)
+                    {
+                        // Same search as on the line above, so startIndex2 equals the first term's
+                        // position.
+                        int startIndex2 = serializedObject.IndexOf(prevSearchTerms[0], 0, StringComparison.CurrentCultureIgnoreCase);
+                        if (startIndex2 > 0)
+                        {
+                            found = true;
+                            foreach (string term in prevSearchTerms)
+                            {
+                                // After this loop startIndex holds the last term's position. The
+                                // "(And)" excerpt uses startIndex2 instead.
+                                startIndex = serializedObject.IndexOf(term, 0, StringComparison.CurrentCultureIgnoreCase);
+                                if (startIndex <= 0)
+                                {
+                                    found = false;
+                                }
+                            }
+                            if (found)
+                            {
+                                result = GetResultIfFound("(And)", fieldName, filedDisplayName, serializedObject, startIndex2, prevSearchTerms);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        result = GetResultIfFound("(Exact)", fieldName, filedDisplayName, serializedObject, startIndex, prevSearchTerms);
+                    }
+                }
+                else
+                {
+                    return;
+                }
+            }
+
+            if (result != null)
+            {
+                result.ID = typeFilter;
+                // The callers always pass non-null fullname and cultureCode, so the fallbacks
+                // never apply from here.
+                result.FullName = (fullname != null ? fullname : filedDisplayName);
+                result.Display = (cultureCode != null ? cultureCode : filedDisplayName);
+                result.TimeStamp = timestamp;
+                results.Add(result);
+            }
+        }
+
+        /// <summary>
+        /// Builds a hit and its weight. The excerpt starts 10 characters before the match and runs
+        /// up to 200 characters, clipped to the end of the text.
+        /// </summary>
+        private static SearchResultInfo GetResultIfFound(string typeFoundText, string fieldName, string fullname, string serializedObject, int startIndex, string[] prevSearchTerms)
+        {
+            int newStart = startIndex - 10;
+            if (newStart < 0)
+            {
+                newStart = 0;
+            }
+            int addSize = 200;
+            if (serializedObject.Length - newStart < addSize)
+            {
+                addSize = serializedObject.Length - newStart;
+            }
+
+            // Terms are escaped so that characters with regex meaning are matched literally.
+            string searchTerm = Regex.Escape(prevSearchTerms[0]);
+            string searchTerms = Regex.Escape(prevSearchTerms.Join(" "));
+            // count is the number of occurrences of the first term only, and it multiplies the
+            // final weight.
+            int count = Regex.Matches(serializedObject, searchTerm, RegexOptions.IgnoreCase).Count;
+
+            int resultWeight = 0;
+            if (typeFoundText == "(Exact)")
+            {
+                // Example: 2 phrase matches, one of them wrapped in «…«, gives 10000 + 200 + 300 =
+                // 10500.
+                resultWeight = 10000 + (Regex.Matches(serializedObject, searchTerms, RegexOptions.IgnoreCase).Count * 100) + (Regex.Matches(serializedObject, "«" + searchTerms + "«", RegexOptions.IgnoreCase).Count * 300);
+            }
+            else
+            {
+                resultWeight = 100 + (Regex.Matches(serializedObject, "«" + searchTerm + "«", RegexOptions.IgnoreCase).Count * 150);
+            }
+
+            if (prevSearchTerms.Length > 1)
+            {
+                // With more than one term, the phrase adds 10000 per match (30000 when wrapped in
+                // «…«), and the terms joined with no spaces add 1000 (3000 when wrapped).
+                resultWeight += (Regex.Matches(serializedObject, searchTerms, RegexOptions.IgnoreCase).Count * 10000) + (Regex.Matches(serializedObject, "«" + searchTerms + "«", RegexOptions.IgnoreCase).Count * 30000);
+
+                string allSearchTerms = Regex.Escape(prevSearchTerms.Join(""));
+                resultWeight += (Regex.Matches(serializedObject, allSearchTerms, RegexOptions.IgnoreCase).Count * 1000) + (Regex.Matches(serializedObject, "«" + allSearchTerms + "«", RegexOptions.IgnoreCase).Count * 3000);
+            }
+
+            int typeWeight = 10;
+            // fieldName carries the type tag, so this tests for .CUST. Custom-field hits are
+            // ranked lower, and file paths, GUIDs and foreign keys lower still.
+            if (fieldName == ".CUST") // Custom Field
+            {
+                typeWeight = 9;
+                if (fullname.EndsWithAny(StringComparison.OrdinalIgnoreCase, new string[] { ".ToolkitFilepath" }))
+                {
+                    typeWeight = 5;
+                }
+                else if (fullname.EndsWithAny(StringComparison.OrdinalIgnoreCase, new string[] { "guid", "foreignkey" }))
+                {
+                    typeWeight = 3;
+                }
+            }
+
+            // Example: 10500 × 10 × 2 occurrences gives 210000. The multiplication is unchecked
+            // int arithmetic, so a very large count can overflow.
+            resultWeight = resultWeight * typeWeight * count;
+            return new SearchResultInfo()
+            {
+                Type = fieldName,
+                ResultWeight = resultWeight,
+                Name = fullname,
+                Count = count,
+                Context = CleanString(serializedObject.Substring(newStart, addSize))
+            };
+        }
+
+        /// <summary>
+        /// Collects every file under sourceDir recursively, appending to allFiles.
+        /// </summary>
+        public static void AddFileNamesToList(string sourceDir, List<string> allFiles)
+        {
+            foreach (string fileName in Directory.GetFiles(sourceDir))
+            {
+                allFiles.Add(fileName);
+            }
+
+            //Process the list of subdirectories
+            foreach (string subDir in Directory.GetDirectories(sourceDir))
+            {
+                // Reparse points such as junctions are not followed, which keeps a link cycle from
+                // recursing forever.
+                if ((File.GetAttributes(subDir) & FileAttributes.ReparsePoint) != FileAttributes.ReparsePoint)
+                {
+                    AddFileNamesToList(subDir, allFiles);
+                }
+            }
+        }
+
+        private static string CleanString(string s)
+        {
+            return s.Replace('\n', ' ').Replace('\r', ' ').Replace("&nbsp;", " ").Replace("Â", " ").Replace("Â", " ").Replace("Â", " ").Replace("Â", " ").Replace("Â", " ").Trim();
+        }
+    }
+}

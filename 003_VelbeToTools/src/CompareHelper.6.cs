@@ -1,0 +1,84 @@
+using System;
+using System.Dynamic;
+using System.IO.Compression;
+using System.Reflection;
+using System.Web.Script.Serialization;
+
+using VelbeTo.Core;
+
+namespace VelbeTo.Tools
+{
+public static partial class CompareHelper
+{
+	public static void RestoreOriginalStagingConfig(ToolkitSiteInfo sourceSiteInfo, ToolkitSiteInfo targetSiteInfo, int stagingServerId, dynamic originalState)
+	{
+var requestObj = new ToolkitRequestArguments { Action = Actions.WebFarm_State_UpdateState };
+		requestObj.Args = new ExpandoObject();
+		requestObj.Args.ServerEnabled = originalState.ServerEnabled;
+		// The web-farm server state is restored on the target site, while the scheduled-task state
+		// below goes to the source site.
+		var requestResponse = ToolkitHelper.GetJsonFromRemoteSite(targetSiteInfo, requestObj);
+		// The reply is only logged on failure and then dropped, so a failed restore does not stop
+		// the second request.
+		PostProcessResponse(MethodBase.GetCurrentMethod().Name, targetSiteInfo, requestObj, requestResponse);
+
+requestObj = new ToolkitRequestArguments { Action = Actions.SchedulerTask_State_UpdateState };
+		requestObj.Args = new ExpandoObject();
+		requestObj.Args.ServerId = stagingServerId;
+		requestObj.Args.TasksEnabled = originalState.TasksEnabled;
+		requestObj.Args.ImportTasksEnabled = originalState.ImportTasksEnabled;
+		requestObj.Args.MLTasksEnabled = originalState.MLTasksEnabled;
+		requestObj.Args.NotificationsEnabled = originalState.NotificationsEnabled;
+		requestObj.Args.ExportTasksEnabled = originalState.ExportTasksEnabled;
+		requestObj.Args.StagingLogEnabled = originalState.StagingLogEnabled;
+		requestObj.Args.IntegrationTasksEnabled = originalState.IntegrationTasksEnabled;
+		var responseResult = ToolkitHelper.GetJsonFromRemoteSite(sourceSiteInfo, requestObj);
+		PostProcessResponse(MethodBase.GetCurrentMethod().Name, sourceSiteInfo, requestObj, responseResult);
+	}
+
+	/// <summary>
+	/// Never throws for bad or missing replies; both are turned into a response with ErrorCode
+	/// "Communication".
+	/// </summary>
+	static GenericResponse PostProcessResponse(string methodName, ToolkitSiteInfo siteInfo, ToolkitRequestArguments requestObj, string responseResult, params object[] ParamList)
+	{
+		if (!string.IsNullOrEmpty(responseResult))
+		{
+			try
+			{
+				// The serializer's default length limit is a few megabytes, so it is raised to let
+				// large replies through.
+				var serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
+				var resp = serializer.Deserialize<GenericResponse>(responseResult);
+				 // Properties is swapped for a dynamic form so callers can read its members by
+				 // name.
+				 if (resp.Properties != null) resp.Properties = Utils.ToDynamic(resp.Properties);
+				return resp;
+			}
+			catch (Exception ex)
+			{
+				ToolkitHelper.WriteToErrorLog(String.Format(@"Remote URL: {0}, Action: {1}, Type: {2}, Id: {3}, Result: {4}", siteInfo.ToolkitSiteUrl, requestObj.Action, requestObj.Type, requestObj.Id, responseResult));
+				Services.TrackError(String.Format(@"Possibly a communication problem in {0} in VelbeTo. Input param(s): {1}.", methodName, ParamList), ex);
+				return new GenericResponse { ErrorCode = @"Communication", ErrorMessage = ex.Message };
+			}
+		}
+		else
+		{
+			// A null or empty reply counts as a communication failure, not as success.
+			return new GenericResponse { ErrorCode = @"Communication", ErrorMessage = @"No response received." };
+		}
+	}
+
+	public static string AuthenticateWindowsUser(ToolkitSiteInfo siteInfo, string domain, string username, string password)
+	{
+var requestObj = new ToolkitRequestArguments { Action = Actions.Auth_SXAUser_Auth };
+		requestObj.Args = new ExpandoObject();
+		requestObj.Args.Domain = domain;
+		requestObj.Args.Username = username;
+		requestObj.Args.Password = password;
+
+		// The reply text is handed on together with a retry-later message resource.
+		return PostProcessResponse(ToolkitHelper.GetJsonFromRemoteSite(siteInfo, requestObj), Resources.ToolkitRemoteSendFailureRetryLater);
+	}
+	}
+}

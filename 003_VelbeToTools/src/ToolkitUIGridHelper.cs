@@ -1,0 +1,80 @@
+using System.Web.UI;
+
+using VelbeTo.Core;
+using CMS.Helpers;
+
+namespace VelbeTo.Tools
+{
+    public static class ToolkitUIGridHelper
+    {
+        #region Methods
+
+        public static void GenerateJavascriptGlobalUrls(Page page)
+        {
+            // Resolved to an absolute url so that scripts loaded from any page build the same
+            // links.
+            var urlUIFolder = URLHelper.ResolveUrl(ToolkitConstants.BS_TOOLS_CURRENT_FOLDER, true, false);
+            ScriptHelper.RegisterDialogScript(page);
+            // The object literal is not closed with "}" in this string, so its complete form
+            // depends on what ScriptHelper.GetScript outputs.
+            var script = "var BSToolkitJS_CODE = {urlUIFolder:" + ScriptHelper.GetString(urlUIFolder);
+            // Key "BSToolkitJS" makes a second call on the same page register nothing more.
+            ScriptHelper.RegisterStartupScript(page, typeof(string), "BSToolkitJS", ScriptHelper.GetScript(script), false);
+        }
+
+        public static void GenerateJavascriptUrlGrids(Page page, string ProfileID, CompareProfile Profile, ToolkitSiteInfo csiLeft, ToolkitSiteInfo csiRight = null)
+        {
+            var UrlResultsGrid = ToolkitConstants.BS_AUTO_LOOKUP_RESULTS;
+            // Search requests use the search results page; every other source uses the lookup
+            // results page.
+            if (Profile.RequestFrom == CompareProfile.ToolkitModule.Search)
+            {
+                UrlResultsGrid = ToolkitConstants.BS_AUTO_SEARCH_RESULTS;
+            }
+            UrlResultsGrid = URLHelper.ResolveUrl(UrlResultsGrid, true, false);
+            ScriptHelper.RegisterDialogScript(page);
+            // The GUIDs and ProfileID are added to the url without escaping; csiGuid2 appears only
+            // when a right-hand site is given, as in a comparison.
+            var script = "var BSToolkitJS_AUTO_SEARCH = {url:" + ScriptHelper.GetString(UrlResultsGrid + "?csiGuid=" + csiLeft.ToolkitSiteGUID.ToString() + (csiRight != null ? "&csiGuid2=" + csiRight.ToolkitSiteGUID.ToString() : string.Empty) + "&cpGuid=" + ProfileID);
+            ScriptHelper.RegisterStartupScript(page, typeof(string), "BSToolkitJS2", ScriptHelper.GetScript(script), false);
+        }
+
+        public static string GetHeader(string GridId)
+        {
+            // Opens a div that GetFooter closes; every header must be followed by exactly one
+            // footer.
+            var str = @"<div class=""BSResultsMaster"" id=""BSGridMaster" + GridId + @""">";
+            return str;
+        }
+
+        public static string GetFooter(string MaxResultsMessage)
+        {
+            var appendExcludeSearch = GetExcludeSearch();
+            // The final "</div>" closes the master div from GetHeader; MaxResultsMessage is
+            // inserted as raw HTML.
+            var str = @"<div id=""BSMaxResults"">" + MaxResultsMessage + "</div>" + appendExcludeSearch + "</div>";
+            return str;
+        }
+
+        public static string GetViewButton()
+        {
+            // type="submit" makes the button post the enclosing form.
+            var btn = @"<button title=""View"" class=""action-btn searchViewButton"" type=""submit""></button>";
+            return btn;
+        }
+
+        public static string GetExcludeButton()
+        {
+            var btn = @"<button title=""Exclude"" class=""action-btn excludeButton"" type=""submit""></button>";
+            return btn;
+        }
+
+        private static string GetExcludeSearch()
+        {
+            var excludeOut = @"<div id=""BSTableExclude""><div><div>Exclude</div><div>Columns</div><div class=""excludedItems""></div></div></div>";
+            return excludeOut;
+        }
+        #endregion
+        
+    }
+}
