@@ -14,7 +14,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Text;
 using VelbeTo.Core.Utilities;
-using KenticoVersionHelper;
+using static VelbeTo.Core.KenticoVersionHelper;
 
 namespace VelbeTo.Core
 {

@@ -20,11 +20,9 @@ using CMS.Helpers;
 using CMS.Membership;
 using CMS.Modules;
 using CMS.PortalEngine;
-using CMS.PortalEngine.Web.UI;
 using CMS.SiteProvider;
 using CMS.EventLog;
 using System.Reflection;
-using CMS.ImportExport;
 using System.Data;
 using CMS.LicenseProvider;
 using CMS.Synchronization;
@@ -421,7 +419,7 @@ namespace VelbeTo.Core
             // The exclude options copy the top-level excludes into filterList, and the
             // include-only option adds them to profile.ObjectList. Under IncludeOnlyListed the
             // types the profile asked to exclude therefore end up in the include list.
-            if ((profile.ObjectFilterOption == CompareProfile.FilterOptions.ExcludeListed) || (profile.ObjectFilterOption == CompareProfile.FilterOptions.ExcludeNotSet))
+            if ((profile.ObjectFilterOption == CompareProfile.FilterOptions.ExcludeListed) || (profile.ObjectFilterOption == CompareProfile.FilterOptions.IncludeAll))
             {
                 filterList.AddRange(excludeTopLevelList);
                 if (profile.ExcludeObjectsVelbeTo == true)
@@ -594,7 +592,7 @@ namespace VelbeTo.Core
                         {
                             // Each type passes through the filters in order: the fixed exclude
                             // list, then filterList, then the profile's own list. Under
-                            // ExcludeNotSet only the first two apply.
+                            // IncludeAll only the first two apply.
                             if (excludeList.Contains(currentObjectType)) //run default first - quick lookup in a list / no other checks
                             {
                                 currentSkipReason = "Type was forced to be excluded. It is a psuedo/system type.";
@@ -603,7 +601,7 @@ namespace VelbeTo.Core
                             {
                                 currentSkipReason = "Does not match filter list.";
                             }
-                            else if (profile.ObjectFilterOption != CompareProfile.FilterOptions.ExcludeNotSet)
+                            else if (profile.ObjectFilterOption != CompareProfile.FilterOptions.IncludeAll)
                             {
                                 if (profile.IsThisClassNameInTheList(currentObjectType))
                                 {
@@ -883,7 +881,7 @@ namespace VelbeTo.Core
 
         public static bool AbortInstanceCreationIfNeeded(CompareProfile profile, string FullText)
         {
-            if (profile.RequestFrom == CompareProfile.ComparisonRequestFrom.KenticoAdminApp)
+            if (profile.RequestFrom == CompareProfile.ToolkitModule.Search)
             {
                 if (string.IsNullOrWhiteSpace(FullText))
                 {

@@ -19,6 +19,22 @@ namespace VelbeTo.Core
         NameResolutionFailure = 8,
         OperationHasTimedOut = 9,
         AgentShouldBeUpdated = 10,
-        AgentMustBeUpdated = 11
+        AgentMustBeUpdated = 11,
+        Exception = 12,
+        NotInstalled = 13,
+        NotUpToDate = 14,
+        VersionOutOfSync = 15,
+        NotSupportedOnSite = 16,
+        LocalAgent = 17,
+        LocalService = 18,
+        CustomModuleErrorOnRemote = 19,
+        CustomError = 20,
+        RemoteSiteDoesNotExist = 21,
+        NetworkError = 22,
+        RemoteDatabaseConnectionError = 23,
+        RemoteSiteIncorrectProtocol = 24,
+        InvalidURLFormat = 25,
+        CryptoGlobal = 26,
+        CryptoSite = 27
     }
 }

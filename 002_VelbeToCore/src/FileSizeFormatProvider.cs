@@ -57,7 +57,7 @@ namespace VelbeTo.Core
         public string Format(string format, object arg, IFormatProvider formatProvider)
         {
             // Just in case, handle if we're not doing this custom approach
-            if (format == null || !format.StartsWith("FS"))
+            if (format == null || !format.StartsWith("FS", StringComparison.OrdinalIgnoreCase))
             {
                 // Formats without the FS prefix are passed through unchanged, so this provider can
                 // be used for general formatting.

@@ -158,7 +158,7 @@ namespace VelbeTo.Core
         /// Gets or sets the properties.
         /// </summary>
         /// <value>A single array of properties based on the type of request made. This could be returning information on current agents, current property keys available to the agent or packages available to the agent.</value>
-        public object Properties
+        public dynamic Properties
         {
             get
             {

@@ -19,6 +19,14 @@ namespace VelbeTo.Core
         private string columnName;
 
         /// <summary>
+        /// Code fields whose names serve as placeholder text when their value cannot be read.
+        /// </summary>
+        public enum CodeFieldEnum
+        {
+            SITECODENAME
+        }
+
+        /// <summary>
         /// The ends with match.
         /// </summary>
         private bool endsWithMatch;

@@ -295,8 +295,8 @@ namespace VelbeTo.Core
         /// <summary>
         /// Untyped payload. Each action decides what it holds.
         /// </summary>
-        private object _Args;
-        public object Args
+        private dynamic _Args;
+        public dynamic Args
         {
             get { return _Args; }
             set { _Args = value; }

@@ -28,13 +28,10 @@ namespace VelbeTo.Core
             List<CompareObjectInfo> objectList = CompareObjectInfoProvider.GetCompareObjects(Profile, true).CompareList;
             objectList.ForEach(rowItem =>
             {
-                // The terms are split on single spaces only, so two spaces in a row give an empty
-                // term.
-                AddToResults(ref results, Profile.SearchTerms.Split(new char[] {' '}), ".CT", rowItem.LastModifiedWhen, rowItem.CodeName, rowItem.DisplayName, rowItem.SourceSerializedObject, "(None)","(None)");
-                AddToResults(ref results, Profile.SearchTerms.Split(new char[] { ' ' }), ".CUST", rowItem.LastModifiedWhen, rowItem.CodeName, rowItem.DisplayName, rowItem.SourceSerializedObject, "(None)", "(None)");
-                // Only the .DOC pass looks up a full document name and passes a culture code. The
-                // other two pass "(None)" for both.
-                AddToResults(ref results, Profile.SearchTerms.Split(new char[] { ' ' }), ".DOC", rowItem.LastModifiedWhen, rowItem.CodeName, rowItem.DisplayName, rowItem.SourceSerializedObject, PageInfoProvider.GetFullDocumentName(rowItem.NodeGUID, rowItem.CultureCode), rowItem.CultureCode);
+                AddToResults(ref results, Profile.SearchTerms, ".CT", rowItem.TimeStamp, rowItem.Name, rowItem.Display, rowItem.FullText, "(None)","(None)");
+                AddToResults(ref results, Profile.SearchTerms, ".CUST", rowItem.TimeStamp, rowItem.Name, rowItem.Display, rowItem.FullText, "(None)", "(None)");
+                // Only the .DOC pass passes the object's full name. The other two pass "(None)".
+                AddToResults(ref results, Profile.SearchTerms, ".DOC", rowItem.TimeStamp, rowItem.Name, rowItem.Display, rowItem.FullText, rowItem.FullName, "(None)");
             });
 
             return results;

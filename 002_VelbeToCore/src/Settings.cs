@@ -4,7 +4,6 @@ using System.Linq;
 using CMS.DataEngine;
 using CMS.Helpers;
 using CMS.SiteProvider;
-using KenticoVersionHelper;
 using CMS.Modules;
 using System.Text.RegularExpressions;
 

@@ -26,8 +26,6 @@ using CMS.Helpers;
 using CMS.Membership;
 using CMS.LicenseProvider;
 using CMS.PortalEngine;
-using CMS.SynchronizationEngine;
-using CMS.ImportExport;
 
 namespace VelbeTo.Core
 {
@@ -90,7 +88,7 @@ namespace VelbeTo.Core
                     // A script with GO separators cannot be sent as one command, because GO is a
                     // client-side batch separator and not T-SQL; it is split and run batch by
                     // batch on this connection.
-                    if (sql.Contains("\nGO\n"))
+                    if (Regex.IsMatch(sql, BatchSeparatorPattern, RegexOptions.Multiline | RegexOptions.IgnoreCase))
                     {
                         return ExecuteBatchNonQuery(sql, conn);
                     }
@@ -110,46 +108,26 @@ namespace VelbeTo.Core
             return string.Empty;
         }
 
+        private const string BatchSeparatorPattern = @"^\s*GO\s*$";
+
         private static string ExecuteBatchNonQuery(string sql, SqlConnection conn)
         {
-            string sqlBatch = string.Empty;
-            using (SqlCommand cmd = new SqlCommand(sqlBatch, conn))
+            using (SqlCommand cmd = new SqlCommand(string.Empty, conn))
             {
                 conn.Open();
                 try
                 {
-                    // Splitting is only on "GO\n", so a "GO" followed or preceded by a carriage
-                    // return is joined to its line first; otherwise a script with Windows line
-                    // endings would not split at all and the whole text would reach SQL Server
-                    // with GO still in it.
-                    sql = sql.Replace("GO\r", "GO").Replace("\rGO", "GO");
-                    foreach (string line in sql.Split(new string[] { "GO\n" }, StringSplitOptions.RemoveEmptyEntries))
+                    // GO stands alone on its line (any line ending); each batch between two GO lines
+                    // is run on its own.
+                    foreach (string batch in Regex.Split(sql, BatchSeparatorPattern, RegexOptions.Multiline | RegexOptions.IgnoreCase))
                     {
-                        // Each piece still holding a leading or trailing GO is collapsed so that a
-                        // piece that is only a separator trims to exactly "GO" and flushes the
-                        // batch collected so far.
-                        string sqlL = line.Replace("\nGO", "GO").Replace("GO\n", "GO");
-                        // Non-GO pieces are appended with no separator between them, so text from
-                        // adjacent pieces is joined directly in the batch.
-                        if (sqlL.ToUpperInvariant().Trim() == "GO")
+                        if (!string.IsNullOrWhiteSpace(batch))
                         {
-                            cmd.CommandText = sqlBatch;
+                            cmd.CommandText = batch;
                             cmd.ExecuteNonQuery();
-                            sqlBatch = string.Empty;
-                        }
-                        else
-                        {
-                            sqlBatch += sqlL;
                         }
                     }
 
-                    // Whatever follows the last GO is run here, so a script that does not end with
-                    // GO still has its final batch executed.
-                    if (!string.IsNullOrWhiteSpace(sqlBatch))
-                    {
-                        cmd.CommandText = sqlBatch;
-                        cmd.ExecuteNonQuery();
-                    }
                 } catch (Exception e)
                 {
                     // The first failing batch stops the loop; batches already run stay applied and
@@ -326,9 +304,9 @@ namespace VelbeTo.Core
                         ch.Data = colsThatCanBeDiff.ConvertAll(p => p.ToLower()).GroupBy(p => p).Select(p => p.First()).ToList(); // group by removes any duplicates
                     }
 
-                    // On a cache hit colsThatCanBeDiff is replaced by the cached list, while
+                    // colsThatCanBeDiff is replaced by a copy of the cached list, while
                     // colsThatCanBeDiffEndsWith keeps what the caller passed in.
-                    colsThatCanBeDiff = ch.Data;
+                    colsThatCanBeDiff = new List<string>(ch.Data);
                 }
             }
 
@@ -398,7 +376,7 @@ namespace VelbeTo.Core
         public static string SetReplacements(List<ObjectCodeLookupInfo> colsThatNeedToBeReplacedWithCodes, string objectType, string col, string text, out bool ChangesMade)
         {
             // look at custom searches first
-            var match = colsThatNeedToBeReplacedWithCodes.FirstOrDefault(p => p.ColumnName == col && p.ObjectType == objectType);
+            var match = colsThatNeedToBeReplacedWithCodes.FirstOrDefault(p => p.ColumnName == col && p.ObjectTypeMatch == objectType);
             if (match == null)
             {
                 // last resort, use first match for only column name as a manually specified thing for this object does not exist

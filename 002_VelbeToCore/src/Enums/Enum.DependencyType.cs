@@ -9,6 +9,10 @@ namespace VelbeTo.Core.Enums
         KenticoCustomTableItem = 2,
         KenticoPage = 3,
         DatabaseObject = 4,
-        File = 5
+        File = 5,
+        KenticoPortalFile = 6,
+        KenticoSettingFile = 7,
+        KenticoSubObject = 8,
+        DigitalAsset = 9
     }
 }

@@ -14,6 +14,12 @@ namespace VelbeTo.Core.Enums
         /// <summary>
         /// The dependency cannot be fixed (file is missing or a kentico object has no type), so the package should be skipped
         /// </summary>
-        Skipped = 4
+        Skipped = 4,
+        Failed = 5,
+        AttemptAndFail = 6,
+        FailWithMessage = 7,
+        Ignore = 8,
+        SkipDependencyCheck = 9,
+        Warning = 10
     }
 }

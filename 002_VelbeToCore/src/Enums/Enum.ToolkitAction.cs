@@ -11,6 +11,9 @@ namespace VelbeTo.Core.Enums
         /// <summary>
         /// The gap after 2 is intentional; existing stored values must keep their numbers.
         /// </summary>
-        Delete = 10
+        Delete = 10,
+        File = 11,
+        Push = 12,
+        Ignore = 13
     }
 }

@@ -36,7 +36,7 @@ namespace VelbeTo.Core.Models
         /// </summary>
         public void Install()
         {
-            SettingsUtility.InstallSettingsCategory(this);
+            SettingsUtility.AddUpdateCategory(this);
             IsInstalled = true;
         }
     }

@@ -1,5 +1,4 @@
 using VelbeTo.Core.Abstractions;
-using VelbeTo.Core.Attributes;
 using VelbeTo.Core.Utilities;
 using CMS.DataEngine;
 using CMS.Helpers;
@@ -98,7 +97,7 @@ namespace VelbeTo.Core.Models
         /// </summary>
         public void Install()
         {
-            SettingsUtility.InstallSettingsKey(this);
+            SettingsUtility.AddUpdateSetting(this);
 
             IsInstalled = true;
         }

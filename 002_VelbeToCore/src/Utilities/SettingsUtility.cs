@@ -6,7 +6,6 @@ using CMS.EventLog;
 using CMS.Modules;
 using CMS.SiteProvider;
 
-using KenticoVersionHelper;
 
 using System;
 using System.Linq;

@@ -1,0 +1,84 @@
+// Stand-in for Kentico CMS (CMS.Base): action context, application events, app settings, version.
+using System;
+using System.Collections.Specialized;
+using System.Configuration;
+
+namespace CMS.Base
+{
+    public interface IUserInfo
+    {
+        string UserName { get; }
+        bool IsGlobalAdministrator { get; }
+    }
+
+    /// <summary>A section of code run with some of the host's features switched off.</summary>
+    public class CMSActionContext : IDisposable
+    {
+        [ThreadStatic] private static IUserInfo currentUser;
+
+        public CMSActionContext() { }
+        public CMSActionContext(IUserInfo user) { User = user; }
+
+        public IUserInfo User { get; set; }
+        public bool AllowLicenseRedirect { get; set; } = true;
+        public bool LogSynchronization { get; set; } = true;
+        public bool LogEvents { get; set; } = true;
+        public bool LogWebFarmTasks { get; set; } = true;
+        public bool TouchParent { get; set; } = true;
+        public bool UpdateTimeStamp { get; set; } = true;
+
+        public void DisableAll()
+        {
+            AllowLicenseRedirect = LogSynchronization = LogEvents = LogWebFarmTasks = TouchParent = UpdateTimeStamp = false;
+        }
+
+        /// <summary>The user the current request runs as (the host's authentication sets it).</summary>
+        public static IUserInfo CurrentUser
+        {
+            get => currentUser ?? CMS.Membership.MembershipContext.AuthenticatedUser;
+            set => currentUser = value;
+        }
+
+        public void Dispose() { }
+    }
+
+    public class SimpleHandler
+    {
+        public event EventHandler Execute;
+        public void StartEvent() => Execute?.Invoke(null, EventArgs.Empty);
+    }
+
+    public static class ApplicationEvents
+    {
+        public static readonly SimpleHandler PreInitialized = new SimpleHandler();
+        public static readonly SimpleHandler Initialized = new SimpleHandler();
+        public static readonly SimpleHandler PostStart = new SimpleHandler();
+    }
+
+    public static class SettingsHelper
+    {
+        public static NameValueCollection AppSettings => ConfigurationManager.AppSettings;
+    }
+
+    public static class SystemContext
+    {
+        public static bool IsCMSRunningAsMainApplication => System.Web.Hosting.HostingEnvironment.IsHosted;
+        public static string WebApplicationPhysicalPath => System.Web.HttpRuntime.AppDomainAppPath ?? AppDomain.CurrentDomain.BaseDirectory;
+    }
+
+    /// <summary>The host's version: the stand-in's assembly version.</summary>
+    public static class CMSVersion
+    {
+        public static Version Version => typeof(CMSVersion).Assembly.GetName().Version;
+        public static string MainVersion => Version.Major + ".0";
+
+        public static string GetVersion(bool major, bool minor, bool build, bool hotfix)
+        {
+            string result = major ? Version.Major.ToString() : string.Empty;
+            if (minor) result += "." + Version.Minor;
+            if (build) result += "." + Version.Build;
+            if (hotfix) result += "." + Version.Revision;
+            return result;
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using System;
+using System.Security.Cryptography;
+using CMS.DataEngine;
+using VelbeTo.Core;
+using VelbeTo.Core.Enums;
+using VelbeTo.Core.Utilities;
+using Xunit;
+
+namespace VelbeTo.Tests
+{
+    public class CoreRulesTests
+    {
+        [Fact]
+        public void EncryptionRoundTripsWithTheGlobalKeyAndWithTheSiteKeyAndFailsWithAnotherKey()
+        {
+            string global = CryptoHelper.GetGlobalBaseKey();
+            string siteKey = CryptoHelper.GenerateHash("site licence line");
+
+            string plain = "{\"Action\":\"getversion\"}";
+            Assert.Equal(plain, CryptoHelper.Decrypt(CryptoHelper.Encrypt(plain, global), global));
+            string forSite = CryptoHelper.Encrypt(plain, global + siteKey);
+            Assert.Equal(plain, CryptoHelper.Decrypt(forSite, global + siteKey));
+            Assert.ThrowsAny<CryptographicException>(() => CryptoHelper.Decrypt(forSite, global));
+        }
+
+        [Fact]
+        public void CompressionRoundTrips()
+        {
+            string text = new string('x', 5000) + "ünïcode";
+            string packed = CompressionHelper.Compress(text);
+            Assert.True(packed.Length < text.Length);
+            Assert.Equal(text, CompressionHelper.Decompress(packed));
+        }
+
+        [Fact]
+        public void CompareProfileSurvivesJsonAndHashesByContent()
+        {
+            var profile = new CompareProfile();
+            profile.SetSearchTerms("alpha beta");
+            profile.ObjectFilterOption = CompareProfile.FilterOptions.IncludeOnlyListed;
+
+            CompareProfile copy = Utils.GetCompareProfileFromJson(profile.ToJsonString());
+
+            Assert.Equal(profile.ToHash(), copy.ToHash());
+            Assert.Equal(new[] { "alpha", "beta" }, copy.SearchTerms);
+            copy.SetSearchTerms("gamma");
+            Assert.NotEqual(profile.ToHash(), copy.ToHash());
+        }
+
+        [Theory]
+        [InlineData(512L, "512.00B")]
+        [InlineData(2048L, "2.00KB")]
+        [InlineData(3L * 1024 * 1024 + 1, "3.00MB")]
+        public void FileSizesFormatWithTheLowerCaseFormatTheCallersUse(long size, string expected)
+        {
+            Assert.Equal(expected, string.Format(new FileSizeFormatProvider(), "{0:fs}", size));
+        }
+
+        [Theory]
+        [InlineData("otherfile", ToolkitObjectType.File)]
+        [InlineData("TR", ToolkitObjectType.DatabaseObject)]
+        [InlineData("cms.document.cms.root", ToolkitObjectType.KenticoPage)]
+        [InlineData("customtableitem.velbeto.table", ToolkitObjectType.KenticoCustomTableItem)]
+        [InlineData("cms.user", ToolkitObjectType.KenticoObject)]
+        public void ObjectTypesMapToToolkitObjectTypes(string type, ToolkitObjectType expected)
+        {
+            Assert.Equal(expected, EnumsHelper.GetToolkitObjectType(type));
+        }
+
+        [Fact]
+        public void AnEncryptedSettingIsStoredEncryptedAndReadBackPlain()
+        {
+            SettingsUtility.SetEncryptedSettingKey("VelbeToTestSecret", "Serial-1234");
+
+            string stored = SettingsKeyInfoProvider.GetValue("VelbeToTestSecret");
+            Assert.NotEqual("Serial-1234", stored);
+            Assert.Equal("Serial-1234", SettingsUtility.GetEncryptedSettingKey("VelbeToTestSecret"));
+        }
+    }
+}
