@@ -972,9 +972,9 @@ namespace VelbeTo.Core
             foreach (var obj in objects) {
                 Dictionary<string, object> cur = obj as Dictionary<string, object>;
 
-                // Each object must be a dictionary with "key" and "value" entries; a duplicate key
-                // overwrites the earlier value.
-                eoColl[cur["key"].ToString()] = cur["value"];
+                // Each object must be a dictionary with "Key" and "Value" entries, as the serializer
+                // writes them; a duplicate key overwrites the earlier value.
+                eoColl[cur["Key"].ToString()] = cur["Value"];
             }
             return expando;
         }

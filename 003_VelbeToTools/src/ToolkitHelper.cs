@@ -448,7 +448,7 @@ namespace VelbeTo.Tools
         /// </summary>
         public static string GetRemoteVersion(ToolkitSiteInfo siteInfo, bool ReturnEmptyOnFail = false, string url = "")
         {
-            ToolkitRequestArguments argsObject = new ToolkitRequestArguments() { Action = "GetVersion" };
+            ToolkitRequestArguments argsObject = new ToolkitRequestArguments() { Action = AgentActions.GetVersion };
             String result = String.Empty;
             try
             {
@@ -465,7 +465,7 @@ namespace VelbeTo.Tools
 
         public static string GetRemoteKenticoVersion(string domain, bool ReturnEmptyOnFail = false)
         {
-            ToolkitRequestArguments argsObject = new ToolkitRequestArguments() { Action = "GetKenticoVersion" };
+            ToolkitRequestArguments argsObject = new ToolkitRequestArguments() { Action = AgentActions.GetKenticoVersion };
             try
             {
                 String result = GetJsonFromRemoteSite(null, argsObject, null, false, true, domain, String.Empty);
@@ -492,7 +492,7 @@ namespace VelbeTo.Tools
         /// </summary>
         public static string GetEncryptionKey(string domain, string user, string pass)
         {
-            ToolkitRequestArguments argsObject = new ToolkitRequestArguments() { Action = "GetEncryptionKey", Id = user, Type = pass };
+            ToolkitRequestArguments argsObject = new ToolkitRequestArguments() { Action = AgentActions.GetEncryptionKey, Id = user, Type = pass };
             return GetJsonFromRemoteSite(null, argsObject, null, false, true, domain, String.Empty);
         }
         #endregion
@@ -500,14 +500,14 @@ namespace VelbeTo.Tools
         #region "LoadRemoteKenticoObjectTypes"
         public static List<ChosenListItem> LoadRemoteKenticoObjectTypes(List<Guid> siteGuidList)
         {
-            return ToolkitHelper.LoadChosenItemListFromRemote(siteGuidList, "GetKenticoObjectTypeList");
+            return ToolkitHelper.LoadChosenItemListFromRemote(siteGuidList, AgentActions.GetKenticoObjectTypeList);
         }
         #endregion
 
         #region "LoadRemotePageTypes"
         public static List<ChosenListItem> LoadRemotePageTypes(List<Guid> siteGuidList)
         {
-            return ToolkitHelper.LoadChosenItemListFromRemote(siteGuidList, "GetPageTypeList");
+            return ToolkitHelper.LoadChosenItemListFromRemote(siteGuidList, AgentActions.GetPageTypeList);
         }
 
         /// <summary>

@@ -149,6 +149,7 @@ namespace CMS.DataEngine
         public string ObjectFullName => null;
         public InfoObjectCollectionList Children => info.Children;
         public int ObjectID => info.ObjectID;
+        public int ObjectSiteID => info.TypeInfo.SiteIDColumn == null ? 0 : info.GetIntegerValue(info.TypeInfo.SiteIDColumn, 0);
         public string ObjectCodeName => info.ObjectCodeName;
         public object GetValue(string columnName) => info.GetValue(columnName);
         public bool SetValue(string columnName, object value) => info.SetValue(columnName, value);

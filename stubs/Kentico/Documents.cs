@@ -133,6 +133,11 @@ namespace CMS.DocumentEngine
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
+    public class TreeProvider
+    {
+        public TreeNode SelectSingleDocument(int documentId) => DocumentHelper.GetDocuments().WithID(documentId).FirstOrDefault();
+    }
+
     public static class DocumentHelper
     {
         public static MultiDocumentQuery GetDocuments() => new MultiDocumentQuery();

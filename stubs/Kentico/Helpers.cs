@@ -133,6 +133,8 @@ namespace CMS.Helpers
             return Guid.TryParse(GetString(value, null), out Guid r) ? r : defaultValue;
         }
 
+        public static string GetCodeName(object value) => System.Text.RegularExpressions.Regex.Replace(GetString(value, string.Empty), @"[^A-Za-z0-9_.\-]", "_");
+
         public static bool IsCodeName(object value) => !string.IsNullOrEmpty(GetString(value, null)) && System.Text.RegularExpressions.Regex.IsMatch(GetString(value, ""), @"^[A-Za-z0-9_.\-]+$");
     }
 

@@ -69,6 +69,8 @@ namespace CMS.DataEngine
         public static string ResolveObjectType(string objectTypeOrClassName)
         {
             if (objectTypeOrClassName == null) return null;
+            // A page's object type names its page type; pages are kept together
+            if (objectTypeOrClassName.StartsWith("cms.document.", StringComparison.OrdinalIgnoreCase)) return "cms.document";
             lock (sync)
             {
                 if (types.ContainsKey(objectTypeOrClassName)) return types[objectTypeOrClassName].ObjectType;
@@ -178,7 +180,7 @@ namespace CMS.DataEngine
                 objects.Clear();
                 if (data.TryGetValue("types", out object declared))
                 {
-                    foreach (Dictionary<string, object> t in (IEnumerable<object>)declared)
+                    foreach (Dictionary<string, object> t in (System.Collections.IEnumerable)declared)
                     {
                         var typeInfo = serializer.ConvertToType<ObjectTypeInfo>(t);
                         if (!types.ContainsKey(typeInfo.ObjectType))
@@ -192,7 +194,7 @@ namespace CMS.DataEngine
                     foreach (var pair in (Dictionary<string, object>)rows)
                     {
                         var list = objects[pair.Key] = new List<BaseInfo>();
-                        foreach (Dictionary<string, object> row in (IEnumerable<object>)pair.Value)
+                        foreach (Dictionary<string, object> row in (System.Collections.IEnumerable)pair.Value)
                         {
                             BaseInfo info = NewInfo(pair.Key);
                             foreach (var column in row) info.SetValue(column.Key, column.Value);

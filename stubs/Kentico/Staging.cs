@@ -183,7 +183,10 @@ namespace CMS.Synchronization
         }
     }
 
-    /// <summary>The staging service of a site: receives posted tasks and applies them (a staging user of the store must sign them).</summary>
+    /// <summary>
+    /// The staging service of a site: receives posted tasks and applies them, when the site's settings
+    /// CMSStagingServiceEnabled, CMSStagingServiceUsername and CMSStagingServicePassword let the sender in.
+    /// </summary>
     public class StagingTaskReceiver : IHttpHandler
     {
         public bool IsReusable => true;
@@ -192,10 +195,13 @@ namespace CMS.Synchronization
         {
             string user = context.Request.Headers["X-Staging-User"];
             string password = context.Request.Headers["X-Staging-Password"];
-            if (!CMS.Membership.AuthenticationHelper.CheckCredentials(user, password))
+            string site = CMS.SiteProvider.SiteContext.CurrentSiteName;
+            if (!SettingsKeyInfoProvider.GetBoolValue("CMSStagingServiceEnabled", site)
+                || user != SettingsKeyInfoProvider.GetValue("CMSStagingServiceUsername", site)
+                || password != SettingsKeyInfoProvider.GetValue("CMSStagingServicePassword", site))
             {
                 context.Response.StatusCode = 403;
-                context.Response.Write("Staging user name or password is wrong.");
+                context.Response.Write("The staging service is disabled, or its user name or password is wrong.");
                 return;
             }
             string body = new StreamReader(context.Request.InputStream).ReadToEnd();

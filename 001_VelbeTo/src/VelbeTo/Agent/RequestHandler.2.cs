@@ -6,7 +6,7 @@ using System.Linq;
 using System.Web;
 using VelbeTo.Core;
 using VelbeTo.Core.Enums;
-using VelbeTo.Core.KenticoVersionHelper;
+using static VelbeTo.Core.KenticoVersionHelper;
 using CMS.CustomTables;
 using CMS.DataEngine;
 using CMS.DocumentEngine;
@@ -28,14 +28,14 @@ namespace VelbeTo.Agent
 
         private static void GetComponentVersion(HttpContext context, ToolkitRequestArguments args)
         {
-            string componentVersion = string.Format("DevTools Agent - Kentico Version: {0}", VersionInfo.GetVersion(args.Args.Component));
-            ReturnJsonToClient(context, componentVersion, args.Profile, false, false);
+            string componentVersion = VersionInfo.GetComponentVersion((VersionInfo.Component)args.Args.Component).ToString();
+            ReturnJsonToClient(context, SerializeToJson(new Dictionary<string, string> { ["Value"] = componentVersion }), args.Profile, false, false);
         }
 
         private static void GetKenticoVersion(HttpContext context, ToolkitRequestArguments args)
         {
-            string kenticoVersion = string.Format("DevTools Agent - Kentico Version: {0}", VersionInfo.GetKenticoVersion(true));
-            ReturnJsonToClient(context, kenticoVersion, args.Profile, false, false);
+            string kenticoVersion = VersionInfo.GetKenticoVersion(true);
+            ReturnJsonToClient(context, SerializeToJson(new Dictionary<string, string> { ["Value"] = kenticoVersion }), args.Profile, false, false);
         }
 
         private static void GetEncryptionKey(HttpContext context, ToolkitRequestArguments args)
@@ -54,10 +54,10 @@ namespace VelbeTo.Agent
             string localEncryptionKey = null;
             if (isGlobalAdmin)
             {
-                localEncryptionKey = AgentHelper.GetLocalSiteEncryptionKey();
+                localEncryptionKey = CryptoHelper.GetLocalSiteKey();
             }
 
-            string ek = string.Format("{{ isGlobalAdmin: {0}, encryptionKey: '{1}' }}", isGlobalAdmin, localEncryptionKey);
+            string ek = SerializeToJson(new Dictionary<string, string> { ["Success"] = isGlobalAdmin.ToString(), ["Key"] = localEncryptionKey });
 
             ReturnJsonToClient(context, ek, args.Profile, false, false);
         }
@@ -88,7 +88,7 @@ namespace VelbeTo.Agent
         {
             BaseInfo item;
 
-            if (toolkitObjectType == ToolkitObjectType.CustomTableItem)
+            if (toolkitObjectType == ToolkitObjectType.KenticoCustomTableItem)
             {
                 item = CustomTableItemProvider.GetItem(objectId, objectType.ToLower().Replace(AgentConstants.NAMESPACE_KENTICO_CUSTOM_CUSTOMTABLES, string.Empty));
             }
@@ -103,7 +103,7 @@ namespace VelbeTo.Agent
                 if (stagingServerId > 0)
                 {
                     List<ISynchronizationTask> tasksList = new List<ISynchronizationTask>();
-                    if (toolkitObjectType == ToolkitObjectType.Class || toolkitObjectType == ToolkitObjectType.CustomTableItem)
+                    if (toolkitObjectType == ToolkitObjectType.KenticoObject || toolkitObjectType == ToolkitObjectType.KenticoCustomTableItem)
                     {
 
                         if (objectType == "cms.classstructure" || objectType == "cms.form")
@@ -193,11 +193,11 @@ namespace VelbeTo.Agent
                 {
                     string noTasksMsg = "Check destination object was created. ";
 
-                    if (toolkitObjectType == ToolkitObjectType.Class)
+                    if (toolkitObjectType == ToolkitObjectType.KenticoObject)
                     {
                         noTasksMsg += "Check valid source object: page type alias, class display name, relationship column names";
                     }
-                    else if (toolkitObjectType == ToolkitObjectType.CustomTableItem)
+                    else if (toolkitObjectType == ToolkitObjectType.KenticoCustomTableItem)
                     {
                         noTasksMsg += "Check valid source object: class display name";
                     }
@@ -241,7 +241,7 @@ namespace VelbeTo.Agent
 
                     errorMessages += string.Format("Check object reference values");
                 }
-                else if (toolkitObjectType == ToolkitObjectType.CustomTableItem && errorMessages.Contains("form is not defined"))
+                else if (toolkitObjectType == ToolkitObjectType.KenticoCustomTableItem && errorMessages.Contains("form is not defined"))
                 {
                     errorMessages += string.Format("Deploy and select CustomTable Form");
                 }

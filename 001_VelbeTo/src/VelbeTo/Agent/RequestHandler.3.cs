@@ -31,14 +31,14 @@ namespace VelbeTo.Agent
 
             try
             {
-                if (requestArgs != null && requestArgs.Args.FileContent != null && requestArgs.Id != null)
+                if (requestArgs != null && requestArgs.Args.base64FileContent != null && requestArgs.Id != null)
                 {
-                    string destination = requestArgs.Args.Destination;
+                    string destination = requestArgs.Args.fileDeploymentMethod;
 
                     string fileName = requestArgs.Id;
                     string rootPath = GetApplicationRootPath();
-                    string webPath = GetWebFarmServerPath(requestArgs.Args.WebFarmServerName);
-                    string fileContent = requestArgs.Args.FileContent;
+                    string webPath = GetWebFarmServerPath(null);
+                    string fileContent = requestArgs.Args.base64FileContent;
 
                     string deploymentPath = string.Empty;
                     bool deployToFixedLocation = false;
@@ -152,7 +152,7 @@ namespace VelbeTo.Agent
 
         private static void GetPageTypes(HttpContext context)
         {
-            string json = SerializeToJson(Utils.GetListOfChosenListItem(ClassInfoProvider.COMPONENT_NAME));
+            string json = SerializeToJson(Utils.GetListOfChosenListItem(AgentConstants.PageTypeListSql));
 
             ReturnJsonToClient(context, json, null, false);
         }
@@ -160,7 +160,7 @@ namespace VelbeTo.Agent
 
         private static void GetKenticoObjectTypes(HttpContext context)
         {
-            string json = SerializeToJson(Utils.GetListOfChosenListItem(ObjectTypeInfoProvider.COMPONENT_NAME));
+            string json = SerializeToJson(Utils.GetListOfChosenListItem(AgentConstants.ObjectTypeListSql));
 
             ReturnJsonToClient(context, json, null, false);
         }
@@ -172,14 +172,14 @@ namespace VelbeTo.Agent
 
             StringBuilder json = new StringBuilder(10000);
             json.Append('{');
-            json.Append("\"KVer\":\"");
+            json.Append("\"KenticoVersion\":\"");
             json.AppendFormat("{0}\",", VersionInfo.GetKenticoVersion(true));
-            json.AppendFormat("\"CVer\":\"{0}\",", VersionInfo.GetComponentVersion(VersionInfo.Component.Agent));
+            json.AppendFormat("\"Version\":\"{0}\",", VersionInfo.GetComponentVersion(VersionInfo.Component.Agent));
 
             // Check for error
             if (search != null)
             {
-                json.Append(SerializeLargeList("List", search.SearchResultInfoList));
+                json.Append(SerializeLargeList("SearchResultInfoList", search.SearchResultInfoList));
             }
             else
             {
@@ -199,16 +199,16 @@ namespace VelbeTo.Agent
 
             StringBuilder json = new StringBuilder(10000);
             json.Append('{');
-            json.Append("\"KVer\":\"");
+            json.Append("\"KenticoVersion\":\"");
             json.AppendFormat("{0}\",", VersionInfo.GetKenticoVersion(true));
-            json.AppendFormat("\"CVer\":\"{0}\",", VersionInfo.GetComponentVersion(VersionInfo.Component.Agent));
+            json.AppendFormat("\"Version\":\"{0}\",", VersionInfo.GetComponentVersion(VersionInfo.Component.Agent));
 
             // Check for error
             if (objectReponse != null)
             {
-                json.Append(SerializeLargeList("List", objectReponse.CompareList));
+                json.Append(SerializeLargeList("CompareList", objectReponse.CompareList));
                 json.Append(',');
-                json.Append(SerializeLargeList("Skipped", objectReponse.SkippedList));
+                json.Append(SerializeLargeList("SkippedList", objectReponse.SkippedList));
             }
             else
             {
@@ -257,7 +257,7 @@ namespace VelbeTo.Agent
             string result = SerializeToJson(
                                     CompareObjectInfoProvider.GetCompareObject(type, id, requestArgs.Profile));
 
-            ReturnJsonToClient(context, result, requestArgs.Profile, false);
+            ReturnJsonToClient(context, result, requestArgs.Profile);
         }
 
 
@@ -269,18 +269,18 @@ namespace VelbeTo.Agent
             string result = SerializeToJson(
                                     CompareObjectInfoProvider.GetParentObject(type, id, requestArgs.Profile));
 
-            ReturnJsonToClient(context, result, requestArgs.Profile, false);
+            ReturnJsonToClient(context, result, requestArgs.Profile);
         }
 
         private static void GetParentChildObjectList(HttpContext context, ToolkitRequestArguments requestArgs)
         {
             string type = ValidationHelper.GetString(requestArgs.Type, string.Empty);
-            string guid = ValidationHelper.GetString(requestArgs.Id, string.Empty);
+            string codeName = ValidationHelper.GetString(requestArgs.Id, string.Empty);
 
             string result = SerializeToJson(
-                                    CompareObjectInfoProvider.GetParentAndChildObjects(type, guid, requestArgs.Profile));
+                                    CompareObjectInfoProvider.GetParentAndChildObjects(type, codeName, requestArgs.Profile));
 
-            ReturnJsonToClient(context, result, requestArgs.Profile, false);
+            ReturnJsonToClient(context, result, requestArgs.Profile);
         }
 
         #endregion
@@ -322,7 +322,7 @@ namespace VelbeTo.Agent
             // Encrypt with global base key, combine with local encryption key
             if (isEncrypted)
             {
-                src = CryptoHelper.Encrypt(src, CryptoHelper.GetGlobalBaseKey() + AgentHelper.GetLocalSiteEncryptionKey());
+                src = CryptoHelper.Encrypt(src, CryptoHelper.GetGlobalBaseKey() + CryptoHelper.GetLocalSiteKey());
             }
             else
             {
