@@ -12,7 +12,7 @@ namespace CMS.Base
     }
 
     /// <summary>A section of code run with some of the host's features switched off.</summary>
-    public class CMSActionContext : IDisposable
+    public partial class CMSActionContext : IDisposable
     {
         [ThreadStatic] private static IUserInfo currentUser;
 
@@ -42,32 +42,32 @@ namespace CMS.Base
         public void Dispose() { }
     }
 
-    public class SimpleHandler
+    public partial class SimpleHandler
     {
         public event EventHandler Execute;
         public void StartEvent() => Execute?.Invoke(null, EventArgs.Empty);
     }
 
-    public static class ApplicationEvents
+    public static partial class ApplicationEvents
     {
         public static readonly SimpleHandler PreInitialized = new SimpleHandler();
         public static readonly SimpleHandler Initialized = new SimpleHandler();
         public static readonly SimpleHandler PostStart = new SimpleHandler();
     }
 
-    public static class SettingsHelper
+    public static partial class SettingsHelper
     {
         public static NameValueCollection AppSettings => ConfigurationManager.AppSettings;
     }
 
-    public static class SystemContext
+    public static partial class SystemContext
     {
         public static bool IsCMSRunningAsMainApplication => System.Web.Hosting.HostingEnvironment.IsHosted;
         public static string WebApplicationPhysicalPath => System.Web.HttpRuntime.AppDomainAppPath ?? AppDomain.CurrentDomain.BaseDirectory;
     }
 
     /// <summary>The host's version: the stand-in's assembly version.</summary>
-    public static class CMSVersion
+    public static partial class CMSVersion
     {
         public static Version Version => typeof(CMSVersion).Assembly.GetName().Version;
         public static string MainVersion => Version.Major + ".0";

@@ -5,7 +5,7 @@ namespace CMS
 {
     /// <summary>Registers a module class; the host creates it at start and calls its OnInit.</summary>
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
-    public class RegisterModuleAttribute : Attribute
+    public partial class RegisterModuleAttribute : Attribute
     {
         public RegisterModuleAttribute(Type moduleType) { ModuleType = moduleType; }
         public Type ModuleType { get; }
@@ -13,7 +13,7 @@ namespace CMS
 
     /// <summary>Registers an info class for its object type.</summary>
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
-    public class RegisterObjectTypeAttribute : Attribute
+    public partial class RegisterObjectTypeAttribute : Attribute
     {
         public RegisterObjectTypeAttribute(Type infoType, string objectType) { InfoType = infoType; ObjectType = objectType; }
         public Type InfoType { get; }

@@ -10,13 +10,13 @@ using CMS.Core;
 
 namespace CMS.DataEngine
 {
-    public class ClassCodeGenerationSettings
+    public partial class ClassCodeGenerationSettings
     {
         public string CodeNameColumn { get; set; }
         public string GuidColumn { get; set; }
     }
 
-    public class DataClassInfo : AbstractInfo<DataClassInfo>
+    public partial class DataClassInfo : AbstractInfo<DataClassInfo>
     {
         public const string OBJECT_TYPE = "cms.class";
         public static ObjectTypeInfo TYPEINFO = new ObjectTypeInfo(OBJECT_TYPE, "CMS.Class", "ClassID", "ClassName", "ClassDisplayName", "ClassGUID", "ClassLastModified") { ResourceIDColumn = "ClassResourceID" };
@@ -61,7 +61,7 @@ namespace CMS.DataEngine
         }
     }
 
-    public class DataClassInfoProvider : AbstractInfoProvider<DataClassInfo, DataClassInfoProvider>
+    public partial class DataClassInfoProvider : AbstractInfoProvider<DataClassInfo, DataClassInfoProvider>
     {
         public static ObjectQuery<DataClassInfo> GetClasses() => GetObjectQuery();
 
@@ -74,7 +74,7 @@ namespace CMS.DataEngine
     }
 
     /// <summary>Hands SQL on to SqlClient, with the connection string that Web.config names.</summary>
-    public static class ConnectionHelper
+    public static partial class ConnectionHelper
     {
         public static string ConnectionString
         {
@@ -103,7 +103,7 @@ namespace CMS.DataEngine
     }
 
     /// <summary>A module of the application: the host calls OnInit once at start.</summary>
-    public abstract class Module
+    public abstract partial class Module
     {
         protected Module(ModuleMetadata metadata) { ModuleMetadata = metadata; }
         protected Module(string moduleName) : this(new ModuleMetadata(moduleName)) { }
@@ -125,7 +125,7 @@ namespace CMS.DataEngine
 
 namespace CMS.Core
 {
-    public class ModuleMetadata
+    public partial class ModuleMetadata
     {
         public ModuleMetadata(string name) { Name = name; }
         public string Name { get; set; }
@@ -133,7 +133,7 @@ namespace CMS.Core
     }
 
     /// <summary>Kentico passes it where an event-log call is or is not to be logged.</summary>
-    public class LoggingPolicy
+    public partial class LoggingPolicy
     {
         public static readonly LoggingPolicy DEFAULT = new LoggingPolicy();
     }

@@ -44,7 +44,7 @@ namespace CMS.DataEngine
     }
 
     /// <summary>Kentico keeps the shared column names here.</summary>
-    public static class TypeInfo
+    public static partial class TypeInfo
     {
         public const string COLUMN_NAME_LAST_MODIFIED = "LastModified";
     }
@@ -139,7 +139,7 @@ namespace CMS.DataEngine
     }
 
     /// <summary>The type-independent view of an info object.</summary>
-    public class GeneralizedInfo
+    public partial class GeneralizedInfo
     {
         private readonly BaseInfo info;
         public GeneralizedInfo(BaseInfo info) { this.info = info; }
@@ -155,7 +155,7 @@ namespace CMS.DataEngine
         public bool SetValue(string columnName, object value) => info.SetValue(columnName, value);
     }
 
-    public class InfoObjectCollection : IEnumerable<BaseInfo>
+    public partial class InfoObjectCollection : IEnumerable<BaseInfo>
     {
         private readonly List<BaseInfo> items;
         public InfoObjectCollection(ObjectTypeInfo typeInfo, List<BaseInfo> items) { TypeInfo = typeInfo; this.items = items; }
@@ -165,7 +165,7 @@ namespace CMS.DataEngine
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public class InfoObjectCollectionList : List<InfoObjectCollection> { }
+    public partial class InfoObjectCollectionList : List<InfoObjectCollection> { }
 
     /// <summary>A typed info object.</summary>
     public abstract partial class AbstractInfo<TInfo> : BaseInfo where TInfo : AbstractInfo<TInfo>
@@ -258,13 +258,13 @@ namespace CMS.DataEngine
     }
 
     /// <summary>A query over an object type given by its object type or class name.</summary>
-    public class ObjectQuery : ObjectQuery<BaseInfo>
+    public partial class ObjectQuery : ObjectQuery<BaseInfo>
     {
         public ObjectQuery(string objectTypeOrClassName, bool checkObjectType = true)
             : base(InfoStore.ResolveObjectType(objectTypeOrClassName)) { }
     }
 
-    public static class ObjectTypeManager
+    public static partial class ObjectTypeManager
     {
         /// <summary>Builds the info object of the row's type (the table name) with the row's values.</summary>
         public static BaseInfo ApplyObjectFromDataRow(DataRow row)
@@ -278,7 +278,7 @@ namespace CMS.DataEngine
         }
     }
 
-    public class BaseAbstractInfoProvider
+    public partial class BaseAbstractInfoProvider
     {
         public static BaseInfo GetInfoById(string objectType, int id, bool exceptionIfObjTypeNotFound = false)
         {
@@ -317,7 +317,7 @@ namespace CMS.DataEngine
         protected virtual void DeleteInfoInternal(TInfo info) => DeleteInfo(info);
     }
 
-    public static class SqlHelper
+    public static partial class SqlHelper
     {
         public static string GetSafeQueryString(string value, bool encode = true) => value?.Replace("'", "''");
 

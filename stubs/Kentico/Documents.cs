@@ -49,7 +49,7 @@ namespace CMS.DocumentEngine
     public enum NodePermissionsEnum { Read = 0, Modify = 1, Create = 2, Delete = 3, Destroy = 4, ExploreTree = 5, ModifyPermissions = 6 }
 
     /// <summary>One page in one culture.</summary>
-    public class TreeNode : BaseInfo
+    public partial class TreeNode : BaseInfo
     {
         public const string OBJECT_TYPE = "cms.document";
         public static ObjectTypeInfo TYPEINFO = new ObjectTypeInfo(OBJECT_TYPE, "CMS.Document", "DocumentID", "NodeAliasPath", "DocumentName", "DocumentGUID", "DocumentModifiedWhen", "NodeSiteID");
@@ -80,7 +80,7 @@ namespace CMS.DocumentEngine
     }
 
     /// <summary>The page's custom data, kept in its DocumentCustomData column as "key=value" lines.</summary>
-    public class DocumentCustomDataContainer
+    public partial class DocumentCustomDataContainer
     {
         private readonly TreeNode node;
         public DocumentCustomDataContainer(TreeNode node) { this.node = node; }
@@ -103,7 +103,7 @@ namespace CMS.DocumentEngine
         }
     }
 
-    public class MultiDocumentQuery : IEnumerable<TreeNode>
+    public partial class MultiDocumentQuery : IEnumerable<TreeNode>
     {
         private readonly List<string> classNames = new List<string>();
         private readonly List<string> wheres = new List<string>();
@@ -133,19 +133,19 @@ namespace CMS.DocumentEngine
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public class TreeProvider
+    public partial class TreeProvider
     {
         public TreeNode SelectSingleDocument(int documentId) => DocumentHelper.GetDocuments().WithID(documentId).FirstOrDefault();
     }
 
-    public static class DocumentHelper
+    public static partial class DocumentHelper
     {
         public static MultiDocumentQuery GetDocuments() => new MultiDocumentQuery();
         public static MultiDocumentQuery GetDocuments(string className) => new MultiDocumentQuery().Type(className);
         public static void UpdateDocument(TreeNode node) => InfoStore.Set(node);
     }
 
-    public static class DocumentURLProvider
+    public static partial class DocumentURLProvider
     {
         public static string GetUrl(string aliasPath) => "~" + aliasPath;
         public static string GetUrl(string aliasPath, string urlPath) => "~" + (string.IsNullOrEmpty(urlPath) ? aliasPath : urlPath);
@@ -155,13 +155,13 @@ namespace CMS.DocumentEngine
 namespace CMS.CustomTables
 {
     /// <summary>A row of a custom table: an object of the table's class.</summary>
-    public class CustomTableItem : BaseInfo
+    public partial class CustomTableItem : BaseInfo
     {
         public CustomTableItem(string className) : base(InfoStore.GetType(InfoStore.ResolveObjectType(className))
             ?? new ObjectTypeInfo("customtableitem." + className.ToLowerInvariant(), className, "ItemID", null, null, "ItemGUID", "ItemModifiedWhen")) { }
     }
 
-    public static class CustomTableItemProvider
+    public static partial class CustomTableItemProvider
     {
         private static IEnumerable<BaseInfo> Rows(string className) => InfoStore.All(InfoStore.ResolveObjectType(className));
 

@@ -9,14 +9,14 @@ using CMS.Core;
 
 namespace CMS.EventLog
 {
-    public static class EventType
+    public static partial class EventType
     {
         public const string ERROR = "E";
         public const string WARNING = "W";
         public const string INFORMATION = "I";
     }
 
-    public class EventLogInfo
+    public partial class EventLogInfo
     {
         public DateTime EventTime { get; set; }
         public string EventType { get; set; }
@@ -25,7 +25,7 @@ namespace CMS.EventLog
         public string EventDescription { get; set; }
     }
 
-    public static class EventLogProvider
+    public static partial class EventLogProvider
     {
         private static readonly List<EventLogInfo> events = new List<EventLogInfo>();
 

@@ -7,7 +7,7 @@ using CMS.DataEngine;
 
 namespace CMS.FormEngine
 {
-    public class FormFieldInfo
+    public partial class FormFieldInfo
     {
         public string Name { get; set; }
         public string DataType { get; set; }
@@ -15,7 +15,7 @@ namespace CMS.FormEngine
         public bool System { get; set; }
     }
 
-    public class FormInfo
+    public partial class FormInfo
     {
         private readonly XElement form;
 
@@ -43,14 +43,14 @@ namespace CMS.FormEngine
 
 namespace CMS.PortalEngine
 {
-    public class PageTemplateInstance
+    public partial class PageTemplateInstance
     {
         private readonly string zones;
         public PageTemplateInstance(string zones) { this.zones = zones; }
         public string GetZonesXML() => zones;
     }
 
-    public class PageTemplateInfo : AbstractInfo<PageTemplateInfo>
+    public partial class PageTemplateInfo : AbstractInfo<PageTemplateInfo>
     {
         public const string OBJECT_TYPE = "cms.pagetemplate";
         public static ObjectTypeInfo TYPEINFO = new ObjectTypeInfo(OBJECT_TYPE, "CMS.PageTemplate", "PageTemplateID", "PageTemplateCodeName", "PageTemplateDisplayName", "PageTemplateGUID", "PageTemplateLastModified", "PageTemplateSiteID");
@@ -60,7 +60,7 @@ namespace CMS.PortalEngine
         public PageTemplateInstance TemplateInstance => new PageTemplateInstance(GetStringValue("PageTemplateWebParts", string.Empty));
     }
 
-    public class PageTemplateInfoProvider : AbstractInfoProvider<PageTemplateInfo, PageTemplateInfoProvider>
+    public partial class PageTemplateInfoProvider : AbstractInfoProvider<PageTemplateInfo, PageTemplateInfoProvider>
     {
         public static PageTemplateInfo GetPageTemplateInfo(string codeName) => GetInfoByCodeName(codeName);
         public static PageTemplateInfo GetPageTemplateInfo(int id) => GetInfoById(id);

@@ -10,7 +10,7 @@ using System.Web;
 namespace CMS.Helpers
 {
     /// <summary>An in-memory cache: items expire after their minutes and can be cleared by key.</summary>
-    public static class CacheHelper
+    public static partial class CacheHelper
     {
         private static readonly Dictionary<string, KeyValuePair<DateTime, object>> items = new Dictionary<string, KeyValuePair<DateTime, object>>(StringComparer.OrdinalIgnoreCase);
 
@@ -53,7 +53,7 @@ namespace CMS.Helpers
     }
 
     /// <summary>Loads data once and keeps it in CacheHelper for the given minutes.</summary>
-    public class CachedSection<TData> : IDisposable
+    public partial class CachedSection<TData> : IDisposable
     {
         private readonly string key;
         private readonly double minutes;
@@ -85,7 +85,7 @@ namespace CMS.Helpers
         }
     }
 
-    public static class ValidationHelper
+    public static partial class ValidationHelper
     {
         public static string GetString(object value, string defaultValue)
         {
@@ -138,7 +138,7 @@ namespace CMS.Helpers
         public static bool IsCodeName(object value) => !string.IsNullOrEmpty(GetString(value, null)) && System.Text.RegularExpressions.Regex.IsMatch(GetString(value, ""), @"^[A-Za-z0-9_.\-]+$");
     }
 
-    public static class DataHelper
+    public static partial class DataHelper
     {
         public static bool DataSourceIsEmpty(object source)
         {
@@ -153,18 +153,18 @@ namespace CMS.Helpers
         }
     }
 
-    public static class HTMLHelper
+    public static partial class HTMLHelper
     {
         public static string HTMLEncode(string text) => HttpUtility.HtmlEncode(text);
         public static string HTMLDecode(string text) => HttpUtility.HtmlDecode(text);
     }
 
-    public static class ScriptHelper
+    public static partial class ScriptHelper
     {
         public static string GetString(string text) => "'" + HttpUtility.JavaScriptStringEncode(text) + "'";
     }
 
-    public static class URLHelper
+    public static partial class URLHelper
     {
         /// <summary>Turns "~/" into the application path; absolute URLs stay as they are.</summary>
         public static string ResolveUrl(string url, bool resolveFullUrl = false, bool ensurePrefix = true)
@@ -195,7 +195,7 @@ namespace CMS.Helpers
     }
 
     /// <summary>Extension methods of Kentico's helper library that the module calls.</summary>
-    public static class StandInExtensions
+    public static partial class StandInExtensions
     {
         public static bool EndsWithAny(this string text, StringComparison comparison, params string[] endings) =>
             text != null && endings.Any(e => text.EndsWith(e, comparison));

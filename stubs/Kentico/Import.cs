@@ -12,7 +12,7 @@ namespace CMS.CMSImportExport
 {
     public enum ImportTypeEnum { Default = 0, AllNonConflicting = 1, AllForced = 2, None = 3 }
 
-    public class SiteImportSettings
+    public partial class SiteImportSettings
     {
         public SiteImportSettings(IUserInfo user) { User = user; }
 
@@ -28,7 +28,7 @@ namespace CMS.CMSImportExport
         public void LoadDefaultSelection(bool loadObjects) { DefaultSelectionLoaded = true; }
     }
 
-    public static class ImportProvider
+    public static partial class ImportProvider
     {
         /// <summary>Applies every object of the package to the store.</summary>
         public static void ImportObjectsData(SiteImportSettings settings)

@@ -11,7 +11,7 @@ using System.Web.Script.Serialization;
 
 namespace CMS.DataEngine
 {
-    public static class InfoStore
+    public static partial class InfoStore
     {
         private static readonly object sync = new object();
         private static readonly Dictionary<string, ObjectTypeInfo> types = new Dictionary<string, ObjectTypeInfo>(StringComparer.OrdinalIgnoreCase);

@@ -5,7 +5,7 @@ using CMS.DataEngine;
 
 namespace CMS.LicenseProvider
 {
-    public class LicenseKeyInfo : AbstractInfo<LicenseKeyInfo>
+    public partial class LicenseKeyInfo : AbstractInfo<LicenseKeyInfo>
     {
         public const string OBJECT_TYPE = "cms.licensekey";
         public static ObjectTypeInfo TYPEINFO = new ObjectTypeInfo(OBJECT_TYPE, "CMS.LicenseKey", "LicenseKeyID", "LicenseDomain", "LicenseDomain");
@@ -16,7 +16,7 @@ namespace CMS.LicenseProvider
         public string Key => GetStringValue("LicenseKey", string.Empty);
     }
 
-    public static class LicenseContext
+    public static partial class LicenseContext
     {
         /// <summary>The key of the current site's domain, else the first key.</summary>
         public static LicenseKeyInfo CurrentLicenseInfo
@@ -33,12 +33,12 @@ namespace CMS.LicenseProvider
 
 namespace CMS.IO
 {
-    public static class Directory
+    public static partial class Directory
     {
         public static System.IO.DirectoryInfo CreateDirectory(string path) => System.IO.Directory.CreateDirectory(path);
     }
 
-    public static class File
+    public static partial class File
     {
         public static void Copy(string source, string target, bool overwrite) => System.IO.File.Copy(source, target, overwrite);
     }

@@ -10,7 +10,7 @@ namespace CMS.Membership
 {
     public enum UserPrivilegeLevelEnum { None = 0, Editor = 1, Admin = 2, GlobalAdmin = 3 }
 
-    public class UserInfo : AbstractInfo<UserInfo>, IUserInfo
+    public partial class UserInfo : AbstractInfo<UserInfo>, IUserInfo
     {
         public const string OBJECT_TYPE = "cms.user";
         public static ObjectTypeInfo TYPEINFO = new ObjectTypeInfo(OBJECT_TYPE, "CMS.User", "UserID", "UserName", "FullName", "UserGUID", "UserLastModified");
@@ -32,7 +32,7 @@ namespace CMS.Membership
         public bool CheckPrivilegeLevel(UserPrivilegeLevelEnum level, string siteName = null) => SiteIndependentPrivilegeLevel >= level;
     }
 
-    public class UserInfoProvider : AbstractInfoProvider<UserInfo, UserInfoProvider>
+    public partial class UserInfoProvider : AbstractInfoProvider<UserInfo, UserInfoProvider>
     {
         public static ObjectQuery<UserInfo> GetUsers() => GetObjectQuery();
         public static UserInfo GetUserInfo(int userId) => GetInfoById(userId);
@@ -41,7 +41,7 @@ namespace CMS.Membership
         public static void SetUserInfo(UserInfo user) => SetInfo(user);
     }
 
-    public static class MembershipContext
+    public static partial class MembershipContext
     {
         /// <summary>The signed-in user: the forms-authentication name of the request, else the appSetting "CMSStandInUser".</summary>
         public static UserInfo AuthenticatedUser
@@ -59,7 +59,7 @@ namespace CMS.Membership
 
 namespace CMS.SiteProvider
 {
-    public class SiteInfo : AbstractInfo<SiteInfo>
+    public partial class SiteInfo : AbstractInfo<SiteInfo>
     {
         public const string OBJECT_TYPE = "cms.site";
         public static ObjectTypeInfo TYPEINFO = new ObjectTypeInfo(OBJECT_TYPE, "CMS.Site", "SiteID", "SiteName", "SiteDisplayName", "SiteGUID", "SiteLastModified");
@@ -74,7 +74,7 @@ namespace CMS.SiteProvider
         public string SitePresentationURL { get => GetStringValue(nameof(SitePresentationURL), string.Empty); set => SetValue(nameof(SitePresentationURL), value); }
     }
 
-    public class SiteInfoProvider : AbstractInfoProvider<SiteInfo, SiteInfoProvider>
+    public partial class SiteInfoProvider : AbstractInfoProvider<SiteInfo, SiteInfoProvider>
     {
         public static ObjectQuery<SiteInfo> GetSites() => GetObjectQuery();
         public static SiteInfo GetSiteInfo(int siteId) => GetInfoById(siteId);
@@ -84,7 +84,7 @@ namespace CMS.SiteProvider
     }
 
     /// <summary>The current site: the appSetting "CMSStandInSite", else the first site of the store.</summary>
-    public static class SiteContext
+    public static partial class SiteContext
     {
         public static SiteInfo CurrentSite
         {
@@ -102,7 +102,7 @@ namespace CMS.SiteProvider
 
 namespace CMS.Modules
 {
-    public class ResourceInfo : AbstractInfo<ResourceInfo>
+    public partial class ResourceInfo : AbstractInfo<ResourceInfo>
     {
         public const string OBJECT_TYPE = "cms.resource";
         public static ObjectTypeInfo TYPEINFO = new ObjectTypeInfo(OBJECT_TYPE, "CMS.Resource", "ResourceID", "ResourceName", "ResourceDisplayName", "ResourceGUID", "ResourceLastModified");
@@ -116,7 +116,7 @@ namespace CMS.Modules
         public bool ResourceIsInDevelopment { get => GetBooleanValue(nameof(ResourceIsInDevelopment), false); set => SetValue(nameof(ResourceIsInDevelopment), value); }
     }
 
-    public class ResourceInfoProvider : AbstractInfoProvider<ResourceInfo, ResourceInfoProvider>
+    public partial class ResourceInfoProvider : AbstractInfoProvider<ResourceInfo, ResourceInfoProvider>
     {
         public static ObjectQuery<ResourceInfo> GetResources() => GetObjectQuery();
         public static ResourceInfo GetResourceInfo(int resourceId) => GetInfoById(resourceId);
@@ -130,7 +130,7 @@ namespace CMS.Modules
 
 namespace CMS.DataEngine
 {
-    public static class PredefinedObjectType
+    public static partial class PredefinedObjectType
     {
         public const string USER = "cms.user";
         public const string SITE = "cms.site";
@@ -141,7 +141,7 @@ namespace CMS.DataEngine
 
 namespace CMS.Membership
 {
-    public static class AuthenticationHelper
+    public static partial class AuthenticationHelper
     {
         /// <summary>True when the store has an enabled user of that name whose "UserPassword" equals the password.</summary>
         public static bool CheckCredentials(string userName, string password)

@@ -6,7 +6,7 @@ using CMS.SiteProvider;
 
 namespace CMS.DataEngine
 {
-    public static class FormFieldDataTypeEnum
+    public static partial class FormFieldDataTypeEnum
     {
         public const string TEXT = "text";
         public const string BOOLEAN = "boolean";
@@ -15,7 +15,7 @@ namespace CMS.DataEngine
     }
 
     /// <summary>Names a site by ID or code name; null means global.</summary>
-    public class SiteInfoIdentifier
+    public partial class SiteInfoIdentifier
     {
         private readonly int id;
         private readonly string name;
@@ -31,7 +31,7 @@ namespace CMS.DataEngine
         public static implicit operator int(SiteInfoIdentifier site) => site?.ObjectID ?? 0;
     }
 
-    public class SettingsKeyName
+    public partial class SettingsKeyName
     {
         public SettingsKeyName(string keyName) { KeyName = keyName; }
         public string KeyName { get; }
@@ -39,7 +39,7 @@ namespace CMS.DataEngine
         public override string ToString() => KeyName;
     }
 
-    public class SettingsKeyInfo : AbstractInfo<SettingsKeyInfo>
+    public partial class SettingsKeyInfo : AbstractInfo<SettingsKeyInfo>
     {
         public const string OBJECT_TYPE = "cms.settingskey";
         public static ObjectTypeInfo TYPEINFO = new ObjectTypeInfo(OBJECT_TYPE, "CMS.SettingsKey", "KeyID", "KeyName", "KeyDisplayName", "KeyGUID", "KeyLastModified", "SiteID", "KeyCategoryID", SettingsCategoryInfo.OBJECT_TYPE);
@@ -63,7 +63,7 @@ namespace CMS.DataEngine
         public int SiteID { get => GetIntegerValue(nameof(SiteID), 0); set => SetValue(nameof(SiteID), value > 0 ? (object)value : null); }
     }
 
-    public class SettingsKeyInfoProvider : AbstractInfoProvider<SettingsKeyInfo, SettingsKeyInfoProvider>
+    public partial class SettingsKeyInfoProvider : AbstractInfoProvider<SettingsKeyInfo, SettingsKeyInfoProvider>
     {
         private static SettingsKeyInfo Find(string keyName, int siteId) =>
             GetSettingsKeys().Items().FirstOrDefault(k => string.Equals(k.KeyName, keyName, StringComparison.OrdinalIgnoreCase) && k.SiteID == siteId);
@@ -108,7 +108,7 @@ namespace CMS.DataEngine
         public static void SetValue(string keyName, object value) => SetValue(keyName, null, value);
     }
 
-    public class SettingsCategoryInfo : AbstractInfo<SettingsCategoryInfo>
+    public partial class SettingsCategoryInfo : AbstractInfo<SettingsCategoryInfo>
     {
         public const string OBJECT_TYPE = "cms.settingscategory";
         public static ObjectTypeInfo TYPEINFO = new ObjectTypeInfo(OBJECT_TYPE, "CMS.SettingsCategory", "CategoryID", "CategoryName", "CategoryDisplayName", null, null, null, "CategoryParentID", OBJECT_TYPE) { ResourceIDColumn = "CategoryResourceID" };
@@ -126,7 +126,7 @@ namespace CMS.DataEngine
         public string CategoryIconPath { get => GetStringValue(nameof(CategoryIconPath), string.Empty); set => SetValue(nameof(CategoryIconPath), value); }
     }
 
-    public class SettingsCategoryInfoProvider : AbstractInfoProvider<SettingsCategoryInfo, SettingsCategoryInfoProvider>
+    public partial class SettingsCategoryInfoProvider : AbstractInfoProvider<SettingsCategoryInfo, SettingsCategoryInfoProvider>
     {
         public static ObjectQuery<SettingsCategoryInfo> GetSettingsCategories() => GetObjectQuery();
         public static SettingsCategoryInfo GetSettingsCategoryInfo(int id) => GetInfoById(id);

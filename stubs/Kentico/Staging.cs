@@ -23,7 +23,7 @@ namespace CMS.Synchronization
         int TaskID { get; }
     }
 
-    public class StagingTaskInfo : AbstractInfo<StagingTaskInfo>, ISynchronizationTask
+    public partial class StagingTaskInfo : AbstractInfo<StagingTaskInfo>, ISynchronizationTask
     {
         public const string OBJECT_TYPE = "staging.task";
         public static ObjectTypeInfo TYPEINFO = new ObjectTypeInfo(OBJECT_TYPE, "Staging.Task", "TaskID", "TaskTitle", "TaskTitle", null, "TaskTime", "TaskSiteID");
@@ -38,14 +38,14 @@ namespace CMS.Synchronization
         public int TaskServerID { get => GetIntegerValue(nameof(TaskServerID), 0); set => SetValue(nameof(TaskServerID), value); }
     }
 
-    public class StagingTaskInfoProvider : AbstractInfoProvider<StagingTaskInfo, StagingTaskInfoProvider>
+    public partial class StagingTaskInfoProvider : AbstractInfoProvider<StagingTaskInfo, StagingTaskInfoProvider>
     {
         public static ObjectQuery<StagingTaskInfo> GetTasks() => GetObjectQuery();
         public static StagingTaskInfo GetTaskInfo(int taskId) => GetInfoById(taskId);
         public static void DeleteTaskInfo(StagingTaskInfo task) => DeleteInfo(task);
     }
 
-    public class ServerInfo : AbstractInfo<ServerInfo>
+    public partial class ServerInfo : AbstractInfo<ServerInfo>
     {
         public const string OBJECT_TYPE = "staging.server";
         public static ObjectTypeInfo TYPEINFO = new ObjectTypeInfo(OBJECT_TYPE, "Staging.Server", "ServerID", "ServerName", "ServerDisplayName", "ServerGUID", "ServerLastModified", "ServerSiteID");
@@ -63,7 +63,7 @@ namespace CMS.Synchronization
         public string ServerPassword { get => GetStringValue(nameof(ServerPassword), string.Empty); set => SetValue(nameof(ServerPassword), value); }
     }
 
-    public class ServerInfoProvider : AbstractInfoProvider<ServerInfo, ServerInfoProvider>
+    public partial class ServerInfoProvider : AbstractInfoProvider<ServerInfo, ServerInfoProvider>
     {
         public static ObjectQuery<ServerInfo> GetServers() => GetObjectQuery();
         public static ServerInfo GetServerInfo(int serverId) => GetInfoById(serverId);
@@ -72,7 +72,7 @@ namespace CMS.Synchronization
         public static void SetServerInfo(ServerInfo server) => SetInfo(server);
     }
 
-    public class LogObjectChangeSettings
+    public partial class LogObjectChangeSettings
     {
         public LogObjectChangeSettings(BaseInfo infoObj, TaskTypeEnum taskType) { InfoObj = infoObj; TaskType = taskType; }
         public BaseInfo InfoObj { get; }
@@ -83,7 +83,7 @@ namespace CMS.Synchronization
         public bool LogStaging { get; set; } = true;
     }
 
-    public class LogDocumentChangeSettings
+    public partial class LogDocumentChangeSettings
     {
         public TreeNode Node { get; set; }
         public TaskTypeEnum TaskType { get; set; }
@@ -91,7 +91,7 @@ namespace CMS.Synchronization
         public bool RunAsynchronously { get; set; }
     }
 
-    public static class SynchronizationHelper
+    public static partial class SynchronizationHelper
     {
         private static readonly JavaScriptSerializer serializer = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
 
@@ -124,13 +124,13 @@ namespace CMS.Synchronization
         public static List<ISynchronizationTask> LogObjectChange(BaseInfo infoObj, TaskTypeEnum taskType) => LogTask(infoObj, taskType, 0);
     }
 
-    public static class DocumentSynchronizationHelper
+    public static partial class DocumentSynchronizationHelper
     {
         public static List<ISynchronizationTask> LogDocumentChange(LogDocumentChangeSettings settings) =>
             SynchronizationHelper.LogTask(settings.Node, settings.TaskType, settings.ServerID);
     }
 
-    public static class StagingHelper
+    public static partial class StagingHelper
     {
         /// <summary>Posts the task to the server's URL; returns "" when the target applied it, else the error text.</summary>
         public static string RunSynchronization(int taskId, int serverId, bool runOlderTasks = false)
@@ -187,7 +187,7 @@ namespace CMS.Synchronization
     /// The staging service of a site: receives posted tasks and applies them, when the site's settings
     /// CMSStagingServiceEnabled, CMSStagingServiceUsername and CMSStagingServicePassword let the sender in.
     /// </summary>
-    public class StagingTaskReceiver : IHttpHandler
+    public partial class StagingTaskReceiver : IHttpHandler
     {
         public bool IsReusable => true;
 

@@ -14,7 +14,7 @@ using Module = CMS.DataEngine.Module;
 
 namespace CMS.Core
 {
-    public class StandInStartModule : IHttpModule
+    public partial class StandInStartModule : IHttpModule
     {
         private static readonly object sync = new object();
         private static bool started;
@@ -47,7 +47,7 @@ namespace CMS.Core
         }
     }
 
-    public static class ModuleManager
+    public static partial class ModuleManager
     {
         public static List<Module> Modules { get; } = new List<Module>();
 
