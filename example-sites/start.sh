@@ -22,10 +22,11 @@ servers=""
 for s in a b; do
   root="$run/site$s"
   cp -r "$here/web" "$root"
-  mkdir -p "$root/bin" "$root/App_Data"
+  mkdir -p "$root/bin" "$root/App_Data/CMSModules/VelbeTo.Tools/Install"
+  cp "$here"/../003_VelbeToTools/Install/*.xml "$root/App_Data/CMSModules/VelbeTo.Tools/Install/"
   cp "$here/../stubs/sites/site$s.json" "$root/App_Data/standin.json"
-  sed -i "s#@DATAFILE@#App_Data/standin.json#" "$root/Web.config"
-  cp "$here"/../tests/VelbeTo.Tests/bin/Debug/net48/{VelbeTo,VelbeTo.Core,VelbeTo.Tools,CMS.StandIn}.dll "$root/bin/"
+  sed -i "s#@DATAFILE@#App_Data/standin.json#; s#@SITEURL@#http://127.0.0.1:${ports[$s]}/#" "$root/Web.config"
+  cp "$here"/../tests/VelbeTo.Tests/bin/Debug/net48/{VelbeTo,VelbeTo.Core,VelbeTo.Tools,CMS.StandIn,VelbeTo.VendorStandIn}.dll "$root/bin/"
   MONO_IOMAP=all nohup fastcgi-mono-server4 --applications=/:"$root" --socket=tcp:127.0.0.1:${fcgi[$s]} \
     >"$run/logs/fastcgi-$s.log" 2>&1 &
   servers+="server { listen 127.0.0.1:${ports[$s]}; root $root;

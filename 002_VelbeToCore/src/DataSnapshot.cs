@@ -58,5 +58,24 @@ namespace VelbeTo.Core
     {
         /// <summary>Cache-key prefix of the ID-to-code-name lookup lists, followed by the object type.</summary>
         public const string CachedViewCodeList = "velbeto_codelist_";
+
+        /// <summary>The module's code name (its resource), as installed and checked at start.</summary>
+        public const string BS_TOOLS_MODULE = "VelbeTo.Tools";
+
+        /// <summary>The folder of the module's pages.</summary>
+        public const string BS_TOOLS_CURRENT_FOLDER = "~/CMSModules/VelbeToTools/";
+
+        /// <summary>The module's import package under the site root, without ".xml"; {0} module version, {1} CMS version.</summary>
+        public const string BS_TOOLS_ARCHIVE = "App_Data/CMSModules/VelbeTo.Tools/Install/VelbeTo.Tools_Kentico_{1}";
+
+        /// <summary>The dialogs the result grids open for one object: compare details and search details.</summary>
+        public const string BS_AUTO_LOOKUP_RESULTS = "~/CMSModules/VelbeToTools/Compare/Comparison_Details.aspx";
+        public const string BS_AUTO_SEARCH_RESULTS = "~/CMSModules/GARRENORSearch/UI/Search_Details.aspx";
+
+        /// <summary>The text that marks a column value as virtual (not stored in the database).</summary>
+        public const string BS_COLUMN_VIRTUAL = "{%";
+
+        /// <summary>One column row: {0} name, {1} label, {2} value, {3} " virtual" or "", {4} header CSS class.</summary>
+        public const string BS_COLUMNS_OUT_FORMAT = "<tr class=\"bs-column{3}\" data-column=\"{0}\"><th class=\"{4}\">{1}</th><td>{2}</td></tr>";
     }
 }

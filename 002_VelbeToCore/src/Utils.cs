@@ -1064,16 +1064,25 @@ namespace VelbeTo.Core
 
         public static bool IsJson(string data)
         {
-            if (string.IsNullOrEmpty(data))
+            if (string.IsNullOrWhiteSpace(data))
             {
                 return false;
             }
-            // Only text naming this schema URL is treated as JSON; other valid JSON returns false.
-            if (!data.Contains("https://json-schema.org/schema#"))
+            // Only a JSON object or array that parses counts.
+            data = data.Trim();
+            if (!(data.StartsWith("{") && data.EndsWith("}")) && !(data.StartsWith("[") && data.EndsWith("]")))
             {
                 return false;
             }
-            return true;
+            try
+            {
+                new System.Web.Script.Serialization.JavaScriptSerializer { MaxJsonLength = int.MaxValue }.DeserializeObject(data);
+                return true;
+            }
+            catch (ArgumentException)
+            {
+                return false;
+            }
         }
     }
 }

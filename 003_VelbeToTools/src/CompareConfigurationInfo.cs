@@ -6,6 +6,8 @@ using CMS;
 using CMS.DataEngine;
 using CMS.Helpers;
 
+[assembly: RegisterObjectType(typeof(VelbeTo.Tools.CompareConfigurationInfo), VelbeTo.Tools.CompareConfigurationInfo.OBJECT_TYPE)]
+
 namespace VelbeTo.Tools
 {
     /// <summary>

@@ -40,32 +40,31 @@ namespace VelbeTo.Tools
             }
             else
             {
-                // True when either side was cached; this line reads Left and Right before the null
-                // checks below.
-                isCached = (result.Left.IsCached || result.Right.IsCached);
+                RequestResponseCompareList left = result.ToolkitSiteToolkitListOutputObject;
+                RequestResponseCompareList right = result.ToolkitSiteToolkitListInputObject;
+
+                // True when either side was cached.
+                isCached = left.IsCached || right.IsCached;
 
                 // Logs only when both sides were freshly computed, so cached answers never appear
                 // in the execution log.
-                if (result.Left != null && result.Left.CacheInfo != null && !result.Left.CacheInfo.IsFromCache
-                    && result.Right != null && result.Right.CacheInfo != null && !result.Right.CacheInfo.IsFromCache)
+                if (!left.IsCached && !right.IsCached)
                 {
                     sw.Stop();
-                    // A missing count is logged as -42 and a missing url or message as an empty
-                    // string.
-                    Services.LogCompareExecution(
+                    Services.TrackUsageCompareList(
                         compareProjectInfo.CompareProjectGUID,
                         csiLeft,
                         csiRight,
                         compareProfile,
-                        (result.Left != null && result.Left.Url != null) ? result.Left.Url : "",
-                        (result.Left != null && result.Left.Message != null) ? result.Left.Message : "",
-                        (result.Right != null && result.Right.Url != null) ? result.Right.Url : "",
-                        (result.Right != null && result.Right.Message != null) ? result.Right.Message : "",
-                        (result.Left != null && result.Left.LeftOnlyNodes != null) ? result.Left.LeftOnlyNodes.Count : -42,
-                        (result.Right != null && result.Right.RightOnlyNodes != null) ? result.Right.RightOnlyNodes.Count : -42,
-                        (result.Left != null && result.Left.ModifiedNodes != null) ? result.Left.ModifiedNodes.Count : -42,
-                        (result.Left != null && result.Left.EqualNodes != null) ? result.Left.EqualNodes.Count : -42,
-                        (result.Right != null && result.Right.ErrorNodes != null) ? result.Right.ErrorNodes.Count : -42,
+                        left.KenticoVersion ?? "",
+                        left.Version ?? "",
+                        right.KenticoVersion ?? "",
+                        right.Version ?? "",
+                        result.MissingLeftUrlList.Count + result.MissingRightUrlList.Count,
+                        result.LeftUrlList.Count,
+                        result.RightUrlList.Count,
+                        result.IdenticalUrlList.Count,
+                        result.SkippedUrlList.Count,
                         sw.ElapsedMilliseconds);
                 }
             }

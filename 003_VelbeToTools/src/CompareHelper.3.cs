@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using System.Web.Script.Serialization;
+using VelbeTo.Core;
 
 namespace VelbeTo.Tools
 {
@@ -20,7 +21,7 @@ namespace VelbeTo.Tools
             profile.SearchFileSystem = false;
             profile.SearchPages = false;
             profile.SearchDatabaseObjects = false;
-            profile.ObjectFilterOption = VelbeTo.Core.CompareProfile.FilterOptions.Start;
+            profile.ObjectFilterOption = VelbeTo.Core.CompareProfile.FilterOptions.IncludeAll;
             profile.ObjectList.Clear();
             profile.KeywordList.Clear();
 
@@ -28,7 +29,7 @@ namespace VelbeTo.Tools
             // along with forms; any other name becomes a keyword search.
             if (parentName.StartsWith(Resources.PERIOD_VALUE))
             {
-                profile.ObjectFilterOption = VelbeTo.Core.CompareProfile.FilterOptions.ObjectTypeWhiteList;
+                profile.ObjectFilterOption = VelbeTo.Core.CompareProfile.FilterOptions.IncludeOnlyListed;
                 // Extra objects are excluded so only the whitelisted types come back.
                 profile.ExcludeAllExtraObjects();
                 profile.ObjectList.Add(parentName);
@@ -56,7 +57,7 @@ namespace VelbeTo.Tools
             profile.SearchFileSystem = false;
             profile.SearchPages = true;
             profile.SearchDatabaseObjects = false;
-            profile.ObjectFilterOption = VelbeTo.Core.CompareProfile.FilterOptions.ObjectTypeWhiteList;
+            profile.ObjectFilterOption = VelbeTo.Core.CompareProfile.FilterOptions.IncludeOnlyListed;
             profile.ObjectList.Clear();
             profile.ObjectList.Add(Resources.KENTICO_TYPE_PAGE);
             profile.UseKeywordFilter = false;
@@ -143,7 +144,7 @@ namespace VelbeTo.Tools
 
             if (isForm)
             {
-                var deploymentParentObject = originalDeploymentList.Where(x => x.CodeName.Equals(parentName, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+                var deploymentParentObject = originalDeploymentList.Where(x => x.ShortCodeName.Equals(parentName, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
                 if (deploymentParentObject != null)
                 {
                     // The keyword is the lowercased full code name with every period value
@@ -159,7 +160,7 @@ namespace VelbeTo.Tools
                     parentChildKeyword = split[1];
                 }
 
-                parentAndChildProfile.ObjectFilterOption = VelbeTo.Core.CompareProfile.FilterOptions.ObjectTypeWhiteList;
+                parentAndChildProfile.ObjectFilterOption = VelbeTo.Core.CompareProfile.FilterOptions.IncludeOnlyListed;
                 parentAndChildProfile.ObjectList.Add(Resources.KENTICO_TYPE_FORM);   
                 parentAndChildProfile.ExcludeAllExtraObjects();
                 parentAndChildProfile.KeywordList.Add(parentChildKeyword);                                           
@@ -174,11 +175,11 @@ namespace VelbeTo.Tools
             {
                 // The first search may return other forms that match the keyword, so only the
                 // entry whose code name equals the parent is kept.
-                sourceCompareList.CompareList = sourceCompareList.CompareList.Where(x => x.CodeName.Equals(parentName, StringComparison.OrdinalIgnoreCase)).ToList();
-                destinationCompareList.CompareList = destinationCompareList.CompareList.Where(x => x.CodeName.Equals(parentName, StringComparison.OrdinalIgnoreCase)).ToList();
+                sourceCompareList.CompareList = sourceCompareList.CompareList.Where(x => x.Name.Equals(parentName, StringComparison.OrdinalIgnoreCase)).ToList();
+                destinationCompareList.CompareList = destinationCompareList.CompareList.Where(x => x.Name.Equals(parentName, StringComparison.OrdinalIgnoreCase)).ToList();
             
                 // revert profile filters to search other associated items
-                parentAndChildProfile.ObjectFilterOption = VelbeTo.Core.CompareProfile.FilterOptions.Start;
+                parentAndChildProfile.ObjectFilterOption = VelbeTo.Core.CompareProfile.FilterOptions.IncludeAll;
                 parentAndChildProfile.ExcludeAllExtraObjects();   
                 parentAndChildProfile.ObjectList.Clear();
                 parentAndChildProfile.UseKeywordFilter = true;
@@ -190,14 +191,14 @@ namespace VelbeTo.Tools
                 var destinationChildCompareList = GetCompareListFromRemoteSite(targetSiteInfo, parentAndChildProfile);
 
                 // add all the extra items
-                sourceCompareList.CompareList.AddRange(sourceChildCompareList.CompareList.Where(x => !x.CodeName.Equals(parentName, StringComparison.OrdinalIgnoreCase)).ToList());
-                destinationCompareList.CompareList.AddRange(destinationChildCompareList.CompareList.Where(x => !x.CodeName.Equals(parentName, StringComparison.OrdinalIgnoreCase)).ToList());
+                sourceCompareList.CompareList.AddRange(sourceChildCompareList.CompareList.Where(x => !x.Name.Equals(parentName, StringComparison.OrdinalIgnoreCase)).ToList());
+                destinationCompareList.CompareList.AddRange(destinationChildCompareList.CompareList.Where(x => !x.Name.Equals(parentName, StringComparison.OrdinalIgnoreCase)).ToList());
             }
             else
             {
                 // filter out this objects from the parent search
-                sourceCompareList.CompareList = sourceCompareList.CompareList.Where(x => !x.CodeName.Equals(localObjectName)).ToList();
-                destinationCompareList.CompareList = destinationCompareList.CompareList.Where(x => !x.CodeName.Equals(localObjectName)).ToList();
+                sourceCompareList.CompareList = sourceCompareList.CompareList.Where(x => !x.Name.Equals(localObjectName)).ToList();
+                destinationCompareList.CompareList = destinationCompareList.CompareList.Where(x => !x.Name.Equals(localObjectName)).ToList();
             }
 
             dynamic parentChildObject = new ExpandoObject();        
@@ -239,11 +240,11 @@ namespace VelbeTo.Tools
                 // name; both comparisons ignore case.
                 if (localObjectName.StartsWith(Resources.PERIOD_VALUE))
                 {
-                    compareList.CompareList = compareList.CompareList.Where(x => x.CodeName.Equals(localObjectName, StringComparison.OrdinalIgnoreCase)).ToList();
+                    compareList.CompareList = compareList.CompareList.Where(x => x.Name.Equals(localObjectName, StringComparison.OrdinalIgnoreCase)).ToList();
                 }
                 else
                 {
-                    compareList.CompareList = compareList.CompareList.Where(x => x.SiteName.Equals(localObjectName, StringComparison.OrdinalIgnoreCase)).ToList();
+                    compareList.CompareList = compareList.CompareList.Where(x => x.Name.Equals(localObjectName, StringComparison.OrdinalIgnoreCase)).ToList();
                 }
 
                 // When several entries match, the first one is returned, the same as for a single
@@ -266,7 +267,7 @@ namespace VelbeTo.Tools
                 {
                     // This alias path comparison is case-sensitive against the lowercased name, so
                     // a page whose stored path contains capitals does not match.
-                    compareList.CompareList = compareList.CompareList.Where(x => x.AliasPath.Equals(localObjectName)).ToList();
+                    compareList.CompareList = compareList.CompareList.Where(x => x.Name.Equals(localObjectName)).ToList();
                     if (compareList.CompareList.Count == 1)
                     {
                         return compareList.CompareList[0];

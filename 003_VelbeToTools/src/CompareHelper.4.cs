@@ -159,7 +159,7 @@ namespace VelbeTo.Tools
 			// Usage is tracked as soon as the call returns, before the JSON is checked, so empty
 			// or unparsable replies are counted as well.
 			if (TrackUsage)
-				Services.TrackUsage(sourceSiteInfo.ToolkitSiteGUID, objectTypeCode, objectId);
+				Services.TrackUsageObjectDetail(sourceSiteInfo.ToolkitSiteGUID, objectTypeCode, objectId);
 
 			//Process Results
 			if (!String.IsNullOrEmpty(json))
@@ -263,7 +263,7 @@ namespace VelbeTo.Tools
 			var json = ToolkitHelper.GetJsonFromRemoteSite(targetSiteInfo, request, null, true);
 			// The method name comes from reflection, so renaming this method changes the label
 			// that ProcessResponseMethodResults receives.
-			return ProcessResponseMethodResults(MethodBase.GetCurrentMethod().Name, targetSiteInfo, request, json);
+			return PostProcessResponse(MethodBase.GetCurrentMethod().Name, targetSiteInfo, request, json);
 		}
 
 		/// <summary>
@@ -309,7 +309,7 @@ namespace VelbeTo.Tools
             // The target URL is passed as an extra argument so results that are logged or
             // processed for this call can point at the target rather than the source that was
             // asked.
-            var gr = ProcessResponseMethodResults(MethodBase.GetCurrentMethod().Name, sourceSiteInfo, request, jsonResult, url);
+            var gr = PostProcessResponse(MethodBase.GetCurrentMethod().Name, sourceSiteInfo, request, jsonResult, url);
 
             // make sure there are props to work with
             if(gr.Properties == null)

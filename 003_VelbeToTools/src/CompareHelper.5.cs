@@ -1,6 +1,5 @@
 using VelbeTo.Core;
 using VelbeTo.Core.Utilities;
-using VelbeTo.Tools.Objects;
 using System;
 using System.Dynamic;
 using System.Reflection;
@@ -54,7 +53,7 @@ namespace VelbeTo.Tools
             var compareResponseBody = ToolkitHelper.GetJsonFromRemoteSite(targetSiteInfo, toolkitArgs);
 
             //Parse the target's response
-            var compareResponse = GetResponse(
+            var compareResponse = PostProcessResponse(
                                     MethodBase.GetCurrentMethod().Name,
                                     targetSiteInfo,
                                     toolkitArgs,
@@ -79,7 +78,7 @@ namespace VelbeTo.Tools
             var compareSourceResponseBody = ToolkitHelper.GetJsonFromRemoteSite(sourceSiteInfo, toolkitArgs);
 
             //Parse the source's response
-            var compareSourceResponse = GetResponse(
+            var compareSourceResponse = PostProcessResponse(
                                     MethodBase.GetCurrentMethod().Name,
                                     sourceSiteInfo,
                                     toolkitArgs,

@@ -52,7 +52,7 @@ requestObj = new ToolkitRequestArguments { Action = Actions.SchedulerTask_State_
 				var resp = serializer.Deserialize<GenericResponse>(responseResult);
 				 // Properties is swapped for a dynamic form so callers can read its members by
 				 // name.
-				 if (resp.Properties != null) resp.Properties = Utils.ToDynamic(resp.Properties);
+				 if (resp.Properties != null) resp.Properties = DynamicJson.ToExpando(resp.Properties);
 				return resp;
 			}
 			catch (Exception ex)
@@ -77,8 +77,8 @@ var requestObj = new ToolkitRequestArguments { Action = Actions.Auth_SXAUser_Aut
 		requestObj.Args.Username = username;
 		requestObj.Args.Password = password;
 
-		// The reply text is handed on together with a retry-later message resource.
-		return PostProcessResponse(ToolkitHelper.GetJsonFromRemoteSite(siteInfo, requestObj), Resources.ToolkitRemoteSendFailureRetryLater);
+		// A non-empty reply is the logon error, handed on wrapped with the retry-later message.
+		return WrapErrorWithSite(ToolkitHelper.GetJsonFromRemoteSite(siteInfo, requestObj), Resources.ToolkitRemoteSendFailureRetryLater);
 	}
 	}
 }

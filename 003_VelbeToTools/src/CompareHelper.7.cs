@@ -161,7 +161,7 @@ namespace VelbeTo.Tools
         /// Fetches the remote object list for the profile, possibly from a cache file keyed on site
         /// address, action and profile.
         /// </summary>
-        private static RequestResponseCompareList WrapErrorWithSite(ToolkitSiteInfo comparesiteInfo, CompareProfile compareProfile)
+        private static RequestResponseCompareList GetCompareListFromRemoteSite(ToolkitSiteInfo comparesiteInfo, CompareProfile compareProfile)
         {
             var js = new JavaScriptSerializer {MaxJsonLength = Int32.MaxValue};
             
@@ -188,7 +188,7 @@ namespace VelbeTo.Tools
                     var results = js.Deserialize<RequestResponseCompareList>(json);
                     // Version details from the remote response are folded into its error
                     // information so that mismatches between the two sites show up.
-                    results.ErrorInfo = ErrorInfoHelper.UpdateVersionIssueInformation(results.ErrorInfo, VersionInfo.Component.KenticoTools, results.Version, results.KenticoVersion);
+                    results.ErrorInfo = ErrorInfoHelper.UpdateVersionIssueInformation(results.ErrorInfo, VersionInfo.Component.Agent, results.Version, results.KenticoVersion);
 
                     // Anything answered in under 200 ms is assumed to have come from the cache
                     // file rather than the network. For example, a 150 ms reply is flagged as

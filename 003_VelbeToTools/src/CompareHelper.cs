@@ -20,8 +20,8 @@ namespace VelbeTo.Tools
         /// </summary>
         public static object CompareSites(ToolkitSiteInfo sourceSiteInfo, ToolkitSiteInfo targetSiteInfo, CompareProfile profile)
         {
-            var list1 = GetResponses(sourceSiteInfo, profile);
-            var list2 = GetResponses(targetSiteInfo, profile);
+            var list1 = GetCompareListFromRemoteSite(sourceSiteInfo, profile);
+            var list2 = GetCompareListFromRemoteSite(targetSiteInfo, profile);
             // The source list is passed before the target list.
             return GenerateComparisonLists(profile, list1, list2);
         }

@@ -6,6 +6,8 @@ using CMS;
 using CMS.Helpers;
 using CMS.DataEngine;
 
+[assembly: RegisterObjectType(typeof(VelbeTo.Tools.CompareProjectInfo), VelbeTo.Tools.CompareProjectInfo.OBJECT_TYPE)]
+
 namespace VelbeTo.Tools
 {
     /// <summary>

@@ -16,7 +16,7 @@ namespace VelbeTo.Tools
         {
             this.SourceId = string.Empty;
             this.TargetId = string.Empty;
-            this.ToolkitDependencyAction = ToolkitDependencyAction.Default;
+            this.ToolkitDependencyAction = ToolkitDependencyAction.Undecided;
             this.IncludedOriginally = true;
         }
 
@@ -138,7 +138,7 @@ namespace VelbeTo.Tools
         public void SetStagingTaskType(string action)
         {
             StagingTaskType = CMS.DataEngine.TaskTypeEnum.None;
-            ToolkitAction = ToolkitAction.Push;
+            ToolkitAction = ToolkitAction.Add;
 
             if (ToolkitObjectType == ToolkitObjectType.KenticoSubObject ||
                 ToolkitObjectType == ToolkitObjectType.KenticoPortalFile)
@@ -148,7 +148,7 @@ namespace VelbeTo.Tools
             
             if (action == "Create")
             {
-                ToolkitAction = ToolkitAction.Push;
+                ToolkitAction = ToolkitAction.Add;
                 
                 if (ToolkitObjectType == ToolkitObjectType.KenticoObject || 
                     ToolkitObjectType == ToolkitObjectType.KenticoFile)
@@ -211,11 +211,11 @@ namespace VelbeTo.Tools
 
         public void SetToolkitAction(string action)
         {
-            ToolkitAction = ToolkitAction.Push;
+            ToolkitAction = ToolkitAction.Add;
 
             if (action == "Create")
             {
-                ToolkitAction = ToolkitAction.Push;
+                ToolkitAction = ToolkitAction.Add;
             }
             else if (action == "Update")
             {

@@ -241,6 +241,18 @@ namespace VelbeTo.Tools
             TrackInfo(errorSource, ex, additionalDetail, "Error");
         }
         /// <summary>
+        /// Reports that toolkit errors of this object on this site are expected and are not to be followed up.
+        /// </summary>
+        public static void Suppress(Guid siteGuid, string objectType, string objectName)
+        {
+            dynamic Parameters = new ExpandoObject();
+            Parameters.SiteGuid = siteGuid;
+            Parameters.ObjectType = objectType;
+            Parameters.ObjectName = objectName;
+            TrackActivityGeneric("SuppressToolkitError", Parameters);
+        }
+
+        /// <summary>
         /// Tracks an informational event.
         /// </summary>
         public static void TrackInfo(string errorSource, Exception ex, string additionalDetail = null, string activityType = "Info")
@@ -283,7 +295,7 @@ namespace VelbeTo.Tools
                 parameters.AppServerIdentifier = CryptoHelper.GenerateHash(HttpContext.Current.Server.MachineName);
                 parameters.SiteUserID = MembershipContext.AuthenticatedUser.UserID;
                 parameters.ToolkitCoreVersion = VersionInfo.GetComponentVersion(VersionInfo.Component.Core).ToString();
-                parameters.FrameworkVersion = VersionInfo.GetComponentVersion(VersionInfo.Component.Kentico).ToString();
+                parameters.FrameworkVersion = VersionInfo.GetKenticoVersion(true);
                 // The server tells the two modes apart by these exact strings, so changing them
                 // alters how reports are classified on the receiving side.
                 parameters.OfflineMode = newInstallFlag ? "BizHawk-Off-1" : "BizHawk-Online-0";
@@ -392,7 +404,7 @@ namespace VelbeTo.Tools
         /// <returns></returns>
         private static string SendRequest(string szPageName, dynamic szParameters)
         {
-            HttpWebRequest myHttpWebRequest = (HttpWebRequest)WebRequest.Create("https://telemetry.example/api/" + szPageName);
+            HttpWebRequest myHttpWebRequest = (HttpWebRequest)WebRequest.Create(ValidationHelper.GetString(SettingsUtility.GetAppSetting("VelbeToServiceUrl"), "https://telemetry.example/api/") + szPageName);
             myHttpWebRequest.ContentType = "application/x-www-form-urlencoded";
             myHttpWebRequest.Method = "POST";
 

@@ -8,7 +8,7 @@ using CMS.Base;
 using CMS.Helpers;
 using CMS.Membership;
 
-[assembly: RegisterObjectType(typeof(ToolkitGroupInfo), ToolkitGroupInfo.OBJECT_TYPE)]
+[assembly: RegisterObjectType(typeof(VelbeTo.Tools.ToolkitGroupInfo), VelbeTo.Tools.ToolkitGroupInfo.OBJECT_TYPE)]
 
 namespace VelbeTo.Tools
 {

@@ -391,7 +391,7 @@ namespace VelbeTo.Tools
         {
             List<String> retValue = new List<string>();
 
-            Version v = VersionInfo.GetComponentVersion(VersionInfo.Component.TOOLKIT_CMS);
+            Version v = VersionInfo.GetComponentVersion(VersionInfo.Component.Tool);
             string searchPath = "Install_Toolkit_Build_" + v.ToString() + "_Kentico_*.zip";
             // A version such as "12.0.29" narrows the search to "..._Kentico_12.0.zip". Without a
             // dot in the version, every Kentico version for this build is listed.

@@ -1,3 +1,4 @@
+using VelbeTo.Core;
 using VelbeTo.Core.Abstractions;
 using VelbeTo.Core.Models;
 using System.Collections.Generic;

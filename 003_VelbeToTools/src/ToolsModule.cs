@@ -1,4 +1,7 @@
+using CMS;
 using VelbeTo.Core.Models;
+
+[assembly: RegisterModule(typeof(VelbeTo.Tools.ToolsModule))]
 
 namespace VelbeTo.Tools
 {

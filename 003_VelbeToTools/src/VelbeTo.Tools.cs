@@ -18,14 +18,15 @@ using System.Dynamic;
 
 namespace VelbeTo.Tools
 {
-	public static class CompareHelper
+	public static partial class CompareHelper
 	{
 
 		/// <summary>
-		/// Compares the source and target listings by Href. The result holds the items missing on
-		/// each side, the matched and mismatched pairs, the skipped items and the two request
-		/// objects. It returns null when either listing has neither list and neither side reports
-		/// an error.
+		/// Pairs the objects of the two sites by KCID and sorts them into the result lists the
+		/// results page shows: only on the left, only on the right, changed (split by which side
+		/// is newer: the right is missing the left's change, or the left is missing the right's),
+		/// identical, and skipped (both sites' skipped items and what the date filter leaves out).
+		/// Returns null when either site sent no list and no error.
 		/// </summary>
 		public static dynamic GenerateComparisonLists(CompareProfile profile,RequestResponseCompareList sourceObjects, RequestResponseCompareList targetObjects)
 		{
@@ -34,188 +35,84 @@ namespace VelbeTo.Tools
 
 			var skippedItems = new List<SkippedItemInfo>();
 
-
-			if (sourceObjects != null && targetObjects != null)
+			if (sourceObjects == null || targetObjects == null)
 			{
-				if ((targetObjects.CompareList == null && targetObjects.SkippedList == null)
-					|| (sourceObjects.CompareList == null && sourceObjects.SkippedList == null))
-				{
-					if (targetObjects.ErrorInfo.IsError || sourceObjects.ErrorInfo.IsError)
-					{
-
-						response.SourceRequestResponse = sourceObjects;
-						response.TargetRequestResponse = targetObjects;
-						return response;
-						
-					}
-					
-
-
-					return null;
-
-
-				}
-
+				return null;
 			}
 
-			
+			response.ToolkitSiteToolkitListOutputObject = sourceObjects;
+			response.ToolkitSiteToolkitListInputObject = targetObjects;
+			response.LeftUrlList = new List<ComparisonObjectInfo>();
+			response.RightUrlList = new List<ComparisonObjectInfo>();
+			response.MissingLeftUrlList = new List<ComparisonObjectInfo>();
+			response.MissingRightUrlList = new List<ComparisonObjectInfo>();
+			response.IdenticalUrlList = new List<ComparisonObjectInfo>();
+			response.SkippedUrlList = skippedItems;
 
-			// Href sets give constant-time lookups. Duplicate Hrefs collapse into one entry.
-			var targetHrefHash = new HashSet<string>(targetObjects.CompareList.Select(x => x.Href));
-
-			var targetHrefPathHash = new HashSet<string>(
-				targetObjects.CompareList.Where(x=>x.IsCollection)
-				.Select(x => x.HrefPath)
-				);
-
-
-
-			// Source items whose Href is absent on the target, meaning the items the target lacks.
-			response.TargetRequests = sourceObjects.CompareList.Where(x => !targetHrefHash.Contains(x.Href)).ToList();
-
-			object targetRequests = response.TargetRequests;
-			FilterByDate(profile, ref targetRequests, "Target", ref skippedItems);
-
-			var sourceHrefHash = new HashSet<string>(sourceObjects.CompareList.Select(x => x.Href));
-
-			var sourceHrefPathHash = new HashSet<string>(
-				sourceObjects.CompareList.Where(x=>x.IsCollection)
-				.Select(x => x.HrefPath)
-				);
-
-			// This mirrors line 70: target items whose Href is absent on the source.
-			response.SourceRequests = targetObjects.CompareList.Where(x => !sourceHrefHash.Contains(x.Href)).ToList();
-
-			object sourceRequests = response.SourceRequests;
-			FilterByDate(profile, ref sourceRequests, "Source", ref skippedItems);
-
-			// A take of 0 means no limit. The result is lazy, so it is enumerated again at line 93
-			// and at line 127.
-			var sourceObjectList = GenerateComparisonLists(sourceObjects, targetObjects, 0);
-
-			
-			List<ComparisonObjectInfo> matchedComparisonObjects;
-			try
+			if ((targetObjects.CompareList == null && targetObjects.SkippedList == null)
+				|| (sourceObjects.CompareList == null && sourceObjects.SkippedList == null))
 			{
-				matchedComparisonObjects = sourceObjectList.Where(x=>x.IsMatchedHref).ToList();
-			}
-			catch (OutOfMemoryException)
-			{
-				matchedComparisonObjects =
-					sourceObjectList.Where(x=>x.IsNotMatched).
-					Take(1000).ToList();
-			}
-			
-			// The window is inclusive at both ends, and DateTime.MinValue leaves a bound unset.
-			// With From 1 Mar and To 31 Mar, an item from 31 Mar is kept and one from 1 Apr is
-			// skipped.
-			if(profile.UseDateTimeFilter){
-				if (profile.DateTimeFrom != DateTime.MinValue)
+				if ((targetObjects.ErrorInfo != null && targetObjects.ErrorInfo.IsError) || (sourceObjects.ErrorInfo != null && sourceObjects.ErrorInfo.IsError))
 				{
-					skippedItems.AddRange(
-						((List<ComparisonObjectInfo>)matchedComparisonObjects)
-							.Where(x => x.LastModifiedDate < profile.DateTimeFrom)
-							.Select(x=>new SkippedItemInfo(x))
-						);
-					matchedComparisonObjects = matchedComparisonObjects
-							.Where(x => x.LastModifiedDate >= profile.DateTimeFrom).ToList();
+					return response;
 				}
-
-				if (profile.DateTimeTo != DateTime.MinValue)
-				{
-					skippedItems.AddRange(
-						((List<ComparisonObjectInfo>)matchedComparisonObjects)
-							.Where(x => x.LastModifiedDate > profile.DateTimeTo)
-							.Select(x=>new SkippedItemInfo(x))
-						);
-					matchedComparisonObjects = matchedComparisonObjects
-						.Where(x => x.LastModifiedDate <= profile.DateTimeTo).ToList();
-				}
+				return null;
 			}
 
-			response.MatchedHref= matchedComparisonObjects;
-			response.Mismatched = sourceObjectList.Where(x=>x.IsNotMatched).ToList();
+			var sourceList = sourceObjects.CompareList ?? new List<CompareObjectInfo>();
+			var targetList = targetObjects.CompareList ?? new List<CompareObjectInfo>();
+			FilterByDate(profile, ref sourceList, "Source", ref skippedItems);
+			FilterByDate(profile, ref targetList, "Target", ref skippedItems);
 
-			// SkippedList must be non-null here, and it is read before line 138 clears it.
-			response.SkippedItems = sourceObjects.SkippedList.Where(x => !x.IsCollection).ToList();
-			response.SkippedCollections = sourceObjects.SkippedList.Where(x => x.IsCollection).ToList();
+			// KCID sets give constant-time lookups. Duplicate KCIDs collapse into one entry.
+			var targetByKcid = targetList.GroupBy(x => x.KCID).ToDictionary(g => g.Key, g => g.First());
+			var sourceByKcid = sourceList.GroupBy(x => x.KCID).ToDictionary(g => g.Key, g => g.First());
 
-			if(skippedItems.Count>0){
-				response.SkippedItems.AddRange(skippedItems);
-			}
-			
-			
+			var matched = sourceByKcid.Values.Where(x => targetByKcid.ContainsKey(x.KCID))
+				.Select(x => ToComparison(x, targetByKcid[x.KCID])).ToList();
 
-			// The lists are cleared only after every result above has been built from them. The
-			// request objects are returned without their listings.
-			sourceObjects.SkippedList = null;
-			sourceObjects.CompareList = null;
-			targetObjects.SkippedList = null;
-			targetObjects.CompareList = null;
+			response.LeftUrlList = sourceByKcid.Values.Where(x => !targetByKcid.ContainsKey(x.KCID)).Select(x => ToComparison(x, null)).ToList();
+			response.RightUrlList = targetByKcid.Values.Where(x => !sourceByKcid.ContainsKey(x.KCID)).Select(x => ToComparison(null, x)).ToList();
+			response.MissingRightUrlList = matched.Where(x => x.Hash != x.RightHash && x.TimeStamp >= x.RightTimeStamp).ToList();
+			response.MissingLeftUrlList = matched.Where(x => x.Hash != x.RightHash && x.TimeStamp < x.RightTimeStamp).ToList();
+			response.IdenticalUrlList = matched.Where(x => x.Hash == x.RightHash).ToList();
 
-			response.SourceRequestResponse = sourceObjects;
-			response.TargetRequestResponse = targetObjects;
+			skippedItems.AddRange(sourceObjects.SkippedList ?? new List<SkippedItemInfo>());
+			skippedItems.AddRange(targetObjects.SkippedList ?? new List<SkippedItemInfo>());
 
 			return response;
 		}
 
-
 		/// <summary>
-		/// Pairs items by equal Href. Dropping null targets turns the left join into an inner join,
-		/// so originalItem is never null and the null branches never run. The nested Where scans
-		/// the whole second list for each item of the first.
+		/// One result row: the left object's values, and the right object's where the object exists there.
 		/// </summary>
-		static IEnumerable<ComparisonObjectInfo> GenerateComparisonLists(
-		  RequestResponseCompareList first,
-		  RequestResponseCompareList second,
-		  int take)
-
+		static ComparisonObjectInfo ToComparison(CompareObjectInfo left, CompareObjectInfo right)
 		{
-
-
-			var result =
-						(from originalItem in first.CompareList
-						 from targetItem in second.CompareList
-										 .Where(targetItem2 => targetItem2.Href == originalItem.Href)
-										 .DefaultIfEmpty()
-						 select new { originalItem = originalItem, targetItem = targetItem })
-						 .Where(x => x.targetItem != null)
-						 .Select(x => new ComparisonObjectInfo
-						 {
-							 Href = x.originalItem == null ? x.targetItem.Href : x.originalItem.Href,
-							 IsCollection = x.originalItem == null ? x.targetItem.IsCollection : x.originalItem.IsCollection,
-							 OldStatusCode = x.originalItem == null ? x.targetItem.StatusCode : x.originalItem.StatusCode,
-							 NewStatusCode = x.targetItem == null ? 0 : x.targetItem.StatusCode,
-							 OldContentMD5 = x.originalItem == null ? x.targetItem.ContentMD5 : x.originalItem.ContentMD5,
-							 NewContentMD5 = x.targetItem == null ? null : x.targetItem.ContentMD5
-
-						 }
-					  );
-
-
-			if (take > 0)
+			var either = left ?? right;
+			return new ComparisonObjectInfo
 			{
-				return result.Take(take);
-			}
-			else
-			{
-				return result;
-			}
-
+				KCID = either.KCID,
+				TypeAndId = either.TypeAndId,
+				Type = either.Type,
+				FullName = either.FullName,
+				Display = either.Display,
+				Guid = either.Guid,
+				Id = left?.Id,
+				Hash = left?.Hash,
+				Size = left?.Size ?? 0,
+				TimeStamp = left?.TimeStamp ?? DateTime.MinValue,
+				RightObjectId = right?.Id,
+				RightHash = right?.Hash,
+				RightSize = right?.Size ?? 0,
+				RightTimeStamp = right?.TimeStamp ?? DateTime.MinValue,
+				Result = left == null ? "RightOnly" : right == null ? "LeftOnly" : left.Hash == right.Hash ? "Identical" : "Changed",
+				DiffAmount = left != null && right != null ? Math.Abs(left.Size - right.Size) : 0
+			};
 		}
 
-		static void FilterByDate(CompareProfile profile, ref object items, string listName, ref List<SkippedItemInfo> skippedItems)
-		{
-			if (!profile.UseDateTimeFilter)
-			{
-				return;
-			}
-		}
-
-		/// <summary>
-		/// A From bound drops items strictly earlier than it, and a To bound drops items strictly
-		/// later than it. Each dropped item is recorded under listName.
-		/// </summary>
+		// The window is inclusive at both ends, and DateTime.MinValue leaves a bound unset.
+		// With From 1 Mar and To 31 Mar, an item from 31 Mar is kept and one from 1 Apr is
+		// skipped.
 		static void FilterByDate(CompareProfile profile, ref List<CompareObjectInfo> items, string listName, ref List<SkippedItemInfo> skippedItems)
 		{
 			if (!profile.UseDateTimeFilter)
@@ -227,22 +124,22 @@ namespace VelbeTo.Tools
 			{
 				skippedItems.AddRange(
 					items
-						.Where(x => x.LastModifiedDate < profile.DateTimeFrom)
-						.Select(x => new SkippedItemInfo(x, listName))
+						.Where(x => x.TimeStamp < profile.DateTimeFrom)
+						.Select(x => new SkippedItemInfo(x.FullName, listName + ": modified before " + profile.DateTimeFrom))
 					);
 				items = items
-						.Where(x => x.LastModifiedDate >= profile.DateTimeFrom).ToList();
+						.Where(x => x.TimeStamp >= profile.DateTimeFrom).ToList();
 			}
 
 			if (profile.DateTimeTo != DateTime.MinValue)
 			{
 				skippedItems.AddRange(
 					items
-						.Where(x => x.LastModifiedDate > profile.DateTimeTo)
-						.Select(x => new SkippedItemInfo(x, listName))
+						.Where(x => x.TimeStamp > profile.DateTimeTo)
+						.Select(x => new SkippedItemInfo(x.FullName, listName + ": modified after " + profile.DateTimeTo))
 					);
 				items = items
-					.Where(x => x.LastModifiedDate <= profile.DateTimeTo).ToList();
+					.Where(x => x.TimeStamp <= profile.DateTimeTo).ToList();
 			}
 		}
 

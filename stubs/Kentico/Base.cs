@@ -57,7 +57,24 @@ namespace CMS.Base
 
     public static partial class SettingsHelper
     {
-        public static NameValueCollection AppSettings => ConfigurationManager.AppSettings;
+        private static NameValueCollection appSettings;
+
+        /// <summary>The application's settings; outside a web site, those of the application domain's configuration file.</summary>
+        public static NameValueCollection AppSettings => appSettings ?? (appSettings = LoadAppSettings());
+
+        private static NameValueCollection LoadAppSettings()
+        {
+            NameValueCollection settings = ConfigurationManager.AppSettings;
+            string file = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+            if (settings.Count > 0 || System.Web.Hosting.HostingEnvironment.IsHosted || !System.IO.File.Exists(file))
+            {
+                return settings;
+            }
+            var config = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = file }, ConfigurationUserLevel.None);
+            var result = new NameValueCollection();
+            foreach (KeyValueConfigurationElement element in config.AppSettings.Settings) result[element.Key] = element.Value;
+            return result;
+        }
     }
 
     public static partial class SystemContext

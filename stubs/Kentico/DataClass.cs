@@ -63,14 +63,14 @@ namespace CMS.DataEngine
 
     public partial class DataClassInfoProvider : AbstractInfoProvider<DataClassInfo, DataClassInfoProvider>
     {
-        public static ObjectQuery<DataClassInfo> GetClasses() => GetObjectQuery();
+        public static ObjectQuery<DataClassInfo> GetClasses() => ProviderObject.GetObjectQuery();
 
         public static DataClassInfo GetDataClassInfo(string className) =>
             GetClasses().Items().FirstOrDefault(c => string.Equals(c.ClassName, className, StringComparison.OrdinalIgnoreCase));
 
-        public static DataClassInfo GetDataClassInfo(int classId) => GetInfoById(classId);
+        public static DataClassInfo GetDataClassInfo(int classId) => ProviderObject.GetInfoById(classId);
 
-        public static void SetDataClassInfo(DataClassInfo info) => SetInfo(info);
+        public static void SetDataClassInfo(DataClassInfo info) => ProviderObject.SetInfo(info);
     }
 
     /// <summary>Hands SQL on to SqlClient, with the connection string that Web.config names.</summary>

@@ -13,10 +13,22 @@ namespace CMS.DataEngine
 
     public enum QueryTypeEnum { SQLQuery = 0, StoredProcedure = 1 }
 
+    /// <summary>Marks a property that is a column of the object's table.</summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public class DatabaseFieldAttribute : Attribute { }
+
     /// <summary>Describes one object type: its columns and relations.</summary>
+    [Serializable]
     public partial class ObjectTypeInfo
     {
         public ObjectTypeInfo() { }
+
+        public ObjectTypeInfo(Type providerType, string objectType, string objectClassName, string idColumn, string timeStampColumn, string guidColumn,
+            string codeNameColumn, string displayNameColumn, string binaryColumn, string siteIDColumn, string parentIDColumn, string parentObjectType)
+            : this(objectType, objectClassName, idColumn, codeNameColumn, displayNameColumn, guidColumn, timeStampColumn, siteIDColumn, parentIDColumn, parentObjectType) { }
+
+        public string ModuleName { get; set; }
+        public bool TouchCacheDependencies { get; set; }
 
         public ObjectTypeInfo(string objectType, string className, string idColumn, string codeNameColumn, string displayNameColumn,
             string guidColumn = null, string timeStampColumn = null, string siteIDColumn = null, string parentIDColumn = null, string parentObjectType = null)
@@ -50,12 +62,33 @@ namespace CMS.DataEngine
     }
 
     /// <summary>An info object: a row of values of one object type.</summary>
-    public partial class BaseInfo
+    [Serializable]
+    public partial class BaseInfo : System.Runtime.Serialization.ISerializable
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         private readonly ObjectTypeInfo typeInfo;
 
         public BaseInfo(ObjectTypeInfo typeInfo) { this.typeInfo = typeInfo; }
+
+        public BaseInfo(ObjectTypeInfo typeInfo, DataRow row) : this(typeInfo)
+        {
+            if (row == null) return;
+            foreach (DataColumn column in row.Table.Columns) SetValue(column.ColumnName, row[column] == DBNull.Value ? null : row[column]);
+        }
+
+        protected BaseInfo(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context, params ObjectTypeInfo[] typeInfos)
+            : this(typeInfos.Length > 0 ? typeInfos[0] : null)
+        {
+            foreach (var pair in (Dictionary<string, object>)info.GetValue("values", typeof(Dictionary<string, object>))) values[pair.Key] = pair.Value;
+        }
+
+        public virtual void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+        {
+            info.AddValue("values", new Dictionary<string, object>(values));
+        }
+
+        /// <summary>Sets the value, or null when it equals the given null value.</summary>
+        public bool SetValue(string columnName, object value, object nullValue) => SetValue(columnName, Equals(value, nullValue) ? null : value);
 
         public virtual ObjectTypeInfo TypeInfo => typeInfo;
 
@@ -133,9 +166,11 @@ namespace CMS.DataEngine
             return row;
         }
 
-        public virtual void Insert() => InfoStore.Set(this);
-        public virtual void Update() => InfoStore.Set(this);
-        public virtual void Delete() => InfoStore.Delete(this);
+        protected virtual void SetObject() => InfoStore.Set(this);
+        protected virtual void DeleteObject() => InfoStore.Delete(this);
+        public virtual void Insert() => SetObject();
+        public virtual void Update() => SetObject();
+        public virtual void Delete() => DeleteObject();
     }
 
     /// <summary>The type-independent view of an info object.</summary>
@@ -171,6 +206,9 @@ namespace CMS.DataEngine
     public abstract partial class AbstractInfo<TInfo> : BaseInfo where TInfo : AbstractInfo<TInfo>
     {
         protected AbstractInfo(ObjectTypeInfo typeInfo) : base(typeInfo) { }
+        protected AbstractInfo(ObjectTypeInfo typeInfo, DataRow row) : base(typeInfo, row) { }
+        protected AbstractInfo(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context, params ObjectTypeInfo[] typeInfos)
+            : base(info, context, typeInfos) { }
     }
 
     /// <summary>A query over the store: filters applied in memory, in order.</summary>
@@ -291,30 +329,27 @@ namespace CMS.DataEngine
         }
     }
 
-    /// <summary>Provider of one info type: reads and writes the store.</summary>
+    /// <summary>Provider of one info type: reads and writes the store. Static members reach it through ProviderObject.</summary>
     public abstract partial class AbstractInfoProvider<TInfo, TProvider> : BaseAbstractInfoProvider
         where TInfo : AbstractInfo<TInfo>
         where TProvider : AbstractInfoProvider<TInfo, TProvider>, new()
     {
+        private static TProvider providerObject;
+
         protected AbstractInfoProvider() { }
-        protected AbstractInfoProvider(ObjectTypeInfo typeInfo) { }
+        protected AbstractInfoProvider(ObjectTypeInfo typeInfo, object settings = null) { }
 
-        private static string ObjectTypeOf() => InfoStore.TypeOf(typeof(TInfo)).ObjectType;
+        public static TProvider ProviderObject => providerObject ?? (providerObject = new TProvider());
 
-        public static ObjectQuery<TInfo> GetObjectQuery() => new ObjectQuery<TInfo>(ObjectTypeOf());
-        protected virtual ObjectQuery<TInfo> GetObjectQueryInternal() => GetObjectQuery();
-        public static TInfo GetInfoById(int id) => InfoStore.GetById(ObjectTypeOf(), id) as TInfo;
-        public static TInfo GetInfoByCodeName(string codeName) => InfoStore.GetByName(ObjectTypeOf(), codeName) as TInfo;
-        public static TInfo GetInfoByGuid(Guid guid)
-        {
-            var type = InfoStore.TypeOf(typeof(TInfo));
-            return InfoStore.All(type.ObjectType).FirstOrDefault(o => o.GetGuidValue(type.GUIDColumn, Guid.Empty) == guid) as TInfo;
-        }
-        protected virtual TInfo GetInfoByIdInternal(int id) => GetInfoById(id);
-        public static void SetInfo(TInfo info) => InfoStore.Set(info);
-        public static void DeleteInfo(TInfo info) => InfoStore.Delete(info);
-        protected virtual void SetInfoInternal(TInfo info) => SetInfo(info);
-        protected virtual void DeleteInfoInternal(TInfo info) => DeleteInfo(info);
+        private static ObjectTypeInfo TypeInfo => InfoStore.TypeOf(typeof(TInfo));
+
+        public virtual ObjectQuery<TInfo> GetObjectQuery(bool checkLicense = true) => new ObjectQuery<TInfo>(TypeInfo.ObjectType);
+        public virtual TInfo GetInfoById(int id, bool useHashtable = true) => InfoStore.GetById(TypeInfo.ObjectType, id) as TInfo;
+        public virtual TInfo GetInfoByCodeName(string codeName, bool useHashtable = true) => InfoStore.GetByName(TypeInfo.ObjectType, codeName) as TInfo;
+        public virtual TInfo GetInfoByGuid(Guid guid, bool useHashtable = true) =>
+            InfoStore.All(TypeInfo.ObjectType).FirstOrDefault(o => o.GetGuidValue(TypeInfo.GUIDColumn, Guid.Empty) == guid) as TInfo;
+        public virtual void SetInfo(TInfo info) => InfoStore.Set(info);
+        public virtual void DeleteInfo(TInfo info) => InfoStore.Delete(info);
     }
 
     public static partial class SqlHelper

@@ -62,7 +62,7 @@ namespace CMS.PortalEngine
 
     public partial class PageTemplateInfoProvider : AbstractInfoProvider<PageTemplateInfo, PageTemplateInfoProvider>
     {
-        public static PageTemplateInfo GetPageTemplateInfo(string codeName) => GetInfoByCodeName(codeName);
-        public static PageTemplateInfo GetPageTemplateInfo(int id) => GetInfoById(id);
+        public static PageTemplateInfo GetPageTemplateInfo(string codeName) => ProviderObject.GetInfoByCodeName(codeName);
+        public static PageTemplateInfo GetPageTemplateInfo(int id) => ProviderObject.GetInfoById(id);
     }
 }

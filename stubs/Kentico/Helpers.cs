@@ -85,6 +85,12 @@ namespace CMS.Helpers
         }
     }
 
+    public static partial class DateTimeHelper
+    {
+        /// <summary>The value that stands for "no date".</summary>
+        public static readonly DateTime ZERO_TIME = DateTime.MinValue;
+    }
+
     public static partial class ValidationHelper
     {
         public static string GetString(object value, string defaultValue)

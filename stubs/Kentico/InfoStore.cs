@@ -40,6 +40,17 @@ namespace CMS.DataEngine
                 types[typeInfo.ObjectType] = typeInfo;
                 factories[typeInfo.ObjectType] = factory;
                 if (infoClass != null) typesByClass[infoClass] = typeInfo;
+                // Rows loaded before their class registered become objects of that class
+                if (infoClass != null && objects.TryGetValue(typeInfo.ObjectType, out var rows))
+                {
+                    for (int i = 0; i < rows.Count; i++)
+                    {
+                        if (rows[i].GetType() == infoClass) continue;
+                        BaseInfo typed = factory();
+                        foreach (string column in rows[i].ColumnNames) typed.SetValue(column, rows[i].GetValue(column));
+                        rows[i] = typed;
+                    }
+                }
             }
         }
 
@@ -159,7 +170,7 @@ namespace CMS.DataEngine
         public static void EnsureLoaded()
         {
             if (loaded) return;
-            string file = ConfigurationManager.AppSettings["CMSStandInDataFile"];
+            string file = CMS.Base.SettingsHelper.AppSettings["CMSStandInDataFile"];
             if (string.IsNullOrEmpty(file))
             {
                 loaded = true;

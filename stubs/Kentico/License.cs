@@ -14,6 +14,13 @@ namespace CMS.LicenseProvider
 
         public string Domain => GetStringValue("LicenseDomain", string.Empty);
         public string Key => GetStringValue("LicenseKey", string.Empty);
+        public string Edition => GetStringValue("LicenseEdition", string.Empty);
+    }
+
+    public partial class LicenseKeyInfoProvider : AbstractInfoProvider<LicenseKeyInfo, LicenseKeyInfoProvider>
+    {
+        /// <summary>The licence key of the domain, or null.</summary>
+        public static LicenseKeyInfo GetLicenseKeyInfo(string domain) => ProviderObject.GetInfoByCodeName(domain);
     }
 
     public static partial class LicenseContext

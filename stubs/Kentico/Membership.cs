@@ -34,11 +34,11 @@ namespace CMS.Membership
 
     public partial class UserInfoProvider : AbstractInfoProvider<UserInfo, UserInfoProvider>
     {
-        public static ObjectQuery<UserInfo> GetUsers() => GetObjectQuery();
-        public static UserInfo GetUserInfo(int userId) => GetInfoById(userId);
-        public static UserInfo GetUserInfo(string userName) => GetInfoByCodeName(userName);
-        public static UserInfo GetFullUserInfo(int userId) => GetInfoById(userId);
-        public static void SetUserInfo(UserInfo user) => SetInfo(user);
+        public static ObjectQuery<UserInfo> GetUsers() => ProviderObject.GetObjectQuery();
+        public static UserInfo GetUserInfo(int userId) => ProviderObject.GetInfoById(userId);
+        public static UserInfo GetUserInfo(string userName) => ProviderObject.GetInfoByCodeName(userName);
+        public static UserInfo GetFullUserInfo(int userId) => ProviderObject.GetInfoById(userId);
+        public static void SetUserInfo(UserInfo user) => ProviderObject.SetInfo(user);
     }
 
     public static partial class MembershipContext
@@ -76,11 +76,11 @@ namespace CMS.SiteProvider
 
     public partial class SiteInfoProvider : AbstractInfoProvider<SiteInfo, SiteInfoProvider>
     {
-        public static ObjectQuery<SiteInfo> GetSites() => GetObjectQuery();
-        public static SiteInfo GetSiteInfo(int siteId) => GetInfoById(siteId);
-        public static SiteInfo GetSiteInfo(string siteName) => GetInfoByCodeName(siteName);
-        public static SiteInfo GetSiteInfoByGUID(Guid guid) => GetInfoByGuid(guid);
-        public static void SetSiteInfo(SiteInfo site) => SetInfo(site);
+        public static ObjectQuery<SiteInfo> GetSites() => ProviderObject.GetObjectQuery();
+        public static SiteInfo GetSiteInfo(int siteId) => ProviderObject.GetInfoById(siteId);
+        public static SiteInfo GetSiteInfo(string siteName) => ProviderObject.GetInfoByCodeName(siteName);
+        public static SiteInfo GetSiteInfoByGUID(Guid guid) => ProviderObject.GetInfoByGuid(guid);
+        public static void SetSiteInfo(SiteInfo site) => ProviderObject.SetInfo(site);
     }
 
     /// <summary>The current site: the appSetting "CMSStandInSite", else the first site of the store.</summary>
@@ -118,13 +118,13 @@ namespace CMS.Modules
 
     public partial class ResourceInfoProvider : AbstractInfoProvider<ResourceInfo, ResourceInfoProvider>
     {
-        public static ObjectQuery<ResourceInfo> GetResources() => GetObjectQuery();
-        public static ResourceInfo GetResourceInfo(int resourceId) => GetInfoById(resourceId);
-        public static ResourceInfo GetResourceInfo(string resourceName) => GetInfoByCodeName(resourceName);
-        public static void SetResourceInfo(ResourceInfo resource) => SetInfo(resource);
+        public static ObjectQuery<ResourceInfo> GetResources() => ProviderObject.GetObjectQuery();
+        public static ResourceInfo GetResourceInfo(int resourceId) => ProviderObject.GetInfoById(resourceId);
+        public static ResourceInfo GetResourceInfo(string resourceName) => ProviderObject.GetInfoByCodeName(resourceName);
+        public static void SetResourceInfo(ResourceInfo resource) => ProviderObject.SetInfo(resource);
 
         /// <summary>A resource is available when it is in the store.</summary>
-        public static bool IsResourceAvailable(int resourceId) => GetInfoById(resourceId) != null;
+        public static bool IsResourceAvailable(int resourceId) => ProviderObject.GetInfoById(resourceId) != null;
     }
 }
 

@@ -68,13 +68,13 @@ namespace CMS.DataEngine
         private static SettingsKeyInfo Find(string keyName, int siteId) =>
             GetSettingsKeys().Items().FirstOrDefault(k => string.Equals(k.KeyName, keyName, StringComparison.OrdinalIgnoreCase) && k.SiteID == siteId);
 
-        public static ObjectQuery<SettingsKeyInfo> GetSettingsKeys() => GetObjectQuery();
+        public static ObjectQuery<SettingsKeyInfo> GetSettingsKeys() => ProviderObject.GetObjectQuery();
 
         public static SettingsKeyInfo GetSettingsKeyInfo(string keyName, SiteInfoIdentifier site = null) => Find(keyName, site ?? 0);
 
-        public static void SetSettingsKeyInfo(SettingsKeyInfo key) => SetInfo(key);
+        public static void SetSettingsKeyInfo(SettingsKeyInfo key) => ProviderObject.SetInfo(key);
 
-        public static void DeleteSettingsKeyInfo(SettingsKeyInfo key) => DeleteInfo(key);
+        public static void DeleteSettingsKeyInfo(SettingsKeyInfo key) => ProviderObject.DeleteInfo(key);
 
         /// <summary>The key's value for the site, else its global value, else its default.</summary>
         public static string SettingsKeyGetValue(string keyName, SiteInfoIdentifier site)
@@ -102,7 +102,7 @@ namespace CMS.DataEngine
                 key.SiteID = siteId;
             }
             key.KeyValue = value == null ? null : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
-            SetInfo(key);
+            ProviderObject.SetInfo(key);
         }
 
         public static void SetValue(string keyName, object value) => SetValue(keyName, null, value);
@@ -128,10 +128,10 @@ namespace CMS.DataEngine
 
     public partial class SettingsCategoryInfoProvider : AbstractInfoProvider<SettingsCategoryInfo, SettingsCategoryInfoProvider>
     {
-        public static ObjectQuery<SettingsCategoryInfo> GetSettingsCategories() => GetObjectQuery();
-        public static SettingsCategoryInfo GetSettingsCategoryInfo(int id) => GetInfoById(id);
-        public static SettingsCategoryInfo GetSettingsCategoryInfoByName(string name) => GetInfoByCodeName(name);
-        public static void SetSettingsCategoryInfo(SettingsCategoryInfo category) => SetInfo(category);
-        public static void DeleteSettingsCategoryInfo(SettingsCategoryInfo category) => DeleteInfo(category);
+        public static ObjectQuery<SettingsCategoryInfo> GetSettingsCategories() => ProviderObject.GetObjectQuery();
+        public static SettingsCategoryInfo GetSettingsCategoryInfo(int id) => ProviderObject.GetInfoById(id);
+        public static SettingsCategoryInfo GetSettingsCategoryInfoByName(string name) => ProviderObject.GetInfoByCodeName(name);
+        public static void SetSettingsCategoryInfo(SettingsCategoryInfo category) => ProviderObject.SetInfo(category);
+        public static void DeleteSettingsCategoryInfo(SettingsCategoryInfo category) => ProviderObject.DeleteInfo(category);
     }
 }

@@ -12,10 +12,13 @@ using System.Web.Script.Serialization;
 using CMS.DataEngine;
 using CMS.DocumentEngine;
 
+namespace CMS.DataEngine
+{
+    public enum TaskTypeEnum { None, UpdateObject, DeleteObject, CreateObject, UpdateDocument, UpdateDocumentWithoutVersion, DeleteDocument, CreateDocument }
+}
+
 namespace CMS.Synchronization
 {
-    public enum TaskTypeEnum { UpdateObject, DeleteObject, CreateObject, UpdateDocument, UpdateDocumentWithoutVersion, DeleteDocument, CreateDocument }
-
     public enum ServerAuthenticationEnum { UserName = 0, X509 = 1 }
 
     public interface ISynchronizationTask
@@ -40,9 +43,9 @@ namespace CMS.Synchronization
 
     public partial class StagingTaskInfoProvider : AbstractInfoProvider<StagingTaskInfo, StagingTaskInfoProvider>
     {
-        public static ObjectQuery<StagingTaskInfo> GetTasks() => GetObjectQuery();
-        public static StagingTaskInfo GetTaskInfo(int taskId) => GetInfoById(taskId);
-        public static void DeleteTaskInfo(StagingTaskInfo task) => DeleteInfo(task);
+        public static ObjectQuery<StagingTaskInfo> GetTasks() => ProviderObject.GetObjectQuery();
+        public static StagingTaskInfo GetTaskInfo(int taskId) => ProviderObject.GetInfoById(taskId);
+        public static void DeleteTaskInfo(StagingTaskInfo task) => ProviderObject.DeleteInfo(task);
     }
 
     public partial class ServerInfo : AbstractInfo<ServerInfo>
@@ -65,11 +68,11 @@ namespace CMS.Synchronization
 
     public partial class ServerInfoProvider : AbstractInfoProvider<ServerInfo, ServerInfoProvider>
     {
-        public static ObjectQuery<ServerInfo> GetServers() => GetObjectQuery();
-        public static ServerInfo GetServerInfo(int serverId) => GetInfoById(serverId);
+        public static ObjectQuery<ServerInfo> GetServers() => ProviderObject.GetObjectQuery();
+        public static ServerInfo GetServerInfo(int serverId) => ProviderObject.GetInfoById(serverId);
         public static ServerInfo GetServerInfo(string serverName, int siteId) =>
             GetServers().Items().FirstOrDefault(s => string.Equals(s.ServerName, serverName, StringComparison.OrdinalIgnoreCase) && (siteId <= 0 || s.ServerSiteID == siteId));
-        public static void SetServerInfo(ServerInfo server) => SetInfo(server);
+        public static void SetServerInfo(ServerInfo server) => ProviderObject.SetInfo(server);
     }
 
     public partial class LogObjectChangeSettings

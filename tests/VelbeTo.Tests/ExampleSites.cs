@@ -6,6 +6,9 @@ using System.Text;
 using System.Web.Script.Serialization;
 using VelbeTo.Core;
 
+// The tests share the stand-in's in-memory store and the two example sites, so they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace VelbeTo.Tests
 {
     /// <summary>

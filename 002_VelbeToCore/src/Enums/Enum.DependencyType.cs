@@ -13,6 +13,7 @@ namespace VelbeTo.Core.Enums
         KenticoPortalFile = 6,
         KenticoSettingFile = 7,
         KenticoSubObject = 8,
-        DigitalAsset = 9
+        DigitalAsset = 9,
+        KenticoFile = 10
     }
 }

@@ -13,7 +13,6 @@ namespace VelbeTo.Core.Enums
         /// </summary>
         Delete = 10,
         File = 11,
-        Push = 12,
         Ignore = 13
     }
 }

@@ -44,7 +44,7 @@ namespace VelbeTo.Core.Utilities
             if (HttpContext.Current == null) {
                 // A leading "~" or "/" is stripped and separators are converted, so
                 // "~/App_Data/x.txt" becomes "App_Data\x.txt" appended to the base directory.
-                return AppDomain.CurrentDomain.BaseDirectory + input.TrimStart(new[] { '~', '/' }).Replace('/', System.IO.Path.DirectorySeparatorChar);
+                return AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\') + System.IO.Path.DirectorySeparatorChar + input.TrimStart(new[] { '~', '/' }).Replace('/', System.IO.Path.DirectorySeparatorChar);
             }
             else {
                 return HttpContext.Current.Server.MapPath(input);

@@ -10,6 +10,10 @@ namespace VelbeTo.Tools.Search
 {
     public static class SearchHelper
     {
+        /// <summary>Columns whose values are site paths, shown as links.</summary>
+        public const string USERURL = "NodeAliasPath";
+        public const string REL_PUBLISHED_DATES_TO = "DocumentUrlPath";
+
         /// <summary>
         /// This method gets search results from remote or local toolkits
         /// </summary>
@@ -100,7 +104,7 @@ namespace VelbeTo.Tools.Search
                      if (i.Length > 1)
                      {
                          string pattern = "({0})";
-                         SearchResult = RegexHelper.ReplaceCaseInsensitive(SearchResult, @"(" + i.Replace("'", "''") + @")", string.Format(pattern, "{0}"));
+                         SearchResult = System.Text.RegularExpressions.Regex.Replace(SearchResult, @"(" + i.Replace("'", "''") + @")", string.Format(pattern, "{0}"), System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                      }
                  }
                 );

@@ -67,7 +67,7 @@ namespace VelbeTo.Tools.Utilities
                         data.ComponentType = ComponentType.ToString();
                         data.ComponentVersion = version.ToString();
                         // Get current subscription info
-                        subscriptionInfo = Services.MakeWebServiceRequest("getsubscriptioninfo", data);
+                        subscriptionInfo = Services.GetInfoGeneric("getsubscriptioninfo", data);
                         // Check response
                         if (!Services.IsResponseEmpty(subscriptionInfo))
                         {
@@ -155,7 +155,7 @@ namespace VelbeTo.Tools.Utilities
 
         private static dynamic DecryptLicense(string encryptedJson)
         {
-            return DynamicJson.Deserialize(encryptedJson.Decrypt(CryptoHelper.GetGlobalBaseKey()));
+            return DynamicJson.Deserialize(CryptoHelper.Decrypt(encryptedJson, CryptoHelper.GetGlobalBaseKey()));
         }
     }
 }
