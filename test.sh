@@ -9,6 +9,7 @@ fi
 dotnet build VelbeTo.slnx -nologo -v q -clp:ErrorsOnly
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 export MONO_IOMAP=all
+sed -i "s#http://127.0.0.1:[0-9]*/VendorService/#http://127.0.0.1:${VELBETO_PORT_A:-8081}/VendorService/#" tests/VelbeTo.Tests/bin/Debug/net48/VelbeTo.Tests.dll.config
 SKIP_BUILD=1 bash example-sites/start.sh
 set +e
 mono "$runner" tests/VelbeTo.Tests/bin/Debug/net48/VelbeTo.Tests.dll -noshadow | tee /tmp/velbeto-tests.log

@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
-# Starts the two example sites on 127.0.0.1 (site A on 8081, site B on 8082), each a web root served by
-# fastcgi-mono-server4 behind nginx, and prints their URLs. "start.sh stop" stops them.
+# Starts the two example sites on 127.0.0.1 (site A on 8081, site B on 8082, or the ports in
+# VELBETO_PORT_A / VELBETO_PORT_B), each a web root served by fastcgi-mono-server4 behind nginx, and
+# prints their URLs. "start.sh stop" stops them.
 set -euo pipefail
 here="$(cd "$(dirname "$0")" && pwd)"
 run="$here/run"
@@ -17,7 +18,8 @@ if ! command -v fastcgi-mono-server4 >/dev/null || ! command -v nginx >/dev/null
 fi
 [ -n "${SKIP_BUILD:-}" ] || dotnet build "$here/../VelbeTo.slnx" -nologo -v q -clp:ErrorsOnly >/dev/null
 rm -rf "$run" && mkdir -p "$run/logs"
-declare -A ports=([a]=8081 [b]=8082) fcgi=([a]=9081 [b]=9082)
+port_a=${VELBETO_PORT_A:-8081} port_b=${VELBETO_PORT_B:-8082}
+declare -A ports=([a]=$port_a [b]=$port_b) fcgi=([a]=$((port_a + 1000)) [b]=$((port_b + 1000)))
 servers=""
 for s in a b; do
   root="$run/site$s"
@@ -47,6 +49,6 @@ for s in a b; do
     curl -s -o /dev/null "http://127.0.0.1:${ports[$s]}/" && break; sleep 1
   done
 done
-echo "Example site A: http://127.0.0.1:8081/  (agent: http://127.0.0.1:8081/CMSModules/VelbeTo/Agent.ashx)"
-echo "Example site B: http://127.0.0.1:8082/  (agent: http://127.0.0.1:8082/CMSModules/VelbeTo/Agent.ashx)"
+echo "Example site A: http://127.0.0.1:$port_a/  (agent: http://127.0.0.1:$port_a/CMSModules/VelbeTo/Agent.ashx)"
+echo "Example site B: http://127.0.0.1:$port_b/  (agent: http://127.0.0.1:$port_b/CMSModules/VelbeTo/Agent.ashx)"
 echo "Sign-in on both: administrator / admin-a (site A), admin-b (site B). Logs: $run/logs, App_Data/CMSModules/EventLog.log"

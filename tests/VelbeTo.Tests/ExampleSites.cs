@@ -16,8 +16,8 @@ namespace VelbeTo.Tests
     /// </summary>
     public static class ExampleSites
     {
-        public const string SiteA = "http://127.0.0.1:8081";
-        public const string SiteB = "http://127.0.0.1:8082";
+        public static readonly string SiteA = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("VELBETO_PORT_A") ?? "8081");
+        public static readonly string SiteB = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("VELBETO_PORT_B") ?? "8082");
 
         public static readonly JavaScriptSerializer Json = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
 
