@@ -26,6 +26,8 @@ for s in a b; do
   cp -r "$here/web" "$root"
   mkdir -p "$root/bin" "$root/App_Data/CMSModules/VelbeTo.Tools/Install"
   cp "$here"/../003_VelbeToTools/Install/*.xml "$root/App_Data/CMSModules/VelbeTo.Tools/Install/"
+  # The module's page markup and resource strings
+  cp -r "$here"/../003_VelbeToTools/CMSModules "$here"/../003_VelbeToTools/CMSResources "$root/"
   cp "$here/../stubs/sites/site$s.json" "$root/App_Data/standin.json"
   sed -i "s#@DATAFILE@#App_Data/standin.json#; s#@SITEURL@#http://127.0.0.1:${ports[$s]}/#" "$root/Web.config"
   cp "$here"/../tests/VelbeTo.Tests/bin/Debug/net48/{VelbeTo,VelbeTo.Core,VelbeTo.Tools,CMS.StandIn,VelbeTo.VendorStandIn}.dll "$root/bin/"
@@ -46,7 +48,7 @@ CONF
 nginx -c "$run/nginx.conf" -p "$run"
 for s in a b; do
   for i in $(seq 1 60); do
-    curl -s -o /dev/null "http://127.0.0.1:${ports[$s]}/" && break; sleep 1
+    curl -sf -o /dev/null "http://127.0.0.1:${ports[$s]}/Admin/Default.aspx" && break; sleep 1
   done
 done
 echo "Example site A: http://127.0.0.1:$port_a/  (agent: http://127.0.0.1:$port_a/CMSModules/VelbeTo/Agent.ashx)"

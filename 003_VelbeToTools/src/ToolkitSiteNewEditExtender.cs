@@ -6,6 +6,7 @@ using CMS.Helpers;
 using CMS.PortalEngine;
 using CMS.UIControls;
 
+using VelbeTo.Core;
 using VelbeTo.Tools.Common;
 using System.Web.UI;
 
@@ -47,7 +48,7 @@ namespace VelbeTo.Tools
             // The guided tour message is shown in both modes; the header buttons only in edit
             // mode.
             string mode = ToolkitHelper.ObjectFormIsEdit() ? GuidedTourStages.ModifyToolkitSite : GuidedTourStages.CreateToolkitSite;
-            ResourceHelper.Register(Control.Page.ClientScript, ToolkitConstants.BS_TOOLS_RESOURCES_JS, ToolkitConstants.BS_TOOLS_RESOURCES_JS_VERSION);
+            ResourceHelper.Register(Control.Page.ClientScript, ToolkitConstants.BS_TOOLS_RESOURCES_JS);
             GuidedTourHelper.AddHowToCreateSiteMessage(GuidedTourHelper.GetGuidedTourMessageControl(Control.Page), mode);
             if (mode != GuidedTourStages.ModifyToolkitSite)
             {

@@ -1,4 +1,5 @@
 using CMS.ExtendedControls;
+using ActionsConfig = CMS.ExtendedControls.ActionsConfig;
 using CMS.Helpers;
 using CMS.UIControls;
 using System.Web.UI;

@@ -1,6 +1,7 @@
 // Stand-in for Kentico CMS (CMS.CMSImportExport): an import package here is an XML file whose root holds
 // one element per object, named by its object type, with one child element per column. Importing applies
-// each object to the store: the object of the same code name (else GUID) is updated, else created.
+// each object to the store: the object of the same code name (else GUID) is updated, else created. A
+// resource reference (the type's resource ID column) may name the resource by its code name.
 using System;
 using System.IO;
 using System.Linq;
@@ -47,7 +48,13 @@ namespace CMS.CMSImportExport
                 target = target ?? InfoStore.NewInfo(objectType);
                 foreach (XElement column in element.Elements())
                 {
-                    if (column.Name.LocalName != typeInfo.IDColumn) target.SetValue(column.Name.LocalName, column.Value);
+                    if (column.Name.LocalName == typeInfo.IDColumn) continue;
+                    object value = column.Value;
+                    if (column.Name.LocalName == typeInfo.ResourceIDColumn && !int.TryParse(column.Value, out _))
+                    {
+                        value = CMS.Modules.ResourceInfoProvider.GetResourceInfo(column.Value)?.ResourceID;
+                    }
+                    target.SetValue(column.Name.LocalName, value);
                 }
                 InfoStore.Set(target);
                 settings.ImportedObjects++;

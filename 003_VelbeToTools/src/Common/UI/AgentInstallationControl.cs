@@ -151,8 +151,8 @@ namespace VelbeTo.Tools.Common.UI
                 }
                 else
                 {
-                    string major = VelbeTo.Core.VersionInfo.GetComponentVersion(VelbeTo.Core.VersionInfo.Component.KenticoAgent).Major.ToString();
-                    string minor = VelbeTo.Core.VersionInfo.GetComponentVersion(VelbeTo.Core.VersionInfo.Component.KenticoAgent).Minor.ToString();
+                    string major = VelbeTo.Core.VersionInfo.GetComponentVersion(VelbeTo.Core.VersionInfo.Component.Agent).Major.ToString();
+                    string minor = VelbeTo.Core.VersionInfo.GetComponentVersion(VelbeTo.Core.VersionInfo.Component.Agent).Minor.ToString();
 
                     //versions don't match
                     if (!serviceVersionNeededAsVersion.Major.Equals(Convert.ToInt32(major)) ||

@@ -1,0 +1,13 @@
+<%@ Page Language="C#" %>
+<%-- The example site's administration menu: stands in for Kentico's admin UI, which opens the module's
+     UI elements. Each link opens a page that hosts one of the module's screens. --%>
+<!DOCTYPE html>
+<html>
+<head runat="server"><title>Example site administration</title></head>
+<body>
+  <h1>Example site administration</h1>
+  <ul id="adminMenu">
+    <li><a href="ToolkitSites.aspx">Toolkit sites</a></li>
+  </ul>
+</body>
+</html>

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
+using VelbeTo.Core;
+using Xunit;
+using static VelbeTo.Tests.ExampleSites;
+
+namespace VelbeTo.Tests
+{
+    public class ToolkitSiteScreensTests
+    {
+        /// <summary>Creates a toolkit site on site A's form that points at site B; returns the client on its edit page.</summary>
+        private static PageClient CreateSitePointingAtB(string name)
+        {
+            var page = new PageClient().Get(SiteA + "/Admin/ToolkitSiteEdit.aspx");
+            Assert.Contains("urlForHelp", page.Html);
+            return page.Post(new Dictionary<string, string> { ["ToolkitSiteDisplayName$txt"] = name, ["ToolkitSiteUrl$txt"] = SiteB }, button: "btnOK");
+        }
+
+        [Fact]
+        public void ASiteIsCreatedItsAgentCheckedItsKeyTakenWithAdminCredentialsOnlyAndReset()
+        {
+            string name = "Site B " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var page = CreateSitePointingAtB(name);
+            Assert.Contains("objectid=", page.Url);
+
+            page.Post(button: "btnCheckVersion");
+            Assert.Contains(Tools.Common.UI.Constants.SVC_VER_OK, page.Text);
+
+            page.Post(new Dictionary<string, string> { ["txtCredentialsUsername"] = "administrator", ["txtCredentialsPassword"] = "admin-a" }, button: "btnSubmitCredentials");
+            Assert.Contains(Tools.Common.UI.Constants.SVC_PASS_BAD, page.Text);
+
+            page.Post(button: "btnCheckVersion");
+            page.Post(new Dictionary<string, string> { ["txtCredentialsUsername"] = "administrator", ["txtCredentialsPassword"] = "admin-b" }, button: "btnSubmitCredentials");
+            Assert.Contains(Tools.Common.UI.Constants.SVC_PASS_OK, page.Text);
+            Assert.Equal(SiteKey(SiteB), page.Fields()[page.FieldName("txtTokenEncrypted")]);
+
+            // With a key, the edit page offers the Key and Sites header buttons.
+            var edit = new PageClient().Get(page.Url);
+            Assert.Matches(">Key<[\\s\\S]*>Sites<", edit.Html);
+            Assert.Equal(SiteKey(SiteB), edit.Fields()[edit.FieldName("txtTokenEncrypted")]);
+
+            edit.Post(button: "btnReset");
+            Assert.Contains(Tools.Common.UI.Constants.VER_RESET, edit.Text);
+            Assert.DoesNotMatch(">Key<", new PageClient().Get(page.Url).Html);
+        }
+
+        [Fact]
+        public void SavingASiteIsTrackedAtTheVendorService()
+        {
+            CreateSitePointingAtB("Tracked " + Guid.NewGuid().ToString("N").Substring(0, 6));
+            Assert.Contains("CommonSaveSite", File.ReadAllText(Path.Combine(WebRoot(SiteA), "App_Data/VendorService.log")));
+        }
+
+        [Fact]
+        public void TheListShowsTheSitesAndItsSearchActionLeadsToTheSearchPage()
+        {
+            string name = "Listed " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            CreateSitePointingAtB(name);
+
+            var list = new PageClient().Get(SiteA + "/Admin/ToolkitSites.aspx");
+            Assert.Contains(name, list.Text);
+            string row = Regex.Match(list.Html, "<tr(?:(?!</tr>).)*" + name + "(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
+            string guid = Regex.Match(row, "search\\|([0-9a-f-]{36})").Groups[1].Value;
+            Assert.NotEmpty(guid);
+
+            list.Post(eventTarget: "gridSites", eventArgument: "search|" + guid);
+            Assert.Contains("Search_Results.aspx?siteguid=" + guid, list.Url);
+        }
+    }
+}
