@@ -98,8 +98,7 @@ namespace VelbeTo.Core
 
             if (type != string.Empty)
             {
-                // The type is lowercased before the checks below. Because of that, the comparison
-                // against "KenticoPage" can only match when the type is empty.
+                // The type is lowercased before the checks below.
                 type = type.ToLower();
             }
 
@@ -117,7 +116,7 @@ namespace VelbeTo.Core
                     if (type == string.Empty || type == "cms.aspx")
                         returnList.Add(new ObjectCodeLookupInfo("aspx", "GUID", false));
 
-                    if (type == string.Empty || type == "KenticoPage")
+                    if (type == string.Empty || type == "kenticopage")
                         returnList.Add(new ObjectCodeLookupInfo("KenticoPage", "GUID", true, "KenticoPage"));
 
                     if (type == string.Empty || type == "documentculture" || type == "document-culture")
@@ -405,8 +404,8 @@ namespace VelbeTo.Core
                 excludeTopLevelList.Add("cms.permissiontable");
                 excludeTopLevelList.Add("cms.roleeditableform");
                 excludeTopLevelList.Add("cms.resourcetranslation");
-                excludeTopLevelList.Add("CMS.settingscategory");
-                excludeTopLevelList.Add("CMS.dataquerycolumn");
+                excludeTopLevelList.Add("cms.settingscategory");
+                excludeTopLevelList.Add("cms.dataquerycolumn");
                 excludeTopLevelList.Add("cms.widgetrole");
                 excludeTopLevelList.Add("cms.deviceprofilelayout");
                 excludeTopLevelList.Add("cms.userdashboardapplication");
@@ -939,8 +938,8 @@ namespace VelbeTo.Core
                 , "om.contactactivity"
                 , "om.contactsubscriptionhistory"  
                 , "cms.documentalias"  
-                , "CMS.PersonalizationVariant" 
-                , "CMS.URLRedirection"
+                , "cms.personalizationvariant" 
+                , "cms.urlredirection"
                 , "cms.versionhistory"  
                 , "cms.workflowhistory"  
                 , "cms.bannedip"  
@@ -956,7 +955,7 @@ namespace VelbeTo.Core
                 , "om.newsletterissueactiveuser"
                 , "integration.license"
                 , "integration.licensetransaction"
-                , "IntegrationSystemEvent"
+                , "integrationsystemevent"
                 , "cms.accessapplication"
                 , "cms.accessattempt"
                 , "cms.cachedquery"
