@@ -18,8 +18,8 @@ namespace VelbeTo.Core
         public const string VelbeToMemberSiteLoginUrl = "https://members.example/login";
 
         private const string SettingsCacheKey = "SETTINGS_CACHE_KEY";
-        private const string ResourceName = "RESOURCE_NAME";
-        private const string ParentCategoryName = "PARENT_CATEGORY_NAME";
+        private const string ResourceName = ToolkitConstants.BS_TOOLS_MODULE;
+        private const string ParentCategoryName = Constants.SettingsKeys.CategoryCmsSettings;
         private const string CategoryDisplayName = "CATEGORY_DISPLAY_NAME";
         private const string CategoryName = "CATEGORY_NAME";
         private const string ResourceIdColumn = "RESOURCE_ID_COLUMN";

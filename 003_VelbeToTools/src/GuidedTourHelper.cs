@@ -108,7 +108,7 @@ namespace VelbeTo.Tools
         /// <param name="Action">The action.</param>
         public static void AddHowToCreateCompareProjectMessage(LiteralControl GuidedTourControl, String Action)
         {
-            var urlToHelp = ToolkitHelper.GetUrlForHelp("bsmToolkit_migrationProjects", "#task_" + Action);
+            var urlToHelp = ToolkitHelper.GetUrlForHelp("project_setup", "#task_" + Action);
 
             AddGuidedTourMessage(GuidedTourControl, string.Format("<p>This is where you'd like to create a BSM Migration project.  In doing so, you are going to create BSM Migration project that will compare two instances of BSM dD',21workbenches and highlight the differences to you. Please see the documentation at<br /><div class=\"urlForHelp\">{0}</div></p>", urlToHelp), false);
         }

@@ -4,7 +4,7 @@ using CMS.Helpers;
 using CMS.UIControls;
 using VelbeTo.Tools.Common;
 using VelbeTo.Tools.Utilities;
-using VelbeTo.Core.VersionInfo;
+using static VelbeTo.Core.VersionInfo;
 using VelbeTo.Core;
 using CMS.Modules;
 using CMS.SiteProvider;
@@ -101,7 +101,7 @@ namespace VelbeTo.Tools.Compare
 		/// </summary>
 		private void SetLatestSubscriptionInfo()
 		{
-			this.mSubscriptionInfo = SubscriptionUtility.GetSubscriptionInfo(Core.VersionInfo.Component.CompareProject);
+			this.mSubscriptionInfo = SubscriptionUtility.GetSubscriptionInfo(Core.VersionInfo.Component.Compare);
 		} 
 
 
@@ -169,7 +169,7 @@ namespace VelbeTo.Tools.Compare
 				if (mSiteCount < 2)
 				{
 					// The same help link is used for the zero-site and the one-site message.
-					string linkToHowTo = GuidedTourHelper.GetUrlForElement("steppedHelpSettings.htm", "title_37");
+					string linkToHowTo = ToolkitHelper.GetUrlForHelp("steppedHelpSettings.htm", "title_37");
 					if (mSiteCount == 0)
 					{
 						// Zero sites is possible only if adding the current site did not raise the
@@ -196,25 +196,25 @@ namespace VelbeTo.Tools.Compare
 		private void UpdateSubscriptionInfoUI()
 		{
 			SetLatestSubscriptionInfo();
-			// Without an active subscription, show the result of the latest scheduling attempt
-			if (!mSubscriptionInfo.IsActive)
+			// Without an active subscription, show why: the trial period has ended, or the toolkit needs an update
+			if (!mSubscriptionInfo.GetToolkitAddOns)
 			{
-				if (mSubscriptionInfo.AttemptedToScheduleReport)
+				if (mSubscriptionInfo.SerialNumberNeeded)
 				{
 					Settings.EnsureCustomSettingsExist();
 					// Both scheduling results are added as Confirmation, which AddHeaderMessageUI
 					// draws with the warning style and uses to replace all header actions.
 					AddHeaderMessageUI(MessageTypeEnum.Confirmation, string.Format(ToolkitConstants.MsgCompareProjectSubscriptionScheduled, ToolkitConstants.MsgSpanTag));
 				}
-				else if (mSubscriptionInfo.FailedToScheduleReport)
+				else if (mSubscriptionInfo.UpdateRequired)
 				{
 					AddHeaderMessageUI(MessageTypeEnum.Confirmation, string.Format(ToolkitConstants.MsgCompareProjectsSubscriptionFailedPage, ToolkitConstants.MsgSpanTag));
 				}
 			}
-			else if (mSubscriptionInfo.IsExpiring && mSubscriptionInfo.DaysRemaining > 0)
+			else if (mSubscriptionInfo.SerialNumberNeeded && mSubscriptionInfo.SerialNumberNeededDaysLeft > 0)
 			{
 				// Warn that the subscription is running out
-				AddHeaderMessageUI(MessageTypeEnum.Warning, string.Format(ToolkitConstants.MsgCompareProjectSubscriptionExpiring, ToolkitConstants.MsgSpanTag, mSubscriptionInfo.DaysRemaining));
+				AddHeaderMessageUI(MessageTypeEnum.Warning, string.Format(ToolkitConstants.MsgCompareProjectSubscriptionExpiring, ToolkitConstants.MsgSpanTag, mSubscriptionInfo.SerialNumberNeededDaysLeft));
 			}
 		}
 
@@ -282,12 +282,12 @@ namespace VelbeTo.Tools.Compare
 		{
 			SetLatestSubscriptionInfo();
 			// Show subscription messages if there is no active subscription
-			if (!mSubscriptionInfo.IsActive)
+			if (!mSubscriptionInfo.GetToolkitAddOns)
 			{
 				// Without an active subscription every action, the run action included, ends here
 				// with a message and no redirect.
 				string msg = ToolkitConstants.MsgCompareProjectsDeletedSubscriptionScheduled;
-				if (mSubscriptionInfo.FailedToScheduleReport)
+				if (mSubscriptionInfo.UpdateRequired)
 				{
 					msg = ToolkitConstants.MsgCompareProjectsSubscriptionFailed;
 				}

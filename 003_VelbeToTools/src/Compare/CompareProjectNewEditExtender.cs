@@ -28,7 +28,7 @@ namespace VelbeTo.Tools.Compare
 
         public override void OnInit()
         {
-            ResourceHelper.Register(Control.Page.ClientScript, "VelbeTo.Tools", "CompareProjectNewEditExtender", null);
+            ResourceHelper.Register(Control.Page.ClientScript, "CompareProjectNewEditExtender", "VelbeTo.Tools", null);
 
             SetupUideTour();
 
@@ -46,7 +46,7 @@ namespace VelbeTo.Tools.Compare
 
         private void LoadSubscriptionInfo()
         {
-            subscriptionInfo = VelbeTo.Tools.Utilities.SubscriptionUtility.GetSubscriptionInfo(VersionInfo.Component.Tools);
+            subscriptionInfo = VelbeTo.Tools.Utilities.SubscriptionUtility.GetSubscriptionInfo(VersionInfo.Component.Tool);
         }
 
         private Guid GetTemplateId()
@@ -63,7 +63,7 @@ namespace VelbeTo.Tools.Compare
         {
             if (Control.FieldControls != null)
             {
-                FormEngineUserControl templaceControl = Control.FieldControls["CompareProjectTemplateID"];
+                FormEngineUserControl templaceControl = Control.FieldControls["CompareProjectCompareConfigurationGuid"];
 
                 Guid templateId;
                 // The query value is parsed again here; if the field control is absent, nothing is
@@ -78,9 +78,9 @@ namespace VelbeTo.Tools.Compare
         private void SetupUideTour()
         {
             LoadSubscriptionInfo();
-            // Without the Comparison flag in the subscription, neither the hint nor the run button
+            // Without the add-ons of an active subscription, neither the hint nor the run button
             // is added.
-            if (!subscriptionInfo.Comparison)
+            if (!subscriptionInfo.GetToolkitAddOns)
                 return;
             
             var urlForHint = ToolkitHelper.ObjectFormIsEdit() ?

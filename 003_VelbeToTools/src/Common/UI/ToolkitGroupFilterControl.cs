@@ -117,11 +117,11 @@ namespace VelbeTo.Tools.Common.UI
             // "NA" applies no condition, and "Anonymous" selects users with no group membership.
             if (groupGuid.Equals("NA")) return string.Empty; /* Specify All Tables */
 
-            if (groupGuid.Equals("Anonymous")) return string.Format(@"NOT EXISTS (SELECT MemberUserID FROM Membership_UserGroup WHERE MemberUserID in {0})", FieldInfo.Name);
+            if (groupGuid.Equals("Anonymous")) return string.Format(@"NOT EXISTS (SELECT MemberUserID FROM Membership_UserGroup WHERE MemberUserID in ({0}))", FieldInfo.Name);
 
             // The value is parsed as a Guid, so a value that does not parse becomes Guid.Empty and
             // matches no group.
-            return string.Format(@"EXISTS (SELECT MemberUserID FROM Membership_UserGroup WHERE GroupGUID = '{1}' AND MemberUserID in {0})",
+            return string.Format(@"EXISTS (SELECT MemberUserID FROM Membership_UserGroup WHERE GroupGUID = '{1}' AND MemberUserID in ({0}))",
                 FieldInfo.Name, ValidationHelper.GetGuid(groupGuid, Guid.Empty));
         }
     }
