@@ -228,7 +228,7 @@ namespace CMS.FormControls
         /// <summary>The URL to open after a new object was saved (none here).</summary>
         protected virtual string GetRedirectUrlAfterCreate(BaseInfo created) => null;
 
-        private void Submit()
+        protected virtual void Submit()
         {
             BaseInfo info = DataObject;
             bool isNew = info != null && info.TypeInfo.IDColumn != null && info.ObjectID <= 0;
