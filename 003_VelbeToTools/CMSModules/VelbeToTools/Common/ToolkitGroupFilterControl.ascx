@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="VelbeTo.Tools.Common.UI.ToolkitGroupFilterControl" %>

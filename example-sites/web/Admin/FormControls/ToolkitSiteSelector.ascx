@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="CMS.FormControls.UniSelector" ObjectType="velbeto.toolkitsite" ReturnColumnName="ToolkitSiteGUID" %>
