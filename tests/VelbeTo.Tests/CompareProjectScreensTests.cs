@@ -79,13 +79,16 @@ namespace VelbeTo.Tests
             Assert.DoesNotContain("Run compare", new PageClient().Get(edit.Url).Text);
 
             var list = new PageClient().Get(SiteA + "/Admin/CompareProjects.aspx");
+            Assert.Contains("Enter the toolkit's serial number in its settings to compare sites.", list.Text);
             string guid = Regex.Match(Row(list, name), "runcompare\\|([0-9a-f-]{36})").Groups[1].Value;
             Assert.NotEmpty(guid);
             list.Post(eventTarget: "gridProjects", eventArgument: "runcompare|" + guid);
 
             Assert.EndsWith("/Admin/CompareProjects.aspx", list.Url);
             Assert.Contains(string.Format(ToolkitConstants.MsgCompareProjectsDeleted, ToolkitConstants.MsgCompareProjectsDeletedSubscriptionScheduled, string.Empty), list.Text);
-            Assert.Contains("getsubscriptioninfo", File.ReadAllText(Path.Combine(WebRoot(SiteA), "App_Data/VendorService.log")));
+            string vendorLog = File.ReadAllText(Path.Combine(WebRoot(SiteA), "App_Data/VendorService.log"));
+            Assert.Contains("getsubscriptioninfo", vendorLog);
+            Assert.Contains("CompareSession", vendorLog);
         }
 
         [Fact]
