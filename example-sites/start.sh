@@ -30,6 +30,9 @@ for s in a b; do
   cp -r "$here"/../003_VelbeToTools/CMSModules "$here"/../003_VelbeToTools/CMSResources "$root/"
   cp "$here/../stubs/sites/site$s.json" "$root/App_Data/standin.json"
   sed -i "s#@DATAFILE@#App_Data/standin.json#; s#@SITEURL@#http://127.0.0.1:${ports[$s]}/#" "$root/Web.config"
+  # The extension repository's stand-in (stubs/ExtensionRepository); it and the data file's repository name this site's URL
+  cp -r "$here/../stubs/ExtensionRepository" "$root/"
+  sed -i "s#@SITEURL@#http://127.0.0.1:${ports[$s]}/#" "$root/App_Data/standin.json" "$root/ExtensionRepository/repository.json"
   cp "$here"/../tests/VelbeTo.Tests/bin/Debug/net48/{VelbeTo,VelbeTo.Core,VelbeTo.Tools,CMS.StandIn,VelbeTo.VendorStandIn}.dll "$root/bin/"
   MONO_IOMAP=all nohup fastcgi-mono-server4 --applications=/:"$root" --socket=tcp:127.0.0.1:${fcgi[$s]} \
     >"$run/logs/fastcgi-$s.log" 2>&1 &

@@ -18,23 +18,23 @@ namespace VelbeTo.Core
         public const string VelbeToMemberSiteLoginUrl = "https://members.example/login";
 
         private const string SettingsCacheKey = "SETTINGS_CACHE_KEY";
-        private const string ResourceName = "RESOURCE_NAME";
-        private const string ParentCategoryName = "PARENT_CATEGORY_NAME";
-        private const string CategoryDisplayName = "CATEGORY_DISPLAY_NAME";
-        private const string CategoryName = "CATEGORY_NAME";
-        private const string ResourceIdColumn = "RESOURCE_ID_COLUMN";
-        private const string GroupCategoryDisplayName = "GROUP_CATEGORY_DISPLAY_NAME";
-        private const string GroupCategoryName = "GROUP_CATEGORY_NAME";
-        private const string SerialNumberKeyName = "SERIAL_NUMBER_KEY_NAME";
-        private const string SerialNumberKeyDisplayName = "SERIAL_NUMBER_KEY_DISPLAY_NAME";
-        private const string SerialNumberKeyDescription = "SERIAL_NUMBER_KEY_DESCRIPTION";
-        private const string KeyExplanationColumn = "KEY_EXPLANATION_COLUMN";
-        private const string SerialNumberKeyExplanation = "SERIAL_NUMBER_KEY_EXPLANATION";
-        private const string KeyTypeName = "KEY_TYPE_NAME";
+        private const string ResourceName = ToolkitConstants.BS_TOOLS_MODULE;
+        private const string ParentCategoryName = Constants.SettingsKeys.CategoryCmsSettings;
+        private const string CategoryDisplayName = "Toolkit for Kentico";
+        private const string CategoryName = Constants.SettingsKeys.CategoryGarrenorToolsGeneral;
+        private const string ResourceIdColumn = "ResourceID";
+        private const string GroupCategoryDisplayName = "General";
+        private const string GroupCategoryName = Constants.SettingsKeys.CategoryGarrenorToolsGeneralGeneral;
+        private const string SerialNumberKeyName = Constants.SettingsKeys.SerialNumber;
+        private const string SerialNumberKeyDisplayName = "Serial number";
+        private const string SerialNumberKeyDescription = "The serial number of your toolkit subscription.";
+        private const string KeyExplanationColumn = "KeyExplanationText";
+        private const string SerialNumberKeyExplanation = "Enter it on the toolkit's settings page, with your API secret.";
+        private const string KeyTypeName = FormFieldDataTypeEnum.TEXT;
         private const string ApiKeyKeyName = "API_KEY_KEY_NAME";
-        private const string LicenseKeyName = "LICENSE_KEY_NAME";
-        private const string LicenseKeyDisplayName = "LICENSE_KEY_DISPLAY_NAME";
-        private const string LicenseKeyDescription = "LICENSE_KEY_DESCRIPTION";
+        private const string LicenseKeyName = Constants.SettingsKeys.License;
+        private const string LicenseKeyDisplayName = "License";
+        private const string LicenseKeyDescription = "The subscription information last received from the vendor's service.";
         private const string LicenseKeyEditingControlPath = "LICENSE_KEY_EDITING_CONTROL_PATH";
         private const string InvalidKeyMarker = "INVALID_KEY_MARKER";
         private const string LicenseCleanupPattern = "LICENSE_CLEANUP_PATTERN";
@@ -165,7 +165,8 @@ namespace VelbeTo.Core
 
         public static string GetSerialNumber()
         {
-            string key = KenticoVersionHelper.SettingsHelper.GetValue(SerialNumberKeyName, SiteContext.CurrentSiteName);
+            // The settings form stores the serial number encrypted (Loadables/SettingsKeys/SerialNumber)
+            string key = Utilities.SettingsUtility.GetEncryptedSettingKey(SerialNumberKeyName, SiteContext.CurrentSiteName);
             if (key.Contains(InvalidKeyMarker))
             {
                 key = string.Empty;

@@ -15,9 +15,7 @@ namespace VelbeTo.Tools
             // links.
             var urlUIFolder = URLHelper.ResolveUrl(ToolkitConstants.BS_TOOLS_CURRENT_FOLDER, true, false);
             ScriptHelper.RegisterDialogScript(page);
-            // The object literal is not closed with "}" in this string, so its complete form
-            // depends on what ScriptHelper.GetScript outputs.
-            var script = "var BSToolkitJS_CODE = {urlUIFolder:" + ScriptHelper.GetString(urlUIFolder);
+            var script = "var BSToolkitJS_CODE = {urlUIFolder:" + ScriptHelper.GetString(urlUIFolder) + "};";
             // Key "BSToolkitJS" makes a second call on the same page register nothing more.
             ScriptHelper.RegisterStartupScript(page, typeof(string), "BSToolkitJS", ScriptHelper.GetScript(script), false);
         }

@@ -79,7 +79,10 @@ namespace CMS.DataEngine
         protected BaseInfo(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context, params ObjectTypeInfo[] typeInfos)
             : this(typeInfos.Length > 0 ? typeInfos[0] : null)
         {
-            foreach (var pair in (Dictionary<string, object>)info.GetValue("values", typeof(Dictionary<string, object>))) values[pair.Key] = pair.Value;
+            var stored = (Dictionary<string, object>)info.GetValue("values", typeof(Dictionary<string, object>));
+            // A dictionary being deserialized gets its entries only in its own deserialization callback
+            stored.OnDeserialization(this);
+            foreach (var pair in stored) values[pair.Key] = pair.Value;
         }
 
         public virtual void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)

@@ -139,7 +139,7 @@ namespace VelbeTo.Tools.Extensions
                 exlaxtionData = string.Join(";", re.Slides);
             }
 
-            re.Button = string.Format("<div class=\"pull-right\"><button class=\"btn {1}\" data-toggle=\"modal\" data-target=\"#extImportModal\">{2}</button></div><button class=\"btn {1} btn-small\"  data-toggle=\"modal\" data-target=\"#extImportModal\">{2}</button>", re.DownloadUrl, className, text, className, re.Name.Replace('"', '\''), re.LocalVersion, re.Version, exlaxtionData);
+            re.Button = string.Format("<div class=\"pull-right\"><button class=\"btn {1}\" data-toggle=\"modal\" data-target=\"#extImportModal\" data-url=\"{0}\" data-name=\"{4}\" data-localversion=\"{5}\" data-version=\"{6}\" data-slides=\"{7}\">{2}</button></div><button class=\"btn {1} btn-small\"  data-toggle=\"modal\" data-target=\"#extImportModal\" data-url=\"{0}\" data-name=\"{4}\" data-localversion=\"{5}\" data-version=\"{6}\" data-slides=\"{7}\">{2}</button>", re.DownloadUrl, className, text, className, re.Name.Replace('"', '\''), re.LocalVersion, re.Version, exlaxtionData);
 
             return re;
         }

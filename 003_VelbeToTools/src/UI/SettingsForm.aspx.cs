@@ -136,7 +136,7 @@ namespace VelbeTo.Tools.UI
                 RedirectToUIElementAccessDenied(ModuleConstants.ModuleName, ModuleConstants.UIElementNames.Settings);
             }
 
-            ResourceHelper.Register_ExtensionsCommon(Page.ClientScript);
+            ResourceHelper.Register_Common(Page.ClientScript);
 
             FindControls();
 

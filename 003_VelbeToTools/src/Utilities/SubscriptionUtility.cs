@@ -10,7 +10,7 @@ namespace VelbeTo.Tools.Utilities
     /// Works out add-on availability, update need and serial-number grace days from the
     /// subscription data, falling back to default objects when data is missing or anything throws.
     /// </summary>
-    public static class SubscriptionUtility
+    public static partial class SubscriptionUtility
     {
         public static void ClearCache()
         {

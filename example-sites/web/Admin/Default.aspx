@@ -8,6 +8,10 @@
   <h1>Example site administration</h1>
   <ul id="adminMenu">
     <li><a href="ToolkitSites.aspx">Toolkit sites</a></li>
+    <li><a href="../CMSModules/VelbeToTools/Extensions/ExtensionsList.aspx">Extensions</a></li>
+    <li><a href="../CMSModules/VelbeToTools/Settings/Settings.aspx">Toolkit settings</a></li>
+    <li><a href="ImportPackage.aspx">Import a package onto a toolkit site</a></li>
+    <li><a href="Modules.aspx">Modules</a></li>
   </ul>
 </body>
 </html>

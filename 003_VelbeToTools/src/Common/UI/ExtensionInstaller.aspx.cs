@@ -310,7 +310,7 @@ namespace VelbeTo.Tools.Common.UI
             else
             {
                 _cSiteU.Text = ModVersionExportLegend;
-                _currentV.Text = HTMLHelper.HTMLEncode(_localVersion + " (Exported from KX v" + _version);
+                _currentV.Text = HTMLHelper.HTMLEncode(_localVersion + " (Exported from KX v" + _version + ")");
                 _dwnlVersion.Text = FormatDisplayModule_Full + HTMLHelper.HTMLEncode(_ID) + LegendLineBreak;
             }
 
@@ -334,7 +334,7 @@ namespace VelbeTo.Tools.Common.UI
             if (!string.IsNullOrEmpty(_txtPassword.Text) || !string.IsNullOrEmpty(_txtDomain.Text))
             {
                 linkedCredentialsExists = true;
-                string userLoginAuthError = CompareHelper.AuthenticateWindowsUser(CurrentSite, _txtLogin.Text, _txtPassword.Text, _txtDomain.Text);
+                string userLoginAuthError = CompareHelper.AuthenticateWindowsUser(CurrentSite, _txtDomain.Text, _txtLogin.Text, _txtPassword.Text);
                 if (!string.IsNullOrEmpty(userLoginAuthError))
                 {
                     this.ShowError(InstallationPathNoWebsiteConfig + CurrentSite.ToolkitSiteUrl, userLoginAuthError, string.Empty);
@@ -342,7 +342,7 @@ namespace VelbeTo.Tools.Common.UI
                 }
             }
 
-            returnValue = CompareHelper.ImportRemotePackage(CurrentSite, linkedCredentialsExists, _txtLogin.Text, _txtPassword.Text, _txtDomain.Text, PackageName);
+            returnValue = CompareHelper.ImportRemotePackage(CurrentSite, linkedCredentialsExists, _txtDomain.Text, _txtLogin.Text, _txtPassword.Text, PackageName);
             if (!string.IsNullOrEmpty(returnValue))
             {
                 string headerErrorMessage = AutoDownloadError + CurrentSite.ToolkitSiteUrl;

@@ -176,7 +176,7 @@ namespace VelbeTo.Tools.Common.UI
                 if (!string.IsNullOrEmpty(_txtPassword.Text) || !string.IsNullOrEmpty(_txtDomain.Text))
                 {
                     linkedCredentialsExists = true;
-                    string userLoginAuthError = CompareHelper.AuthenticateWindowsUser(CurrentSite, _txtLogin.Text, _txtPassword.Text, _txtDomain.Text);
+                    string userLoginAuthError = CompareHelper.AuthenticateWindowsUser(CurrentSite, _txtDomain.Text, _txtLogin.Text, _txtPassword.Text);
                     if (!string.IsNullOrEmpty(userLoginAuthError))
                     {
                         this.ShowError(InstallationPathNoWebsiteConfig + CurrentSite.ToolkitSiteUrl, userLoginAuthError, string.Empty);
@@ -184,7 +184,7 @@ namespace VelbeTo.Tools.Common.UI
                     }
                 }
 
-                returnValue = CompareHelper.ImportRemotePackage(CurrentSite, linkedCredentialsExists, _txtLogin.Text, _txtPassword.Text, _txtDomain.Text, this.Server.MapPath(PackageUrl));
+                returnValue = CompareHelper.ImportRemotePackage(CurrentSite, linkedCredentialsExists, _txtDomain.Text, _txtLogin.Text, _txtPassword.Text, PackageUrl.Contains("://") ? PackageUrl : this.Server.MapPath(PackageUrl));
                 if (!string.IsNullOrEmpty(returnValue))
                 {
                     string headerErrorMessage = AutoDownloadError + CurrentSite.ToolkitSiteUrl;

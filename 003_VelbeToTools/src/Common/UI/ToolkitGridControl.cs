@@ -285,7 +285,7 @@ namespace VelbeTo.Tools.Common.UI
             if (!DataHelper.DataSourceIsEmpty(this.gridDataSource))
             {
                 gridContents.Append("<table>");
-                gridContents.Append("<tbody>");
+                gridContents.Append("<thead><tr>");
                 foreach (ToolkitGridColumnInfo column in columns)
                 {
                     if (column.ColumnType == "CHECKBOX")
@@ -301,7 +301,7 @@ namespace VelbeTo.Tools.Common.UI
                         gridContents.AppendFormat("<th class=\"{1}\" {2}><span>{0}</span></th>", column.HeaderText ?? column.FieldName, column.CssClass, column.Sortable ? string.Empty : "data-sortable='false'");
                     }
                 }
-                gridContents.Append("</thead>");
+                gridContents.Append("</tr></thead><tbody>");
                 bool headerContainsDropdownToggle = false;
                 bool hasPostId = false;
                 foreach (DataColumn col in this.gridDataSource.Tables[0].Columns)
@@ -359,7 +359,7 @@ namespace VelbeTo.Tools.Common.UI
                         break;
                     }
                 }
-                gridContents.Append("</tbody>");
+                gridContents.Append("</tbody></table>");
                 string countWarning = string.Empty;
                 if (this.gridDataSource.Tables[0].Rows.Count > this.MaxRecordsPerGrid)
                 {

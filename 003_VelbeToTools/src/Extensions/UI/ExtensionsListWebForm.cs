@@ -78,7 +78,7 @@ namespace VelbeTo.Tools.Extensions.UI
 
         private void SetLatestSubscriptionInfo()
         {
-            _subscription = SubscriptionUtility.GetSubscriptionInfo(VersionInfo.Component.Toolkit);
+            _subscription = SubscriptionUtility.GetSubscriptionInfo(VersionInfo.Component.Tool);
         }
 
         private void AddMessageToScreen(MessageTypeEnum e, string message)
@@ -91,30 +91,30 @@ namespace VelbeTo.Tools.Extensions.UI
             // get the latest info in the subscription
             SetLatestSubscriptionInfo();
 
-            // The subscription object is read through dynamic, so a missing isValid, isUnknown,
-            // isFailed, isTrial or daysLeft member fails only at run time.
+            // The subscription object is read through dynamic: add-ons granted (valid), a serial
+            // number needed (status unknown, or a trial with days left), an update required (failed).
             dynamic dynSubscription = _subscription;
 
             // An invalid subscription that is neither unknown nor failed adds no header message.
-            if (!dynSubscription.isValid)
+            if (!dynSubscription.GetToolkitAddOns)
             {
-                if (dynSubscription.isUnknown)
+                if (dynSubscription.SerialNumberNeeded)
                 {
                     // Custom settings are ensured only when the subscription status is unknown.
                     Settings.EnsureCustomSettingsExist();
 
                     // change the UI to tell the status of the subscription is unknown
-                    AddHeaderMessageUI(MessageTypeEnum.Confirmation, string.Format("package.subscrval.unknownstatusinfo", Constants.ProductShortName));
+                    AddHeaderMessageUI(MessageTypeEnum.Confirmation, string.Format(GetString("package.subscrval.unknownstatusinfo"), Constants.ProductShortName));
                 }
-                else if (dynSubscription.isFailed)
+                else if (dynSubscription.UpdateRequired)
                 {
                     // change the UI to tell there is something wrong for validating the license       
-                    AddHeaderMessageUI(MessageTypeEnum.Confirmation, string.Format("package.subscrval.fail", Constants.ProductShortName));
+                    AddHeaderMessageUI(MessageTypeEnum.Confirmation, string.Format(GetString("package.subscrval.fail"), Constants.ProductShortName));
                 }
             }
-            else if (dynSubscription.isTrial && dynSubscription.daysLeft > 0)
+            else if (dynSubscription.SerialNumberNeeded && dynSubscription.SerialNumberNeededDaysLeft > 0)
             {
-                AddHeaderMessageUI(MessageTypeEnum.Warning, string.Format("package.subscrval.active", Constants.ProductShortName, dynSubscription.daysLeft));
+                AddHeaderMessageUI(MessageTypeEnum.Warning, string.Format(GetString("package.subscrval.active"), Constants.ProductShortName, dynSubscription.SerialNumberNeededDaysLeft));
             }
         }
 
@@ -183,15 +183,15 @@ namespace VelbeTo.Tools.Extensions.UI
 
             dynamic dynSubscription = _subscription;
 
-            if (!dynSubscription.isValid)
+            if (!dynSubscription.GetToolkitAddOns)
             {
                 string extraMessage = "";
-                if (dynSubscription.isFailed)
+                if (dynSubscription.UpdateRequired)
                 {
-                    extraMessage = "package.subscrval.forcenew";
+                    extraMessage = GetString("package.subscrval.forcenew");
                 }
 
-                AddMessageToScreen(MessageTypeEnum.Confirmation, String.Format("package.subscrval.nofoundinfo", extraMessage, Constants.ProductShortName));
+                AddMessageToScreen(MessageTypeEnum.Confirmation, String.Format(GetString("package.subscrval.nofoundinfo"), extraMessage, Constants.ProductShortName));
                 return;
             }
 
@@ -223,11 +223,11 @@ namespace VelbeTo.Tools.Extensions.UI
                         {
                             JavaScriptSerializer serializer = new JavaScriptSerializer();
                             RepositoryResponse repoItem = serializer.Deserialize<RepositoryResponse>(repoResponse);
-                            // Stamping RepoUrl lets each extension be traced to the repository it
+                            // Stamping SourceRepo lets each extension be traced to the repository it
                             // came from once all results are merged into one list.
                             if (repoItem.Extensions != null)
                             {
-                                repoItem.Extensions.ForEach(e => e.RepoUrl = repo.ExtensionRepoUrl);
+                                repoItem.Extensions.ForEach(e => e.SourceRepo = repo.ExtensionRepoUrl);
                                 _fullList.AddRange(repoItem.Extensions);
                             }
                         }
@@ -250,12 +250,11 @@ namespace VelbeTo.Tools.Extensions.UI
         private void LoadInstalledList()
         {
             var installedExtensionsColumns = new List<ToolkitGridColumnInfo>();
-            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "ExtensionName", HeaderHtml = "Name" });
-            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "ExtensionDescription", HeaderText = "devtools_export_objectoptions_description", CssClass = "text-left" });
-            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "LatestBundleDate", HeaderText = "devtools_latest_bundle_date" });
-            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "versionNumber", HeaderText = "Kentico.LogSubmit_CommentPlaceHolderVersion" });
-            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "NewVersion", HeaderText = "Kentico.LogSubmit_CommentPlaceHolderVersion" });
-            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { ColumnType = "Actions" });
+            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "Name", HeaderText = GetString("general.name") });
+            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "Description", HeaderText = GetString("devtools_export_objectoptions_description"), CssClass = "text-left" });
+            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "LocalVersion", HeaderText = GetString("Kentico.LogSubmit_CommentPlaceHolderVersion") });
+            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "Version", HeaderText = GetString("Kentico.LogSubmit_CommentPlaceHolderVersion") });
+            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "Button", HeaderText = string.Empty, ColumnType = "Actions" });
 
             // Installed and available grids share one source list split on Installed, so every
             // extension appears in exactly one grid.
@@ -268,14 +267,13 @@ namespace VelbeTo.Tools.Extensions.UI
         /// </summary>
         private void LoadAvailableList()
         {
-            // The available grid has the same columns as the installed grid minus
-            // LatestBundleDate.
+            // The available grid has the same columns as the installed grid.
             var installedExtensionsColumns = new List<ToolkitGridColumnInfo>();
-            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "ExtensionName", HeaderHtml = "Name" });
-            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "ExtensionDescription", HeaderText = "devtools_export_objectoptions_description", CssClass = "text-left" });
-            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "versionNumber", HeaderText = "Kentico.LogSubmit_CommentPlaceHolderVersion" });
-            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "NewVersion", HeaderText = "Kentico.LogSubmit_CommentPlaceHolderVersion" });
-            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { ColumnType = "Actions" });
+            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "Name", HeaderText = GetString("general.name") });
+            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "Description", HeaderText = GetString("devtools_export_objectoptions_description"), CssClass = "text-left" });
+            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "LocalVersion", HeaderText = GetString("Kentico.LogSubmit_CommentPlaceHolderVersion") });
+            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "Version", HeaderText = GetString("Kentico.LogSubmit_CommentPlaceHolderVersion") });
+            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "Button", HeaderText = string.Empty, ColumnType = "Actions" });
 
             _availableExtensionList.LoadGrid(_fullList.Where(e => !e.Installed).ToList(), installedExtensionsColumns);
 
