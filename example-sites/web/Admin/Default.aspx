@@ -11,6 +11,10 @@
     <li><a href="CompareProjects.aspx">Compare projects</a></li>
     <li><a href="CompareConfigurations.aspx">Saved compare configurations</a></li>
     <li><a href="ToolkitGroupFilter.aspx">Toolkit group filter</a></li>
+    <li><a href="../CMSModules/VelbeToTools/Extensions/ExtensionsList.aspx">Extensions</a></li>
+    <li><a href="../CMSModules/VelbeToTools/Settings/Settings.aspx">Toolkit settings</a></li>
+    <li><a href="ImportPackage.aspx">Import a package onto a toolkit site</a></li>
+    <li><a href="Modules.aspx">Modules</a></li>
   </ul>
 </body>
 </html>
