@@ -69,18 +69,17 @@ namespace VelbeTo.Core
         /// <summary>
         /// Initializes a new instance of the <see cref="ObjectCodeLookupInfo"/> class.
         /// </summary>
+        /// <param name="ObjectType">The object type the rule belongs to.</param>
         /// <param name="ColumnName">Name of the column.</param>
-        /// <param name="SqlLoadList">The SQL load list.</param>
         /// <param name="EndsWithMatch">if set to <c>true</c> [ends with match].</param>
-        /// <param name="ObjectTypeMatch">The object type match.</param>
-        public ObjectCodeLookupInfo(string ColumnName, string SqlLoadList, bool EndsWithMatch = false, string ObjectTypeMatch = "")
+        /// <param name="ObjectTypeMatch">The object type match; when empty, the rule's own object type.</param>
+        public ObjectCodeLookupInfo(string ObjectType, string ColumnName, bool EndsWithMatch = false, string ObjectTypeMatch = "")
         {
-            // The SQL text is stored as given. When it is empty, a query is built from the table
-            // fields on first load.
+            // A rule of an object type and a column has no SQL and no table: its code list holds
+            // only what is loaded by hand (ManuallyLoad).
             this.ColumnName = ColumnName;
-            this.sqlLoadList = SqlLoadList;
             this.EndsWithMatch = EndsWithMatch;
-            this.ObjectTypeMatch = ObjectTypeMatch;
+            this.ObjectTypeMatch = string.IsNullOrEmpty(ObjectTypeMatch) ? ObjectType : ObjectTypeMatch;
         }
 
         /// <summary>
@@ -185,6 +184,12 @@ namespace VelbeTo.Core
         public void LoadIdCodeListFromSql()
         {
             this.KeyValuePairs = new Dictionary<string, string>();
+            if (string.IsNullOrEmpty(this.sqlLoadList) && string.IsNullOrEmpty(this.sqlTable))
+            {
+                // Nothing to read: the list stays empty and GetCodeById returns each ID as it is.
+                this.codeListLoaded = true;
+                return;
+            }
             if (string.IsNullOrEmpty(this.sqlLoadList))
             {
                 // The table and field names are inserted into the SQL text directly, so they must
