@@ -7,7 +7,7 @@ namespace VelbeTo.Tools
     /// <summary>
     /// Helpers for showing guided tour messages on pages.
     /// </summary>
-    public static class GuidedTourHelper
+    public static partial class GuidedTourHelper
     {
         /// <summary>
         /// Adds the guided tour message.

@@ -15,9 +15,7 @@ namespace VelbeTo.Tools
             // links.
             var urlUIFolder = URLHelper.ResolveUrl(ToolkitConstants.BS_TOOLS_CURRENT_FOLDER, true, false);
             ScriptHelper.RegisterDialogScript(page);
-            // The object literal is not closed with "}" in this string, so its complete form
-            // depends on what ScriptHelper.GetScript outputs.
-            var script = "var BSToolkitJS_CODE = {urlUIFolder:" + ScriptHelper.GetString(urlUIFolder);
+            var script = "var BSToolkitJS_CODE = {urlUIFolder:" + ScriptHelper.GetString(urlUIFolder) + "};";
             // Key "BSToolkitJS" makes a second call on the same page register nothing more.
             ScriptHelper.RegisterStartupScript(page, typeof(string), "BSToolkitJS", ScriptHelper.GetScript(script), false);
         }
@@ -35,7 +33,7 @@ namespace VelbeTo.Tools
             ScriptHelper.RegisterDialogScript(page);
             // The GUIDs and ProfileID are added to the url without escaping; csiGuid2 appears only
             // when a right-hand site is given, as in a comparison.
-            var script = "var BSToolkitJS_AUTO_SEARCH = {url:" + ScriptHelper.GetString(UrlResultsGrid + "?csiGuid=" + csiLeft.ToolkitSiteGUID.ToString() + (csiRight != null ? "&csiGuid2=" + csiRight.ToolkitSiteGUID.ToString() : string.Empty) + "&cpGuid=" + ProfileID);
+            var script = "var BSToolkitJS_AUTO_SEARCH = {url:" + ScriptHelper.GetString(UrlResultsGrid + "?csiGuid=" + csiLeft.ToolkitSiteGUID.ToString() + (csiRight != null ? "&csiGuid2=" + csiRight.ToolkitSiteGUID.ToString() : string.Empty) + "&cpGuid=" + ProfileID) + "};";
             ScriptHelper.RegisterStartupScript(page, typeof(string), "BSToolkitJS2", ScriptHelper.GetScript(script), false);
         }
 

@@ -84,7 +84,8 @@ namespace VelbeTo.Tools
 		}
 
 		/// <summary>
-		/// One result row: the left object's values, and the right object's where the object exists there.
+		/// One result row: the object's own values (the left object's when it exists on both sites),
+		/// and the right object's where the object exists there.
 		/// </summary>
 		static ComparisonObjectInfo ToComparison(CompareObjectInfo left, CompareObjectInfo right)
 		{
@@ -98,9 +99,9 @@ namespace VelbeTo.Tools
 				Display = either.Display,
 				Guid = either.Guid,
 				Id = left?.Id,
-				Hash = left?.Hash,
-				Size = left?.Size ?? 0,
-				TimeStamp = left?.TimeStamp ?? DateTime.MinValue,
+				Hash = either.Hash,
+				Size = either.Size,
+				TimeStamp = either.TimeStamp,
 				RightObjectId = right?.Id,
 				RightHash = right?.Hash,
 				RightSize = right?.Size ?? 0,

@@ -8,6 +8,7 @@
   <h1>Example site administration</h1>
   <ul id="adminMenu">
     <li><a href="ToolkitSites.aspx">Toolkit sites</a></li>
+    <li><a href="CompareRun.aspx">Compare projects (compare results)</a></li>
   </ul>
 </body>
 </html>

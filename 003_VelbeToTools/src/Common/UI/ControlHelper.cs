@@ -2,7 +2,7 @@ namespace VelbeTo.Tools.Common.UI
 {
     using System.Web.UI;
 
-    public static class ControlHelper
+    public static partial class ControlHelper
     {
         /// <summary>
         /// Depth-first and pre-order: returns the first match in child order, or null when no

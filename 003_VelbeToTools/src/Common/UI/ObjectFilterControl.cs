@@ -214,7 +214,7 @@ namespace VelbeTo.Tools.Common.UI
             LocalizedButton button = new LocalizedButton();
             button.ClientIDMode = ClientIDMode.Static;
             button.CssClass = "ContentButton";
-            button.Text = text;
+            button.ResourceString = text;
 
             // For save button add them in a special cases
             if (save)
@@ -234,9 +234,10 @@ namespace VelbeTo.Tools.Common.UI
         }
 
         /// <summary>
-        /// Refills the site, exclude-site and culture lists from cached remote data and reselects
-        /// the values stored in the profile. Stored lists use ';' but the selection code splits on
-        /// '|', so the separator is swapped first, e.g. "a;b" becomes "a|b".
+        /// Refills the object-type list and the two page-type lists from cached remote data and
+        /// reselects the values stored in the profile. The profile gives these lists one item a
+        /// line but the selection code splits on '|', so the separator is swapped first, e.g.
+        /// "a\nb" becomes "a|b".
         /// </summary>
         public void InitializeDropdownsWithRemoteSiteInformation()
         {
@@ -248,12 +249,12 @@ namespace VelbeTo.Tools.Common.UI
             List<ChosenListItem> pageTypeList = LoadRemotePageTypes();
             List<ChosenListItem> objectTypeList = LoadRemoteKenticoObjectTypes();
 
-            // The site list is filled from the object-type data and the exclude-site and culture
-            // lists from the page-type data. A stored key only stays selected if it matches an
-            // item value in lower case.
-            InitializeLists(drpSites, objectTypeList, Profile.GetStringValue("Sites").Replace(';', '|'), excludedTypes);
-            InitializeLists(drpExcludeSites, pageTypeList, Profile.GetStringValue("ExcludeSites").Replace(';', '|'), null);
-            InitializeLists(drpCultures, pageTypeList, Profile.GetStringValue("Cultures").Replace(';', '|'), null);
+            // The object list is filled from the object-type data and the page-type include and
+            // exclude lists from the page-type data. A stored key only stays selected if it matches
+            // an item value in lower case.
+            InitializeLists(drpSites, objectTypeList, Profile.GetStringValue("ObjectList").Replace('\n', '|'), excludedTypes);
+            InitializeLists(drpExcludeSites, pageTypeList, Profile.GetStringValue("PageTypeIncludeList").Replace('\n', '|'), null);
+            InitializeLists(drpCultures, pageTypeList, Profile.GetStringValue("PageTypeExcludeList").Replace('\n', '|'), null);
         }
 
         /// <summary>
@@ -284,7 +285,7 @@ namespace VelbeTo.Tools.Common.UI
             InitializeFilterUserControl(drpExcludePaths, new string[] { "Excluded Paths", "These file paths will be excluded from all comparisons that compare files or folders." });
             InitializeFilterUserControl(drpExcludeFieldsContents, new string[] { "Excluded Field Contents", "Field contents that are ignored in comparisons." });
 
-            drpIncludeCodeNames.Value = Profile.GetStringValue("IncludedCodeFileSearch");
+            drpIncludeCodeNames.Value = Profile.GetStringValue("UseDateTimeFilter");
             // An unset date (DateTime.MinValue) leaves the picker empty instead of showing the
             // lowest possible date.
             if (Profile.DateTimeFrom.ToLocalTime() != DateTime.MinValue)
@@ -296,26 +297,26 @@ namespace VelbeTo.Tools.Common.UI
                 txtDateTimeTo.SelectedDateTime = Profile.DateTimeTo.ToLocalTime();
             }
 
-            drpExcludeObjectType.Value = Profile.GetStringValue("ExcludeObjectTypes");
-            txtFilterBizFormSiteName.Text = Profile.GetStringValue("IncludeFormSiteName");
-            txtFilterBizFormName.Text = Profile.GetStringValue("IncludeFormName");
-            drpIncludePageType.Value = Profile.GetStringValue("IncludePageType");
-            txtFilterBizFormFormDisplayName.Text = Profile.GetStringValue("IncludeFormDisplayName");
-            txtFilterBizFormFormComponentName.Text = Profile.GetStringValue("IncludeFormComponentName");
-            drpExcludeFolders.Value = Profile.GetStringValue("ExcludeFolders");
-            txtFilterBizFormFormCodeName.Text = Profile.GetStringValue("IncludeFormCodeName");
-            drpExcludeCodeNames.Value = Profile.GetStringValue("ExcludeCodeNames");
+            drpExcludeObjectType.Value = Profile.GetStringValue("DoFolderSearch");
+            txtFilterBizFormSiteName.Text = Profile.GetStringValue("FolderList");
+            txtFilterBizFormName.Text = Profile.GetStringValue("FolderExcludeList");
+            drpIncludePageType.Value = Profile.GetStringValue("UseKeywordFilter");
+            txtFilterBizFormFormDisplayName.Text = Profile.GetStringValue("KeywordList");
+            txtFilterBizFormFormComponentName.Text = Profile.GetStringValue("KeywordExcludeList");
+            drpExcludeFolders.Value = Profile.GetStringValue("DoColumnFilter");
+            txtFilterBizFormFormCodeName.Text = Profile.GetStringValue("ColumnExcludeList");
+            drpExcludeCodeNames.Value = Profile.GetStringValue("ObjectFilterOption");
             // Must run after FindControls, and after the profile has been replaced, so the list
             // selections come from the loaded configuration.
             InitializeDropdownsWithRemoteSiteInformation();
-            txtFilterBizFormFormFieldDisplayName.Text = Profile.GetStringValue("IncludeFormFieldDisplayName");
-            txtFilterBizFormFormFieldName.Text = Profile.GetStringValue("IncludeFormFieldName");
+            txtFilterBizFormFormFieldDisplayName.Text = Profile.GetStringValue("PageNodeAliasPathIncludeList");
+            txtFilterBizFormFormFieldName.Text = Profile.GetStringValue("PageNodeAliasPathExcludeList");
             // SelectedValue throws if the stored option is not among the drop-down items, so a
             // saved value that does not match an item breaks initialization.
-            drpVersionHistory.SelectedValue = Profile.GetStringValue("VersionHistoryOption");
-            drpWithPaths.Value = Profile.GetStringValue("IncludePaths");
-            drpExcludePaths.Value = Profile.GetStringValue("ExcludePaths");
-            drpExcludeFieldsContents.Value = Profile.GetStringValue("ExcludeFieldsContent");
+            drpVersionHistory.SelectedValue = Profile.GetStringValue("PageMaximumNodeLevel");
+            drpWithPaths.Value = Profile.GetStringValue("DoDatabaseSearch");
+            drpExcludePaths.Value = Profile.GetStringValue("DoPageSearch");
+            drpExcludeFieldsContents.Value = Profile.GetStringValue("DoCustomTableDataSearch");
 
             chkTrimValues.Checked = Profile.TrimValues;
             chkIgnoreNewLineDifferences.Checked = Profile.IgnoreNewLineDifferences;
@@ -402,15 +403,16 @@ namespace VelbeTo.Tools.Common.UI
             drpSavedConfigurations.Focus();
         }
         /// <summary>
-        /// Copies every form value into the profile. Multi-select lists are joined with ';', the
-        /// same separator InitializeDropdownsWithRemoteSiteInformation turns back into '|'.
+        /// Copies every form value into the profile, each control to the argument whose profile
+        /// value Initialize reads back into it. Multi-select lists are joined with '|', the
+        /// separator the profile splits its lists on.
         /// </summary>
         public void SetProfileBasedOnFilterSettingsOnUI()
         {
             FindControls();
             Profile.SetValuesFromFilterForm(
                  drpExcludeCodeNames.Value
-                , this.GetSelectedString(ref drpSites, ";")
+                , this.GetSelectedString(ref drpSites, "|")
                 , drpIncludeCodeNames.Value
                 , txtDateTimeFrom.SelectedDateTime
                 , txtDateTimeTo.SelectedDateTime
@@ -422,8 +424,8 @@ namespace VelbeTo.Tools.Common.UI
                 , txtFilterBizFormFormComponentName.Text
                 , drpWithPaths.Value
                 , drpExcludePaths.Value
-                , this.GetSelectedString(ref drpExcludeSites, ";")
-                , this.GetSelectedString(ref drpCultures, ";")
+                , this.GetSelectedString(ref drpExcludeSites, "|")
+                , this.GetSelectedString(ref drpCultures, "|")
                 , txtFilterBizFormFormFieldDisplayName.Text
                 , txtFilterBizFormFormFieldName.Text
                 , drpVersionHistory.Text

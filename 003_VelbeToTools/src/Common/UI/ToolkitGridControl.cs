@@ -205,23 +205,23 @@ namespace VelbeTo.Tools.Common.UI
             List<ToolkitGridColumnInfo> columns = new List<ToolkitGridColumnInfo>();
             // The show/hide-all checkbox id is built from GridID plus "_all", so GridID should be
             // unique on the page.
-            string headerDiv = string.Format(@"<div class='float-left' data-toggle='tooltip' title='Show/Hide Results'><input id='{0}_all' type='checkbox' checked=true /></div>", this.GridID);
+            string headerDiv = string.Format(@"<th class='tbl-box right w1'><div class='float-left' data-toggle='tooltip' title='Show/Hide Results'><input id='{0}_all' type='checkbox' checked=true /></div></th>", this.GridID);
             switch (this.DataFormat)
             {
                 case TableDataFormat.Difference:
                     // Every field named here must exist in the table, because row[FieldName]
                     // throws on an unknown column.
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "Status", HeaderHtml = headerDiv, CssClass = "tbl-box right w1", ColumnFormat = "TOGGLE" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = string.Empty, HeaderHtml = "<span></span>" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "DestinationPath", HeaderText = "Destination Path", ColumnFormat = "ENCODED" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "Details", HeaderText = "Status", CssClass = "tbl-box left w_130", ColumnFormat = "ENCODED" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "SourceSize", HeaderText = "Source Size", ColumnFormat = "ENCODED" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "SourceDate", HeaderText = "Source Date", ColumnFormat = "DATETIME", CssClass = "tbl-box center w_170" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "DestinationDate", HeaderText = "Destination Date", ColumnFormat = "DATETIME", CssClass = "tbl-box center w_170" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "SourceComparisonHash", HeaderText = "Source Checksum", ColumnFormat = "SIZE", CssClass = "tbl-box center w_170" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "DestinationComparisonHash", HeaderText = "Destination Checksum", ColumnFormat = "SIZE", CssClass = "tbl-box center w_170" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "DetailsHTML" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "ProcessedAt", HeaderText = "Processed At", ColumnFormat = "SIZE", CssClass = "tbl-box center w_170" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "Result", HeaderHtml = headerDiv, CssClass = "tbl-box right w1", ColumnFormat = "TOGGLE" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = string.Empty, HeaderHtml = "<th><span></span></th>" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "FullName", HeaderText = "Name", ColumnFormat = "ENCODED" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "Type", HeaderText = "Type", CssClass = "tbl-box left w_130", ColumnFormat = "ENCODED" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "Size", HeaderText = "Source Size", ColumnFormat = "SIZE" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "TimeStamp", HeaderText = "Source Date", ColumnFormat = "DATETIME", CssClass = "tbl-box center w_170" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "RightTimeStamp", HeaderText = "Destination Date", ColumnFormat = "DATETIME", CssClass = "tbl-box center w_170" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "Hash", HeaderText = "Source Checksum", ColumnFormat = "ENCODED", CssClass = "tbl-box center w_170" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "RightHash", HeaderText = "Destination Checksum", ColumnFormat = "ENCODED", CssClass = "tbl-box center w_170" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "Result", HeaderText = "Status", ColumnFormat = "ENCODED" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "RightSize", HeaderText = "Destination Size", ColumnFormat = "SIZE", CssClass = "tbl-box center w_170" });
                     break;
                 // Single and Identical share the common columns. Only Single adds the toggle
                 // column and the row-controls column in front of them.
@@ -229,21 +229,21 @@ namespace VelbeTo.Tools.Common.UI
                 case TableDataFormat.Identical:
                     if (this.DataFormat == TableDataFormat.Single)
                     {
-                        columns.Add(new ToolkitGridColumnInfo { FieldName = "Status", HeaderHtml = headerDiv, CssClass = "tbl-box right w1", ColumnFormat = "TOGGLE" });
-                        columns.Add(new ToolkitGridColumnInfo { FieldName = string.Empty, HeaderHtml = "<span></span>" });
+                        columns.Add(new ToolkitGridColumnInfo { FieldName = "Result", HeaderHtml = headerDiv, CssClass = "tbl-box right w1", ColumnFormat = "TOGGLE" });
+                        columns.Add(new ToolkitGridColumnInfo { FieldName = string.Empty, HeaderHtml = "<th><span></span></th>" });
                     }
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "DestinationPath", HeaderText = "Destination Path", ColumnFormat = "ENCODED" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "Details", HeaderText = "Status", CssClass = "tbl-box left w_130", ColumnFormat = "ENCODED" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "SourceSize", HeaderText = "Source Size", ColumnFormat = "ENCODED" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "SourceDate", HeaderText = "File Date", ColumnFormat = "DATETIME", CssClass = "tbl-box center w_170" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "SourceComparisonHash", HeaderText = "SourceComparisonHash", ColumnFormat = "SIZE", CssClass = "tbl-box center w_170" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "FullName", HeaderText = "Name", ColumnFormat = "ENCODED" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "Type", HeaderText = "Type", CssClass = "tbl-box left w_130", ColumnFormat = "ENCODED" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "Size", HeaderText = "Size", ColumnFormat = "SIZE" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "TimeStamp", HeaderText = "Date", ColumnFormat = "DATETIME", CssClass = "tbl-box center w_170" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "Hash", HeaderText = "Checksum", ColumnFormat = "ENCODED", CssClass = "tbl-box center w_170" });
                     break;
                 case TableDataFormat.Skipped:
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "DestinationPath", HeaderText = "Destination Path", ColumnFormat = "ENCODED" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "AdditionalInformation", HeaderText = "AdditionalInformation", ColumnFormat = "ENCODED" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "Name", HeaderText = "Name", ColumnFormat = "ENCODED" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "Reason", HeaderText = "Reason", ColumnFormat = "ENCODED" });
                     break;
                 case TableDataFormat.Search:
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = string.Empty, HeaderHtml = "<span></span>" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = string.Empty, HeaderHtml = "<th><span></span></th>" });
                     columns.Add(new ToolkitGridColumnInfo { FieldName = "DocumentName", HeaderText = "DocumentName", CssClass = "tbl-box left w_150", ColumnFormat = "ENCODED" });
                     columns.Add(new ToolkitGridColumnInfo { FieldName = "NodeAliasPath", HeaderText = "Destination Path", ColumnFormat = "ENCODED" });
                     columns.Add(new ToolkitGridColumnInfo { FieldName = "SourceSize", HeaderText = "Status" });
@@ -275,22 +275,22 @@ namespace VelbeTo.Tools.Common.UI
                 this.MaxRecordsPerGrid = 1000;
             }
             StringBuilder gridContents = new StringBuilder();
-            StringBuilder gridControls = new StringBuilder(@"<div style=""width:150px"">");
+            StringBuilder gridControls = new StringBuilder(@"<td><div style=""width:150px"">");
             gridControls.Append(ToolkitUIGridHelper.GetViewButton());
             gridControls.Append(ToolkitUIGridHelper.GetExcludeButton());
-            gridControls.Append(@"</div>");
-            string gridControlsExcludeOnly = @"<div style=""width:50px""></div>";
+            gridControls.Append(@"</div></td>");
+            string gridControlsExcludeOnly = @"<td><div style=""width:50px""></div></td>";
             this.divVisibilityBoundary.Visible = true;
             // Empty data gives a "No ... found." message instead of a table.
             if (!DataHelper.DataSourceIsEmpty(this.gridDataSource))
             {
                 gridContents.Append("<table>");
-                gridContents.Append("<tbody>");
+                gridContents.Append("<thead><tr>");
                 foreach (ToolkitGridColumnInfo column in columns)
                 {
                     if (column.ColumnType == "CHECKBOX")
                     {
-                        gridContents.Append(@"<header class=""tbl-box center"">&nbsp;</header>");
+                        gridContents.Append(@"<th class=""tbl-box center"">&nbsp;</th>");
                     }
                     else if (!string.IsNullOrEmpty(column.HeaderHtml))
                     {
@@ -301,9 +301,10 @@ namespace VelbeTo.Tools.Common.UI
                         gridContents.AppendFormat("<th class=\"{1}\" {2}><span>{0}</span></th>", column.HeaderText ?? column.FieldName, column.CssClass, column.Sortable ? string.Empty : "data-sortable='false'");
                     }
                 }
-                gridContents.Append("</thead>");
+                gridContents.Append("</tr></thead><tbody>");
                 bool headerContainsDropdownToggle = false;
                 bool hasPostId = false;
+                bool hasObjectId = false;
                 foreach (DataColumn col in this.gridDataSource.Tables[0].Columns)
                 {
                     // Checking for the Status column protects the row["Status"] lookup below,
@@ -312,6 +313,9 @@ namespace VelbeTo.Tools.Common.UI
                     // A NodeAliasPath column means the row also needs NodeGUID and NodeId columns
                     // for the data attributes, or the lookup throws.
                     if (col.ColumnName == "NodeAliasPath") { hasPostId = true; }
+                    // A compare result row carries its object's type and the IDs on both sites, which
+                    // the client script sends to the details dialog.
+                    if (col.ColumnName == "TypeAndId") { hasObjectId = true; }
                 }
                 long i = 0;
                 foreach (DataRow row in this.gridDataSource.Tables[0].Rows)
@@ -319,6 +323,10 @@ namespace VelbeTo.Tools.Common.UI
                     if (hasPostId)
                     {
                         gridContents.AppendFormat(@"<tr data-tr-id=""{0}"" data-nodeguid=""{1}"" data-nodeid=""{2}"">", HTMLHelper.HTMLEncode(row["NodeAliasPath"].ToString()), HTMLHelper.HTMLEncode(row["NodeGUID"].ToString()), HTMLHelper.HTMLEncode(row["NodeId"].ToString()));
+                    }
+                    else if (hasObjectId)
+                    {
+                        gridContents.AppendFormat(@"<tr data-type=""{0}"" data-id=""{1}"" data-rightid=""{2}"" data-name=""{3}"">", HTMLHelper.HTMLEncode(row["Type"].ToString()), HTMLHelper.HTMLEncode(row["Id"].ToString()), HTMLHelper.HTMLEncode(row["RightObjectId"].ToString()), HTMLHelper.HTMLEncode(row["FullName"].ToString()));
                     }
                     else
                     {
@@ -359,7 +367,7 @@ namespace VelbeTo.Tools.Common.UI
                         break;
                     }
                 }
-                gridContents.Append("</tbody>");
+                gridContents.Append("</tbody></table>");
                 string countWarning = string.Empty;
                 if (this.gridDataSource.Tables[0].Rows.Count > this.MaxRecordsPerGrid)
                 {

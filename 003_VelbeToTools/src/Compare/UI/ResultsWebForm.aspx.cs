@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using VelbeTo.Tools.Common.UI;
 using VelbeTo.Core;
 using VelbeTo.Tools.Common;
+using VelbeTo.Tools.Common.Constants;
 using CMS.Base;
 using CMS.ExtendedControls;
 using CMS.Helpers;
@@ -91,15 +92,24 @@ namespace VelbeTo.Tools.Compare.UI
 
         protected void Page_PreRender(object sender, EventArgs e)
         {
+            GetToolkitServerList();
+            PopulateToolkitSiteInfo();
+            GuidedTourMessage.Visible = false;
+
+            //Without the project and both its sites the warnings are all the page shows
+            if (LeftToolkitSiteInfo == null || RightToolkitSiteInfo == null)
+            {
+                ObjectFilter.Visible = false;
+                FilterResults.Visible = false;
+                return;
+            }
+
             //we need to determine the list of servers to show
             CompareProjectInfo projInfo = CompareProjectInfoProvider.GetCompareProjectInfo(QueryHelper.GetGuid("guid", Guid.Empty).ToString().ToGuid(Guid.Empty));
 
             //Pass these compare project servers to the object filter
             ObjectFilter.InitializeSiteGuids(new Guid[]
             {projInfo.CompareProjectLeftToolkitSiteGUID, projInfo.CompareProjectRightToolkitSiteGUID});
-            GetToolkitServerList();
-            PopulateToolkitSiteInfo();
-            GuidedTourMessage.Visible = false;
 
             //Only do this if its not a PostBack
             if (!RequestHelper.IsPostBack())
@@ -121,8 +131,8 @@ namespace VelbeTo.Tools.Compare.UI
             {
                 //set a profile from the config control
                 ObjectFilter.SetProfile();
-                ObjectFilter.CompareProfile.ShowIdenticaldDetail = gridMissingRight.ShowHideCheckBox.Checked;
-                ObjectFilter.CompareProfile.ShowSkippedDetail = gridIdentical.ShowHideCheckBox.Checked;
+                ObjectFilter.CompareProfile.ShowIdenticaldDetail = gridIdentical.ShowHideCheckBox.Checked;
+                ObjectFilter.CompareProfile.ShowSkippedDetail = gridSkipped.ShowHideCheckBox.Checked;
 
                 //Only do these steps if the results list is visible
                 if(FilterResults.Visible)
@@ -157,11 +167,11 @@ namespace VelbeTo.Tools.Compare.UI
             }
             if (LeftToolkitSiteInfo == null)
             {
-                AddWarning("compareresults.nodataflags", null);
+                AddWarning(GetString("compareresults.nodataflags"), null);
             }
             if (RightToolkitSiteInfo == null)
             {
-                AddWarning("compareresults.nodataflags", null);
+                AddWarning(GetString("compareresults.nodataflags"), null);
             }
         }
 
@@ -199,7 +209,7 @@ namespace VelbeTo.Tools.Compare.UI
             // Save profile.
             ObjectFilter.HiddenProfileID = VelbeTo.Core.SessionHelper.SetProfile(ObjectFilter.CompareProfile, ObjectFilter.HiddenProfileID);
             ObjectFilter.UpdateFilterDescription();
-            ObjectFilter.CompareProfile.RequestFrom = CompareProfile.ToolkitModule.toCompareResult;
+            ObjectFilter.CompareProfile.RequestFrom = CompareProfile.ToolkitModule.Compare;
             //Set the profile for no-caching
             SetNoCachingForProfile();
 
@@ -225,21 +235,21 @@ namespace VelbeTo.Tools.Compare.UI
             displaySiteLeft, displaySiteRight);
 
             //Bind the left urls to the grid the display name should be used if present
-            gridLeft.InitializeGrid(results.LeftUrlList);
+            gridLeft.LoadGrid(results.LeftUrlList);
             gridLeft.AppendToCountText(displayedServerLeft);
             //Bind the right urls to the grid the display name should be used if present
-            gridRight.InitializeGrid(results.RightUrlList);
+            gridRight.LoadGrid(results.RightUrlList);
             gridRight.AppendToCountText(displayedServerRight);
 
             //Bind the remaining result lists
-            gridMissingLeft.InitializeGrid(results.MissingLeftUrlList);
-            gridMissingRight.InitializeGrid(results.MissingRightUrlList);
-            gridIdentical.InitializeGrid(results.IdenticalUrlList);
+            gridMissingLeft.LoadGrid(results.MissingLeftUrlList);
+            gridMissingRight.LoadGrid(results.MissingRightUrlList);
+            gridIdentical.LoadGrid(results.IdenticalUrlList);
 
             //Show the skipped grid only when there are skipped urls
             if (results.SkippedUrlList.Count > 0)
             {
-                gridSkipped.InitializeGrid(results.SkippedUrlList);
+                gridSkipped.LoadGrid(results.SkippedUrlList);
                 gridSkipped.Visible = true;
             }
             else
@@ -254,7 +264,7 @@ namespace VelbeTo.Tools.Compare.UI
                 int compareCount = results.LeftUrlList.Count + results.RightUrlList.Count + results.MissingLeftUrlList.Count * 2 + results.MissingRightUrlList.Count * 2 + results.IdenticalUrlList.Count;
                 CompareTime.Text =
                     string.Format(
-                        "compareresults.summary",
+                        GetString("compareresults.summary"),
                         compareCount,
                         FormatElapsedTimeCommentWithMinutes(compareTimer));
             }
@@ -387,7 +397,7 @@ namespace VelbeTo.Tools.Compare.UI
             {
                 if (this.ViewState["NoCache"] != null)
                 {
-                    btnClearCache.ResourceString = string.Format("object.filter.cachelastupdatedon", this.ViewState["NoCache"].ToString());
+                    btnClearCache.ResourceString = string.Format(GetString("object.filter.cachelastupdatedon"), this.ViewState["NoCache"].ToString());
                 }
                 else
                 {
@@ -402,9 +412,9 @@ namespace VelbeTo.Tools.Compare.UI
         private void RegisterCompareSitesScript(ToolkitSiteInfo leftSite, ToolkitSiteInfo rightSite)
         {
             string urlSuffix = "";
-            string script = "" + ScriptHelper.GetString(ResolveUrl("") + "" + leftSite.ToolkitSiteGUID.ToString() + "" + rightSite.ToolkitSiteGUID.ToString() + "" + urlSuffix)
-                + "" + ScriptHelper.GetString(ResolveUrl("")) + "";
-            ScriptHelper.RegisterStartupScript(this, typeof(string), "", ScriptHelper.GetScript(script), false);
+            string script = "var BSToolkitJS_COMPARE_SITES = {deployUrl:" + ScriptHelper.GetString(ResolveUrl(Paths.CompareDeployModal) + "?sourceSiteGuid=" + leftSite.ToolkitSiteGUID.ToString() + "&targetSiteGuid=" + rightSite.ToolkitSiteGUID.ToString() + "" + urlSuffix)
+                + ", detailsUrl:" + ScriptHelper.GetString(ResolveUrl(Paths.CompareDetails)) + "};";
+            ScriptHelper.RegisterStartupScript(this, typeof(string), "BSToolkitJS_COMPARE_SITES", ScriptHelper.GetScript(script), false);
         }
         #endregion
 
@@ -414,7 +424,7 @@ namespace VelbeTo.Tools.Compare.UI
         {
             FilterResults.Visible = true;
             ViewState[ControlHelper.CacheFlush] = ControlHelper.Caching;
-            ViewState["NoCache"] = string.Empty;
+            ViewState["NoCache"] = null;
         }
 
         protected void btnRun_Clicked(object sender, EventArgs e)

@@ -1,0 +1,6 @@
+using System.Web.UI;
+
+// The client script and styles of the compare results page and its object filter, served as web resources.
+[assembly: WebResource("VelbeTo.Tools.Common.js.ReportConnector.js", "text/javascript")]
+[assembly: WebResource("VelbeTo.Tools.Common.css.CompareConnector.css", "text/css")]
+[assembly: WebResource("VelbeTo.Tools.Common.css.objectFilter.css", "text/css")]
