@@ -54,14 +54,13 @@ namespace VelbeTo.Tests
         }
 
         [Fact]
-        public void CompareListsAndDetailsRunUpToSqlClient()
+        public void CompareListsWithDatabaseObjectsRunUpToSqlClientAndDetailsNeedNoSql()
         {
-            // The ID-to-code-name lists of every compare are read with SQL, and no SQL Server runs here.
+            // Database objects (on in a new profile) and the page-type list are read with SQL, and no SQL Server runs here.
             var profile = new CompareProfile();
             foreach (var args in new[]
             {
                 new ToolkitRequestArguments { Action = MethodNames.GetKenticoObjects, Profile = profile },
-                new ToolkitRequestArguments { Action = ActionNames.GetObjectDetails, Type = "cms.role", Id = "1", Profile = profile },
                 new ToolkitRequestArguments { Action = AgentActions.GetPageTypeList },
             })
             {
@@ -69,6 +68,10 @@ namespace VelbeTo.Tests
                 Assert.Equal(true, error["IsError"]);
                 Assert.Matches("SQL|Snix_Connect", (string)error["OriginalErrorText"]);
             }
+
+            // One object's detail needs no SQL: its ID-to-code-name lookup rules read none.
+            var detail = ReadJson(SendForSite(SiteA, new ToolkitRequestArguments { Action = ActionNames.GetObjectDetails, Type = "cms.role", Id = "1", Profile = profile }));
+            Assert.Equal("cms.role.1", detail["TypeAndId"]);
         }
 
         [Fact]
