@@ -33,7 +33,7 @@ namespace VelbeTo.Tools
             ScriptHelper.RegisterDialogScript(page);
             // The GUIDs and ProfileID are added to the url without escaping; csiGuid2 appears only
             // when a right-hand site is given, as in a comparison.
-            var script = "var BSToolkitJS_AUTO_SEARCH = {url:" + ScriptHelper.GetString(UrlResultsGrid + "?csiGuid=" + csiLeft.ToolkitSiteGUID.ToString() + (csiRight != null ? "&csiGuid2=" + csiRight.ToolkitSiteGUID.ToString() : string.Empty) + "&cpGuid=" + ProfileID);
+            var script = "var BSToolkitJS_AUTO_SEARCH = {url:" + ScriptHelper.GetString(UrlResultsGrid + "?csiGuid=" + csiLeft.ToolkitSiteGUID.ToString() + (csiRight != null ? "&csiGuid2=" + csiRight.ToolkitSiteGUID.ToString() : string.Empty) + "&cpGuid=" + ProfileID) + "};";
             ScriptHelper.RegisterStartupScript(page, typeof(string), "BSToolkitJS2", ScriptHelper.GetScript(script), false);
         }
 

@@ -112,7 +112,8 @@ namespace CMS.UIControls
             var columns = ColumnList();
             cells = rows.Select(row => columns.Select(column =>
             {
-                object value = row.GetValue(column[0]);
+                // An empty column comes as DBNull, as from a data row
+                object value = row.GetValue(column[0]) ?? DBNull.Value;
                 string external = Part(column, 2);
                 if (external == null) return HttpUtility.HtmlEncode(ValidationHelper.GetString(value, string.Empty));
                 object shown = OnExternalDataBound != null ? OnExternalDataBound(this, external, value) : value;
