@@ -75,6 +75,20 @@ namespace VelbeTo.Tests
         }
 
         [Fact]
+        public void AnObjectsParentAndAParentWithItsChildrenComeBackByTypeAndIdOrCodeName()
+        {
+            var profile = new CompareProfile { SearchDatabaseObjects = false };
+
+            // Settings key 1 (CMSStagingServiceEnabled) belongs to category 2 (CMS.Staging).
+            var parent = ReadJson(SendForSite(SiteA, new ToolkitRequestArguments { Action = ActionNames.GetParentByTypeAndId, Type = "cms.settingskey", Id = "1", Profile = profile }));
+            Assert.Equal("CMS.Staging", parent["Name"]);
+
+            var family = Json.Deserialize<RequestResponseCompareList>(SendForSite(SiteA, new ToolkitRequestArguments { Action = Convert.ToString(TkCompareActions.search), Type = "cms.settingscategory", Id = "CMS.Settings", Profile = profile }));
+            Assert.Contains(family.CompareList, o => o.Name == "CMS.Settings");
+            Assert.Contains(family.CompareList, o => o.Name == "CMS.Staging");
+        }
+
+        [Fact]
         public void AFileIsDeployedInsideTheWebRootOnlyAndASqlScriptRunsUpToSqlClient()
         {
             string name = "App_Data/deployed-" + Guid.NewGuid().ToString("N") + ".txt";
