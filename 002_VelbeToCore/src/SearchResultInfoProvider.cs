@@ -18,8 +18,8 @@ namespace VelbeTo.Core
         }
 
         /// <summary>
-        /// Checks every compared object three times, once per type tag (.CT, .CUST, .DOC), so one
-        /// object can yield up to three hits.
+        /// Checks every compared object once; a hit carries the object's type and ID, which the details
+        /// dialog asks the agent for.
         /// </summary>
         private static List<SearchResultInfo> GetResults(CompareProfile Profile)
         {
@@ -28,10 +28,7 @@ namespace VelbeTo.Core
             List<CompareObjectInfo> objectList = CompareObjectInfoProvider.GetCompareObjects(Profile, true).CompareList;
             objectList.ForEach(rowItem =>
             {
-                AddToResults(ref results, Profile.SearchTerms, ".CT", rowItem.TimeStamp, rowItem.Name, rowItem.Display, rowItem.FullText, "(None)","(None)");
-                AddToResults(ref results, Profile.SearchTerms, ".CUST", rowItem.TimeStamp, rowItem.Name, rowItem.Display, rowItem.FullText, "(None)", "(None)");
-                // Only the .DOC pass passes the object's full name. The other two pass "(None)".
-                AddToResults(ref results, Profile.SearchTerms, ".DOC", rowItem.TimeStamp, rowItem.Name, rowItem.Display, rowItem.FullText, rowItem.FullName, "(None)");
+                AddToResults(ref results, Profile.SearchTerms, rowItem.Type, rowItem.TimeStamp, rowItem.Name, rowItem.Display, rowItem.FullText, rowItem.FullName, rowItem.Id);
             });
 
             return results;
@@ -41,7 +38,7 @@ namespace VelbeTo.Core
         /// Adds at most one hit. An exact phrase match comes first; otherwise every term must
         /// appear, which counts as "(And)".
         /// </summary>
-        private static void AddToResults(ref List<SearchResultInfo> results, string[] prevSearchTerms, string typeFilter, DateTime timestamp, string fieldName, string filedDisplayName, string serializedObject, string fullname, string cultureCode)
+        private static void AddToResults(ref List<SearchResultInfo> results, string[] prevSearchTerms, string typeFilter, DateTime timestamp, string fieldName, string filedDisplayName, string serializedObject, string fullname, string objectId)
         {
             // Empty or blank source data can never match.
             if (String.IsNullOrWhiteSpace(serializedObject))
@@ -53,17 +50,15 @@ namespace VelbeTo.Core
             bool found = false;
             string searchTerms = prevSearchTerms.Join(" ");
 
-            // The test is "> 0", so a match at index 0 counts as not found. A term that only
-            // occurs at the very start is missed.
             int startIndex = serializedObject.IndexOf(searchTerms, 0, StringComparison.CurrentCultureIgnoreCase);
-            if (startIndex > 0)
+            if (startIndex >= 0)
             {
                 result = GetResultIfFound("(Exact)", fieldName, filedDisplayName, serializedObject, startIndex, prevSearchTerms);
             }
             else
             {
                 startIndex = serializedObject.IndexOf(prevSearchTerms[0], 0, StringComparison.CurrentCultureIgnoreCase);
-                if (startIndex > 0)
+                if (startIndex >= 0)
                 {
                     found = true;
                     if (prevSearchTerms.Length > 1)
@@ -71,7 +66,7 @@ namespace VelbeTo.Core
                         // Same search as on the line above, so startIndex2 equals the first term's
                         // position.
                         int startIndex2 = serializedObject.IndexOf(prevSearchTerms[0], 0, StringComparison.CurrentCultureIgnoreCase);
-                        if (startIndex2 > 0)
+                        if (startIndex2 >= 0)
                         {
                             found = true;
                             foreach (string term in prevSearchTerms)
@@ -79,7 +74,7 @@ namespace VelbeTo.Core
                                 // After this loop startIndex holds the last term's position. The
                                 // "(And)" excerpt uses startIndex2 instead.
                                 startIndex = serializedObject.IndexOf(term, 0, StringComparison.CurrentCultureIgnoreCase);
-                                if (startIndex <= 0)
+                                if (startIndex < 0)
                                 {
                                     found = false;
                                 }
@@ -103,11 +98,11 @@ namespace VelbeTo.Core
 
             if (result != null)
             {
-                result.ID = typeFilter;
-                // The callers always pass non-null fullname and cultureCode, so the fallbacks
-                // never apply from here.
+                result.ID = objectId;
+                result.Type = typeFilter;
+                result.Name = fieldName;
                 result.FullName = (fullname != null ? fullname : filedDisplayName);
-                result.Display = (cultureCode != null ? cultureCode : filedDisplayName);
+                result.Display = filedDisplayName;
                 result.TimeStamp = timestamp;
                 results.Add(result);
             }
@@ -160,8 +155,8 @@ namespace VelbeTo.Core
             }
 
             int typeWeight = 10;
-            // fieldName carries the type tag, so this tests for .CUST. Custom-field hits are
-            // ranked lower, and file paths, GUIDs and foreign keys lower still.
+            // Custom-field hits (.CUST) are ranked lower, and file paths, GUIDs and foreign keys lower
+            // still. fieldName is an object's code name, so objects keep the weight 10.
             if (fieldName == ".CUST") // Custom Field
             {
                 typeWeight = 9;

@@ -32,10 +32,10 @@ namespace VelbeTo.Tools
         private void AddGuidedTourProgressBarIfNeeded()
         {
             //Dynamic button values
-            var urlFragment = ToolkitHelper.ObjectFormIsEdit() ? Constants.ActionName_Insert : Constants.ActionName_Edit;
+            var urlFragment = ToolkitHelper.ObjectFormIsEdit() ? ToolkitConstants.ActionName_Edit : ToolkitConstants.ActionName_Insert;
             //Provide help on the insert new item page
             GuidedTourHelper.AddHowToCreateSiteMessage(GuidedTourHelper.GetGuidedTourMessageControl(Control.Page), urlFragment);
-            if (urlFragment != Constants.ActionName_Insert)
+            if (urlFragment != ToolkitConstants.ActionName_Edit)
             {
                 return;
             }

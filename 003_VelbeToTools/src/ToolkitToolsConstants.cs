@@ -7,7 +7,7 @@ namespace VelbeTo.Tools
     /// </summary>
     public static class ToolkitPages
     {
-        public const string SearchPage = Paths.SearchResults + "?siteguid={1}";
+        public const string SearchPage = Paths.SearchResults + "?" + Core.ToolkitConstants.SearchSiteGuidParameter + "={1}";
         public const string ComparePage = Paths.CompareResults + "?guid={1}";
 
         /// <summary>{1} the help page, {2} where it was opened from.</summary>

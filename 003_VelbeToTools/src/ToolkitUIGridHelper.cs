@@ -23,17 +23,20 @@ namespace VelbeTo.Tools
         public static void GenerateJavascriptUrlGrids(Page page, string ProfileID, CompareProfile Profile, ToolkitSiteInfo csiLeft, ToolkitSiteInfo csiRight = null)
         {
             var UrlResultsGrid = ToolkitConstants.BS_AUTO_LOOKUP_RESULTS;
+            var siteParameter = "csiGuid";
             // Search requests use the search results page; every other source uses the lookup
             // results page.
             if (Profile.RequestFrom == CompareProfile.ToolkitModule.Search)
             {
                 UrlResultsGrid = ToolkitConstants.BS_AUTO_SEARCH_RESULTS;
+                // The search details dialog reads the site under the search pages' parameter.
+                siteParameter = ToolkitConstants.SearchSiteGuidParameter;
             }
             UrlResultsGrid = URLHelper.ResolveUrl(UrlResultsGrid, true, false);
             ScriptHelper.RegisterDialogScript(page);
             // The GUIDs and ProfileID are added to the url without escaping; csiGuid2 appears only
             // when a right-hand site is given, as in a comparison.
-            var script = "var BSToolkitJS_AUTO_SEARCH = {url:" + ScriptHelper.GetString(UrlResultsGrid + "?csiGuid=" + csiLeft.ToolkitSiteGUID.ToString() + (csiRight != null ? "&csiGuid2=" + csiRight.ToolkitSiteGUID.ToString() : string.Empty) + "&cpGuid=" + ProfileID) + "};";
+            var script = "var BSToolkitJS_AUTO_SEARCH = {url:" + ScriptHelper.GetString(UrlResultsGrid + "?" + siteParameter + "=" + csiLeft.ToolkitSiteGUID.ToString() + (csiRight != null ? "&csiGuid2=" + csiRight.ToolkitSiteGUID.ToString() : string.Empty) + "&cpGuid=" + ProfileID) + "};";
             ScriptHelper.RegisterStartupScript(page, typeof(string), "BSToolkitJS2", ScriptHelper.GetScript(script), false);
         }
 

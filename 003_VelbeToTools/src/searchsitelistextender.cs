@@ -28,7 +28,7 @@ namespace VelbeTo.Tools
 
         void Control_OnAction(string actionname, object actionargument)
         {
-            if (actionname == Constants.ActionName_URL)
+            if (actionname == ToolkitConstants.ActionName_URL)
             {
                 URLHelper.Redirect(ToolkitHelper.GetUrlForRunSearch(actionargument));
             }

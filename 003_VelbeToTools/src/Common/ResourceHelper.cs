@@ -7,6 +7,21 @@ namespace VelbeTo.Tools.Common
 
     public static class ResourceHelper
     {
+        /// <summary>The module whose UI elements the screens link to.</summary>
+        public const string ModuleName = VelbeTo.Core.ToolkitConstants.BS_TOOLS_MODULE;
+
+        /// <summary>The assembly (namespace) that holds the search screens' styles.</summary>
+        public const string SearchSitesCss = "VelbeTo.Tools";
+
+        /// <summary>The object names of the screens' resources (Common/css/{name}.css, Common/js/{name}.js).</summary>
+        public static class Resources
+        {
+            public static class SearchResults
+            {
+                public const string CSS = "SearchSites";
+            }
+        }
+
         /// <summary>
         /// Convert file path to embedded resource class name.
         /// This method help us find the class namespace and name without hardcoding by developer.

@@ -243,14 +243,14 @@ namespace VelbeTo.Tools.Common.UI
                     columns.Add(new ToolkitGridColumnInfo { FieldName = "Reason", HeaderText = "Reason", ColumnFormat = "ENCODED" });
                     break;
                 case TableDataFormat.Search:
+                    // The fields of a search hit (the results page's rows).
                     columns.Add(new ToolkitGridColumnInfo { FieldName = string.Empty, HeaderHtml = "<th><span></span></th>" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "DocumentName", HeaderText = "DocumentName", CssClass = "tbl-box left w_150", ColumnFormat = "ENCODED" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "NodeAliasPath", HeaderText = "Destination Path", ColumnFormat = "ENCODED" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "SourceSize", HeaderText = "Status" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "Details", HeaderText = "Source Size", CssClass = "tbl-box left w_130", ColumnFormat = "ENCODED" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "DocumentCreatedWhen", HeaderText = "DocumentCreatedWhen", CssClass = "tbl-box center w_170" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "SourceDate", HeaderText = "File Date", ColumnFormat = "DATETIME", CssClass = "tbl-box center w_170" });
-                    columns.Add(new ToolkitGridColumnInfo { FieldName = "DetailsHTML", HeaderText = "DetailsHTML" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "FullName", HeaderText = "Name", CssClass = "tbl-box left w_150", ColumnFormat = "ENCODED" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "Type", HeaderText = "Type", CssClass = "tbl-box left w_130", ColumnFormat = "ENCODED" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "ResultWeight", HeaderText = "Weight", CssClass = "tbl-box center w_130", ColumnFormat = "ENCODED" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "Count", HeaderText = "Matches", CssClass = "tbl-box center w_130", ColumnFormat = "ENCODED" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "Context", HeaderText = "Found in", ColumnFormat = "ENCODED" });
+                    columns.Add(new ToolkitGridColumnInfo { FieldName = "TimeStamp", HeaderText = "Date", ColumnFormat = "DATETIME", CssClass = "tbl-box center w_170" });
                     break;
             }
             // For Other, or any value not listed above, the column list is empty, so only the rows

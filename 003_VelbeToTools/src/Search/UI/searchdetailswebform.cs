@@ -45,6 +45,7 @@ namespace VelbeTo.Tools.Search.UI
             string ToolkitObjectID = QueryHelper.GetString(ParameterName_ObjectName, Constants.CannotRecognizeObjectString);
             Guid SiteGUID = QueryHelper.GetGuid(ParameterName_SiteGuid, Guid.Empty);
             int ObjectNodeID = QueryHelper.GetInteger(ParameterName_NodeID, 0);
+            string ObjectType = QueryHelper.GetString(ParameterName_ObjectType, string.Empty);
             ScriptHelper.RegisterClientScriptBlock(Page,
                                                  typeof(string),
                                                  "NodeID",
@@ -59,14 +60,14 @@ namespace VelbeTo.Tools.Search.UI
             litItalicSearchTerms.Text = "Search Terms: " + HTMLHelper.HTMLEncode(string.Join(", ", profile.SearchTerms));
             var columnsThatCanBeDifferent = new List<string> { };
             var columnsToRemoveFromDifferenceCheck = new List<string> { };
-            Utils.SetColumnsThatCanBeDifferent(profile, ToolkitSiteUrl, ref columnsThatCanBeDifferent, ref columnsToRemoveFromDifferenceCheck, false);
+            Utils.SetColumnsThatCanBeDifferent(profile, ObjectType, ref columnsThatCanBeDifferent, ref columnsToRemoveFromDifferenceCheck, false);
 
             List<ColumnInfo> UICompareResult = null;//Never null if we get to the popover but if there is a critical error at this level we need something.
             hiddenRemoteToolkitUrl.Value = ToolkitSiteUrl;
             hiddenProfile.Value = string.IsNullOrEmpty(ToolkitObjectID.Replace(Constants.CannotRecognizeObjectString, string.Empty)) ? "<img src=\"~/Content/Images/UIProgressLLS.gif\" />" : ToolkitObjectID;
             CompareObjectInfo cachedObjectInfo = null;
             string Extras;
-            CompareDetailsHelper.LoadColumnDataFromRemoteServer("GetObjectColumns", out UICompareResult, out cachedObjectInfo, out Extras, SiteGUID, ToolkitObjectID, ToolkitSiteUrl, profile, columnsThatCanBeDifferent, columnsToRemoveFromDifferenceCheck, false);
+            CompareDetailsHelper.LoadColumnDataFromRemoteServer("GetObjectColumns", out UICompareResult, out cachedObjectInfo, out Extras, SiteGUID, ToolkitObjectID, ObjectType, profile, columnsThatCanBeDifferent, columnsToRemoveFromDifferenceCheck, false);
             this.FillInformationAboutObject(cachedObjectInfo, ToolkitSiteUrl, Extras);
 
             litColumns.Text += "<table class=\"VelbeTo-Good\" width=\"100%\" border=\"0\" cellspacing=\"0\" cellpadding=\"0\">";
@@ -78,7 +79,7 @@ namespace VelbeTo.Tools.Search.UI
             {
                 litColumns.Text += "<tr><td><em>Column data may not have completed, please close this window and try again.</em></td></tr>";
             }
-            this.PageTitle.TitleText = string.Format("{0}(Remote Object): {1} <span style='background: #FFFFCC;border: 2px solid #000000;color: #000000;font-size: 11px; margin-left:8px; padding: 0px 3px 0px 3px;'>{2}</span>", "", HTMLHelper.HTMLEncode(cachedObjectInfo.FullName), HTMLHelper.HTMLEncode(ToolkitSiteUrl));
+            this.PageTitle.TitleText = string.Format("{0}(Remote Object): {1} <span style='background: #FFFFCC;border: 2px solid #000000;color: #000000;font-size: 11px; margin-left:8px; padding: 0px 3px 0px 3px;'>{2}</span>", "", HTMLHelper.HTMLEncode(cachedObjectInfo?.FullName), HTMLHelper.HTMLEncode(ToolkitSiteUrl));
             litColumns.Text += Constants.UlTerminate;
             Common.ResourceHelper.Register_CompareDetails(Page.ClientScript);
         }

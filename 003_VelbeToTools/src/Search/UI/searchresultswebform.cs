@@ -132,12 +132,12 @@ namespace VelbeTo.Tools.Search.UI
         protected void SetSelectedSiteGuid()
         {
             this.ctrlFilter.SiteGuids.Clear();
-            this.ctrlFilter.SiteGuids.Add(this.lstSites.SelectedValue.ToGuid(Guid.NewGuid()));//Guid.Empty never matches a blank query or a manually changed query string, so  new GUID
+            this.ctrlFilter.SiteGuids.Add(this.lstSites.SelectedValue.ToGuid(Guid.Empty));//"<Select site>" gives Guid.Empty, which the search checks for
             this.ctrlFilter.InitializeDropdownsWithRemoteSiteInformation();
             this.ViewState[ViewStateName_SelectedSiteGuid] = ctrlFilter.SiteGuids[0];
             ToolkitSiteInfo toolkitSiteInfo = ToolkitSiteInfoProvider.GetToolkitSiteInfo(ctrlFilter.SiteGuids[0]);
-            litRemoteToolkitSiteUrl.Text = toolkitSiteInfo.ToolkitSiteUrl;
-            litRemoteToolkitSite.Text = toolkitSiteInfo.ToolkitSiteDisplayName;
+            litRemoteToolkitSiteUrl.Text = toolkitSiteInfo?.ToolkitSiteUrl;
+            litRemoteToolkitSite.Text = toolkitSiteInfo?.ToolkitSiteDisplayName;
 
         }
 
@@ -153,7 +153,7 @@ namespace VelbeTo.Tools.Search.UI
                 //Find if a site has been passed as a query string, if so select it.
                 bool matchFound = false;
                 string selectedSite = QueryHelper.GetGuid(ParameterName_SiteGuid, Guid.Empty).ToString();
-                if (selectedSite != Guid.Empty.ToString())
+                if (selectedSite != Guid.Empty.ToString() && lstSites.Items.FindByValue(selectedSite) != null)
                 {
                     this.lstSites.SelectedValue = selectedSite;
                     SetSelectedSiteGuid();
@@ -237,7 +237,7 @@ namespace VelbeTo.Tools.Search.UI
                 this.ShowWarning("Search box cannot be blank.", null, null, true);
                 return;
             }
-            ctrlFilter.CompareProfile.RequestFrom = CompareProfile.ToolkitModule.Toolkit;
+            ctrlFilter.CompareProfile.RequestFrom = CompareProfile.ToolkitModule.Search;
 
             ctrlFilter.CompareProfile.SetSearchTerms(TrimmedInput);
 
@@ -298,19 +298,16 @@ namespace VelbeTo.Tools.Search.UI
             {
                 ResultWeight = x.ResultWeight,
                 WeightScale = (int)Math.Round((double)x.ResultWeight / (double)maxWeight * 120.0, 0),//Normalize the weight to 120 being the max to keep the general scale consistent
-                Count = x.ColumnValueList.Count,
-                ToolkitSiteObjectGUID = x.ToolkitSiteObjectGUID,
-                ObjectInfo = x.ObjectInfo,
-                ObjectDisplayName = x.ObjectDisplayName,
-                Name = x.ObjectName,
-                ObjectClassName = x.ObjectClassName,
-                ObjectDocumentPath = x.ObjectDocumentPath,
-                ObjectDocumentCulture = x.ObjectDocumentCulture,
-                CompareObjectVersionHistoryGUID = x.CompareObjectVersionHistoryGUID,
-                ObjectNodeID = x.ObjectNodeID,
-                ObjectDocumentID = x.ObjectDocumentID,
-                ObjectCheckedOutByUserName = x.ObjectCheckedOutByUserName,
-                ObjectLastModified = x.ObjectLastModified,
+                Count = x.Count,
+                TypeAndId = x.Type + "|" + x.ID,
+                Id = x.ID,
+                RightObjectId = string.Empty,
+                Type = x.Type,
+                Name = x.Name,
+                FullName = x.FullName,
+                Display = x.Display,
+                Context = x.Context,
+                TimeStamp = x.TimeStamp,
             })
                 .OrderByDescending(x => x.ResultWeight)
                 .ThenByDescending(x => x.Count)
