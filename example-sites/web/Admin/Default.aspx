@@ -8,6 +8,7 @@
   <h1>Example site administration</h1>
   <ul id="adminMenu">
     <li><a href="ToolkitSites.aspx">Toolkit sites</a></li>
+    <li><a href="SearchSites.aspx">Search sites</a></li>
     <li><a href="CompareProjects.aspx">Compare projects</a></li>
     <li><a href="CompareConfigurations.aspx">Saved compare configurations</a></li>
     <li><a href="ToolkitGroupFilter.aspx">Toolkit group filter</a></li>
