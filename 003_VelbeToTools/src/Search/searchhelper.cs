@@ -103,8 +103,8 @@ namespace VelbeTo.Tools.Search
                      //Don't highlight 1 character search terms
                      if (i.Length > 1)
                      {
-                         string pattern = "({0})";
-                         SearchResult = System.Text.RegularExpressions.Regex.Replace(SearchResult, @"(" + i.Replace("'", "''") + @")", string.Format(pattern, "{0}"), System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                         string pattern = "<b>{0}</b>";
+                         SearchResult = System.Text.RegularExpressions.Regex.Replace(SearchResult, @"(" + i.Replace("'", "''") + @")", string.Format(pattern, "$1"), System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                      }
                  }
                 );

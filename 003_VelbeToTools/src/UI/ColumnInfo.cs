@@ -110,6 +110,22 @@ namespace VelbeTo.Tools.UI
                         }
                     }
                 }
+                else
+                {
+                    // The compare objects' full text: one "<b>column</b>: value" line per column, the value
+                    // HTML-encoded.
+                    foreach (Match m in Regex.Matches(fulltext, @"<b>(.*?)</b>: (.*)"))
+                    {
+                        cols.Add(new ColumnInfo
+                        {
+                            Name = m.Groups[1].Value,
+                            Value = HttpUtility.HtmlDecode(m.Groups[2].Value.TrimEnd('\r')),
+                            AllowDifference = !Utils.ColumnMustBeIdentical(m.Groups[1].Value, ColumnsThatCanBeDifferent, ColumnsEndWithThatCanBeDifferent),
+                            IsHeader = false,
+                            Sort = 1000
+                        });
+                    }
+                }
             }
             return cols;
 
