@@ -118,14 +118,24 @@ namespace VelbeTo.Tests
             page.Post(Search("   ", NoSqlFilter), button: "btnRunFilterWithoutSave");
             Assert.Contains("Search box cannot be blank.", page.Text);
 
-            var noSite = new PageClient().Get(SiteA + "/CMSModules/GARRENORSearch/UI/Search_Results.aspx");
-            noSite.Post(new Dictionary<string, string> { ["lstSites"] = "" }, eventTarget: noSite.FieldName("lstSites"));
+            // Site B's own toolkit site does not match its address, so its results page starts at "<Select site>".
+            var noSite = new PageClient().Get(SiteB + "/CMSModules/GARRENORSearch/UI/Search_Results.aspx");
+            Assert.Matches("<select[^>]*lstSites[^>]*>\\s*<option[^>]*value=\"\">&lt;Select site&gt;</option>", noSite.Html);
             noSite.Post(Search("glad", NoSqlFilter), button: "btnRunFilterWithoutSave");
             Assert.Contains("Search must have a site selected.", noSite.Text);
 
-            var unknown = new PageClient().Get(SiteA + "/CMSModules/GARRENORSearch/UI/Search_Results.aspx?siteguid=" + Guid.NewGuid());
+            // Choosing "<Select site>" again after a site, and an unknown site in the query, lead to the same message.
+            string own = Regex.Match(noSite.Html, "<option value=\"([0-9a-f-]{36})\">Example site B</option>").Groups[1].Value;
+            noSite.Post(new Dictionary<string, string> { ["lstSites"] = own }, eventTarget: noSite.FieldName("lstSites"));
+            Assert.Contains("Example site B " + SiteB, noSite.Text);
+            noSite.Post(new Dictionary<string, string> { ["lstSites"] = "" }, eventTarget: noSite.FieldName("lstSites"));
+            Assert.Equal(System.Net.HttpStatusCode.OK, noSite.Status);
+            noSite.Post(Search("glad", NoSqlFilter), button: "btnRunFilterWithoutSave");
+            Assert.Contains("Search must have a site selected.", noSite.Text);
+
+            var unknown = new PageClient().Get(SiteB + "/CMSModules/GARRENORSearch/UI/Search_Results.aspx?siteguid=" + Guid.NewGuid());
             Assert.Equal(System.Net.HttpStatusCode.OK, unknown.Status);
-            Assert.Contains("&lt;Select site&gt;", unknown.Html);
+            Assert.Matches("<select[^>]*lstSites[^>]*>\\s*<option[^>]*value=\"\">&lt;Select site&gt;</option>", unknown.Html);
             unknown.Post(Search("glad", NoSqlFilter), button: "btnRunFilterWithoutSave");
             Assert.Contains("Search must have a site selected.", unknown.Text);
         }
