@@ -74,6 +74,8 @@ namespace VelbeTo.Tests
         [Fact]
         public void WithoutASubscriptionRunCompareIsStoppedWithTheGatesMessageAndTheFormOffersNoRunButton()
         {
+            // The settings form's test may have saved a serial number; this one starts from none.
+            new PageClient().Get(SiteA + "/CMSModules/VelbeToTools/Settings/Settings.aspx").Post(new Dictionary<string, string> { ["serialNumberElement"] = string.Empty }, button: "submitButton");
             string name = "Gated " + Guid.NewGuid().ToString("N").Substring(0, 6);
             var edit = CreateProject(name, "Example site A", "Production");
             Assert.DoesNotContain("Run compare", new PageClient().Get(edit.Url).Text);
