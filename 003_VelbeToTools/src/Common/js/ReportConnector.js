@@ -25,8 +25,9 @@
         }
         openDialog(BSToolkitJS_AUTO_SEARCH.url
             + '&objType=' + encodeURIComponent(row.getAttribute('data-type') || '')
-            + '&left_HistoryId=' + encodeURIComponent(row.getAttribute('data-id') || '')
-            + '&right_HistoryId=' + encodeURIComponent(row.getAttribute('data-rightid') || ''), 'compareDetails');
+            + '&serverAlias=' + encodeURIComponent(row.getAttribute('data-type') || '')
+            + '&left_ObjectId=' + encodeURIComponent(row.getAttribute('data-id') || '')
+            + '&right_ObjectId=' + encodeURIComponent(row.getAttribute('data-rightid') || ''), 'compareDetails');
     }
 
     function excludeRow(row) {

@@ -85,6 +85,10 @@ namespace VelbeTo.Tools.Compare.UI
             string right_level = QueryHelper.GetString("right_level", CompareSettingsHelper.LocalDevelopmentString);
             Guid right_versionGuid = QueryHelper.GetGuid("right_HistoryId", Guid.Empty);
             string objType = QueryHelper.GetString("objType", string.Empty);
+            Guid left_siteGuid = QueryHelper.GetGuid("csiGuid", Guid.Empty);
+            string left_objectId = QueryHelper.GetString("left_ObjectId", string.Empty);
+            Guid right_siteGuid = QueryHelper.GetGuid("csiGuid2", Guid.Empty);
+            string right_objectId = QueryHelper.GetString("right_ObjectId", string.Empty);
 
             // This defines a page-level function that calls the global function named by objType
             // followed by "SetCurrentTab". The fixed key means the block is registered only once
@@ -99,7 +103,7 @@ function SetCurrentTab() {window[" + ScriptHelper.GetString(objType + "SetCurren
             );
 
             CompareProfile profile = VelbeTo.Core.SessionHelper.GetProfile(
-                                        QueryHelper.GetString("Profile", string.Empty)
+                                        QueryHelper.GetString("cpGuid", string.Empty)
                                     );
 
             // Both lists start empty and are filled through ref by SetColumnsThatCanBeDifferent
@@ -143,15 +147,15 @@ function SetCurrentTab() {window[" + ScriptHelper.GetString(objType + "SetCurren
 
             #region "Pull information from remote machines"
 
-            // Each side is loaded on its own with its own version GUID and level. An empty GUID is
-            // passed through unchanged when no history id was given.
+            // Each side is loaded on its own from its own site with its own object id. A side with no
+            // object id (an object only on the other site) loads nothing.
             CompareDetailsHelper.LoadColumnDataFromRemoteServer(
                                     "left",
                                     out left_columnList,
                                     out left_coi,
                                     out header_left,
-                                    left_versionGuid,
-                                    left_level,
+                                    left_siteGuid,
+                                    left_objectId,
                                     serverAlias,
                                     profile,
                                     canBeDifferentColumnsDifferenceAllowed,
@@ -163,8 +167,8 @@ function SetCurrentTab() {window[" + ScriptHelper.GetString(objType + "SetCurren
                                     out right_columnList,
                                     out right_coi,
                                     out header_right,
-                                    right_versionGuid,
-                                    right_level,
+                                    right_siteGuid,
+                                    right_objectId,
                                     serverAlias,
                                     profile,
                                     canBeDifferentColumnsDifferenceAllowed,
