@@ -110,6 +110,21 @@ namespace VelbeTo.Tools.UI
                         }
                     }
                 }
+                else
+                {
+                    // The object's full text as CompareObjectInfo writes it: one "<b>column</b>: value" line per column.
+                    foreach (Match m in Regex.Matches(fulltext, @"<b>([^<]+)</b>: (.*?)\r?$", RegexOptions.Multiline))
+                    {
+                        cols.Add(new ColumnInfo
+                        {
+                            Name = m.Groups[1].Value,
+                            Value = m.Groups[2].Value,
+                            AllowDifference = !Utils.ColumnMustBeIdentical(m.Groups[1].Value, ColumnsThatCanBeDifferent, ColumnsEndWithThatCanBeDifferent),
+                            IsHeader = false,
+                            Sort = 1000
+                        });
+                    }
+                }
             }
             return cols;
 

@@ -260,7 +260,7 @@ function SetCurrentTab() {window[" + ScriptHelper.GetString(objType + "SetCurren
             this.lDesignModelName.Text = HTMLHelper.HTMLEncode(combinedType);
             this.lLastModified.Text = HTMLHelper.HTMLEncode(coi.Display) as string ?? string.Empty;
             this.lMemberstats.Text = HTMLHelper.HTMLEncode(coi.Name) as string ?? string.Empty;
-            string versionHistoryCodeText = "<br />Version History Code: {0}";
+            string versionHistoryCodeText = "<br />Site: {0}";
 
             if (this.lMembership.Text == string.Empty)
             {
@@ -270,7 +270,7 @@ function SetCurrentTab() {window[" + ScriptHelper.GetString(objType + "SetCurren
             {
                 // The code from this call goes before the text already stored, so the right side's
                 // code appears above the left side's.
-                lMembership.Text = string.Format("<br />{0}" + versionHistoryCodeText + "{1}",
+                lMembership.Text = string.Format(versionHistoryCodeText + "{1}",
                                                     versionHistoryCode,
                                                     this.lMembership.Text);
             }

@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Web;
+using Xunit;
+using static VelbeTo.Tests.ExampleSites;
+
+namespace VelbeTo.Tests
+{
+    /// <summary>
+    /// The compare details dialog (Comparison_Details.aspx) and the deployment wizard (Deployment_Report.aspx),
+    /// opened from the compare results page of a project on site A (left toolkit site A, right toolkit site B),
+    /// with the URLs and values the results page's client script sends.
+    /// </summary>
+    public class CompareDeployTests
+    {
+        private static readonly Lazy<string[]> sites = new Lazy<string[]>(() =>
+        {
+            string run = Guid.NewGuid().ToString("N").Substring(0, 6);
+            return new[] { CreateToolkitSite("Deploy left " + run, SiteA, "admin-a"), CreateToolkitSite("Deploy right " + run, SiteB, "admin-b") };
+        });
+
+        // CreateToolkitSite, OpenNewProject and NoSqlFilter as in CompareResultsTests.
+        private static string CreateToolkitSite(string name, string url, string password)
+        {
+            var page = new PageClient().Get(SiteA + "/Admin/ToolkitSiteEdit.aspx")
+                .Post(new Dictionary<string, string> { ["ToolkitSiteDisplayName$txt"] = name, ["ToolkitSiteUrl$txt"] = url }, button: "btnOK");
+            page.Post(button: "btnCheckVersion");
+            page.Post(new Dictionary<string, string> { ["txtCredentialsUsername"] = "administrator", ["txtCredentialsPassword"] = password }, button: "btnSubmitCredentials");
+            Assert.Equal(SiteKey(url), page.Fields()[page.FieldName("txtTokenEncrypted")]);
+            return name;
+        }
+
+        private static PageClient OpenNewProject()
+        {
+            string[] names = sites.Value;
+            string name = "Project " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var form = new PageClient().Get(SiteA + "/Admin/CompareProjectEdit.aspx");
+            string Option(string field, string text) => Regex.Match(
+                Regex.Match(form.Html, "<select[^>]*name=\"[^\"]*" + Regex.Escape(field) + "\"[^>]*>(.*?)</select>", RegexOptions.Singleline).Groups[1].Value,
+                "<option[^>]*value=\"([^\"]*)\"[^>]*>" + Regex.Escape(text) + "</option>").Groups[1].Value;
+            form.Post(new Dictionary<string, string>
+            {
+                ["CompareProjectDisplayName$txt"] = name,
+                ["CompareProjectLeftToolkitSiteGUID$drpObjects"] = Option("CompareProjectLeftToolkitSiteGUID$drpObjects", names[0]),
+                ["CompareProjectRightToolkitSiteGUID$drpObjects"] = Option("CompareProjectRightToolkitSiteGUID$drpObjects", names[1])
+            }, button: "btnOK");
+
+            PageClient list = null;
+            WithSubscription(() =>
+            {
+                list = new PageClient().Get(SiteA + "/Admin/CompareProjects.aspx");
+                string row = Regex.Match(list.Html, "<tr>(?:(?!</tr>).)*" + Regex.Escape(name) + "(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
+                list.Post(eventTarget: "gridProjects", eventArgument: "runcompare|" + Regex.Match(row, "runcompare\\|([0-9a-f-]{36})").Groups[1].Value);
+            });
+            return list;
+        }
+
+        private static readonly Dictionary<string, string> NoSqlFilter = new Dictionary<string, string>
+        {
+            ["drpWithPaths$drp"] = "false",
+            ["drpExcludePaths$drp"] = "true",
+            ["drpExcludeFieldsContents$drp"] = "true"
+        };
+
+        /// <summary>Runs the compare and returns the results page.</summary>
+        private static PageClient Results()
+        {
+            var page = OpenNewProject();
+            page.Post(NoSqlFilter, button: "btnRunFilterWithoutSave");
+            Assert.DoesNotContain("alert-error", page.Html);
+            return page;
+        }
+
+        /// <summary>The grid row (type, id, right id) of the object with this name.</summary>
+        private static string[] Row(string html, string name)
+        {
+            var m = Regex.Match(html, "<tr data-type=\"([^\"]*)\" data-id=\"([^\"]*)\" data-rightid=\"([^\"]*)\" data-name=\"" + Regex.Escape(name) + "\"");
+            Assert.True(m.Success, name + " is not in the grids");
+            return new[] { m.Groups[1].Value, m.Groups[2].Value, m.Groups[3].Value };
+        }
+
+        /// <summary>The details dialog's URL as the results page's client script builds it for a row.</summary>
+        private static string DetailsUrl(PageClient results, string name)
+        {
+            string[] row = Row(results.Html, name);
+            string url = Regex.Match(results.Html, "var BSToolkitJS_AUTO_SEARCH = \\{url:'([^']*)'").Groups[1].Value;
+            return new Uri(new Uri(results.Url), url).ToString() + "&objType=" + row[0] + "&serverAlias=" + row[0]
+                + "&left_ObjectId=" + row[1] + "&right_ObjectId=" + row[2];
+        }
+
+        [Fact]
+        public void TheDetailsDialogShowsTheColumnsOfAnObjectFromBothSites()
+        {
+            var results = Results();
+            var details = results.Get(DetailsUrl(results, "Welcome"));
+
+            Assert.Equal(200, (int)details.Status);
+            Assert.Contains("Page Comparison: Welcome (cms.emailtemplate)", details.Text);
+            Assert.Contains("Site: " + SiteB, details.Text);
+            Assert.Contains("Site: " + SiteA, details.Text);
+            // One column of both sites per tag, a differing one marked; the script that lays them out is on the page.
+            Assert.Matches("<ConfigTag LeftName='EmailTemplateText' LeftValue='Hello [^']*' RightName='EmailTemplateText' RightValue='[^']*We are glad you came.'[^>]*IsDifferent='Different'", details.Html);
+            Assert.Matches("<ConfigTag LeftName='EmailTemplateName' LeftValue='Welcome' RightName='EmailTemplateName' RightValue='Welcome'[^>]*IsDifferent='Same'", details.Html);
+            Assert.Contains(Regex.Matches(details.Html, "<script src=\"([^\"]*WebResource.axd[^\"]*)\"").Cast<Match>(),
+                m => new PageClient().Get(new Uri(new Uri(details.Url), HttpUtility.HtmlDecode(m.Groups[1].Value)).ToString()).Html.Contains("getElementsByTagName('ConfigTag')"));
+        }
+    }
+}
