@@ -10,11 +10,15 @@ namespace VelbeTo.Tools
 {
 public static partial class CompareHelper
 {
+	/// <summary>
+	/// Puts staging back the way TurnOnStagingAsNeeded found it, from the state it returned (states it did not
+	/// capture are sent empty, and the agent leaves them as they are).
+	/// </summary>
 	public static void RestoreOriginalStagingConfig(ToolkitSiteInfo sourceSiteInfo, ToolkitSiteInfo targetSiteInfo, int stagingServerId, dynamic originalState)
 	{
 var requestObj = new ToolkitRequestArguments { Action = Actions.WebFarm_State_UpdateState };
 		requestObj.Args = new ExpandoObject();
-		requestObj.Args.ServerEnabled = originalState.ServerEnabled;
+		requestObj.Args.ServerEnabled = originalState.SourceStagingServerWasEnabled;
 		// The web-farm server state is restored on the target site, while the scheduled-task state
 		// below goes to the source site.
 		var requestResponse = ToolkitHelper.GetJsonFromRemoteSite(targetSiteInfo, requestObj);
@@ -25,13 +29,13 @@ var requestObj = new ToolkitRequestArguments { Action = Actions.WebFarm_State_Up
 requestObj = new ToolkitRequestArguments { Action = Actions.SchedulerTask_State_UpdateState };
 		requestObj.Args = new ExpandoObject();
 		requestObj.Args.ServerId = stagingServerId;
-		requestObj.Args.TasksEnabled = originalState.TasksEnabled;
-		requestObj.Args.ImportTasksEnabled = originalState.ImportTasksEnabled;
-		requestObj.Args.MLTasksEnabled = originalState.MLTasksEnabled;
-		requestObj.Args.NotificationsEnabled = originalState.NotificationsEnabled;
-		requestObj.Args.ExportTasksEnabled = originalState.ExportTasksEnabled;
-		requestObj.Args.StagingLogEnabled = originalState.StagingLogEnabled;
-		requestObj.Args.IntegrationTasksEnabled = originalState.IntegrationTasksEnabled;
+		requestObj.Args.TasksEnabled = originalState.SourceStagingServerWasEnabled;
+		requestObj.Args.ImportTasksEnabled = null;
+		requestObj.Args.MLTasksEnabled = null;
+		requestObj.Args.NotificationsEnabled = null;
+		requestObj.Args.ExportTasksEnabled = null;
+		requestObj.Args.StagingLogEnabled = originalState.SourceStagingLogChanges;
+		requestObj.Args.IntegrationTasksEnabled = null;
 		var responseResult = ToolkitHelper.GetJsonFromRemoteSite(sourceSiteInfo, requestObj);
 		PostProcessResponse(MethodBase.GetCurrentMethod().Name, sourceSiteInfo, requestObj, responseResult);
 	}

@@ -98,6 +98,8 @@ namespace VelbeTo.Tools
                     }
                 }
                 else if (d.ToolkitObjectType == ToolkitObjectType.KenticoObject ||
+                         d.ToolkitObjectType == ToolkitObjectType.KenticoPage ||
+                         d.ToolkitObjectType == ToolkitObjectType.KenticoCustomTableItem ||
                          d.ToolkitObjectType == ToolkitObjectType.KenticoSettingFile ||
                          d.ToolkitObjectType == ToolkitObjectType.KenticoFile)
                 {
@@ -120,11 +122,11 @@ namespace VelbeTo.Tools
                         }
                     }
                 }
-                else if (d.ToolkitObjectType == ToolkitObjectType.KenticoSubObject)
+                else if (d.ToolkitObjectType == ToolkitObjectType.KenticoSubObject || d.ToolkitObjectType == ToolkitObjectType.DatabaseObject)
                 {
                     d.DeploymentResult = PushViaRegularWebService(sourceSiteInfo, targetSiteInfo, objectId, objectType);
                 }
-                else if (d.ToolkitObjectType == ToolkitObjectType.KenticoPortalFile)
+                else if (d.ToolkitObjectType == ToolkitObjectType.KenticoPortalFile || d.ToolkitObjectType == ToolkitObjectType.File)
                 {
                     d.DeploymentResult = PushViaRegularWebService(sourceSiteInfo, targetSiteInfo, d.FullCodeName, objectType, deploymentSettings);
                 }

@@ -202,7 +202,7 @@ namespace VelbeTo.Tools.UI
 
                     // This runs after the dependency check, so the delete warning replaces any
                     // dependency message.
-                    if (forDeploy && coi.ToolkitAction == ToolkitAction.DELETE)
+                    if (forDeploy && coi.ToolkitAction == ToolkitAction.Delete)
                     {
                         cssClass = "ResultException";
                         integratedObject = string.Format(Constants.HTML_GENERIC_COLUMN_FORMAT_WITH_WIDTH, "Delete actions do not uninstall the item from the target system. They must be performed manually.", cssClass, "Result");
@@ -226,15 +226,15 @@ namespace VelbeTo.Tools.UI
                 {
                     ltl = ltlFile;
                 }
-                else if (coi.ToolkitObjectType == ToolkitObjectType.Database)
+                else if (coi.ToolkitObjectType == ToolkitObjectType.DatabaseObject)
                 {
                     ltl = ltlDatabase;
                 }
-                else if (coi.ToolkitObjectType == ToolkitObjectType.Pages)
+                else if (coi.ToolkitObjectType == ToolkitObjectType.KenticoPage)
                 {
                     ltl = ltlPages;
                 }
-                else if (coi.ToolkitObjectType == ToolkitObjectType.CustomTableData)
+                else if (coi.ToolkitObjectType == ToolkitObjectType.KenticoCustomTableItem)
                 {
                     ltl = ltlCustomTableData;
                 }
@@ -352,7 +352,7 @@ namespace VelbeTo.Tools.UI
 
                         // SingleOrDefault throws if two notes match the same item.
                         var notesRow = notes.Where(e => e.Item2 == coi.MultiId && e.Item4 == fullCodeName).Select(e => e.Item4).SingleOrDefault();
-                        if (string.IsNullOrEmpty(notesRow) && coi.Type == ObjectType.CORE_SETTINGSKEY)
+                        if (string.IsNullOrEmpty(notesRow) && coi.Type == VelbeTo.Core.Constants.KenticoObjectTypes.SettingsKey)
                         {
                             // Settings keys fall back to matching Item3 against the lowercased
                             // text before the first ':' in Display. For example, "Security:Key"

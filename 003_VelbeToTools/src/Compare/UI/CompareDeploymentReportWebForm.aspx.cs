@@ -387,7 +387,7 @@ namespace VelbeTo.Tools.Compare.UI
             Services.TrackUsageCompareDeploymentReport(
                 CurrentSourceSite.ToolkitSiteGUID,
                 CurrentTargetSite.ToolkitSiteGUID,
-                diffReportData.Count(i => i.ToolkitAction == Core.Enums.ToolkitAction.New),
+                diffReportData.Count(i => i.ToolkitAction == Core.Enums.ToolkitAction.Add),
                 diffReportData.Count(i => i.ToolkitAction == Core.Enums.ToolkitAction.Update),
                 diffReportData.Count(i => i.ToolkitAction == Core.Enums.ToolkitAction.File),
                 diffReportData.Count(i => !string.IsNullOrEmpty(i.Notes)));
@@ -409,7 +409,7 @@ namespace VelbeTo.Tools.Compare.UI
             }
 
             DeploymentReportHelper.AddItemsToReport(finalReport, deployComplete, "CompareDeploy.ForTableHeaderData", includeLabel + "CompareDeploy.LabelSuffix",
-                data, data.Where(obj => obj.ToolkitAction == Core.Enums.ToolkitAction.New).ToList(), lblWillInclude,
+                data, data.Where(obj => obj.ToolkitAction == Core.Enums.ToolkitAction.Add).ToList(), lblWillInclude,
                 lblWillFiles, lblWillDatabase, lblWillExclude, lblWillIgnore);
 
             DeploymentReportHelper.AddItemsToReport(finalReport, deployComplete, "CompareDeploy.LabelFilesChange", excludeLabel + "CompareDeploy.LabelSuffix",
@@ -488,7 +488,7 @@ namespace VelbeTo.Tools.Compare.UI
 
             var tempProfile = new Core.CompareProfile();
 
-            var possibleParents = CompareHelper.GetPossibleParentTypes(showDebug: false);
+            var possibleParents = CompareHelper.GetPossibleParentTypes(getOnlyOldWayOfCoding: false);
 
             var selectedItemsWithSpecificParents = diffReportData
                 .Where(obj => possibleParents.Contains(obj.ShortType))
@@ -515,8 +515,8 @@ namespace VelbeTo.Tools.Compare.UI
                 .Select(item => item.Key.Item1)
                 .ToList();
 
-            var typesThatNeedParentComparisons = CompareHelper.GetTypesThatNeedParents(showDebug: false);
-            var typesThatNeedSiteComparisons = CompareHelper.GetTypesThatNeedParents(showDebug: true);
+            var typesThatNeedParentComparisons = CompareHelper.GetTypesThatNeedParents(getOnlyOldWayOfCoding: false);
+            var typesThatNeedSiteComparisons = CompareHelper.GetTypesThatNeedParents(getOnlyOldWayOfCoding: true);
 
             //First, check and see if our parents even need to be checked since we may have selected a lower level
             //object (Such as document alias isntead of the actual document with its folder path)
@@ -524,7 +524,7 @@ namespace VelbeTo.Tools.Compare.UI
             foreach (var obj in diffReportData
                 .Where(obj => typesThatNeedSiteComparisons.Contains(obj.ShortType)))
             {
-                var parent = CompareHelper.GetParentByTypeAndId(CurrentSourceSite, tempProfile, obj.ShortType, obj.SourceId, isSourceSite: true);
+                var parent = CompareHelper.GetParentByTypeAndId(CurrentSourceSite, tempProfile, obj.ShortType, obj.SourceId, TrackUsage: true);
                 if (parent != null)
                 {
                     updateDataViewstate = true;
@@ -695,7 +695,7 @@ namespace VelbeTo.Tools.Compare.UI
                     parent.IncludedOriginally = doesDependencyExist;
                     parent.SourceId = sourceObjectId;
                     parent.TargetId = targetObjectId;
-                    parent.ToolkitObjectType = Core.Enums.ToolkitObjectType.Kentico;
+                    parent.ToolkitObjectType = Core.Enums.ToolkitObjectType.KenticoObject;
                     parent.SetStagingTaskType(deploymentResult);
                     parent.SetToolkitAction(deploymentResult);
                     parent.SetParentInfo();
@@ -716,7 +716,7 @@ namespace VelbeTo.Tools.Compare.UI
                 ParentType = parent.Type,
                 ParentCode = parent.FullCodeName,
             };
-            item.ToolkitObjectType = Core.Enums.ToolkitObjectType.Kentico;
+            item.ToolkitObjectType = Core.Enums.ToolkitObjectType.KenticoObject;
             item.SetStagingTaskType(deploymentResult);
             item.SetToolkitAction(deploymentResult);
             item.SetParentInfo();
@@ -727,7 +727,7 @@ namespace VelbeTo.Tools.Compare.UI
         private string ProcessRepeater(Repeater rep)
         {
             var someList = (List<DeploymentObjectInfo>)ViewState["diffReportData"];
-            var supportedPlus = CompareHelper.GetTypesThatNeedParents(showDebug: false);
+            var supportedPlus = CompareHelper.GetTypesThatNeedParents(getOnlyOldWayOfCoding: false);
             string errorMessage = string.Empty;
 
             foreach (RepeaterItem td in rep.Items)
@@ -1076,7 +1076,7 @@ namespace VelbeTo.Tools.Compare.UI
         private void StartDeploy()
         {
             List<DeploymentObjectInfo> finalList = new List<DeploymentObjectInfo>();
-            foreach (var obj in diffReportData.Where(item => item.ToolkitAction == Core.Enums.ToolkitAction.New))
+            foreach (var obj in diffReportData.Where(item => item.ToolkitAction == Core.Enums.ToolkitAction.Add))
             {
                 if (obj.SourceId.Contains(Constants.SEMI_COLON))
                 {
@@ -1097,7 +1097,7 @@ namespace VelbeTo.Tools.Compare.UI
             Services.TrackUsageCompareDeploymentComplete(
                 CurrentSourceSite.ToolkitSiteGUID,
                 CurrentTargetSite.ToolkitSiteGUID,
-                finalList.Count(i => i.ToolkitAction == Core.Enums.ToolkitAction.New),
+                finalList.Count(i => i.ToolkitAction == Core.Enums.ToolkitAction.Add),
                 finalList.Count(i => i.ToolkitAction == Core.Enums.ToolkitAction.Update),
                 finalList.Count(i => i.ToolkitAction == Core.Enums.ToolkitAction.File),
                 finalList.Count(i => !string.IsNullOrEmpty(i.Notes)),
@@ -1114,9 +1114,9 @@ namespace VelbeTo.Tools.Compare.UI
         private void PushDeployment(DeploymentSettings settings, List<DeploymentObjectInfo> deployList)
         {
             bool needsStaging = deployList.Any(obj =>
-                obj.ToolkitObjectType == Core.Enums.ToolkitObjectType.Document ||
-                obj.ToolkitObjectType == Core.Enums.ToolkitObjectType.Kentico ||
-                obj.ToolkitObjectType == Core.Enums.ToolkitObjectType.Database);
+                obj.ToolkitObjectType == Core.Enums.ToolkitObjectType.KenticoPage ||
+                obj.ToolkitObjectType == Core.Enums.ToolkitObjectType.KenticoObject ||
+                obj.ToolkitObjectType == Core.Enums.ToolkitObjectType.DatabaseObject);
 
             dynamic stagingState = null;
             if (needsStaging)
@@ -1128,7 +1128,7 @@ namespace VelbeTo.Tools.Compare.UI
 
             if (needsStaging)
             {
-                CompareHelper.TurnOffStagingAsNeeded(CurrentSourceSite, CurrentTargetSite, settings.TargetServerId, stagingState);
+                CompareHelper.RestoreOriginalStagingConfig(CurrentSourceSite, CurrentTargetSite, settings.TargetServerId, stagingState);
             }
         }
 
