@@ -161,7 +161,8 @@ namespace VelbeTo.Tools
 
                var columnList = ColumnInfoProvider.GetColumns(leftObject.FullText, new List<string>(), new List<string>());
 
-                string x = GetValueFromColumnList(columnList, "BINARY");
+                // The file's content comes back base64-encoded inside the full text's <pre> block.
+                string x = System.Text.RegularExpressions.Regex.Match(leftObject.FullText, "<pre>(.*?)</pre>", System.Text.RegularExpressions.RegexOptions.Singleline).Groups[1].Value;
                 string text = GetValueFromColumnList(columnList, "TEXT");
                 
                 if (string.IsNullOrEmpty(x) && !text.StartsWith("1f8b08000000000000"))

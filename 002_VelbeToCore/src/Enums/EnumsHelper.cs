@@ -15,7 +15,7 @@ namespace VelbeTo.Core.Enums
             // Matching is case-insensitive. A null type throws here.
             type = type.ToLower();
 
-            if (type == "otherfile")
+            if (type == "otherfile" || type == StageForCompare.CMSFILE.ToLower())
             {
                 return ToolkitObjectType.File;
             }

@@ -212,6 +212,8 @@ namespace VelbeTo.Tools.Common.UI
                     // Every field named here must exist in the table, because row[FieldName]
                     // throws on an unknown column.
                     columns.Add(new ToolkitGridColumnInfo { FieldName = "Result", HeaderHtml = headerDiv, CssClass = "tbl-box right w1", ColumnFormat = "TOGGLE" });
+                    // The row's box selects it for the deployment dialog.
+                    columns.Add(new ToolkitGridColumnInfo { ColumnType = "CHECKBOX" });
                     columns.Add(new ToolkitGridColumnInfo { FieldName = string.Empty, HeaderHtml = "<th><span></span></th>" });
                     columns.Add(new ToolkitGridColumnInfo { FieldName = "FullName", HeaderText = "Name", ColumnFormat = "ENCODED" });
                     columns.Add(new ToolkitGridColumnInfo { FieldName = "Type", HeaderText = "Type", CssClass = "tbl-box left w_130", ColumnFormat = "ENCODED" });
@@ -230,6 +232,7 @@ namespace VelbeTo.Tools.Common.UI
                     if (this.DataFormat == TableDataFormat.Single)
                     {
                         columns.Add(new ToolkitGridColumnInfo { FieldName = "Result", HeaderHtml = headerDiv, CssClass = "tbl-box right w1", ColumnFormat = "TOGGLE" });
+                        columns.Add(new ToolkitGridColumnInfo { ColumnType = "CHECKBOX" });
                         columns.Add(new ToolkitGridColumnInfo { FieldName = string.Empty, HeaderHtml = "<th><span></span></th>" });
                     }
                     columns.Add(new ToolkitGridColumnInfo { FieldName = "FullName", HeaderText = "Name", ColumnFormat = "ENCODED" });
@@ -336,7 +339,7 @@ namespace VelbeTo.Tools.Common.UI
                     {
                         if (column.ColumnType == "CHECKBOX")
                         {
-                            gridContents.Append(@"<td class=""tbl-box center w1""><div style='display: inline-block;'><span></span></div></td>");
+                            gridContents.Append(@"<td class=""tbl-box center w1""><div style='display: inline-block;'><input type='checkbox' class='deploySelect' /></div></td>");
                         }
                         else if (column.FieldName == string.Empty)
                         {

@@ -2,7 +2,8 @@
 // dialog (BSToolkitJS_AUTO_SEARCH.url, with the sites and the profile, plus the row's object type and
 // its IDs on the left and the right site); Exclude takes the row out of its grid and lists it under the
 // grid, where a click puts it back; the header check box shows or hides the grid's rows and its caption
-// (ToggleGrid) the whole table; the deploy link opens the deployment dialog (BSToolkitJS_COMPARE_SITES).
+// (ToggleGrid) the whole table; the deploy link hands the ticked rows to the server and then opens the
+// deployment dialog (BSToolkitJS_COMPARE_SITES).
 (function () {
     function closest(element, tagName) {
         while (element && element.tagName !== tagName) {
@@ -65,7 +66,36 @@
             viewRow(closest(link, 'TR'));
         } else if (link && /\bdeployLink\b/.test(link.className) && typeof BSToolkitJS_COMPARE_SITES !== 'undefined') {
             e.preventDefault();
-            openDialog(BSToolkitJS_COMPARE_SITES.deployUrl + '&SupportsDeploy=true&DialogUniqueID=' + new Date().getTime(), 'compareDeploy');
+            submitSelection(new Date().getTime());
+        }
+    });
+
+    // The rows ticked in the grids go to the server (type~id**~name**~name, one a line), which keeps them in
+    // the session for the deployment dialog; the page comes back with BSToolkitJS_OPEN_DEPLOY set.
+    function submitSelection(dialogId) {
+        var lines = [];
+        var boxes = document.querySelectorAll('input.deploySelect');
+        for (var i = 0; i < boxes.length; i++) {
+            var row = closest(boxes[i], 'TR');
+            if (boxes[i].checked && row && row.getAttribute('data-type')) {
+                var name = row.getAttribute('data-name') || '';
+                lines.push(row.getAttribute('data-type') + '~' + row.getAttribute('data-id') + '**~' + name + '**~' + name);
+            }
+        }
+        var form = document.forms[0];
+        [['deploySelection', lines.join('\r\n')], ['deployDialogId', dialogId]].forEach(function (field) {
+            var input = document.createElement('input');
+            input.type = 'hidden';
+            input.name = field[0];
+            input.value = field[1];
+            form.appendChild(input);
+        });
+        form.submit();
+    }
+
+    document.addEventListener('DOMContentLoaded', function () {
+        if (typeof BSToolkitJS_OPEN_DEPLOY !== 'undefined' && typeof BSToolkitJS_COMPARE_SITES !== 'undefined') {
+            openDialog(BSToolkitJS_COMPARE_SITES.deployUrl + '&SupportsDeploy=true&DialogUniqueID=' + BSToolkitJS_OPEN_DEPLOY, 'compareDeploy');
         }
     });
 

@@ -223,7 +223,7 @@ namespace VelbeTo.Tools.Compare.UI
                 CurrentStep = Steps.Summary;
 
                 //Determine Settings
-                Settings.TargetServerId = ValidationHelper.GetInteger(DeploymentReportHelper.GetValueFromSession(dialogUniqueID + "_" + Constants.SESSION_VAR_TARGET_SERVER, Constants.SESSION_VAR_TARGET_SERVER), -1);
+                Settings.TargetServerId = ValidationHelper.GetInteger(DeploymentReportHelper.GetValueFromSession(dialogUniqueID + VelbeTo.Tools.UI.Constants.TildeSplitter + Constants.SESSION_VAR_TARGET_SERVER, Constants.SESSION_VAR_TARGET_SERVER), -1);
                 if (Settings.SupportsDeploy)
                 {
                     LoadDefaultFileDeploySettings();
@@ -235,11 +235,11 @@ namespace VelbeTo.Tools.Compare.UI
                 diffReportData.AddRange(DeploymentReportHelper.GenerateListFromInput(dialogUniqueID, Constants.SESSION_VAR_FAILED_DEPENDENCIES, supportedObjectTypes));
                 diffReportData.AddRange(DeploymentReportHelper.GenerateListFromInput(dialogUniqueID, Constants.SESSION_VAR_DEPLOYED_ITEMS, supportedObjectTypes));
 
-                HttpContext.Current.Session.Remove(dialogUniqueID + "_" + Constants.SESSION_VAR_TARGET_SERVER);
-                HttpContext.Current.Session.Remove(dialogUniqueID + "_" + Constants.SESSION_VAR_SELECTED_ITEMS);
-                HttpContext.Current.Session.Remove(dialogUniqueID + "_" + Constants.SESSION_VAR_FAILED_DEPENDENCIES);
-                HttpContext.Current.Session.Remove(dialogUniqueID + "_" + Constants.SESSION_VAR_DEPLOYED_ITEMS);
-                HttpContext.Current.Session.Remove(dialogUniqueID + "_" + Constants.SESSION_VAR_SUPPORTED_OBJECT_TYPES);
+                HttpContext.Current.Session.Remove(dialogUniqueID + VelbeTo.Tools.UI.Constants.TildeSplitter + Constants.SESSION_VAR_TARGET_SERVER);
+                HttpContext.Current.Session.Remove(dialogUniqueID + VelbeTo.Tools.UI.Constants.TildeSplitter + Constants.SESSION_VAR_SELECTED_ITEMS);
+                HttpContext.Current.Session.Remove(dialogUniqueID + VelbeTo.Tools.UI.Constants.TildeSplitter + Constants.SESSION_VAR_FAILED_DEPENDENCIES);
+                HttpContext.Current.Session.Remove(dialogUniqueID + VelbeTo.Tools.UI.Constants.TildeSplitter + Constants.SESSION_VAR_DEPLOYED_ITEMS);
+                HttpContext.Current.Session.Remove(dialogUniqueID + VelbeTo.Tools.UI.Constants.TildeSplitter + Constants.SESSION_VAR_SUPPORTED_OBJECT_TYPES);
 
                 ViewState[Constants.FINAL_DIFF_REPORT_VIEWSTATE_KEY] = diffReportData;
             }

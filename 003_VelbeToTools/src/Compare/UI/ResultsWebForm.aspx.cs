@@ -88,6 +88,15 @@ namespace VelbeTo.Tools.Compare.UI
                 new EventHandler(btnFilter_Clicked), false);
             ObjectFilter.AddRunButton("CompareResults.btnRefresh",
                 new EventHandler(btnFilter_Clicked), true);
+
+            // The deploy link posts the ticked rows; the deployment dialog reads them from the session.
+            string deploySelection = Request.Form["deploySelection"];
+            if (deploySelection != null)
+            {
+                string dialogUniqueID = Request.Form["deployDialogId"];
+                Session[dialogUniqueID + VelbeTo.Tools.UI.Constants.TildeSplitter + VelbeTo.Tools.UI.QueryStringParam.QSDataRowExport] = deploySelection;
+                ScriptHelper.RegisterStartupScript(this, typeof(string), "BSToolkitJS_OPEN_DEPLOY", ScriptHelper.GetScript("var BSToolkitJS_OPEN_DEPLOY = " + ScriptHelper.GetString(dialogUniqueID) + ";"), false);
+            }
         }
 
         protected void Page_PreRender(object sender, EventArgs e)
