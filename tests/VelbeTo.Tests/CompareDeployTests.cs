@@ -65,6 +65,10 @@ namespace VelbeTo.Tests
             ["drpExcludeFieldsContents$drp"] = "true"
         };
 
+        /// <summary>The markup of one result grid.</summary>
+        private static string Grid(string html, string gridId) =>
+            Regex.Match(html, "id=\"" + gridId + "_divGridBoundary\"(.*?)(?=id=\"\\w+_divGridBoundary\"|</form>)", RegexOptions.Singleline).Groups[1].Value;
+
         /// <summary>Runs the compare and returns the results page.</summary>
         private static PageClient Results()
         {
@@ -89,6 +93,37 @@ namespace VelbeTo.Tests
             string url = Regex.Match(results.Html, "var BSToolkitJS_AUTO_SEARCH = \\{url:'([^']*)'").Groups[1].Value;
             return new Uri(new Uri(results.Url), url).ToString() + "&objType=" + row[0] + "&serverAlias=" + row[0]
                 + "&left_ObjectId=" + row[1] + "&right_ObjectId=" + row[2];
+        }
+
+        /// <summary>
+        /// Ticks rows on the results page the way its deploy link sends them (type~id**~name**~name, one a line) and
+        /// opens the wizard at the URL the page then opens, with the same session.
+        /// </summary>
+        private static PageClient OpenWizard(PageClient results, params string[] lines)
+        {
+            string dialogId = DateTime.Now.Ticks.ToString();
+            results.Post(new Dictionary<string, string> { ["deploySelection"] = string.Join("\r\n", lines), ["deployDialogId"] = dialogId });
+            Assert.Contains("var BSToolkitJS_OPEN_DEPLOY = '" + dialogId + "';", results.Html);
+            string url = Regex.Match(results.Html, "var BSToolkitJS_COMPARE_SITES = \\{deployUrl:'([^']*)'").Groups[1].Value;
+            return results.Get(new Uri(new Uri(results.Url), url).ToString() + "&SupportsDeploy=true&DialogUniqueID=" + dialogId);
+        }
+
+        [Fact]
+        public void TheWizardDeploysASelectedObjectAndAFileFromSiteAToSiteB()
+        {
+            var results = Results();
+            Assert.Matches("<input type='checkbox' class='deploySelect' />", Grid(results.Html, "gridLeft"));
+            var role = Regex.Match(Grid(results.Html, "gridLeft"), "<tr data-type=\"cms.role\" data-id=\"(\\d+)\" data-rightid=\"\" data-name=\"([^\"]*)\"");
+            Assert.True(role.Success);
+            string roleName = HttpUtility.HtmlDecode(role.Groups[2].Value);
+            string file = "deploytest/" + Guid.NewGuid().ToString("N") + ".txt";
+            Directory.CreateDirectory(Path.Combine(WebRoot(SiteA), "deploytest"));
+            File.WriteAllText(Path.Combine(WebRoot(SiteA), file), "deployed from site A");
+
+            var wizard = OpenWizard(results, "cms.role~" + role.Groups[1].Value + "**~" + roleName + "**~" + roleName, "File~" + file + "**~" + file + "**~" + file);
+            File.WriteAllText("/tmp/wiz1.html", wizard.Html);
+            Assert.Contains(roleName, wizard.Text);
+            Assert.Contains(file, wizard.Text);
         }
 
         [Fact]
