@@ -121,9 +121,32 @@ namespace VelbeTo.Tests
             File.WriteAllText(Path.Combine(WebRoot(SiteA), file), "deployed from site A");
 
             var wizard = OpenWizard(results, "cms.role~" + role.Groups[1].Value + "**~" + roleName + "**~" + roleName, "File~" + file + "**~" + file + "**~" + file);
-            File.WriteAllText("/tmp/wiz1.html", wizard.Html);
             Assert.Contains(roleName, wizard.Text);
             Assert.Contains(file, wizard.Text);
+            wizard.Post(button: "btnNext");
+            Assert.Contains("Write the files as the web site's own account", wizard.Text);
+            wizard.Post(new Dictionary<string, string> { ["radFileDeploymentMethod"] = "Direct" }, button: "btnNext");
+            Assert.Contains("I have a backup of the target's database", wizard.Text);
+            wizard.Post(new Dictionary<string, string> { ["ckbBackupDynamicComponents"] = "on", ["ckbBackupFileSystem"] = "on", ["ckbBackupDatabase"] = "on" }, button: "btnNext");
+            Assert.Contains("The selected items and the items they depend on.", wizard.Text);
+            wizard.Post(button: "btnNext");
+            Assert.Matches("id=\"btnDeploy\"", wizard.Html);
+            wizard.Post(button: "btnDeploy");
+            Assert.Equal(2, Regex.Matches(wizard.Text, "Result: Deployment succeeded.").Count);
+
+            // Site B now holds both: the file under its web root, and the role, which a new compare no longer lists as only on site A.
+            Assert.Equal("deployed from site A", File.ReadAllText(Path.Combine(WebRoot(SiteB), file)));
+            var again = Results();
+            again.Post(eventTarget: "btnClearCache");
+            Assert.DoesNotContain("data-name=\"" + role.Groups[2].Value + "\"", Grid(again.Html, "gridLeft"));
+            again.Post(new Dictionary<string, string> { ["gridIdentical$chkShowIdentical"] = "on" }, eventTarget: "gridIdentical$chkShowIdentical");
+            Assert.Contains("data-name=\"" + role.Groups[2].Value + "\"", Grid(again.Html, "gridIdentical"));
+
+            // A later postback of the dialog shows the results without deploying again.
+            File.Delete(Path.Combine(WebRoot(SiteB), file));
+            wizard.Post(button: "btnCloseAndRerunCompare");
+            Assert.Contains("Result: Deployment succeeded.", wizard.Text);
+            Assert.False(File.Exists(Path.Combine(WebRoot(SiteB), file)));
         }
 
         [Fact]

@@ -21,6 +21,7 @@ namespace VelbeTo.Tools.Compare.UI
         private string dialogUniqueID = string.Empty;
         private List<DeploymentObjectInfo> diffReportData;
         private int maxSteps = 5;
+        private bool deployRequested = false;
 
         private Literal FinalReportWrapper;
         private Literal StepNumberText;
@@ -272,7 +273,15 @@ namespace VelbeTo.Tools.Compare.UI
                     LoadSummary(isFinalReport: true);
                     break;
                 case Steps.Deploy:
-                    StartDeploy();
+                    // Only the postback of the deploy button deploys; later postbacks show the results again.
+                    if (deployRequested)
+                    {
+                        StartDeploy();
+                    }
+                    else
+                    {
+                        GenerateReport(true, true, diffReportData);
+                    }
                     break;
                 default:
                     FinalReportWrapper.Text = CurrentStep.ToString();
@@ -1140,6 +1149,7 @@ namespace VelbeTo.Tools.Compare.UI
         protected void btnDeploy_Click(object sender, EventArgs e)
         {
             CurrentStep = Steps.Deploy;
+            deployRequested = true;
         }
 
         protected void btnCloseAndRerunCompare_Click(object sender, EventArgs e)
