@@ -97,7 +97,7 @@ namespace VelbeTo.Tests
 
         /// <summary>
         /// Ticks rows on the results page the way its deploy link sends them (type~id**~name**~name, one a line) and
-        /// opens the wizard at the URL the page then opens, with the same session.
+        /// opens the wizard at the URL the page then opens, with the same session (the client moves on to the wizard).
         /// </summary>
         private static PageClient OpenWizard(PageClient results, params string[] lines)
         {
@@ -123,7 +123,10 @@ namespace VelbeTo.Tests
             var wizard = OpenWizard(results, "cms.role~" + role.Groups[1].Value + "**~" + roleName + "**~" + roleName, "File~" + file + "**~" + file + "**~" + file);
             Assert.Contains(roleName, wizard.Text);
             Assert.Contains(file, wizard.Text);
+            Assert.Contains("Objects Action Type CodeName New items will be deployed cms.role " + roleName, wizard.Text);
+            Assert.Contains("Files Action Type CodeName New items will be deployed File " + file, wizard.Text);
             wizard.Post(button: "btnNext");
+            Assert.Contains("Step 1 of 5: Deployment method", wizard.Text);
             Assert.Contains("Write the files as the web site's own account", wizard.Text);
             wizard.Post(new Dictionary<string, string> { ["radFileDeploymentMethod"] = "Direct" }, button: "btnNext");
             Assert.Contains("I have a backup of the target's database", wizard.Text);
@@ -133,6 +136,7 @@ namespace VelbeTo.Tests
             Assert.Matches("id=\"btnDeploy\"", wizard.Html);
             wizard.Post(button: "btnDeploy");
             Assert.Equal(2, Regex.Matches(wizard.Text, "Result: Deployment succeeded.").Count);
+            Assert.Contains("Objects Action Type CodeName New items were deployed cms.role " + roleName, wizard.Text);
 
             // Site B now holds both: the file under its web root, and the role, which a new compare no longer lists as only on site A.
             Assert.Equal("deployed from site A", File.ReadAllText(Path.Combine(WebRoot(SiteB), file)));
@@ -146,6 +150,34 @@ namespace VelbeTo.Tests
             File.Delete(Path.Combine(WebRoot(SiteB), file));
             wizard.Post(button: "btnCloseAndRerunCompare");
             Assert.Contains("Result: Deployment succeeded.", wizard.Text);
+            Assert.False(File.Exists(Path.Combine(WebRoot(SiteB), file)));
+        }
+
+        [Fact]
+        public void TheWizardRefusesToDeployWithoutASelectionOrWithoutTheBackupsAndAWindowsLogon()
+        {
+            // Nothing ticked: the summary says so and offers no deployment.
+            var empty = OpenWizard(Results());
+            Assert.Contains("Nothing can be deployed: no item is selected", empty.Text);
+            Assert.DoesNotContain("id=\"btnDeploy\"", empty.Html);
+
+            // A file: another Windows account is refused with the logon's error, and the backups must be confirmed.
+            string file = "deploytest/" + Guid.NewGuid().ToString("N") + ".txt";
+            Directory.CreateDirectory(Path.Combine(WebRoot(SiteA), "deploytest"));
+            File.WriteAllText(Path.Combine(WebRoot(SiteA), file), "not deployed");
+            var wizard = OpenWizard(Results(), "File~" + file + "**~" + file + "**~" + file);
+            wizard.Post(button: "btnNext");
+            wizard.Post(new Dictionary<string, string> { ["radFileDeploymentMethod"] = "Other" }, eventTarget: "radFileDeploymentMethod$1");
+            Assert.Contains("Domain", wizard.Text);
+            wizard.Post(new Dictionary<string, string> { ["radFileDeploymentMethod"] = "Other", ["txtSystemDomain"] = "EXAMPLE", ["txtSystemName"] = "someone", ["txtSystemPassword"] = "wrong" }, button: "btnNext");
+            Assert.Contains("The Windows user name or password is not correct.", wizard.Text);
+            Assert.Contains("Step 1 of 5: Deployment method", wizard.Text);
+
+            wizard.Post(new Dictionary<string, string> { ["radFileDeploymentMethod"] = "Direct", ["txtSystemName"] = "", ["txtSystemPassword"] = "" }, button: "btnNext");
+            Assert.Contains("Step 2 of 5: Backups", wizard.Text);
+            wizard.Post(new Dictionary<string, string> { ["ckbBackupDynamicComponents"] = "on" }, button: "btnNext");
+            Assert.Contains("Confirm the backups before you go on.", wizard.Text);
+            Assert.Contains("Step 2 of 5: Backups", wizard.Text);
             Assert.False(File.Exists(Path.Combine(WebRoot(SiteB), file)));
         }
 

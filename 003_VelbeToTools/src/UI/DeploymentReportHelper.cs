@@ -119,7 +119,7 @@ namespace VelbeTo.Tools.UI
                         {
                             objectDependency = allItemList.Where(e => e.Type == coi.ParentType && e.FullCodeName == coi.ParentCode).FirstOrDefault();
                         }
-                        coi.DeploymentResult = string.Format("Not migrated because the dependency item <b>{0} {1} :: {2}</b> is only being installed on the target.", HttpUtility.HtmlEncode(coi.ParentCode), HttpUtility.HtmlEncode(coi.ParentType), HttpUtility.HtmlEncode(coi.ShortCodeName), HttpUtility.HtmlEncode(coi.ShortType));
+                        coi.DeploymentResult = string.Format("<b>{3} :: {2}</b> is not migrated because its dependency item <b>{1} :: {0}</b> is only being installed on the target.", HttpUtility.HtmlEncode(coi.ParentCode), HttpUtility.HtmlEncode(coi.ParentType), HttpUtility.HtmlEncode(coi.ShortCodeName), HttpUtility.HtmlEncode(coi.ShortType));
                         if (objectDependency != null)
                         {
                             // The result is lowercased before the prefix test, so the Unchanged
@@ -131,7 +131,7 @@ namespace VelbeTo.Tools.UI
                             }
                             else
                             {
-                                coi.DeploymentResult += string.Format("<br />The dependency object was <b>{0} :: {1}</b> also.", objectDependency.DeploymentResult, HttpUtility.HtmlEncode(objectDependency.Type), HttpUtility.HtmlEncode(objectDependency.FullCodeName));
+                                coi.DeploymentResult += string.Format("<br />The dependency object <b>{1} :: {2}</b> was: {0}", objectDependency.DeploymentResult, HttpUtility.HtmlEncode(objectDependency.Type), HttpUtility.HtmlEncode(objectDependency.FullCodeName));
                             }
                         }
                         else
@@ -351,7 +351,7 @@ namespace VelbeTo.Tools.UI
                         order++;
 
                         // SingleOrDefault throws if two notes match the same item.
-                        var notesRow = notes.Where(e => e.Item2 == coi.MultiId && e.Item4 == fullCodeName).Select(e => e.Item4).SingleOrDefault();
+                        var notesRow = notes.Where(e => e.Item2 == coi.MultiId && e.Item4 == fullCodeName).Select(e => e.Item3).SingleOrDefault();
                         if (string.IsNullOrEmpty(notesRow) && coi.Type == VelbeTo.Core.Constants.KenticoObjectTypes.SettingsKey)
                         {
                             // Settings keys fall back to matching Item3 against the lowercased

@@ -302,7 +302,7 @@ namespace VelbeTo.Tools.Compare.UI
             }
             else
             {
-                StepNumberText.Text = string.Format("CompareDeploy.StepCountReport", stepNumber, maxSteps, stepName);
+                StepNumberText.Text = string.Format(GetString("CompareDeploy.StepCountReport"), stepNumber, maxSteps, GetString(stepName));
                 StepNumberText.Visible = true;
             }
         }
@@ -406,35 +406,36 @@ namespace VelbeTo.Tools.Compare.UI
         {
             lblWillInclude.Text = lblWillExclude.Text = lblWillFiles.Text = lblWillDatabase.Text = lblWillIgnore.Text = string.Empty;
 
-            string includeLabel = "CompareDeploy.LabelWillInclude";
-            string excludeLabel = "CompareDeploy.LabelWillExclude";
-            string resultIgnore = "Action.Ignore";
+            string includeLabel = GetString("CompareDeploy.LabelWillInclude");
+            string excludeLabel = GetString("CompareDeploy.LabelWillExclude");
+            string resultIgnore = GetString("Action.Ignore");
 
             if (deployComplete)
             {
-                includeLabel = "CompareDeploy.LabelHasSuccessfullyIncluded";
-                excludeLabel = "CompareDeploy.LabelHasNotSuccessfullyIncluded";
-                resultIgnore = "Action.IgnoredBecauseOthers";
+                includeLabel = GetString("CompareDeploy.LabelHasSuccessfullyIncluded");
+                excludeLabel = GetString("CompareDeploy.LabelHasNotSuccessfullyIncluded");
+                resultIgnore = GetString("Action.IgnoredBecauseOthers");
             }
 
-            DeploymentReportHelper.AddItemsToReport(finalReport, deployComplete, "CompareDeploy.ForTableHeaderData", includeLabel + "CompareDeploy.LabelSuffix",
+            // The helper's literals are objects, files, database objects, pages and custom-table rows, in that order.
+            DeploymentReportHelper.AddItemsToReport(finalReport, deployComplete, GetString("CompareDeploy.ForTableHeaderData"), includeLabel,
                 data, data.Where(obj => obj.ToolkitAction == Core.Enums.ToolkitAction.Add).ToList(), lblWillInclude,
                 lblWillFiles, lblWillDatabase, lblWillExclude, lblWillIgnore);
 
-            DeploymentReportHelper.AddItemsToReport(finalReport, deployComplete, "CompareDeploy.LabelFilesChange", excludeLabel + "CompareDeploy.LabelSuffix",
+            DeploymentReportHelper.AddItemsToReport(finalReport, deployComplete, GetString("CompareDeploy.LabelFilesChange"), excludeLabel,
                 data, data.Where(obj => obj.ToolkitAction == Core.Enums.ToolkitAction.Update).ToList(), lblWillInclude,
                 lblWillFiles, lblWillDatabase, lblWillExclude, lblWillIgnore);
 
-            DeploymentReportHelper.AddItemsToReport(finalReport, deployComplete, "CompareDeploy.DatabaseObjectsChange", resultIgnore + "CompareDeploy.LabelIgnoreSuffix",
+            DeploymentReportHelper.AddItemsToReport(finalReport, deployComplete, GetString("CompareDeploy.DatabaseObjectsChange"), resultIgnore,
                 data, data.Where(obj => obj.ToolkitAction == Core.Enums.ToolkitAction.File).ToList(), lblWillInclude,
                 lblWillFiles, lblWillDatabase, lblWillExclude, lblWillIgnore);
 
             //hide show headings as needed
-            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillIncludeHeader", "_lblWillIncludeHeaderDep", lblWillInclude);
-            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillIgnoreHeader", "_lblWillIgnoreHeaderDep", lblWillIgnore);
-            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillExcludeHeader", "_lblWillExcludeHeaderDep", lblWillExclude);
-            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillDatabaseHeader", "_lblWillDatabaseHeaderDep", lblWillDatabase);
-            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillFilesHeader", "_lblWillFilesHeaderDep", lblWillFiles);
+            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillIncludeHeader", GetString("CompareDeploy.HeaderObjects"), lblWillInclude);
+            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillIgnoreHeader", GetString("CompareDeploy.HeaderCustomTableData"), lblWillIgnore);
+            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillExcludeHeader", GetString("CompareDeploy.HeaderPages"), lblWillExclude);
+            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillDatabaseHeader", GetString("CompareDeploy.HeaderDatabase"), lblWillDatabase);
+            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillFilesHeader", GetString("CompareDeploy.HeaderFiles"), lblWillFiles);
 
             //Need to deside right then and there - The deployment method
             SetDeploymentMethod();
@@ -468,7 +469,7 @@ namespace VelbeTo.Tools.Compare.UI
             if (!btnDeploy.Enabled)
             {
                 pnlDiffCompleteNoAutoDepError.Visible = true;
-                litDiffCompleteNoAutoDepError.Text = "CompareDeploy.DiffCompletePrereqError";
+                litDiffCompleteNoAutoDepError.Text = GetString("CompareDeploy.DiffCompletePrereqError");
             }
             else
             {
@@ -959,7 +960,7 @@ namespace VelbeTo.Tools.Compare.UI
             string stagingError = string.Empty;
             if (!string.IsNullOrEmpty(Settings.StagingServerError))
             {
-                stagingError = string.Format("CompareDeploy.StagingServerErrorFormat {0}", Settings.StagingServerError);
+                stagingError = string.Format(GetString("CompareDeploy.StagingServerErrorFormat"), Settings.StagingServerError);
                 if (Settings.HasKenticoObjectsInDeployment)
                 {
                     btnNext.Enabled = false;
@@ -969,12 +970,12 @@ namespace VelbeTo.Tools.Compare.UI
             string stagingDetails = string.Empty;
             if (!noStagingServer)
             {
-                stagingDetails = string.Format("CompareDeploy.StagingServerDetailsFormat {0} {1} {2} {3} {4}",
+                stagingDetails = string.Format(GetString("CompareDeploy.StagingServerDetailsFormat"),
                     Settings.StagingServerName, Settings.StagingServerUrl, Settings.StagingServerAuthenticationMethod,
                     Settings.StagingServerUsername, stagingError);
             }
 
-            lblConnectionDetails.Text = string.Format("CompareDeploy.ConnectionDetailsFormat {0} {1}", deployMethod, stagingDetails);
+            lblConnectionDetails.Text = string.Format(GetString("CompareDeploy.ConnectionDetailsFormat"), GetString(deployMethod), stagingDetails);
             litTempDeployFolder.Text = Core.Utils.GetTemporaryDeployPartialPath(Settings.FileDeploymentTempFolder);
         }
 
@@ -1048,7 +1049,7 @@ namespace VelbeTo.Tools.Compare.UI
                 }
                 else
                 {
-                    return "CompareDeploy.IncorrectUserOrPW" + error;
+                    return GetString("CompareDeploy.IncorrectUserOrPW") + error;
                 }
             }
 
@@ -1076,7 +1077,7 @@ namespace VelbeTo.Tools.Compare.UI
 
             if (!canProceed)
             {
-                return "CompareDeploy.OkToLeaveDontBackup";
+                return GetString("CompareDeploy.OkToLeaveDontBackup");
             }
 
             return string.Empty;
@@ -1110,14 +1111,14 @@ namespace VelbeTo.Tools.Compare.UI
                 finalList.Count(i => i.ToolkitAction == Core.Enums.ToolkitAction.Update),
                 finalList.Count(i => i.ToolkitAction == Core.Enums.ToolkitAction.File),
                 finalList.Count(i => !string.IsNullOrEmpty(i.Notes)),
+                finalList.Count(i => !string.IsNullOrEmpty(i.DeploymentResult) &&
+                                    i.DeploymentResult.ToLower().StartsWith("deployment succeeded")),
+                finalList.Count(i => !string.IsNullOrEmpty(i.DeploymentResult) &&
+                                    i.DeploymentResult.ToLower().StartsWith("warning")),
                 finalList.Count(i => string.IsNullOrEmpty(i.DeploymentResult) ||
-                                    i.DeploymentResult.ToLower().StartsWith("action.skipped")),
+                                    i.DeploymentResult.ToLower().StartsWith("ignore")),
                 finalList.Count(i => !string.IsNullOrEmpty(i.DeploymentResult) &&
-                                    i.DeploymentResult.ToLower().StartsWith("action.error")),
-                finalList.Count(i => !string.IsNullOrEmpty(i.DeploymentResult) &&
-                                    i.DeploymentResult.ToLower().StartsWith("action.success")),
-                finalList.Count(i => !string.IsNullOrEmpty(i.DeploymentResult) &&
-                                    i.DeploymentResult.ToLower().StartsWith("action.ignore")));
+                                    i.DeploymentResult.ToLower().StartsWith("deployment error")));
         }
 
         private void PushDeployment(DeploymentSettings settings, List<DeploymentObjectInfo> deployList)
