@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Dynamic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
+using VelbeTo.Core;
 using Xunit;
 using static VelbeTo.Tests.ExampleSites;
 
@@ -111,11 +114,19 @@ namespace VelbeTo.Tests
         [Fact]
         public void TheWizardDeploysASelectedObjectAndAFileFromSiteAToSiteB()
         {
+            // A role of its own on site A only (imported through the agent, as AgentTests does), so that the seeded ones stay.
+            string roleName = "Deployed" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            dynamic args = new ExpandoObject();
+            args.runAsAnotherUser = false;
+            args.domain = args.username = args.password = "";
+            args.base64FileContent = Convert.ToBase64String(Encoding.UTF8.GetBytes("<package><cms.role><RoleName>" + roleName + "</RoleName><RoleDisplayName>Deployed role</RoleDisplayName><SiteID>1</SiteID></cms.role></package>"));
+            Assert.Equal(string.Empty, SendForSite(SiteA, new ToolkitRequestArguments { Action = MethodNames.ImportRemotePackage, Args = args }));
+
             var results = Results();
+            results.Post(eventTarget: "btnClearCache");
             Assert.Matches("<input type='checkbox' class='deploySelect' />", Grid(results.Html, "gridLeft"));
-            var role = Regex.Match(Grid(results.Html, "gridLeft"), "<tr data-type=\"cms.role\" data-id=\"(\\d+)\" data-rightid=\"\" data-name=\"([^\"]*)\"");
+            var role = Regex.Match(Grid(results.Html, "gridLeft"), "<tr data-type=\"cms.role\" data-id=\"(\\d+)\" data-rightid=\"\" data-name=\"(" + roleName + ")\"");
             Assert.True(role.Success);
-            string roleName = HttpUtility.HtmlDecode(role.Groups[2].Value);
             string file = "deploytest/" + Guid.NewGuid().ToString("N") + ".txt";
             Directory.CreateDirectory(Path.Combine(WebRoot(SiteA), "deploytest"));
             File.WriteAllText(Path.Combine(WebRoot(SiteA), file), "deployed from site A");
