@@ -98,6 +98,8 @@ namespace VelbeTo.Tools
                     }
                 }
                 else if (d.ToolkitObjectType == ToolkitObjectType.KenticoObject ||
+                         d.ToolkitObjectType == ToolkitObjectType.KenticoPage ||
+                         d.ToolkitObjectType == ToolkitObjectType.KenticoCustomTableItem ||
                          d.ToolkitObjectType == ToolkitObjectType.KenticoSettingFile ||
                          d.ToolkitObjectType == ToolkitObjectType.KenticoFile)
                 {
@@ -120,11 +122,11 @@ namespace VelbeTo.Tools
                         }
                     }
                 }
-                else if (d.ToolkitObjectType == ToolkitObjectType.KenticoSubObject)
+                else if (d.ToolkitObjectType == ToolkitObjectType.KenticoSubObject || d.ToolkitObjectType == ToolkitObjectType.DatabaseObject)
                 {
                     d.DeploymentResult = PushViaRegularWebService(sourceSiteInfo, targetSiteInfo, objectId, objectType);
                 }
-                else if (d.ToolkitObjectType == ToolkitObjectType.KenticoPortalFile)
+                else if (d.ToolkitObjectType == ToolkitObjectType.KenticoPortalFile || d.ToolkitObjectType == ToolkitObjectType.File)
                 {
                     d.DeploymentResult = PushViaRegularWebService(sourceSiteInfo, targetSiteInfo, d.FullCodeName, objectType, deploymentSettings);
                 }
@@ -159,7 +161,8 @@ namespace VelbeTo.Tools
 
                var columnList = ColumnInfoProvider.GetColumns(leftObject.FullText, new List<string>(), new List<string>());
 
-                string x = GetValueFromColumnList(columnList, "BINARY");
+                // The file's content comes back base64-encoded inside the full text's <pre> block.
+                string x = System.Text.RegularExpressions.Regex.Match(leftObject.FullText, "<pre>(.*?)</pre>", System.Text.RegularExpressions.RegexOptions.Singleline).Groups[1].Value;
                 string text = GetValueFromColumnList(columnList, "TEXT");
                 
                 if (string.IsNullOrEmpty(x) && !text.StartsWith("1f8b08000000000000"))

@@ -21,6 +21,7 @@ namespace VelbeTo.Tools.Compare.UI
         private string dialogUniqueID = string.Empty;
         private List<DeploymentObjectInfo> diffReportData;
         private int maxSteps = 5;
+        private bool deployRequested = false;
 
         private Literal FinalReportWrapper;
         private Literal StepNumberText;
@@ -223,7 +224,7 @@ namespace VelbeTo.Tools.Compare.UI
                 CurrentStep = Steps.Summary;
 
                 //Determine Settings
-                Settings.TargetServerId = ValidationHelper.GetInteger(DeploymentReportHelper.GetValueFromSession(dialogUniqueID + "_" + Constants.SESSION_VAR_TARGET_SERVER, Constants.SESSION_VAR_TARGET_SERVER), -1);
+                Settings.TargetServerId = ValidationHelper.GetInteger(DeploymentReportHelper.GetValueFromSession(dialogUniqueID + VelbeTo.Tools.UI.Constants.TildeSplitter + Constants.SESSION_VAR_TARGET_SERVER, Constants.SESSION_VAR_TARGET_SERVER), -1);
                 if (Settings.SupportsDeploy)
                 {
                     LoadDefaultFileDeploySettings();
@@ -235,11 +236,11 @@ namespace VelbeTo.Tools.Compare.UI
                 diffReportData.AddRange(DeploymentReportHelper.GenerateListFromInput(dialogUniqueID, Constants.SESSION_VAR_FAILED_DEPENDENCIES, supportedObjectTypes));
                 diffReportData.AddRange(DeploymentReportHelper.GenerateListFromInput(dialogUniqueID, Constants.SESSION_VAR_DEPLOYED_ITEMS, supportedObjectTypes));
 
-                HttpContext.Current.Session.Remove(dialogUniqueID + "_" + Constants.SESSION_VAR_TARGET_SERVER);
-                HttpContext.Current.Session.Remove(dialogUniqueID + "_" + Constants.SESSION_VAR_SELECTED_ITEMS);
-                HttpContext.Current.Session.Remove(dialogUniqueID + "_" + Constants.SESSION_VAR_FAILED_DEPENDENCIES);
-                HttpContext.Current.Session.Remove(dialogUniqueID + "_" + Constants.SESSION_VAR_DEPLOYED_ITEMS);
-                HttpContext.Current.Session.Remove(dialogUniqueID + "_" + Constants.SESSION_VAR_SUPPORTED_OBJECT_TYPES);
+                HttpContext.Current.Session.Remove(dialogUniqueID + VelbeTo.Tools.UI.Constants.TildeSplitter + Constants.SESSION_VAR_TARGET_SERVER);
+                HttpContext.Current.Session.Remove(dialogUniqueID + VelbeTo.Tools.UI.Constants.TildeSplitter + Constants.SESSION_VAR_SELECTED_ITEMS);
+                HttpContext.Current.Session.Remove(dialogUniqueID + VelbeTo.Tools.UI.Constants.TildeSplitter + Constants.SESSION_VAR_FAILED_DEPENDENCIES);
+                HttpContext.Current.Session.Remove(dialogUniqueID + VelbeTo.Tools.UI.Constants.TildeSplitter + Constants.SESSION_VAR_DEPLOYED_ITEMS);
+                HttpContext.Current.Session.Remove(dialogUniqueID + VelbeTo.Tools.UI.Constants.TildeSplitter + Constants.SESSION_VAR_SUPPORTED_OBJECT_TYPES);
 
                 ViewState[Constants.FINAL_DIFF_REPORT_VIEWSTATE_KEY] = diffReportData;
             }
@@ -272,7 +273,15 @@ namespace VelbeTo.Tools.Compare.UI
                     LoadSummary(isFinalReport: true);
                     break;
                 case Steps.Deploy:
-                    StartDeploy();
+                    // Only the postback of the deploy button deploys; later postbacks show the results again.
+                    if (deployRequested)
+                    {
+                        StartDeploy();
+                    }
+                    else
+                    {
+                        GenerateReport(true, true, diffReportData);
+                    }
                     break;
                 default:
                     FinalReportWrapper.Text = CurrentStep.ToString();
@@ -293,7 +302,7 @@ namespace VelbeTo.Tools.Compare.UI
             }
             else
             {
-                StepNumberText.Text = string.Format("CompareDeploy.StepCountReport", stepNumber, maxSteps, stepName);
+                StepNumberText.Text = string.Format(GetString("CompareDeploy.StepCountReport"), stepNumber, maxSteps, GetString(stepName));
                 StepNumberText.Visible = true;
             }
         }
@@ -387,7 +396,7 @@ namespace VelbeTo.Tools.Compare.UI
             Services.TrackUsageCompareDeploymentReport(
                 CurrentSourceSite.ToolkitSiteGUID,
                 CurrentTargetSite.ToolkitSiteGUID,
-                diffReportData.Count(i => i.ToolkitAction == Core.Enums.ToolkitAction.New),
+                diffReportData.Count(i => i.ToolkitAction == Core.Enums.ToolkitAction.Add),
                 diffReportData.Count(i => i.ToolkitAction == Core.Enums.ToolkitAction.Update),
                 diffReportData.Count(i => i.ToolkitAction == Core.Enums.ToolkitAction.File),
                 diffReportData.Count(i => !string.IsNullOrEmpty(i.Notes)));
@@ -397,35 +406,36 @@ namespace VelbeTo.Tools.Compare.UI
         {
             lblWillInclude.Text = lblWillExclude.Text = lblWillFiles.Text = lblWillDatabase.Text = lblWillIgnore.Text = string.Empty;
 
-            string includeLabel = "CompareDeploy.LabelWillInclude";
-            string excludeLabel = "CompareDeploy.LabelWillExclude";
-            string resultIgnore = "Action.Ignore";
+            string includeLabel = GetString("CompareDeploy.LabelWillInclude");
+            string excludeLabel = GetString("CompareDeploy.LabelWillExclude");
+            string resultIgnore = GetString("Action.Ignore");
 
             if (deployComplete)
             {
-                includeLabel = "CompareDeploy.LabelHasSuccessfullyIncluded";
-                excludeLabel = "CompareDeploy.LabelHasNotSuccessfullyIncluded";
-                resultIgnore = "Action.IgnoredBecauseOthers";
+                includeLabel = GetString("CompareDeploy.LabelHasSuccessfullyIncluded");
+                excludeLabel = GetString("CompareDeploy.LabelHasNotSuccessfullyIncluded");
+                resultIgnore = GetString("Action.IgnoredBecauseOthers");
             }
 
-            DeploymentReportHelper.AddItemsToReport(finalReport, deployComplete, "CompareDeploy.ForTableHeaderData", includeLabel + "CompareDeploy.LabelSuffix",
-                data, data.Where(obj => obj.ToolkitAction == Core.Enums.ToolkitAction.New).ToList(), lblWillInclude,
+            // The helper's literals are objects, files, database objects, pages and custom-table rows, in that order.
+            DeploymentReportHelper.AddItemsToReport(finalReport, deployComplete, GetString("CompareDeploy.ForTableHeaderData"), includeLabel,
+                data, data.Where(obj => obj.ToolkitAction == Core.Enums.ToolkitAction.Add).ToList(), lblWillInclude,
                 lblWillFiles, lblWillDatabase, lblWillExclude, lblWillIgnore);
 
-            DeploymentReportHelper.AddItemsToReport(finalReport, deployComplete, "CompareDeploy.LabelFilesChange", excludeLabel + "CompareDeploy.LabelSuffix",
+            DeploymentReportHelper.AddItemsToReport(finalReport, deployComplete, GetString("CompareDeploy.LabelFilesChange"), excludeLabel,
                 data, data.Where(obj => obj.ToolkitAction == Core.Enums.ToolkitAction.Update).ToList(), lblWillInclude,
                 lblWillFiles, lblWillDatabase, lblWillExclude, lblWillIgnore);
 
-            DeploymentReportHelper.AddItemsToReport(finalReport, deployComplete, "CompareDeploy.DatabaseObjectsChange", resultIgnore + "CompareDeploy.LabelIgnoreSuffix",
+            DeploymentReportHelper.AddItemsToReport(finalReport, deployComplete, GetString("CompareDeploy.DatabaseObjectsChange"), resultIgnore,
                 data, data.Where(obj => obj.ToolkitAction == Core.Enums.ToolkitAction.File).ToList(), lblWillInclude,
                 lblWillFiles, lblWillDatabase, lblWillExclude, lblWillIgnore);
 
             //hide show headings as needed
-            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillIncludeHeader", "_lblWillIncludeHeaderDep", lblWillInclude);
-            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillIgnoreHeader", "_lblWillIgnoreHeaderDep", lblWillIgnore);
-            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillExcludeHeader", "_lblWillExcludeHeaderDep", lblWillExclude);
-            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillDatabaseHeader", "_lblWillDatabaseHeaderDep", lblWillDatabase);
-            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillFilesHeader", "_lblWillFilesHeaderDep", lblWillFiles);
+            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillIncludeHeader", GetString("CompareDeploy.HeaderObjects"), lblWillInclude);
+            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillIgnoreHeader", GetString("CompareDeploy.HeaderCustomTableData"), lblWillIgnore);
+            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillExcludeHeader", GetString("CompareDeploy.HeaderPages"), lblWillExclude);
+            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillDatabaseHeader", GetString("CompareDeploy.HeaderDatabase"), lblWillDatabase);
+            DeploymentReportHelper.HideShowHeadingsAsNeeded("_lblWillFilesHeader", GetString("CompareDeploy.HeaderFiles"), lblWillFiles);
 
             //Need to deside right then and there - The deployment method
             SetDeploymentMethod();
@@ -459,7 +469,7 @@ namespace VelbeTo.Tools.Compare.UI
             if (!btnDeploy.Enabled)
             {
                 pnlDiffCompleteNoAutoDepError.Visible = true;
-                litDiffCompleteNoAutoDepError.Text = "CompareDeploy.DiffCompletePrereqError";
+                litDiffCompleteNoAutoDepError.Text = GetString("CompareDeploy.DiffCompletePrereqError");
             }
             else
             {
@@ -488,7 +498,7 @@ namespace VelbeTo.Tools.Compare.UI
 
             var tempProfile = new Core.CompareProfile();
 
-            var possibleParents = CompareHelper.GetPossibleParentTypes(showDebug: false);
+            var possibleParents = CompareHelper.GetPossibleParentTypes(getOnlyOldWayOfCoding: false);
 
             var selectedItemsWithSpecificParents = diffReportData
                 .Where(obj => possibleParents.Contains(obj.ShortType))
@@ -515,8 +525,8 @@ namespace VelbeTo.Tools.Compare.UI
                 .Select(item => item.Key.Item1)
                 .ToList();
 
-            var typesThatNeedParentComparisons = CompareHelper.GetTypesThatNeedParents(showDebug: false);
-            var typesThatNeedSiteComparisons = CompareHelper.GetTypesThatNeedParents(showDebug: true);
+            var typesThatNeedParentComparisons = CompareHelper.GetTypesThatNeedParents(getOnlyOldWayOfCoding: false);
+            var typesThatNeedSiteComparisons = CompareHelper.GetTypesThatNeedParents(getOnlyOldWayOfCoding: true);
 
             //First, check and see if our parents even need to be checked since we may have selected a lower level
             //object (Such as document alias isntead of the actual document with its folder path)
@@ -524,7 +534,7 @@ namespace VelbeTo.Tools.Compare.UI
             foreach (var obj in diffReportData
                 .Where(obj => typesThatNeedSiteComparisons.Contains(obj.ShortType)))
             {
-                var parent = CompareHelper.GetParentByTypeAndId(CurrentSourceSite, tempProfile, obj.ShortType, obj.SourceId, isSourceSite: true);
+                var parent = CompareHelper.GetParentByTypeAndId(CurrentSourceSite, tempProfile, obj.ShortType, obj.SourceId, TrackUsage: true);
                 if (parent != null)
                 {
                     updateDataViewstate = true;
@@ -695,7 +705,7 @@ namespace VelbeTo.Tools.Compare.UI
                     parent.IncludedOriginally = doesDependencyExist;
                     parent.SourceId = sourceObjectId;
                     parent.TargetId = targetObjectId;
-                    parent.ToolkitObjectType = Core.Enums.ToolkitObjectType.Kentico;
+                    parent.ToolkitObjectType = Core.Enums.ToolkitObjectType.KenticoObject;
                     parent.SetStagingTaskType(deploymentResult);
                     parent.SetToolkitAction(deploymentResult);
                     parent.SetParentInfo();
@@ -716,7 +726,7 @@ namespace VelbeTo.Tools.Compare.UI
                 ParentType = parent.Type,
                 ParentCode = parent.FullCodeName,
             };
-            item.ToolkitObjectType = Core.Enums.ToolkitObjectType.Kentico;
+            item.ToolkitObjectType = Core.Enums.ToolkitObjectType.KenticoObject;
             item.SetStagingTaskType(deploymentResult);
             item.SetToolkitAction(deploymentResult);
             item.SetParentInfo();
@@ -727,7 +737,7 @@ namespace VelbeTo.Tools.Compare.UI
         private string ProcessRepeater(Repeater rep)
         {
             var someList = (List<DeploymentObjectInfo>)ViewState["diffReportData"];
-            var supportedPlus = CompareHelper.GetTypesThatNeedParents(showDebug: false);
+            var supportedPlus = CompareHelper.GetTypesThatNeedParents(getOnlyOldWayOfCoding: false);
             string errorMessage = string.Empty;
 
             foreach (RepeaterItem td in rep.Items)
@@ -950,7 +960,7 @@ namespace VelbeTo.Tools.Compare.UI
             string stagingError = string.Empty;
             if (!string.IsNullOrEmpty(Settings.StagingServerError))
             {
-                stagingError = string.Format("CompareDeploy.StagingServerErrorFormat {0}", Settings.StagingServerError);
+                stagingError = string.Format(GetString("CompareDeploy.StagingServerErrorFormat"), Settings.StagingServerError);
                 if (Settings.HasKenticoObjectsInDeployment)
                 {
                     btnNext.Enabled = false;
@@ -960,12 +970,12 @@ namespace VelbeTo.Tools.Compare.UI
             string stagingDetails = string.Empty;
             if (!noStagingServer)
             {
-                stagingDetails = string.Format("CompareDeploy.StagingServerDetailsFormat {0} {1} {2} {3} {4}",
+                stagingDetails = string.Format(GetString("CompareDeploy.StagingServerDetailsFormat"),
                     Settings.StagingServerName, Settings.StagingServerUrl, Settings.StagingServerAuthenticationMethod,
                     Settings.StagingServerUsername, stagingError);
             }
 
-            lblConnectionDetails.Text = string.Format("CompareDeploy.ConnectionDetailsFormat {0} {1}", deployMethod, stagingDetails);
+            lblConnectionDetails.Text = string.Format(GetString("CompareDeploy.ConnectionDetailsFormat"), GetString(deployMethod), stagingDetails);
             litTempDeployFolder.Text = Core.Utils.GetTemporaryDeployPartialPath(Settings.FileDeploymentTempFolder);
         }
 
@@ -1039,7 +1049,7 @@ namespace VelbeTo.Tools.Compare.UI
                 }
                 else
                 {
-                    return "CompareDeploy.IncorrectUserOrPW" + error;
+                    return GetString("CompareDeploy.IncorrectUserOrPW") + error;
                 }
             }
 
@@ -1067,7 +1077,7 @@ namespace VelbeTo.Tools.Compare.UI
 
             if (!canProceed)
             {
-                return "CompareDeploy.OkToLeaveDontBackup";
+                return GetString("CompareDeploy.OkToLeaveDontBackup");
             }
 
             return string.Empty;
@@ -1076,7 +1086,7 @@ namespace VelbeTo.Tools.Compare.UI
         private void StartDeploy()
         {
             List<DeploymentObjectInfo> finalList = new List<DeploymentObjectInfo>();
-            foreach (var obj in diffReportData.Where(item => item.ToolkitAction == Core.Enums.ToolkitAction.New))
+            foreach (var obj in diffReportData.Where(item => item.ToolkitAction == Core.Enums.ToolkitAction.Add))
             {
                 if (obj.SourceId.Contains(Constants.SEMI_COLON))
                 {
@@ -1097,26 +1107,26 @@ namespace VelbeTo.Tools.Compare.UI
             Services.TrackUsageCompareDeploymentComplete(
                 CurrentSourceSite.ToolkitSiteGUID,
                 CurrentTargetSite.ToolkitSiteGUID,
-                finalList.Count(i => i.ToolkitAction == Core.Enums.ToolkitAction.New),
+                finalList.Count(i => i.ToolkitAction == Core.Enums.ToolkitAction.Add),
                 finalList.Count(i => i.ToolkitAction == Core.Enums.ToolkitAction.Update),
                 finalList.Count(i => i.ToolkitAction == Core.Enums.ToolkitAction.File),
                 finalList.Count(i => !string.IsNullOrEmpty(i.Notes)),
+                finalList.Count(i => !string.IsNullOrEmpty(i.DeploymentResult) &&
+                                    i.DeploymentResult.ToLower().StartsWith("deployment succeeded")),
+                finalList.Count(i => !string.IsNullOrEmpty(i.DeploymentResult) &&
+                                    i.DeploymentResult.ToLower().StartsWith("warning")),
                 finalList.Count(i => string.IsNullOrEmpty(i.DeploymentResult) ||
-                                    i.DeploymentResult.ToLower().StartsWith("action.skipped")),
+                                    i.DeploymentResult.ToLower().StartsWith("ignore")),
                 finalList.Count(i => !string.IsNullOrEmpty(i.DeploymentResult) &&
-                                    i.DeploymentResult.ToLower().StartsWith("action.error")),
-                finalList.Count(i => !string.IsNullOrEmpty(i.DeploymentResult) &&
-                                    i.DeploymentResult.ToLower().StartsWith("action.success")),
-                finalList.Count(i => !string.IsNullOrEmpty(i.DeploymentResult) &&
-                                    i.DeploymentResult.ToLower().StartsWith("action.ignore")));
+                                    i.DeploymentResult.ToLower().StartsWith("deployment error")));
         }
 
         private void PushDeployment(DeploymentSettings settings, List<DeploymentObjectInfo> deployList)
         {
             bool needsStaging = deployList.Any(obj =>
-                obj.ToolkitObjectType == Core.Enums.ToolkitObjectType.Document ||
-                obj.ToolkitObjectType == Core.Enums.ToolkitObjectType.Kentico ||
-                obj.ToolkitObjectType == Core.Enums.ToolkitObjectType.Database);
+                obj.ToolkitObjectType == Core.Enums.ToolkitObjectType.KenticoPage ||
+                obj.ToolkitObjectType == Core.Enums.ToolkitObjectType.KenticoObject ||
+                obj.ToolkitObjectType == Core.Enums.ToolkitObjectType.DatabaseObject);
 
             dynamic stagingState = null;
             if (needsStaging)
@@ -1128,7 +1138,7 @@ namespace VelbeTo.Tools.Compare.UI
 
             if (needsStaging)
             {
-                CompareHelper.TurnOffStagingAsNeeded(CurrentSourceSite, CurrentTargetSite, settings.TargetServerId, stagingState);
+                CompareHelper.RestoreOriginalStagingConfig(CurrentSourceSite, CurrentTargetSite, settings.TargetServerId, stagingState);
             }
         }
 
@@ -1140,6 +1150,7 @@ namespace VelbeTo.Tools.Compare.UI
         protected void btnDeploy_Click(object sender, EventArgs e)
         {
             CurrentStep = Steps.Deploy;
+            deployRequested = true;
         }
 
         protected void btnCloseAndRerunCompare_Click(object sender, EventArgs e)

@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Generic;
+using System.Dynamic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+using VelbeTo.Core;
+using Xunit;
+using static VelbeTo.Tests.ExampleSites;
+
+namespace VelbeTo.Tests
+{
+    /// <summary>
+    /// The compare details dialog (Comparison_Details.aspx) and the deployment wizard (Deployment_Report.aspx),
+    /// opened from the compare results page of a project on site A (left toolkit site A, right toolkit site B),
+    /// with the URLs and values the results page's client script sends.
+    /// </summary>
+    public class CompareDeployTests
+    {
+        private static readonly Lazy<string[]> sites = new Lazy<string[]>(() =>
+        {
+            string run = Guid.NewGuid().ToString("N").Substring(0, 6);
+            return new[] { CreateToolkitSite("Deploy left " + run, SiteA, "admin-a"), CreateToolkitSite("Deploy right " + run, SiteB, "admin-b") };
+        });
+
+        // CreateToolkitSite, OpenNewProject and NoSqlFilter as in CompareResultsTests.
+        private static string CreateToolkitSite(string name, string url, string password)
+        {
+            var page = new PageClient().Get(SiteA + "/Admin/ToolkitSiteEdit.aspx")
+                .Post(new Dictionary<string, string> { ["ToolkitSiteDisplayName$txt"] = name, ["ToolkitSiteUrl$txt"] = url }, button: "btnOK");
+            page.Post(button: "btnCheckVersion");
+            page.Post(new Dictionary<string, string> { ["txtCredentialsUsername"] = "administrator", ["txtCredentialsPassword"] = password }, button: "btnSubmitCredentials");
+            Assert.Equal(SiteKey(url), page.Fields()[page.FieldName("txtTokenEncrypted")]);
+            return name;
+        }
+
+        private static PageClient OpenNewProject()
+        {
+            string[] names = sites.Value;
+            string name = "Project " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var form = new PageClient().Get(SiteA + "/Admin/CompareProjectEdit.aspx");
+            string Option(string field, string text) => Regex.Match(
+                Regex.Match(form.Html, "<select[^>]*name=\"[^\"]*" + Regex.Escape(field) + "\"[^>]*>(.*?)</select>", RegexOptions.Singleline).Groups[1].Value,
+                "<option[^>]*value=\"([^\"]*)\"[^>]*>" + Regex.Escape(text) + "</option>").Groups[1].Value;
+            form.Post(new Dictionary<string, string>
+            {
+                ["CompareProjectDisplayName$txt"] = name,
+                ["CompareProjectLeftToolkitSiteGUID$drpObjects"] = Option("CompareProjectLeftToolkitSiteGUID$drpObjects", names[0]),
+                ["CompareProjectRightToolkitSiteGUID$drpObjects"] = Option("CompareProjectRightToolkitSiteGUID$drpObjects", names[1])
+            }, button: "btnOK");
+
+            PageClient list = null;
+            WithSubscription(() =>
+            {
+                list = new PageClient().Get(SiteA + "/Admin/CompareProjects.aspx");
+                string row = Regex.Match(list.Html, "<tr>(?:(?!</tr>).)*" + Regex.Escape(name) + "(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
+                list.Post(eventTarget: "gridProjects", eventArgument: "runcompare|" + Regex.Match(row, "runcompare\\|([0-9a-f-]{36})").Groups[1].Value);
+            });
+            return list;
+        }
+
+        private static readonly Dictionary<string, string> NoSqlFilter = new Dictionary<string, string>
+        {
+            ["drpWithPaths$drp"] = "false",
+            ["drpExcludePaths$drp"] = "true",
+            ["drpExcludeFieldsContents$drp"] = "true"
+        };
+
+        /// <summary>The markup of one result grid.</summary>
+        private static string Grid(string html, string gridId) =>
+            Regex.Match(html, "id=\"" + gridId + "_divGridBoundary\"(.*?)(?=id=\"\\w+_divGridBoundary\"|</form>)", RegexOptions.Singleline).Groups[1].Value;
+
+        /// <summary>Runs the compare and returns the results page.</summary>
+        private static PageClient Results()
+        {
+            var page = OpenNewProject();
+            page.Post(NoSqlFilter, button: "btnRunFilterWithoutSave");
+            Assert.DoesNotContain("alert-error", page.Html);
+            return page;
+        }
+
+        /// <summary>The grid row (type, id, right id) of the object with this name.</summary>
+        private static string[] Row(string html, string name)
+        {
+            var m = Regex.Match(html, "<tr data-type=\"([^\"]*)\" data-id=\"([^\"]*)\" data-rightid=\"([^\"]*)\" data-name=\"" + Regex.Escape(name) + "\"");
+            Assert.True(m.Success, name + " is not in the grids");
+            return new[] { m.Groups[1].Value, m.Groups[2].Value, m.Groups[3].Value };
+        }
+
+        /// <summary>The details dialog's URL as the results page's client script builds it for a row.</summary>
+        private static string DetailsUrl(PageClient results, string name)
+        {
+            string[] row = Row(results.Html, name);
+            string url = Regex.Match(results.Html, "var BSToolkitJS_AUTO_SEARCH = \\{url:'([^']*)'").Groups[1].Value;
+            return new Uri(new Uri(results.Url), url).ToString() + "&objType=" + row[0] + "&serverAlias=" + row[0]
+                + "&left_ObjectId=" + row[1] + "&right_ObjectId=" + row[2];
+        }
+
+        /// <summary>
+        /// Ticks rows on the results page the way its deploy link sends them (type~id**~name**~name, one a line) and
+        /// opens the wizard at the URL the page then opens, with the same session (the client moves on to the wizard).
+        /// </summary>
+        private static PageClient OpenWizard(PageClient results, params string[] lines)
+        {
+            string dialogId = DateTime.Now.Ticks.ToString();
+            results.Post(new Dictionary<string, string> { ["deploySelection"] = string.Join("\r\n", lines), ["deployDialogId"] = dialogId });
+            Assert.Contains("var BSToolkitJS_OPEN_DEPLOY = '" + dialogId + "';", results.Html);
+            string url = Regex.Match(results.Html, "var BSToolkitJS_COMPARE_SITES = \\{deployUrl:'([^']*)'").Groups[1].Value;
+            return results.Get(new Uri(new Uri(results.Url), url).ToString() + "&SupportsDeploy=true&DialogUniqueID=" + dialogId);
+        }
+
+        [Fact]
+        public void TheWizardDeploysASelectedObjectAndAFileFromSiteAToSiteB()
+        {
+            // A role of its own on site A only (imported through the agent, as AgentTests does), so that the seeded ones stay.
+            string roleName = "Deployed" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            dynamic args = new ExpandoObject();
+            args.runAsAnotherUser = false;
+            args.domain = args.username = args.password = "";
+            args.base64FileContent = Convert.ToBase64String(Encoding.UTF8.GetBytes("<package><cms.role><RoleName>" + roleName + "</RoleName><RoleDisplayName>Deployed role</RoleDisplayName><SiteID>1</SiteID></cms.role></package>"));
+            Assert.Equal(string.Empty, SendForSite(SiteA, new ToolkitRequestArguments { Action = MethodNames.ImportRemotePackage, Args = args }));
+
+            var results = Results();
+            results.Post(eventTarget: "btnClearCache");
+            Assert.Matches("<input type='checkbox' class='deploySelect' />", Grid(results.Html, "gridLeft"));
+            var role = Regex.Match(Grid(results.Html, "gridLeft"), "<tr data-type=\"cms.role\" data-id=\"(\\d+)\" data-rightid=\"\" data-name=\"(" + roleName + ")\"");
+            Assert.True(role.Success);
+            string file = "deploytest/" + Guid.NewGuid().ToString("N") + ".txt";
+            Directory.CreateDirectory(Path.Combine(WebRoot(SiteA), "deploytest"));
+            File.WriteAllText(Path.Combine(WebRoot(SiteA), file), "deployed from site A");
+
+            var wizard = OpenWizard(results, "cms.role~" + role.Groups[1].Value + "**~" + roleName + "**~" + roleName, "File~" + file + "**~" + file + "**~" + file);
+            Assert.Contains(roleName, wizard.Text);
+            Assert.Contains(file, wizard.Text);
+            Assert.Contains("Objects Action Type CodeName New items will be deployed cms.role " + roleName, wizard.Text);
+            Assert.Contains("Files Action Type CodeName New items will be deployed File " + file, wizard.Text);
+            wizard.Post(button: "btnNext");
+            Assert.Contains("Step 1 of 5: Deployment method", wizard.Text);
+            Assert.Contains("Write the files as the web site's own account", wizard.Text);
+            wizard.Post(new Dictionary<string, string> { ["radFileDeploymentMethod"] = "Direct" }, button: "btnNext");
+            Assert.Contains("I have a backup of the target's database", wizard.Text);
+            wizard.Post(new Dictionary<string, string> { ["ckbBackupDynamicComponents"] = "on", ["ckbBackupFileSystem"] = "on", ["ckbBackupDatabase"] = "on" }, button: "btnNext");
+            Assert.Contains("The selected items and the items they depend on.", wizard.Text);
+            wizard.Post(button: "btnNext");
+            Assert.Matches("id=\"btnDeploy\"", wizard.Html);
+            wizard.Post(button: "btnDeploy");
+            Assert.Equal(2, Regex.Matches(wizard.Text, "Result: Deployment succeeded.").Count);
+            Assert.Contains("Objects Action Type CodeName New items were deployed cms.role " + roleName, wizard.Text);
+
+            // Site B now holds both: the file under its web root, and the role, which a new compare no longer lists as only on site A.
+            Assert.Equal("deployed from site A", File.ReadAllText(Path.Combine(WebRoot(SiteB), file)));
+            var again = Results();
+            again.Post(eventTarget: "btnClearCache");
+            Assert.DoesNotContain("data-name=\"" + role.Groups[2].Value + "\"", Grid(again.Html, "gridLeft"));
+            again.Post(new Dictionary<string, string> { ["gridIdentical$chkShowIdentical"] = "on" }, eventTarget: "gridIdentical$chkShowIdentical");
+            Assert.Contains("data-name=\"" + role.Groups[2].Value + "\"", Grid(again.Html, "gridIdentical"));
+
+            // A later postback of the dialog shows the results without deploying again.
+            File.Delete(Path.Combine(WebRoot(SiteB), file));
+            wizard.Post(button: "btnCloseAndRerunCompare");
+            Assert.Contains("Result: Deployment succeeded.", wizard.Text);
+            Assert.False(File.Exists(Path.Combine(WebRoot(SiteB), file)));
+        }
+
+        [Fact]
+        public void TheWizardRefusesToDeployWithoutASelectionOrWithoutTheBackupsAndAWindowsLogon()
+        {
+            // Nothing ticked: the summary says so and offers no deployment.
+            var empty = OpenWizard(Results());
+            Assert.Contains("Nothing can be deployed: no item is selected", empty.Text);
+            Assert.DoesNotContain("id=\"btnDeploy\"", empty.Html);
+
+            // A file: another Windows account is refused with the logon's error, and the backups must be confirmed.
+            string file = "deploytest/" + Guid.NewGuid().ToString("N") + ".txt";
+            Directory.CreateDirectory(Path.Combine(WebRoot(SiteA), "deploytest"));
+            File.WriteAllText(Path.Combine(WebRoot(SiteA), file), "not deployed");
+            var wizard = OpenWizard(Results(), "File~" + file + "**~" + file + "**~" + file);
+            wizard.Post(button: "btnNext");
+            wizard.Post(new Dictionary<string, string> { ["radFileDeploymentMethod"] = "Other" }, eventTarget: "radFileDeploymentMethod$1");
+            Assert.Contains("Domain", wizard.Text);
+            wizard.Post(new Dictionary<string, string> { ["radFileDeploymentMethod"] = "Other", ["txtSystemDomain"] = "EXAMPLE", ["txtSystemName"] = "someone", ["txtSystemPassword"] = "wrong" }, button: "btnNext");
+            Assert.Contains("The Windows user name or password is not correct.", wizard.Text);
+            Assert.Contains("Step 1 of 5: Deployment method", wizard.Text);
+
+            wizard.Post(new Dictionary<string, string> { ["radFileDeploymentMethod"] = "Direct", ["txtSystemName"] = "", ["txtSystemPassword"] = "" }, button: "btnNext");
+            Assert.Contains("Step 2 of 5: Backups", wizard.Text);
+            wizard.Post(new Dictionary<string, string> { ["ckbBackupDynamicComponents"] = "on" }, button: "btnNext");
+            Assert.Contains("Confirm the backups before you go on.", wizard.Text);
+            Assert.Contains("Step 2 of 5: Backups", wizard.Text);
+            Assert.False(File.Exists(Path.Combine(WebRoot(SiteB), file)));
+        }
+
+        [Fact]
+        public void TheDetailsDialogShowsTheColumnsOfAnObjectFromBothSites()
+        {
+            var results = Results();
+            var details = results.Get(DetailsUrl(results, "Welcome"));
+
+            Assert.Equal(200, (int)details.Status);
+            Assert.Contains("Page Comparison: Welcome (cms.emailtemplate)", details.Text);
+            Assert.Contains("Site: " + SiteB, details.Text);
+            Assert.Contains("Site: " + SiteA, details.Text);
+            // One column of both sites per tag, a differing one marked; the script that lays them out is on the page.
+            Assert.Matches("<ConfigTag LeftName='EmailTemplateText' LeftValue='Hello [^']*' RightName='EmailTemplateText' RightValue='[^']*We are glad you came.'[^>]*IsDifferent='Different'", details.Html);
+            Assert.Matches("<ConfigTag LeftName='EmailTemplateName' LeftValue='Welcome' RightName='EmailTemplateName' RightValue='Welcome'[^>]*IsDifferent='Same'", details.Html);
+            Assert.Contains(Regex.Matches(details.Html, "<script src=\"([^\"]*WebResource.axd[^\"]*)\"").Cast<Match>(),
+                m => new PageClient().Get(new Uri(new Uri(details.Url), HttpUtility.HtmlDecode(m.Groups[1].Value)).ToString()).Html.Contains("getElementsByTagName('ConfigTag')"));
+        }
+    }
+}
