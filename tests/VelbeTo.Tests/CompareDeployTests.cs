@@ -9,6 +9,7 @@ using System.Web;
 using VelbeTo.Core;
 using Xunit;
 using static VelbeTo.Tests.ExampleSites;
+using static VelbeTo.Tests.CompareResultsTests;
 
 namespace VelbeTo.Tests
 {
@@ -19,59 +20,6 @@ namespace VelbeTo.Tests
     /// </summary>
     public class CompareDeployTests
     {
-        private static readonly Lazy<string[]> sites = new Lazy<string[]>(() =>
-        {
-            string run = Guid.NewGuid().ToString("N").Substring(0, 6);
-            return new[] { CreateToolkitSite("Deploy left " + run, SiteA, "admin-a"), CreateToolkitSite("Deploy right " + run, SiteB, "admin-b") };
-        });
-
-        // CreateToolkitSite, OpenNewProject and NoSqlFilter as in CompareResultsTests.
-        private static string CreateToolkitSite(string name, string url, string password)
-        {
-            var page = new PageClient().Get(SiteA + "/Admin/ToolkitSiteEdit.aspx")
-                .Post(new Dictionary<string, string> { ["ToolkitSiteDisplayName$txt"] = name, ["ToolkitSiteUrl$txt"] = url }, button: "btnOK");
-            page.Post(button: "btnCheckVersion");
-            page.Post(new Dictionary<string, string> { ["txtCredentialsUsername"] = "administrator", ["txtCredentialsPassword"] = password }, button: "btnSubmitCredentials");
-            Assert.Equal(SiteKey(url), page.Fields()[page.FieldName("txtTokenEncrypted")]);
-            return name;
-        }
-
-        private static PageClient OpenNewProject()
-        {
-            string[] names = sites.Value;
-            string name = "Project " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            var form = new PageClient().Get(SiteA + "/Admin/CompareProjectEdit.aspx");
-            string Option(string field, string text) => Regex.Match(
-                Regex.Match(form.Html, "<select[^>]*name=\"[^\"]*" + Regex.Escape(field) + "\"[^>]*>(.*?)</select>", RegexOptions.Singleline).Groups[1].Value,
-                "<option[^>]*value=\"([^\"]*)\"[^>]*>" + Regex.Escape(text) + "</option>").Groups[1].Value;
-            form.Post(new Dictionary<string, string>
-            {
-                ["CompareProjectDisplayName$txt"] = name,
-                ["CompareProjectLeftToolkitSiteGUID$drpObjects"] = Option("CompareProjectLeftToolkitSiteGUID$drpObjects", names[0]),
-                ["CompareProjectRightToolkitSiteGUID$drpObjects"] = Option("CompareProjectRightToolkitSiteGUID$drpObjects", names[1])
-            }, button: "btnOK");
-
-            PageClient list = null;
-            WithSubscription(() =>
-            {
-                list = new PageClient().Get(SiteA + "/Admin/CompareProjects.aspx");
-                string row = Regex.Match(list.Html, "<tr>(?:(?!</tr>).)*" + Regex.Escape(name) + "(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
-                list.Post(eventTarget: "gridProjects", eventArgument: "runcompare|" + Regex.Match(row, "runcompare\\|([0-9a-f-]{36})").Groups[1].Value);
-            });
-            return list;
-        }
-
-        private static readonly Dictionary<string, string> NoSqlFilter = new Dictionary<string, string>
-        {
-            ["drpWithPaths$drp"] = "false",
-            ["drpExcludePaths$drp"] = "true",
-            ["drpExcludeFieldsContents$drp"] = "true"
-        };
-
-        /// <summary>The markup of one result grid.</summary>
-        private static string Grid(string html, string gridId) =>
-            Regex.Match(html, "id=\"" + gridId + "_divGridBoundary\"(.*?)(?=id=\"\\w+_divGridBoundary\"|</form>)", RegexOptions.Singleline).Groups[1].Value;
-
         /// <summary>Runs the compare and returns the results page.</summary>
         private static PageClient Results()
         {

@@ -13,7 +13,7 @@ namespace VelbeTo.Tests
     /// <summary>
     /// The compare results page (Comparison_Results.aspx) of a compare project on site A whose left toolkit site is
     /// site A and whose right one is site B. The project is created on the compare-project form and run from the
-    /// project list, through its subscription gate.
+    /// project list, through its subscription gate. The deployment tests open their results the same way.
     /// </summary>
     public class CompareResultsTests
     {
@@ -39,7 +39,7 @@ namespace VelbeTo.Tests
         /// list, with the vendor stand-in answering "subscribed" so that the gate lets the run through;
         /// returns the client on the project's results page.
         /// </summary>
-        private static PageClient OpenNewProject()
+        internal static PageClient OpenNewProject()
         {
             string[] names = sites.Value;
             string name = "Project " + Guid.NewGuid().ToString("N").Substring(0, 6);
@@ -65,7 +65,7 @@ namespace VelbeTo.Tests
         }
 
         /// <summary>The filter set so that the compare needs no SQL Server: no database objects, pages and custom tables compared.</summary>
-        private static readonly Dictionary<string, string> NoSqlFilter = new Dictionary<string, string>
+        internal static readonly Dictionary<string, string> NoSqlFilter = new Dictionary<string, string>
         {
             ["drpWithPaths$drp"] = "false",
             ["drpExcludePaths$drp"] = "true",
@@ -73,7 +73,7 @@ namespace VelbeTo.Tests
         };
 
         /// <summary>The markup of one result grid.</summary>
-        private static string Grid(string html, string gridId) =>
+        internal static string Grid(string html, string gridId) =>
             Regex.Match(html, "id=\"" + gridId + "_divGridBoundary\"(.*?)(?=id=\"\\w+_divGridBoundary\"|</form>)", RegexOptions.Singleline).Groups[1].Value;
 
         /// <summary>The names of the objects listed in a result grid.</summary>
