@@ -415,9 +415,8 @@ namespace VelbeTo.Core
             }
 
 
-            // The exclude options copy the top-level excludes into filterList, and the
-            // include-only option adds them to profile.ObjectList. Under IncludeOnlyListed the
-            // types the profile asked to exclude therefore end up in the include list.
+            // Every option copies the top-level excludes into filterList, so the types the profile
+            // asked to exclude are skipped under IncludeOnlyListed too.
             if ((profile.ObjectFilterOption == CompareProfile.FilterOptions.ExcludeListed) || (profile.ObjectFilterOption == CompareProfile.FilterOptions.IncludeAll))
             {
                 filterList.AddRange(excludeTopLevelList);
@@ -435,7 +434,7 @@ namespace VelbeTo.Core
             }
             else if (profile.ObjectFilterOption == CompareProfile.FilterOptions.IncludeOnlyListed)
             {
-                profile.ObjectList.AddRange(excludeTopLevelList);
+                filterList.AddRange(excludeTopLevelList);
             }
 
             #region "Pages"
@@ -478,7 +477,7 @@ namespace VelbeTo.Core
 
                         foreach (TreeNode treeNode in query)
                         {
-                            CompareObjectInfo editTreeTreeNode = CompareObjectInfo.CreateInstance(treeNode, profile, IdCodeList, loadFullText, "document");
+                            CompareObjectInfo editTreeTreeNode = CompareObjectInfo.CreateInstance(treeNode, profile, IdCodeList, loadFullText, "NodeAliasPath");
                             if (editTreeTreeNode != null)
                             {
                                 returnList.Add(editTreeTreeNode);
@@ -497,10 +496,8 @@ namespace VelbeTo.Core
             }
             #endregion
 
-            // An empty entry is added after the page section, so a class name that lowercases to
-            // an empty string counts as "Does not match filter list" in the business object loop.
-            // The page query is already built by this point and is unaffected.
-            filterList.Add(string.Empty);
+            // Pages are compared by the page section only: the business object loop skips them.
+            filterList.Add("cms.document");
 
             #region "VelbeTo.CustomModuleData"
             if (profile.SearchCustomTableData == true)

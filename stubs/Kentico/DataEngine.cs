@@ -298,11 +298,14 @@ namespace CMS.DataEngine
         public IQueryProvider Provider => Queryable.Provider;
     }
 
-    /// <summary>A query over an object type given by its object type or class name.</summary>
+    /// <summary>
+    /// A query over an object type given by its object type or by a class name that is one. A page type's or a
+    /// custom table's class name is no object type: its query has no type and finds nothing.
+    /// </summary>
     public partial class ObjectQuery : ObjectQuery<BaseInfo>
     {
         public ObjectQuery(string objectTypeOrClassName, bool checkObjectType = true)
-            : base(InfoStore.ResolveObjectType(objectTypeOrClassName)) { }
+            : base(InfoStore.GetType(objectTypeOrClassName)?.ObjectType ?? objectTypeOrClassName) { }
     }
 
     public static partial class ObjectTypeManager

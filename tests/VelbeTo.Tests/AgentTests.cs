@@ -75,6 +75,16 @@ namespace VelbeTo.Tests
         }
 
         [Fact]
+        public void AnIncludeOnlyObjectListComparesTheListedTypesAndNotTheExcludedOnes()
+        {
+            // A new profile excludes users and the site associations (settings categories among them).
+            var profile = new CompareProfile { SearchDatabaseObjects = false, ObjectFilterOption = CompareProfile.FilterOptions.IncludeOnlyListed, ObjectList = new List<string> { "cms.role" } };
+            var list = Json.Deserialize<RequestResponseCompareList>(SendForSite(SiteA, new ToolkitRequestArguments { Action = MethodNames.GetKenticoObjects, Profile = profile }));
+            Assert.Contains(list.CompareList, o => o.Name == "Editors");
+            Assert.All(list.CompareList, o => Assert.Equal("cms.role", o.Type));
+        }
+
+        [Fact]
         public void AnObjectsParentAndAParentWithItsChildrenComeBackByTypeAndIdOrCodeName()
         {
             var profile = new CompareProfile { SearchDatabaseObjects = false };

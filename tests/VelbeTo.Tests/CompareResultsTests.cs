@@ -95,6 +95,8 @@ namespace VelbeTo.Tests
             Assert.Matches("\\d+ objects compared in", page.Text);
             // Other tests add objects to the sites (imports, deployments), so only objects they leave alone are named.
             Assert.Superset(new HashSet<string> { "/About", "SiteA" }, new HashSet<string>(Names(page.Html, "gridLeft")));
+            // Each page comes once, named by its alias path.
+            Assert.Single(Names(page.Html, "gridLeft"), "/About");
             Assert.Contains("740fffd6-a834-56dd-8e05-e6e72bba2640", Names(page.Html, "gridRight"));
             Assert.Contains("Welcome", Names(page.Html, "gridMissingRight"));
             Assert.Empty(Names(page.Html, "gridMissingLeft"));
@@ -116,6 +118,21 @@ namespace VelbeTo.Tests
             Assert.Contains("alert-error", page.Html);
             Assert.Contains(((string)reply["OriginalErrorText"]).Split('\n')[0], page.Text);
             Assert.DoesNotContain("<tr data-type=", page.Html);
+        }
+
+        [Fact]
+        public void PagesAndCustomTableRowsAreComparedOnlyAsThePageSettingsSay()
+        {
+            var page = OpenNewProject();
+            page.Post(new Dictionary<string, string>(NoSqlFilter) { ["drpExcludePaths$drp"] = "false", ["drpExcludeFieldsContents$drp"] = "false" }, button: "btnRunFilterWithoutSave");
+            page.Post(new Dictionary<string, string> { ["gridIdentical$chkShowIdentical"] = "on" }, eventTarget: "gridIdentical$chkShowIdentical");
+            Assert.Contains("Editors", Names(page.Html, "gridIdentical"));
+            Assert.DoesNotMatch("data-type=\"(cms\\.document|customtableitem)", page.Html);
+
+            // Pages on with /About excluded by its alias path: the other pages come once each.
+            page.Post(new Dictionary<string, string>(NoSqlFilter) { ["txtFilterBizFormFormFieldName"] = "/About" }, button: "btnRunFilterWithoutSave");
+            var names = Regex.Matches(page.Html, "<tr data-type=\"cms\\.document[^\"]*\" data-id=\"[^\"]*\" data-rightid=\"[^\"]*\" data-name=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+            Assert.Equal(new[] { "/", "/Home" }, names.OrderBy(n => n));
         }
 
         [Fact]

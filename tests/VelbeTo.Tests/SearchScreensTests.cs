@@ -141,9 +141,9 @@ namespace VelbeTo.Tests
         }
 
         /// <summary>The agent's search of site B for the terms, with no database objects; its hits.</summary>
-        private static List<Dictionary<string, object>> AgentSearch(string terms)
+        private static List<Dictionary<string, object>> AgentSearch(string terms, bool pagesAndCustomTables = false)
         {
-            var profile = new CompareProfile { SearchDatabaseObjects = false, RequestFrom = CompareProfile.ToolkitModule.Search };
+            var profile = new CompareProfile { SearchDatabaseObjects = false, RequestFrom = CompareProfile.ToolkitModule.Search, SearchPages = pagesAndCustomTables, SearchCustomTableData = pagesAndCustomTables };
             profile.SetSearchTerms(terms);
             var reply = Json.Deserialize<Dictionary<string, object>>(SendForSite(SiteB, new ToolkitRequestArguments { Action = ToolkitObjectHelper.ToolkitAction_Search, Profile = profile }));
             Assert.True(reply.ContainsKey("KenticoVersion") && reply.ContainsKey("Version"));
@@ -159,6 +159,10 @@ namespace VelbeTo.Tests
             Assert.Equal("Welcome", hit["Name"]);
             Assert.Equal("Welcome e-mail", hit["Display"]);
             Assert.Contains("glad", (string)hit["Context"]);
+
+            // Pages and custom-table rows come from their own sections, once each.
+            Assert.Single(AgentSearch("deploy", true), h => (string)h["Type"] == "customtableitem.velbeto.faq");
+            Assert.Equal("/Home", Assert.Single(AgentSearch("Home", true), h => ((string)h["Type"]).StartsWith("cms.document"))["Name"]);
         }
 
         [Fact]
