@@ -11,16 +11,17 @@ namespace VelbeTo.Tools
 public static partial class CompareHelper
 {
 	/// <summary>
-	/// Puts staging back the way TurnOnStagingAsNeeded found it, from the state it returned (states it did not
-	/// capture are sent empty, and the agent leaves them as they are).
+	/// Puts back on the source site what TurnOnStagingAsNeeded changed there (staging mode, the change logs and the
+	/// staging server), each from the earlier value it captured. States it did not capture, the target's among
+	/// them, are sent empty, and the agent leaves them as they are.
 	/// </summary>
 	public static void RestoreOriginalStagingConfig(ToolkitSiteInfo sourceSiteInfo, ToolkitSiteInfo targetSiteInfo, int stagingServerId, dynamic originalState)
 	{
 var requestObj = new ToolkitRequestArguments { Action = Actions.WebFarm_State_UpdateState };
 		requestObj.Args = new ExpandoObject();
-		requestObj.Args.ServerEnabled = originalState.SourceStagingServerWasEnabled;
-		// The web-farm server state is restored on the target site, while the scheduled-task state
-		// below goes to the source site.
+		requestObj.Args.ServerEnabled = null;
+		// The web-farm server state goes to the target site, while the scheduled-task state below
+		// goes to the source site.
 		var requestResponse = ToolkitHelper.GetJsonFromRemoteSite(targetSiteInfo, requestObj);
 		// The reply is only logged on failure and then dropped, so a failed restore does not stop
 		// the second request.
@@ -34,7 +35,10 @@ requestObj = new ToolkitRequestArguments { Action = Actions.SchedulerTask_State_
 		requestObj.Args.MLTasksEnabled = null;
 		requestObj.Args.NotificationsEnabled = null;
 		requestObj.Args.ExportTasksEnabled = null;
-		requestObj.Args.StagingLogEnabled = originalState.SourceStagingLogChanges;
+		requestObj.Args.StagingLogChanges = originalState.SourceStagingLogChanges;
+		requestObj.Args.StagingLogObjectChanges = originalState.SourceStagingLogObjectChanges;
+		requestObj.Args.StagingLogDataChanges = originalState.SourceStagingLogDataChanges;
+		requestObj.Args.StagingMode = originalState.SourceWasInStagingMode;
 		requestObj.Args.IntegrationTasksEnabled = null;
 		var responseResult = ToolkitHelper.GetJsonFromRemoteSite(sourceSiteInfo, requestObj);
 		PostProcessResponse(MethodBase.GetCurrentMethod().Name, sourceSiteInfo, requestObj, responseResult);

@@ -128,11 +128,12 @@ namespace CMS.DataEngine
         {
             EnsureLoaded();
             ObjectTypeInfo typeInfo = info.TypeInfo;
+            string listType = ResolveObjectType(typeInfo.ObjectType);
             lock (sync)
             {
-                if (!objects.TryGetValue(typeInfo.ObjectType, out var list))
+                if (!objects.TryGetValue(listType, out var list))
                 {
-                    objects[typeInfo.ObjectType] = list = new List<BaseInfo>();
+                    objects[listType] = list = new List<BaseInfo>();
                 }
                 if (typeInfo.IDColumn != null && info.GetIntegerValue(typeInfo.IDColumn, 0) <= 0)
                 {
@@ -159,7 +160,7 @@ namespace CMS.DataEngine
             EnsureLoaded();
             lock (sync)
             {
-                if (objects.TryGetValue(info.TypeInfo.ObjectType, out var list))
+                if (objects.TryGetValue(ResolveObjectType(info.TypeInfo.ObjectType), out var list))
                 {
                     list.RemoveAll(o => o == info || (info.TypeInfo.IDColumn != null && o.ObjectID == info.ObjectID));
                 }

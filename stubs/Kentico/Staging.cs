@@ -169,9 +169,9 @@ namespace CMS.Synchronization
             var data = (Dictionary<string, object>)new JavaScriptSerializer().DeserializeObject(taskData);
             string objectType = (string)data["objectType"];
             var values = (Dictionary<string, object>)data["values"];
+            if (objectType.StartsWith(TreeNode.OBJECT_TYPE + ".")) objectType = TreeNode.OBJECT_TYPE;
             BaseInfo sample = InfoStore.NewInfo(objectType);
             ObjectTypeInfo typeInfo = sample.TypeInfo;
-            if (objectType.StartsWith(TreeNode.OBJECT_TYPE + ".")) objectType = TreeNode.OBJECT_TYPE;
             BaseInfo existing = InfoStore.All(objectType).FirstOrDefault(o =>
                 (typeInfo.GUIDColumn != null && values.ContainsKey(typeInfo.GUIDColumn) && string.Equals(o.GetStringValue(typeInfo.GUIDColumn, null), Convert.ToString(values[typeInfo.GUIDColumn]), StringComparison.OrdinalIgnoreCase))
                 || (typeInfo.CodeNameColumn != null && values.ContainsKey(typeInfo.CodeNameColumn) && string.Equals(o.GetStringValue(typeInfo.CodeNameColumn, null), Convert.ToString(values[typeInfo.CodeNameColumn]), StringComparison.OrdinalIgnoreCase)));

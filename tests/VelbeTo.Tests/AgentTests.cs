@@ -175,10 +175,10 @@ namespace VelbeTo.Tests
             dynamic tasks = new ExpandoObject();
             tasks.ServerId = server.ResultID;
             tasks.TasksEnabled = true;
-            tasks.StagingLogEnabled = false;
+            tasks.StagingLogChanges = false;
             var taskState = Json.Deserialize<GenericResponse>(SendForSite(SiteA, new ToolkitRequestArguments { Action = Actions.SchedulerTask_State_UpdateState, Args = tasks }));
             Assert.Equal(server.ResultID, taskState.ResultID);
-            Assert.True(taskState.Properties.ContainsKey("IntegrationTasksEnabled"));
+            Assert.Equal(true, taskState.Properties["StagingLogChanges"]);
         }
 
         [Fact]

@@ -59,16 +59,34 @@ namespace VelbeTo.Tests
             return results.Get(new Uri(new Uri(results.Url), url).ToString() + "&SupportsDeploy=true&DialogUniqueID=" + dialogId);
         }
 
-        [Fact]
-        public void TheWizardDeploysASelectedObjectAndAFileFromSiteAToSiteB()
+        /// <summary>
+        /// Site A's staging switches and site B's web-farm state as the agent's state actions report them, after
+        /// setting them to the value when one is given.
+        /// </summary>
+        private static List<object> StagingState(bool? value = null)
         {
-            // A role of its own on site A only (imported through the agent, as AgentTests does), so that the seeded ones stay.
+            dynamic switches = new ExpandoObject();
+            switches.StagingMode = switches.StagingLogChanges = switches.StagingLogObjectChanges = switches.StagingLogDataChanges = value;
+            dynamic farm = new ExpandoObject();
+            farm.ServerEnabled = value;
+            var a = Json.Deserialize<GenericResponse>(SendForSite(SiteA, new ToolkitRequestArguments { Action = Actions.SchedulerTask_State_UpdateState, Args = switches }));
+            var b = Json.Deserialize<GenericResponse>(SendForSite(SiteB, new ToolkitRequestArguments { Action = Actions.WebFarm_State_UpdateState, Args = farm }));
+            return new List<object> { a.Properties["StagingMode"], a.Properties["StagingLogChanges"], a.Properties["StagingLogObjectChanges"], a.Properties["StagingLogDataChanges"], b.Properties["ServerEnabled"] };
+        }
+
+        [Fact]
+        public void TheWizardDeploysASelectedObjectAPageAndAFileFromSiteAToSiteBAndPutsStagingBack()
+        {
+            // A role and a page of their own on site A only (imported through the agent, as AgentTests does), so that the seeded ones stay.
             string roleName = "Deployed" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string pagePath = "/" + roleName;
             dynamic args = new ExpandoObject();
             args.runAsAnotherUser = false;
             args.domain = args.username = args.password = "";
-            args.base64FileContent = Convert.ToBase64String(Encoding.UTF8.GetBytes("<package><cms.role><RoleName>" + roleName + "</RoleName><RoleDisplayName>Deployed role</RoleDisplayName><SiteID>1</SiteID></cms.role></package>"));
+            args.base64FileContent = Convert.ToBase64String(Encoding.UTF8.GetBytes("<package><cms.role><RoleName>" + roleName + "</RoleName><RoleDisplayName>Deployed role</RoleDisplayName><SiteID>1</SiteID></cms.role>"
+                + "<cms.document><ClassName>CMS.MenuItem</ClassName><NodeAliasPath>" + pagePath + "</NodeAliasPath><NodeLevel>1</NodeLevel><DocumentName>Deployed page</DocumentName><DocumentCulture>en-US</DocumentCulture><NodeSiteID>1</NodeSiteID></cms.document></package>"));
             Assert.Equal(string.Empty, SendForSite(SiteA, new ToolkitRequestArguments { Action = MethodNames.ImportRemotePackage, Args = args }));
+            StagingState(false);
 
             var results = Results();
             results.Post(eventTarget: "btnClearCache");
@@ -79,7 +97,10 @@ namespace VelbeTo.Tests
             Directory.CreateDirectory(Path.Combine(WebRoot(SiteA), "deploytest"));
             File.WriteAllText(Path.Combine(WebRoot(SiteA), file), "deployed from site A");
 
-            var wizard = OpenWizard(results, "cms.role~" + role.Groups[1].Value + "**~" + roleName + "**~" + roleName, "File~" + file + "**~" + file + "**~" + file);
+            string[] page = Row(Grid(results.Html, "gridLeft"), pagePath);
+
+            var wizard = OpenWizard(results, "cms.role~" + role.Groups[1].Value + "**~" + roleName + "**~" + roleName, "File~" + file + "**~" + file + "**~" + file,
+                page[0] + "~" + page[1] + "**~" + pagePath + "**~" + pagePath);
             Assert.Contains(roleName, wizard.Text);
             Assert.Contains(file, wizard.Text);
             Assert.Contains("Objects Action Type CodeName New items will be deployed cms.role " + roleName, wizard.Text);
@@ -94,16 +115,21 @@ namespace VelbeTo.Tests
             wizard.Post(button: "btnNext");
             Assert.Matches("id=\"btnDeploy\"", wizard.Html);
             wizard.Post(button: "btnDeploy");
-            Assert.Equal(2, Regex.Matches(wizard.Text, "Result: Deployment succeeded.").Count);
+            Assert.Equal(3, Regex.Matches(wizard.Text, "Result: Deployment succeeded.").Count);
             Assert.Contains("Objects Action Type CodeName New items were deployed cms.role " + roleName, wizard.Text);
+            // The staging switches the deployment turned on are back at their earlier values, and site B's web farm is left as it was.
+            Assert.Equal(new List<object> { false, false, false, false, false }, StagingState());
 
-            // Site B now holds both: the file under its web root, and the role, which a new compare no longer lists as only on site A.
+            // Site B now holds all three: the file under its web root, and the role and the page, which a new compare lists as identical.
             Assert.Equal("deployed from site A", File.ReadAllText(Path.Combine(WebRoot(SiteB), file)));
             var again = Results();
             again.Post(eventTarget: "btnClearCache");
-            Assert.DoesNotContain("data-name=\"" + role.Groups[2].Value + "\"", Grid(again.Html, "gridLeft"));
             again.Post(new Dictionary<string, string> { ["gridIdentical$chkShowIdentical"] = "on" }, eventTarget: "gridIdentical$chkShowIdentical");
-            Assert.Contains("data-name=\"" + role.Groups[2].Value + "\"", Grid(again.Html, "gridIdentical"));
+            foreach (string name in new[] { roleName, pagePath })
+            {
+                Assert.DoesNotContain("data-name=\"" + name + "\"", Grid(again.Html, "gridLeft"));
+                Assert.Contains("data-name=\"" + name + "\"", Grid(again.Html, "gridIdentical"));
+            }
 
             // A later postback of the dialog shows the results without deploying again.
             File.Delete(Path.Combine(WebRoot(SiteB), file));
@@ -132,7 +158,10 @@ namespace VelbeTo.Tests
             Assert.Contains("The Windows user name or password is not correct.", wizard.Text);
             Assert.Contains("Step 1 of 5: Deployment method", wizard.Text);
 
-            wizard.Post(new Dictionary<string, string> { ["radFileDeploymentMethod"] = "Direct", ["txtSystemName"] = "", ["txtSystemPassword"] = "" }, button: "btnNext");
+            // Back to the site's own account: the account typed before is not tried again.
+            wizard.Post(new Dictionary<string, string> { ["radFileDeploymentMethod"] = "Direct" }, eventTarget: "radFileDeploymentMethod$0");
+            Assert.DoesNotContain("Domain", wizard.Text);
+            wizard.Post(button: "btnNext");
             Assert.Contains("Step 2 of 5: Backups", wizard.Text);
             wizard.Post(new Dictionary<string, string> { ["ckbBackupDynamicComponents"] = "on" }, button: "btnNext");
             Assert.Contains("Confirm the backups before you go on.", wizard.Text);
@@ -148,8 +177,13 @@ namespace VelbeTo.Tests
 
             Assert.Equal(200, (int)details.Status);
             Assert.Contains("Page Comparison: Welcome (cms.emailtemplate)", details.Text);
-            Assert.Contains("Site: " + SiteB, details.Text);
-            Assert.Contains("Site: " + SiteA, details.Text);
+            // The sites in the order of the columns, left then right, and once each, also after Show all and Synchronize.
+            foreach (string button in new[] { null, "btnShowAll", "btnSynch" })
+            {
+                if (button != null) details.Post(button: button);
+                Assert.Single(Regex.Matches(details.Text, "Site: " + Regex.Escape(SiteA) + " Site: " + Regex.Escape(SiteB)).Cast<Match>());
+                Assert.Single(Regex.Matches(details.Html, "<ConfigTag LeftName='EmailTemplateName'").Cast<Match>());
+            }
             // One column of both sites per tag, a differing one marked; the script that lays them out is on the page.
             Assert.Matches("<ConfigTag LeftName='EmailTemplateText' LeftValue='Hello [^']*' RightName='EmailTemplateText' RightValue='[^']*We are glad you came.'[^>]*IsDifferent='Different'", details.Html);
             Assert.Matches("<ConfigTag LeftName='EmailTemplateName' LeftValue='Welcome' RightName='EmailTemplateName' RightValue='Welcome'[^>]*IsDifferent='Same'", details.Html);

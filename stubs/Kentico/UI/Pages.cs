@@ -58,7 +58,9 @@ namespace CMS.UIControls
             base.Render(writer);
         }
 
-        protected override void RenderContents(HtmlTextWriter writer) => writer.Write("<h2>" + TitleText + "</h2>");
+        /// <summary>The title; a dialog's title has the dialog's close button.</summary>
+        protected override void RenderContents(HtmlTextWriter writer) =>
+            writer.Write((IsDialog ? "<a href=\"#\" class=\"close\" style=\"float:right\" title=\"Close\" onclick=\"return CloseDialog();\">&times;</a>" : string.Empty) + "<h2>" + TitleText + "</h2>");
     }
 
     public partial class CMSPage : Page
@@ -204,9 +206,20 @@ namespace CMS.UIControls
         }
     }
 
-    /// <summary>A page shown in a dialog window.</summary>
+    /// <summary>
+    /// A page shown in a dialog: wopener is the window that opened it, and CloseDialog() closes the dialog (the
+    /// in-page dialog of modalDialog, else the window).
+    /// </summary>
     public partial class CMSModalPage : CMSUIPage
     {
         public CMSModalPage() { PageTitle.IsDialog = true; }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            ClientScript.RegisterClientScriptBlock(typeof(CMSModalPage), "CloseDialog",
+                "var wopener = window.parent !== window ? window.parent : window.opener;\n"
+                + "function CloseDialog() { if (window.parent !== window && window.parent.closeModalDialog) { window.parent.closeModalDialog(window); } else { window.close(); } return false; }", true);
+            base.OnLoad(e);
+        }
     }
 }

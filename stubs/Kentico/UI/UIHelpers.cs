@@ -138,10 +138,19 @@ namespace CMS.Helpers
         public static void RegisterClientScriptBlock(Control control, Type type, string key, string script, bool addScriptTags) =>
             Scripts(control).RegisterClientScriptBlock(type, key, script, addScriptTags);
 
-        /// <summary>Defines modalDialog(url, name, width, height): opens the URL in a new window of that size.</summary>
+        /// <summary>
+        /// Defines modalDialog(url, name, width, height): opens the URL in a dialog in the page (an iframe of that size
+        /// over a dimmed layer), and closeModalDialog(window), which the dialog page's CloseDialog() calls to close it.
+        /// </summary>
         public static void RegisterDialogScript(Page page) =>
             page.ClientScript.RegisterClientScriptBlock(typeof(ScriptHelper), "modalDialog",
-                "function modalDialog(url, name, width, height) { var w = window.open(url, name || '_blank', 'width=' + (width || 800) + ',height=' + (height || 600) + ',resizable=yes,scrollbars=yes'); if (w) { w.focus(); } return false; }", true);
+                "function modalDialog(url, name, width, height) { var layer = document.createElement('div'); layer.className = 'modal-dialog-layer';"
+                + " layer.style.cssText = 'position:fixed;top:0;left:0;right:0;bottom:0;background:rgba(0,0,0,0.4);z-index:10000';"
+                + " var frame = document.createElement('iframe'); frame.name = name || ''; frame.src = url;"
+                + " frame.style.cssText = 'position:absolute;top:5%;left:50%;transform:translateX(-50%);border:0;background:#fff;max-width:95%;max-height:90%;width:' + (width || 800) + 'px;height:' + (height || 600) + 'px';"
+                + " layer.appendChild(frame); document.body.appendChild(layer); return false; }\n"
+                + "function closeModalDialog(dialogWindow) { var frames = document.querySelectorAll('.modal-dialog-layer iframe');"
+                + " for (var i = 0; i < frames.length; i++) { if (frames[i].contentWindow === dialogWindow) { document.body.removeChild(frames[i].parentNode); } } }", true);
 
         /// <summary>Shows a loading layer with the message while the page posts back.</summary>
         public static void RegisterLoader(Page page, string message)

@@ -206,25 +206,28 @@ namespace VelbeTo.Agent
         }
 
         /// <summary>
-        /// Sets whether this site's web-farm server is enabled; replies with the state it had.
+        /// Sets whether this site's web-farm server is enabled, unless the value is empty; replies with the state it had.
         /// </summary>
         private static void UpdateWebFarmState(HttpContext context, ToolkitRequestArguments args)
         {
             dynamic properties = new ExpandoObject();
             properties.ServerEnabled = GetSetting(AgentConstants.WebFarmEnabledSettingKey);
-            SetSetting(AgentConstants.WebFarmEnabledSettingKey, Convert.ToBoolean(args.Args.ServerEnabled));
+            if (args.Args.ServerEnabled != null)
+            {
+                SetSetting(AgentConstants.WebFarmEnabledSettingKey, Convert.ToBoolean(args.Args.ServerEnabled));
+            }
             ReturnResponse(context, new GenericResponse { Properties = properties });
         }
 
         /// <summary>
-        /// Sets the scheduler and staging switches the arguments name (a settings key "CMS" + name each)
-        /// and the staging server's state; replies with the states they had.
+        /// Sets the staging switches the arguments name (the settings key "CMS" + name each) and, from TasksEnabled,
+        /// the staging server's state; an empty value leaves its switch as it is. Replies with the states they had.
         /// </summary>
         private static void UpdateSchedulerTaskState(HttpContext context, ToolkitRequestArguments args)
         {
             var values = (IDictionary<string, object>)args.Args;
             IDictionary<string, object> properties = new ExpandoObject();
-            foreach (string name in new[] { "TasksEnabled", "ImportTasksEnabled", "MLTasksEnabled", "NotificationsEnabled", "ExportTasksEnabled", "StagingLogEnabled", "IntegrationTasksEnabled" })
+            foreach (string name in new[] { "StagingMode", "StagingLogChanges", "StagingLogObjectChanges", "StagingLogDataChanges" })
             {
                 properties[name] = GetSetting("CMS" + name);
                 if (values.TryGetValue(name, out object value) && value != null)
@@ -233,6 +236,7 @@ namespace VelbeTo.Agent
                 }
             }
             ServerInfo server = ServerInfoProvider.GetServerInfo(ValidationHelper.GetInteger(values.TryGetValue("ServerId", out object id) ? id : null, 0));
+            properties["TasksEnabled"] = server?.ServerEnabled;
             if (server != null && values.TryGetValue("TasksEnabled", out object enabled) && enabled != null)
             {
                 server.ServerEnabled = Convert.ToBoolean(enabled);

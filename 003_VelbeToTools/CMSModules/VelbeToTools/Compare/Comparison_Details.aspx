@@ -12,13 +12,13 @@
       <strong><asp:Literal ID="lDesignModelName" runat="server" /></strong>
       <asp:Literal ID="lLastModified" runat="server" />
       <asp:Literal ID="lMemberstats" runat="server" />
-      <asp:Literal ID="lMembership" runat="server" />
+      <asp:Literal ID="lMembership" runat="server" EnableViewState="false" />
     </div>
     <asp:HiddenField ID="hfCombinedColumnName" runat="server" />
     <asp:HiddenField ID="hfLeftLevel" runat="server" />
     <asp:HiddenField ID="hfRightLevel" runat="server" />
     <div class="compare-details">
-      <asp:Literal ID="lReferences" runat="server" />
+      <asp:Literal ID="lReferences" runat="server" EnableViewState="false" />
     </div>
     <div class="compare-details-buttons">
       <cms:LocalizedButton ID="btnSynch" runat="server" ResourceString="cmp.buttons.synch" />

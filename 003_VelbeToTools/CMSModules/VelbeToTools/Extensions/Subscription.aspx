@@ -10,7 +10,7 @@
       <p><%= GetString("velbeto.subscription.text") %></p>
       <p><a href="<%= VelbeTo.Core.Constants.Urls.ToolkitAdminManageSubscriptionsUrl %>" target="_blank"><%= GetString("velbeto.subscription.manage") %></a></p>
       <p><a href="<%= ResolveUrl("~/CMSModules/VelbeToTools/Settings/Settings.aspx") %>" target="_blank"><%= GetString("velbeto.subscription.settings") %></a></p>
-      <input type="button" class="btn btn-default" value="<%= GetString("velbeto.installer.close") %>" onclick="window.close();" />
+      <input type="button" class="btn btn-default" value="<%= GetString("velbeto.installer.close") %>" onclick="return CloseDialog();" />
     </asp:PlaceHolder>
   </form>
 </body>

@@ -1037,7 +1037,7 @@ namespace VelbeTo.Tools.Compare.UI
         private string SaveActiveFileSettings()
         {
             Settings.FileDeploymentMethod = radFileDeploymentMethod.SelectedValue;
-            Settings.FileDeploymentRunAsAnotherUser = !string.IsNullOrEmpty(txtSystemName.Text) || !string.IsNullOrEmpty(txtSystemPassword.Text);
+            Settings.FileDeploymentRunAsAnotherUser = radFileDeploymentMethod.SelectedValue == "Other";
             if (Settings.FileDeploymentRunAsAnotherUser)
             {
                 string error = AuthenticateUser(txtSystemDomain.Text, txtSystemName.Text, txtSystemPassword.Text);

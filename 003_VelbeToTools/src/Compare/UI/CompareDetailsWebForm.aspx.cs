@@ -268,9 +268,9 @@ function SetCurrentTab() {window[" + ScriptHelper.GetString(objType + "SetCurren
             }
             else
             {
-                // The code from this call goes before the text already stored, so the right side's
-                // code appears above the left side's.
-                lMembership.Text = string.Format(versionHistoryCodeText + "{1}",
+                // The code from this call goes after the text already stored, so the sites are
+                // listed left, then right, as the columns are.
+                lMembership.Text = string.Format("{1}" + versionHistoryCodeText,
                                                     versionHistoryCode,
                                                     this.lMembership.Text);
             }
