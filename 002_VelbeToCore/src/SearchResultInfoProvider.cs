@@ -205,8 +205,13 @@ namespace VelbeTo.Core
             }
         }
 
+        /// <summary>
+        /// The excerpt as plain text: it is cut from the object's marked-up text, so its tags (and a tag cut off at
+        /// either end) are dropped and its entities decoded.
+        /// </summary>
         private static string CleanString(string s)
         {
+            s = System.Web.HttpUtility.HtmlDecode(Regex.Replace(s, "^[^<]*>|<[^>]*>?", string.Empty));
             return s.Replace('\n', ' ').Replace('\r', ' ').Replace("&nbsp;", " ").Replace("Â", " ").Replace("Â", " ").Replace("Â", " ").Replace("Â", " ").Replace("Â", " ").Trim();
         }
     }

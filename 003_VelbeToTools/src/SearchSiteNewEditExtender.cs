@@ -53,7 +53,7 @@ namespace VelbeTo.Tools
             //Add a header button
             var simpleSetupHeaderButton = CMS.PortalEngine.UIContextHelper.GetElementUrl(Common.ResourceHelper.ModuleName, "SearchPlaceholderIframeEditSitesShowModalWindow", null);
             simpleSetupHeaderButton = URLHelper.AppendQuery(simpleSetupHeaderButton, QueryHelper.BuildQuery(new string[] { "adapter", "simpleconnect" }));
-            ToolkitUIHelper.AddHeaderButton((CMS.UIControls.CMSUIPage)Control.Page, "icon-play-advanced", simpleSetupHeaderButton, ButtonStyle.Default, "Setup Secret Key");
+            ToolkitUIHelper.AddHeaderButton((CMS.UIControls.CMSUIPage)Control.Page, "Setup Secret Key", simpleSetupHeaderButton, ButtonStyle.Default);
         }
 
         private void Ext_OnAfterSave(object sender, EventArgs e)

@@ -37,15 +37,6 @@ namespace VelbeTo.Tests
             return new[] { m.Groups[1].Value, m.Groups[2].Value, m.Groups[3].Value };
         }
 
-        /// <summary>The details dialog's URL as the results page's client script builds it for a row.</summary>
-        private static string DetailsUrl(PageClient results, string name)
-        {
-            string[] row = Row(results.Html, name);
-            string url = Regex.Match(results.Html, "var BSToolkitJS_AUTO_SEARCH = \\{url:'([^']*)'").Groups[1].Value;
-            return new Uri(new Uri(results.Url), url).ToString() + "&objType=" + row[0] + "&serverAlias=" + row[0]
-                + "&left_ObjectId=" + row[1] + "&right_ObjectId=" + row[2];
-        }
-
         /// <summary>
         /// Ticks rows on the results page the way its deploy link sends them (type~id**~name**~name, one a line) and
         /// opens the wizard at the URL the page then opens, with the same session (the client moves on to the wizard).
@@ -173,7 +164,7 @@ namespace VelbeTo.Tests
         public void TheDetailsDialogShowsTheColumnsOfAnObjectFromBothSites()
         {
             var results = Results();
-            var details = results.Get(DetailsUrl(results, "Welcome"));
+            var details = results.Get(results.ViewUrl("Welcome"));
 
             Assert.Equal(200, (int)details.Status);
             Assert.Contains("Page Comparison: Welcome (cms.emailtemplate)", details.Text);

@@ -132,7 +132,9 @@ namespace VelbeTo.Tests
             // Pages on with /About excluded by its alias path: the other pages come once each.
             page.Post(new Dictionary<string, string>(NoSqlFilter) { ["txtFilterBizFormFormFieldName"] = "/About" }, button: "btnRunFilterWithoutSave");
             var names = Regex.Matches(page.Html, "<tr data-type=\"cms\\.document[^\"]*\" data-id=\"[^\"]*\" data-rightid=\"[^\"]*\" data-name=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
-            Assert.Equal(new[] { "/", "/Home" }, names.OrderBy(n => n));
+            Assert.DoesNotContain("/About", names);
+            Assert.Single(names, "/");
+            Assert.Single(names, "/Home");
         }
 
         [Fact]

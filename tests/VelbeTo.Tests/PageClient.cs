@@ -15,7 +15,7 @@ namespace VelbeTo.Tests
     /// </summary>
     public class PageClient
     {
-        private readonly CookieContainer cookies = new CookieContainer();
+        private CookieContainer cookies = new CookieContainer();
 
         public string Url { get; private set; }
         public string Html { get; private set; }
@@ -39,6 +39,30 @@ namespace VelbeTo.Tests
             }
             string action = HttpUtility.HtmlDecode(Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"", RegexOptions.IgnoreCase).Groups[1].Value);
             return Send(new Uri(new Uri(Url), action).ToString(), fields);
+        }
+
+        /// <summary>Opens the URL in a dialog of this page (with its cookies), leaving this page as it is.</summary>
+        public PageClient Open(string url) => new PageClient { cookies = cookies }.Get(url);
+
+        /// <summary>Opens the link with that text, as a click on it does.</summary>
+        public PageClient Follow(string linkText)
+        {
+            Match link = Regex.Match(Html, "<a [^>]*href=\"([^\"]*)\"[^>]*>" + Regex.Escape(linkText) + "</a>");
+            if (!link.Success) throw new InvalidOperationException("No link '" + linkText + "' on " + Url);
+            return Get(new Uri(new Uri(Url), HttpUtility.HtmlDecode(link.Groups[1].Value)).ToString());
+        }
+
+        /// <summary>
+        /// The URL that the View button of a result grid's row (the row with that data-name) opens, as the grids'
+        /// client script (ReportConnector.js, viewRow) builds it from BSToolkitJS_AUTO_SEARCH.url and the row.
+        /// </summary>
+        public string ViewUrl(string name)
+        {
+            Match row = Regex.Match(Html, "<tr data-type=\"([^\"]*)\" data-id=\"([^\"]*)\" data-rightid=\"([^\"]*)\" data-name=\"" + Regex.Escape(HttpUtility.HtmlEncode(name)) + "\"");
+            if (!row.Success) throw new InvalidOperationException(name + " is not in the grids");
+            string url = Regex.Match(Html, "var BSToolkitJS_AUTO_SEARCH = \\{url:'([^']*)'").Groups[1].Value;
+            return new Uri(new Uri(Url), url).ToString() + "&objType=" + row.Groups[1].Value + "&serverAlias=" + row.Groups[1].Value
+                + "&left_ObjectId=" + row.Groups[2].Value + "&right_ObjectId=" + row.Groups[3].Value;
         }
 
         /// <summary>The form's fields: inputs (checked boxes only), selected options and text areas; buttons left out.</summary>

@@ -39,13 +39,14 @@ namespace VelbeTo.Tests
             return fields;
         }
 
-        /// <summary>The hits of the results grid: (name, type, id, weight).</summary>
+        /// <summary>The hits of the results grid: (name, type, id, weight, "Found in" as the page shows it).</summary>
         private static List<string[]> Hits(string html) =>
             Regex.Matches(html, "<tr data-type=\"([^\"]*)\" data-id=\"([^\"]*)\" data-rightid=\"\" data-name=\"([^\"]*)\">(.*?)</tr>", RegexOptions.Singleline)
                 .Cast<Match>().Select(m => new[]
                 {
                     HttpUtility.HtmlDecode(m.Groups[3].Value), m.Groups[1].Value, m.Groups[2].Value,
-                    Regex.Replace(Regex.Matches(m.Groups[4].Value, "<td[^>]*>(.*?)</td>", RegexOptions.Singleline)[3].Groups[1].Value, "<[^>]+>", string.Empty)
+                    Regex.Replace(Regex.Matches(m.Groups[4].Value, "<td[^>]*>(.*?)</td>", RegexOptions.Singleline)[3].Groups[1].Value, "<[^>]+>", string.Empty),
+                    HttpUtility.HtmlDecode(Regex.Replace(Regex.Matches(m.Groups[4].Value, "<td[^>]*>(.*?)</td>", RegexOptions.Singleline)[5].Groups[1].Value, "<[^>]+>", string.Empty))
                 }).ToList();
 
         [Fact]
@@ -71,7 +72,10 @@ namespace VelbeTo.Tests
             string id = Regex.Match(Regex.Match(list.Html, "<tr(?:(?!</tr>).)*" + guid + "(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value, "edit\\|(\\d+)").Groups[1].Value;
             var edit = new PageClient().Get(SiteA + "/Admin/SearchSiteEdit.aspx?objectid=" + id);
             Assert.Contains("#task_modify", edit.Text);
-            Assert.Contains("SearchSiteEdit.aspx?adapter=simpleconnect", edit.Html);
+            // Its header button opens the edited site's form.
+            var key = edit.Follow("Setup Secret Key");
+            Assert.Contains("adapter=simpleconnect", key.Url);
+            Assert.Equal(SiteB, key.Fields()[key.FieldName("ToolkitSiteUrl$txt")]);
         }
 
         [Fact]
@@ -86,14 +90,28 @@ namespace VelbeTo.Tests
             Assert.Equal("cms.emailtemplate", welcome[1]);
             Assert.True(int.Parse(welcome[3]) > 0);
             Assert.Contains("found for search: glad", page.Text);
+            // "Found in" is the object's text around the term, without the markup of its full text.
+            Assert.Contains("We are glad you came.", welcome[4]);
+            Assert.DoesNotContain("<", welcome[4]);
 
-            // The View button opens the dialog at the url the page gives the grid's script, with the row's type and ID.
-            string url = HttpUtility.HtmlDecode(Regex.Match(page.Html, "var BSToolkitJS_AUTO_SEARCH = \\{url:'([^']*)'\\};").Groups[1].Value);
-            Assert.Contains("Search_Details.aspx?siteguid=" + siteB.Value + "&cpGuid=", url);
-            var details = page.Get(url + "&objType=" + welcome[1] + "&left_HistoryId=" + welcome[2] + "&right_HistoryId=");
+            // The View button opens the dialog with the object's columns, the terms in bold and the site.
+            var details = page.Open(page.ViewUrl("Welcome"));
             Assert.Contains("Search Terms: glad", details.Text);
-            Assert.Contains("Welcome e-mail", details.Text);
+            Assert.Contains("Site " + SiteB + " Object Welcome e-mail", details.Text);
             Assert.Contains("We are <b>glad</b> you came.", details.Html);
+
+            // Terms with brackets: the page type's display name, which its form definition follows.
+            page.Post(Search("Page (menu item)", NoSqlFilter), button: "btnRunFilterWithoutSave");
+            Assert.Contains("ClassFormDefinition: <form>", Hits(page.Html).Single(h => h[0] == "CMS.MenuItem")[4]);
+            var pageType = page.Open(page.ViewUrl("CMS.MenuItem"));
+            Assert.Equal(System.Net.HttpStatusCode.OK, pageType.Status);
+            Assert.Contains("<b>Page</b> <b>(menu</b> <b>item)</b>", pageType.Html);
+
+            // Every stylesheet and script the results page asks for is there.
+            foreach (Match resource in Regex.Matches(page.Html, "<(?:link[^>]*href|script[^>]*src)=\"([^\"]+)\""))
+            {
+                Assert.Equal(System.Net.HttpStatusCode.OK, new PageClient().Get(new Uri(new Uri(page.Url), HttpUtility.HtmlDecode(resource.Groups[1].Value)).ToString()).Status);
+            }
         }
 
         [Fact]

@@ -36,9 +36,10 @@ namespace VelbeTo.Tests
             Assert.Contains(Tools.Common.UI.Constants.SVC_PASS_OK, page.Text);
             Assert.Equal(SiteKey(SiteB), page.Fields()[page.FieldName("txtTokenEncrypted")]);
 
-            // With a key, the edit page offers the Key and Sites header buttons.
+            // With a key, the edit page offers the Key and Sites header buttons; Key opens this site's form.
             var edit = new PageClient().Get(page.Url);
             Assert.Matches(">Key<[\\s\\S]*>Sites<", edit.Html);
+            Assert.Equal(name, new PageClient().Get(page.Url).Follow("Key").Fields()[edit.FieldName("ToolkitSiteDisplayName$txt")]);
             Assert.Equal(SiteKey(SiteB), edit.Fields()[edit.FieldName("txtTokenEncrypted")]);
 
             edit.Post(button: "btnReset");

@@ -104,7 +104,7 @@ namespace VelbeTo.Tools.Search
                      if (i.Length > 1)
                      {
                          string pattern = "<b>{0}</b>";
-                         SearchResult = System.Text.RegularExpressions.Regex.Replace(SearchResult, @"(" + i.Replace("'", "''") + @")", string.Format(pattern, "$1"), System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                         SearchResult = System.Text.RegularExpressions.Regex.Replace(SearchResult, @"(" + System.Text.RegularExpressions.Regex.Escape(i.Replace("'", "''")) + @")", string.Format(pattern, "$1"), System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                      }
                  }
                 );

@@ -72,12 +72,16 @@ namespace CMS.PortalEngine
 {
     public static partial class UIContextHelper
     {
-        /// <summary>The resolved URL of the resource's element, with the additional query if given; null when the element or its URL is missing.</summary>
+        /// <summary>
+        /// The resolved URL of the resource's element, with the current object (the objectid of the current request)
+        /// and the additional query if given; null when the element or its URL is missing.
+        /// </summary>
         public static string GetElementUrl(string resourceName, string elementName, string additionalQuery = null)
         {
             string url = CMS.Modules.ApplicationUrlHelper.GetElementUrl(CMS.Modules.UIElementInfoProvider.GetUIElementInfo(resourceName, elementName));
             if (url == null) return null;
-            return URLHelper.AppendQuery(URLHelper.ResolveUrl(url), additionalQuery);
+            string objectId = QueryHelper.GetString("objectid", null);
+            return URLHelper.AppendQuery(URLHelper.AppendQuery(URLHelper.ResolveUrl(url), objectId == null ? null : QueryHelper.BuildQuery("objectid", objectId)), additionalQuery);
         }
     }
 }

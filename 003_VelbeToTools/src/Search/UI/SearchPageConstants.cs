@@ -5,14 +5,14 @@ namespace VelbeTo.Tools.Search.UI
     /// <summary>
     /// The query and view-state names of the search pages. The results page opens the details dialog through
     /// the grid's client script (Common/js/ReportConnector.js), which sends the profile as "cpGuid", the object
-    /// type as "objType" and the object's ID as "left_HistoryId"; the site's GUID goes under the name the
-    /// toolkit-site list uses for the results page.
+    /// type as "objType" and the object's ID as "left_ObjectId" (as to the compare details dialog); the site's
+    /// GUID goes under the name the toolkit-site list uses for the results page.
     /// </summary>
     public static class SearchPageConstants
     {
         public const string ParameterName_SiteGuid = ToolkitConstants.SearchSiteGuidParameter;
         public const string ParameterName_SiteUrl = "siteurl";
-        public const string ParameterName_ObjectName = "left_HistoryId";
+        public const string ParameterName_ObjectName = "left_ObjectId";
         public const string ParameterName_ObjectType = "objType";
         public const string ParameterName_NodeID = "nodeid";
         public const string KeyName_CompareProfile = "cpGuid";

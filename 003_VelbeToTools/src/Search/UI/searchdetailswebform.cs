@@ -41,9 +41,9 @@ namespace VelbeTo.Tools.Search.UI
 
             this.PageTitle.IsDialog = true;
 
-            string ToolkitSiteUrl = QueryHelper.GetString(ParameterName_SiteUrl, string.Empty);
-            string ToolkitObjectID = QueryHelper.GetString(ParameterName_ObjectName, Constants.CannotRecognizeObjectString);
             Guid SiteGUID = QueryHelper.GetGuid(ParameterName_SiteGuid, Guid.Empty);
+            string ToolkitSiteUrl = QueryHelper.GetString(ParameterName_SiteUrl, ToolkitSiteInfoProvider.GetToolkitSiteInfo(SiteGUID)?.ToolkitSiteUrl ?? string.Empty);
+            string ToolkitObjectID = QueryHelper.GetString(ParameterName_ObjectName, Constants.CannotRecognizeObjectString);
             int ObjectNodeID = QueryHelper.GetInteger(ParameterName_NodeID, 0);
             string ObjectType = QueryHelper.GetString(ParameterName_ObjectType, string.Empty);
             ScriptHelper.RegisterClientScriptBlock(Page,
