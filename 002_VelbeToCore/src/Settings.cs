@@ -190,6 +190,8 @@ namespace VelbeTo.Core
 
         public static void SetLicense(string encryptedJsonData)
         {
+            // The key is made in its category before its first value is written.
+            EnsureCustomSettingsExist();
             encryptedJsonData = Regex.Replace(encryptedJsonData, LicenseCleanupPattern, LicenseCleanupReplacement);
             KenticoVersionHelper.SettingsHelper.SetValue(LicenseKeyName, encryptedJsonData, null);
         }

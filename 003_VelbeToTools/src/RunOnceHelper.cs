@@ -20,12 +20,19 @@ namespace VelbeTo.Tools
 
         /// <summary>
         /// Adds this site as a toolkit site when no toolkit site has its URL; with setEncryptionKey,
-        /// with this site's own key, so that its agent can be called at once. Returns whether it was added.
+        /// with this site's own key, so that its agent can be called at once (an entry of this site that
+        /// has no key gets it then). Returns whether it was added.
         /// </summary>
         public static bool AddSelfSiteIfNeeded(bool setEncryptionKey)
         {
-            if (ToolkitSiteInfoProvider.GetCurrentSiteInfo() != null)
+            ToolkitSiteInfo current = ToolkitSiteInfoProvider.GetCurrentSiteInfo();
+            if (current != null)
             {
+                if (setEncryptionKey && string.IsNullOrEmpty(current.ToolkitSiteEncryptionKey))
+                {
+                    current.ToolkitSiteEncryptionKey = CryptoHelper.GetLocalSiteKey();
+                    ToolkitSiteInfoProvider.SetToolkitSiteInfo(current);
+                }
                 return false;
             }
             var site = new ToolkitSiteInfo

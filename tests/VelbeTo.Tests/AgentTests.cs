@@ -190,6 +190,11 @@ namespace VelbeTo.Tests
             args.Password = "secret";
             string result = SendForSite(SiteA, new ToolkitRequestArguments { Action = Actions.Auth_SXAUser_Auth, Args = args });
             Assert.StartsWith("Windows logon failed", result);
+
+            // Args sent as a list of Key/Value pairs reach the handler the same way.
+            string listed = Post(SiteA, CryptoHelper.Encrypt("{\"Action\":\"" + Actions.Auth_SXAUser_Auth + "\",\"Args\":[{\"Key\":\"Domain\",\"Value\":\"EXAMPLE\"},"
+                + "{\"Key\":\"Username\",\"Value\":\"deployer\"},{\"Key\":\"Password\",\"Value\":\"secret\"}]}", CryptoHelper.GetGlobalBaseKey()));
+            Assert.Equal(result, CompressionHelper.Decompress(CryptoHelper.Decrypt(listed, CryptoHelper.GetGlobalBaseKey() + SiteKey(SiteA))));
         }
 
         [Fact]

@@ -76,20 +76,22 @@ namespace VelbeTo.Tests
         [Fact]
         public void TheInstallerChecksAWindowsAccountUpToTheMissingLogonAndWithoutOneImportsThePackageOnTheSite()
         {
-            var list = new PageClient().Get(SiteA + ExtensionsList);
+            // Site B's menu in its order: Search sites (which lists this site without its key), then Extensions.
+            new PageClient().Get(SiteB + "/Admin/Default.aspx").Follow("Search sites");
+            var list = new PageClient().Get(SiteB + "/Admin/Default.aspx").Follow("Extensions");
             var installer = new PageClient().Get(InstallerUrl(list.Html, "Sample extension"));
-            Assert.Contains("Site: Example site A (" + SiteA + "/)", installer.Text);
+            Assert.Contains("Site: Example site B (" + SiteB + "/)", installer.Text);
             Assert.Contains("Version: 1.0.0 (Exported from KX v12.0)", installer.Text);
             Assert.Contains("Extension: Sample extension", installer.Text);
-            Assert.Contains("Package: " + SiteA + "/ExtensionRepository/Packages/VelbeTo.SampleExtension_1.0.0_Kentico_12.0.xml", installer.Text);
+            Assert.Contains("Package: " + SiteB + "/ExtensionRepository/Packages/VelbeTo.SampleExtension_1.0.0_Kentico_12.0.xml", installer.Text);
 
             installer.Post(new Dictionary<string, string> { ["txtWindowsLoginUserId"] = "installer", ["txtWindowsLoginPassword"] = "secret", ["txtWindowsLoginDomain"] = "EXAMPLE" }, button: "btnAutoUpdate");
-            Assert.Contains("The Windows account was not accepted by " + SiteA + "/", installer.Text);
+            Assert.Contains("The Windows account was not accepted by " + SiteB + "/", installer.Text);
             Assert.Contains("Windows logon failed", installer.Text);
 
             installer.Post(new Dictionary<string, string> { ["txtWindowsLoginUserId"] = "", ["txtWindowsLoginDomain"] = "" }, button: "btnAutoUpdate");
             Assert.Contains("The package was installed.", installer.Text);
-            Assert.Matches("<td>Sample extension</td><td>VelbeTo.SampleExtension</td><td>1.0.0</td>", new PageClient().Get(SiteA + "/Admin/Modules.aspx").Html);
+            Assert.Matches("<td>Sample extension</td><td>VelbeTo.SampleExtension</td><td>1.0.0</td>", new PageClient().Get(SiteB + "/Admin/Modules.aspx").Html);
         }
 
         [Fact]
@@ -137,22 +139,23 @@ namespace VelbeTo.Tests
         [Fact]
         public void TheSettingsFormSavesTheSerialNumberEncryptedUnderTheKeyTheServiceReadsAndMasksTheApiSecret()
         {
-            // The settings redirect leads to the module's category in the Settings application.
-            var settings = new PageClient().Get(SiteA + "/CMSModules/VelbeToTools/Common/SettingsRedirect.aspx");
-            Assert.Contains("/CMSModules/System/System_Frameset.aspx?settingsKeys=&selectedCategoryId=", settings.Url);
-            Assert.Matches("<h2 class=\"settings-category\">Toolkit for Kentico</h2>[\\s\\S]*<legend>General</legend>", settings.Html);
-
+            // Site B's settings form is used before its Settings application.
             string serial = "SN-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            var form = new PageClient().Get(SiteA + SettingsForm);
+            var form = new PageClient().Get(SiteB + SettingsForm);
             form.Post(new Dictionary<string, string> { ["serialNumberElement"] = serial, ["apiSecretElement"] = "api-secret" }, button: "submitButton");
             Assert.Equal(serial, form.Fields()["serialNumberElement"]);
             Assert.Matches("<input type=\"password\" name=\"apiSecretElement\" id=\"apiSecretElement\" value=\"\\*{10}\" />", form.Html);
             Assert.DoesNotContain("api-secret", form.Html);
             Assert.NotEmpty(Regex.Match(form.Html, "<span id=\"licenseElement\" class=\"license\">([^<]+)</span>").Groups[1].Value);
 
-            // The vendor's service is sent the serial number in clear; the Settings application shows it stored encrypted.
-            Assert.Contains("\"SerialNumber\":\"" + serial + "\"", File.ReadAllText(Path.Combine(WebRoot(SiteA), "App_Data/VendorService.log")));
-            string stored = Regex.Match(new PageClient().Get(settings.Url).Html, "<tr><th>Serial number</th><td>([^<]*)</td>").Groups[1].Value;
+            // The vendor's service is sent the serial number in clear; the settings redirect leads to the module's
+            // category in the Settings application, which shows its keys, the serial number stored encrypted.
+            Assert.Contains("\"SerialNumber\":\"" + serial + "\"", File.ReadAllText(Path.Combine(WebRoot(SiteB), "App_Data/VendorService.log")));
+            var settings = new PageClient().Get(SiteB + "/CMSModules/VelbeToTools/Common/SettingsRedirect.aspx");
+            Assert.Contains("/CMSModules/System/System_Frameset.aspx?settingsKeys=&selectedCategoryId=", settings.Url);
+            Assert.Matches("<h2 class=\"settings-category\">Toolkit for Kentico</h2>[\\s\\S]*<legend>General</legend>", settings.Html);
+            Assert.Contains("<tr><th>License</th>", settings.Html);
+            string stored = Regex.Match(settings.Html, "<tr><th>Serial number</th><td>([^<]*)</td>").Groups[1].Value;
             Assert.NotEmpty(stored);
             Assert.NotEqual(serial, stored);
         }

@@ -45,6 +45,9 @@ namespace VelbeTo.Tests
             edit.Post(button: "btnReset");
             Assert.Contains(Tools.Common.UI.Constants.VER_RESET, edit.Text);
             Assert.DoesNotMatch(">Key<", new PageClient().Get(page.Url).Html);
+            // Saved without a key, the site offers the agent check again.
+            edit.Post(button: "btnOK");
+            Assert.Contains("btnCheckVersion", new PageClient().Get(page.Url).Html);
         }
 
         [Fact]

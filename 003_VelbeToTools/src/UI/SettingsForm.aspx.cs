@@ -111,6 +111,8 @@ namespace VelbeTo.Tools.UI
         {
             SubscriptionUtility.ClearCache();
 
+            // The toolkit's keys are made in their category before their first values are written.
+            VelbeTo.Core.Settings.EnsureCustomSettingsExist();
             ToolkitSettingsKey.SetValue<SerialNumber>(_serialNumberElement.Text);
             // An unchanged mask means the stored secret is kept; any other text, empty included,
             // replaces it.

@@ -208,7 +208,8 @@ namespace CMS.FormControls
                 ShowError("There is no object to save.");
                 return false;
             }
-            foreach (var field in fieldControls) info.SetValue(field.Key, field.Value.Value);
+            // An emptied text field is saved as no value
+            foreach (var field in fieldControls) info.SetValue(field.Key, field.Value.Value as string == string.Empty ? null : field.Value.Value);
             try
             {
                 if (info.TypeInfo.IDColumn != null && info.ObjectID <= 0) info.Insert();

@@ -108,6 +108,9 @@ namespace CMS.UIControls
             header.Controls.Add(pageTitle);
             header.Controls.Add(headerActions);
             header.Controls.Add(messages);
+            // The admin UI's styles that the module's markup relies on: Bootstrap's "hide" hides, and an icon or an
+            // action button, which this stand-in cannot draw (it has no icon font), shows its caption.
+            header.Controls.Add(new LiteralControl("<style>.hide { display: none !important; } [class*=\"icon-\"]:empty::before, .action-btn:empty::before { content: attr(title); }</style>"));
         }
 
         public PageTitle PageTitle { get { EnsureHeader(); return pageTitle; } }

@@ -83,8 +83,8 @@ namespace VelbeTo.Agent
                     IDictionary<string, object> expando = new ExpandoObject();
                     foreach (var member in members) expando[member.Key] = member.Value;
                     return expando;
-                case object[] pairs:
-                    return Utils.DynamicJsonToExpando(pairs);
+                case System.Collections.IEnumerable pairs when !(args is string):
+                    return Utils.DynamicJsonToExpando(pairs.Cast<object>().ToArray());
                 default:
                     return new ExpandoObject();
             }

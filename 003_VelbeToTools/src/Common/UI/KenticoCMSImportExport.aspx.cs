@@ -225,11 +225,14 @@ namespace VelbeTo.Tools.Common.UI
                 return false;
             }
 
-            // Set up CurrentSite object from the module GUID
-            CurrentSite = ToolkitSiteInfoProvider.GetToolkitSiteInfo(module);
+            // Set up CurrentSite object from the module GUID (the property never reads null, so the site found is checked)
+            ToolkitSiteInfo site = ToolkitSiteInfoProvider.GetToolkitSiteInfo(module);
+            CurrentSite = site;
 
-            if (CurrentSite == null)
+            if (site == null)
             {
+                _btnAutoUpdate.Visible = _pnlFormAutoUpdate.Visible = false;
+                ShowError(NoToolkitSite + module, null, null);
                 return false;
             }
 

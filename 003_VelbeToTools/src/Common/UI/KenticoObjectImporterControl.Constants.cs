@@ -23,6 +23,7 @@ namespace VelbeTo.Tools.Common.UI
         private const string DefaultVersion = ExtensionInstallerControl.DefaultVersion;
 
         private const string FormatRemoteLocalUrl = ExtensionInstallerControl.FormatRemoteLocalUrl;
+        private const string NoToolkitSite = "No toolkit site has the GUID that the importer was opened for: ";
         /// <summary>{0} the package's URL or path, {1} its file name.</summary>
         private const string FormatDisplayPackageName_Full = "Package: {1} ({0})";
         private const string InstallationPathNoWebsiteConfig = ExtensionInstallerControl.InstallationPathNoWebsiteConfig;
