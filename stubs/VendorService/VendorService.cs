@@ -2,8 +2,7 @@
 // (in memory and in App_Data/VendorService.log of the site that serves it) and answers as the service
 // would for a serial number with no subscription: usage tracking is acknowledged, the version check
 // reports the caller's own version as the latest, and the subscription check answers "not subscribed".
-// Only a test's own call can make it answer otherwise: SetSubscribed in process, or a request to
-// Subscription.ashx?subscribed=true, which nothing but the tests sends.
+// Only a test's own in-process call (SetSubscribed) can make it answer otherwise; no request can.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,11 +27,6 @@ namespace VelbeTo.VendorStandIn
         public void ProcessRequest(HttpContext context)
         {
             string page = Path.GetFileName(context.Request.Path);
-            if (string.Equals(page, "Subscription.ashx", StringComparison.OrdinalIgnoreCase))
-            {
-                SetSubscribed(string.Equals(context.Request.QueryString["subscribed"], "true", StringComparison.OrdinalIgnoreCase));
-                return;
-            }
             string body = new StreamReader(context.Request.InputStream).ReadToEnd();
             Record(page, body, context.Server.MapPath("~/App_Data/VendorService.log"));
             context.Response.ContentType = "application/json";

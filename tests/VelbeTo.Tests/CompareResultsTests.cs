@@ -12,8 +12,9 @@ namespace VelbeTo.Tests
 {
     /// <summary>
     /// The compare results page (Comparison_Results.aspx) of a compare project on site A whose left toolkit site is
-    /// site A and whose right one is site B. The project is created on the compare-project form and run from the
-    /// project list, through its subscription gate. The deployment tests open their results the same way.
+    /// site A and whose right one is site B. The project is created on the compare-project form; its results page
+    /// has no subscription gate and opens from its URL (the project list's Run compare is gated, and the vendor
+    /// stand-in answers unpaid). The deployment tests open their results the same way.
     /// </summary>
     public class CompareResultsTests
     {
@@ -35,9 +36,8 @@ namespace VelbeTo.Tests
         }
 
         /// <summary>
-        /// Creates a compare project of the two toolkit sites on the project form and runs it from the project
-        /// list, with the vendor stand-in answering "subscribed" so that the gate lets the run through;
-        /// returns the client on the project's results page.
+        /// Creates a compare project of the two toolkit sites on the project form and opens its results page from
+        /// its URL, with the project's GUID from the project list; returns the client on the results page.
         /// </summary>
         internal static PageClient OpenNewProject()
         {
@@ -54,14 +54,9 @@ namespace VelbeTo.Tests
                 ["CompareProjectRightToolkitSiteGUID$drpObjects"] = Option("CompareProjectRightToolkitSiteGUID$drpObjects", names[1])
             }, button: "btnOK");
 
-            PageClient list = null;
-            WithSubscription(() =>
-            {
-                list = new PageClient().Get(SiteA + "/Admin/CompareProjects.aspx");
-                string row = Regex.Match(list.Html, "<tr>(?:(?!</tr>).)*" + Regex.Escape(name) + "(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
-                list.Post(eventTarget: "gridProjects", eventArgument: "runcompare|" + Regex.Match(row, "runcompare\\|([0-9a-f-]{36})").Groups[1].Value);
-            });
-            return list;
+            var list = new PageClient().Get(SiteA + "/Admin/CompareProjects.aspx");
+            string row = Regex.Match(list.Html, "<tr>(?:(?!</tr>).)*" + Regex.Escape(name) + "(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
+            return list.Get(SiteA + "/CMSModules/VelbeToTools/Compare/Comparison_Results.aspx?guid=" + Regex.Match(row, "runcompare\\|([0-9a-f-]{36})").Groups[1].Value);
         }
 
         /// <summary>The filter set so that the compare needs no SQL Server: no database objects, pages and custom tables compared.</summary>

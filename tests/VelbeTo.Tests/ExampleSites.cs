@@ -61,28 +61,6 @@ namespace VelbeTo.Tests
             }
         }
 
-        /// <summary>
-        /// Runs the work with site A's vendor-service stand-in answering "subscribed" (a test's own call), then
-        /// answering unpaid again; the settings redirect page clears the site's cached subscription each time.
-        /// </summary>
-        public static void WithSubscription(Action work)
-        {
-            void Set(bool subscribed)
-            {
-                using (var client = new WebClient()) client.DownloadString(SiteA + "/VendorService/Subscription.ashx?subscribed=" + subscribed.ToString().ToLowerInvariant());
-                new PageClient().Get(SiteA + "/CMSModules/VelbeToTools/Common/SettingsRedirect.aspx");
-            }
-            Set(true);
-            try
-            {
-                work();
-            }
-            finally
-            {
-                Set(false);
-            }
-        }
-
         /// <summary>The web root of the started site.</summary>
         public static string WebRoot(string site) =>
             Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../example-sites/run", site == SiteA ? "sitea" : "siteb"));
