@@ -42,11 +42,11 @@ namespace VelbeTo.Tests
         /// <summary>The hits of the results grid: (name, type, id, weight, "Found in" as the page shows it).</summary>
         private static List<string[]> Hits(string html) =>
             Regex.Matches(html, "<tr data-type=\"([^\"]*)\" data-id=\"([^\"]*)\" data-rightid=\"\" data-name=\"([^\"]*)\">(.*?)</tr>", RegexOptions.Singleline)
-                .Cast<Match>().Select(m => new[]
+                .Cast<Match>().Select(m =>
                 {
-                    HttpUtility.HtmlDecode(m.Groups[3].Value), m.Groups[1].Value, m.Groups[2].Value,
-                    Regex.Replace(Regex.Matches(m.Groups[4].Value, "<td[^>]*>(.*?)</td>", RegexOptions.Singleline)[3].Groups[1].Value, "<[^>]+>", string.Empty),
-                    HttpUtility.HtmlDecode(Regex.Replace(Regex.Matches(m.Groups[4].Value, "<td[^>]*>(.*?)</td>", RegexOptions.Singleline)[5].Groups[1].Value, "<[^>]+>", string.Empty))
+                    string[] cells = Regex.Matches(m.Groups[4].Value, "<td[^>]*>(.*?)</td>", RegexOptions.Singleline).Cast<Match>()
+                        .Select(c => Regex.Replace(c.Groups[1].Value, "<[^>]+>", string.Empty)).ToArray();
+                    return new[] { HttpUtility.HtmlDecode(m.Groups[3].Value), m.Groups[1].Value, m.Groups[2].Value, cells[3], HttpUtility.HtmlDecode(cells[5]) };
                 }).ToList();
 
         [Fact]

@@ -39,7 +39,8 @@ namespace VelbeTo.Tests
             // With a key, the edit page offers the Key and Sites header buttons; Key opens this site's form.
             var edit = new PageClient().Get(page.Url);
             Assert.Matches(">Key<[\\s\\S]*>Sites<", edit.Html);
-            Assert.Equal(name, new PageClient().Get(page.Url).Follow("Key").Fields()[edit.FieldName("ToolkitSiteDisplayName$txt")]);
+            var key = new PageClient().Get(page.Url).Follow("Key");
+            Assert.Equal(name, key.Fields()[key.FieldName("ToolkitSiteDisplayName$txt")]);
             Assert.Equal(SiteKey(SiteB), edit.Fields()[edit.FieldName("txtTokenEncrypted")]);
 
             edit.Post(button: "btnReset");
