@@ -39,7 +39,7 @@ namespace VelbeTo.Tests
 
         /// <summary>
         /// Ticks rows on the results page the way its deploy link sends them (type~id**~name**~name, one a line) and
-        /// opens the wizard at the URL the page then opens, with the same session (the client moves on to the wizard).
+        /// opens the wizard at the URL the page then opens, in a dialog of that page (its session; the results page stays).
         /// </summary>
         private static PageClient OpenWizard(PageClient results, params string[] lines)
         {
@@ -47,7 +47,7 @@ namespace VelbeTo.Tests
             results.Post(new Dictionary<string, string> { ["deploySelection"] = string.Join("\r\n", lines), ["deployDialogId"] = dialogId });
             Assert.Contains("var BSToolkitJS_OPEN_DEPLOY = '" + dialogId + "';", results.Html);
             string url = Regex.Match(results.Html, "var BSToolkitJS_COMPARE_SITES = \\{deployUrl:'([^']*)'").Groups[1].Value;
-            return results.Get(new Uri(new Uri(results.Url), url).ToString() + "&SupportsDeploy=true&DialogUniqueID=" + dialogId);
+            return results.Open(new Uri(new Uri(results.Url), url).ToString() + "&SupportsDeploy=true&DialogUniqueID=" + dialogId);
         }
 
         /// <summary>
@@ -111,20 +111,24 @@ namespace VelbeTo.Tests
             // The staging switches the deployment turned on are back at their earlier values, and site B's web farm is left as it was.
             Assert.Equal(new List<object> { false, false, false, false, false }, StagingState());
 
-            // Site B now holds all three: the file under its web root, and the role and the page, which a new compare lists as identical.
+            // Site B now holds all three: the file under its web root, and the role and the page, which the fresh compare that
+            // "Close and compare again" closes the dialog for and asks of the results page (its clear-cache link) lists as identical.
             Assert.Equal("deployed from site A", File.ReadAllText(Path.Combine(WebRoot(SiteB), file)));
-            var again = Results();
-            again.Post(eventTarget: "btnClearCache");
-            again.Post(new Dictionary<string, string> { ["gridIdentical$chkShowIdentical"] = "on" }, eventTarget: "gridIdentical$chkShowIdentical");
+            string closeAgain = HttpUtility.HtmlDecode(Regex.Match(wizard.Html, "<input[^>]*id=\"btnCloseAndRerunCompare\"[^>]*>").Value);
+            Assert.Contains("value=\"Close and compare again\"", closeAgain);
+            Match click = Regex.Match(closeAgain, "onclick=\"wopener\\.document\\.getElementById\\('(\\w+)'\\)\\.click\\(\\); return CloseDialog\\(\\);\"");
+            Assert.True(click.Success, closeAgain);
+            Match link = Regex.Match(results.Html, "<a id=\"" + click.Groups[1].Value + "\"[^>]*href=\"javascript:__doPostBack\\(&#39;([^&]+)&#39;");
+            results.Post(new Dictionary<string, string> { ["gridIdentical$chkShowIdentical"] = "on" }, eventTarget: link.Groups[1].Value);
             foreach (string name in new[] { roleName, pagePath })
             {
-                Assert.DoesNotContain("data-name=\"" + name + "\"", Grid(again.Html, "gridLeft"));
-                Assert.Contains("data-name=\"" + name + "\"", Grid(again.Html, "gridIdentical"));
+                Assert.DoesNotContain("data-name=\"" + name + "\"", Grid(results.Html, "gridLeft"));
+                Assert.Contains("data-name=\"" + name + "\"", Grid(results.Html, "gridIdentical"));
             }
 
             // A later postback of the dialog shows the results without deploying again.
             File.Delete(Path.Combine(WebRoot(SiteB), file));
-            wizard.Post(button: "btnCloseAndRerunCompare");
+            wizard.Post();
             Assert.Contains("Result: Deployment succeeded.", wizard.Text);
             Assert.False(File.Exists(Path.Combine(WebRoot(SiteB), file)));
         }

@@ -70,7 +70,7 @@
       <cms:LocalizedButton ID="btnBack" runat="server" OnClick="btnBack_Click" />
       <cms:LocalizedButton ID="btnNext" runat="server" OnClick="btnNext_Click" />
       <cms:LocalizedButton ID="btnDeploy" runat="server" ResourceString="CompareDeploy.BtnDeploy" OnClick="btnDeploy_Click" />
-      <cms:LocalizedButton ID="btnCloseAndRerunCompare" runat="server" ResourceString="CompareDeploy.BtnCloseRerun" OnClick="btnCloseAndRerunCompare_Click" Visible="false" />
+      <cms:LocalizedButton ID="btnCloseAndRerunCompare" runat="server" ResourceString="CompareDeploy.BtnCloseCompareAgain" OnClick="btnCloseAndRerunCompare_Click" OnClientClick="wopener.document.getElementById('btnClearCache').click(); return CloseDialog();" Visible="false" />
       <cms:LocalizedButton ID="btnClose" runat="server" ResourceString="CompareDeploy.BtnClose" OnClientClick="return CloseDialog();" />
     </div>
   </form>
