@@ -53,7 +53,7 @@ namespace VelbeTo.Core
                         if ( objectType == PredefinedObjectType.USER )
                         {
                             // get user object with security fields
-                            objectInfo = UserInfoProvider.GetFullUserInfo(userId);
+                            this._bizObject = objectInfo = UserInfoProvider.GetFullUserInfo(userId);
                         }
                     }
                 }
