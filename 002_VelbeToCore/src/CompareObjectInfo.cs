@@ -499,8 +499,8 @@ namespace VelbeTo.Core
                     return;
                 }
 
-                // set size property from the full text
-                this.Size = this.FullText.Length;
+                // set size property from the full text, which is null when it was not asked for
+                this.Size = this.FullText?.Length ?? 0;
             }
         }
 

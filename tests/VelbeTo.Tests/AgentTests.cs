@@ -96,6 +96,10 @@ namespace VelbeTo.Tests
             var family = Json.Deserialize<RequestResponseCompareList>(SendForSite(SiteA, new ToolkitRequestArguments { Action = Convert.ToString(TkCompareActions.search), Type = "cms.settingscategory", Id = "CMS.Settings", Profile = profile }));
             Assert.Contains(family.CompareList, o => o.Name == "CMS.Settings");
             Assert.Contains(family.CompareList, o => o.Name == "CMS.Staging");
+
+            // A search profile keeps only objects whose full text holds the terms; a parent read without it is no hit.
+            var search = new CompareProfile { SearchDatabaseObjects = false, RequestFrom = CompareProfile.ToolkitModule.Search };
+            Assert.Equal("null", SendForSite(SiteA, new ToolkitRequestArguments { Action = ActionNames.GetParentByTypeAndId, Type = "cms.settingskey", Id = "1", Profile = search }));
         }
 
         [Fact]
