@@ -705,8 +705,9 @@ namespace VelbeTo.Core
                 string[] taskDataArr = (columnValue).Split(';');
                 // The second ';' segment of TaskData is replaced by a constant, so tasks that
                 // differ only in that segment hash the same. Every occurrence of that text in the
-                // value is replaced, not just that one position.
-                string taskData = columnValue.Replace(taskDataArr[1], "0000000000000");
+                // value is replaced, not just that one position. A value with no such segment, or
+                // an empty one, stays as it is.
+                string taskData = taskDataArr.Length > 1 && taskDataArr[1] != string.Empty ? columnValue.Replace(taskDataArr[1], "0000000000000") : columnValue;
 
                 return taskData;
             }

@@ -267,5 +267,17 @@ namespace VelbeTo.Tests
             Assert.Equal("Editors", Utils.SetReplacements(rules, "cms.role", "RoleDisplayName", "Editors", out bool changed));
             Assert.True(changed);
         }
+
+        [Fact]
+        public void AScheduledTaskWhoseDataHasNoIntervalIsComparedWithItsDataAsItIs()
+        {
+            var task = new CMS.DataEngine.BaseInfo(new CMS.DataEngine.ObjectTypeInfo("cms.scheduledtask", "CMS.ScheduledTask", "TaskID", "TaskName", "TaskDisplayName"));
+            task.SetValue("TaskID", 1);
+            task.SetValue("TaskName", "Cleanup");
+            task.SetValue("TaskData", "keep30days");
+
+            CompareObjectInfo compared = CompareObjectInfo.CreateInstance(task, new CompareProfile(), new List<ObjectCodeLookupInfo>(), true);
+            Assert.Contains("<b>TaskData</b>: keep30days", compared.FullText);
+        }
     }
 }
