@@ -563,9 +563,9 @@ namespace VelbeTo.Core
                         if (DataClassResourceID > 0)
                         {
                             // The resource is looked up only when the ID is positive. A positive
-                            // ID with no matching resource makes ResourceName throw, and nothing
-                            // in this loop catches that, so the whole call fails.
-                            DataClassResourceName = ResourceInfoProvider.GetResourceInfo(DataClassResourceID).ResourceName.ToLower();
+                            // ID with no matching resource leaves the name empty, and the class is
+                            // skipped below as not installed.
+                            DataClassResourceName = ResourceInfoProvider.GetResourceInfo(DataClassResourceID)?.ResourceName.ToLower() ?? string.Empty;
 
                             // Checks run in order and the first one that sets currentSkipReason
                             // wins. A resource on the exclude list is reported as excluded even if

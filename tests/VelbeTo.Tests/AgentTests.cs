@@ -85,6 +85,21 @@ namespace VelbeTo.Tests
         }
 
         [Fact]
+        public void AClassWhoseResourceIsMissingIsSkippedAsNotInstalledAndTheListComesBack()
+        {
+            dynamic args = new ExpandoObject();
+            args.runAsAnotherUser = false;
+            args.domain = args.username = args.password = "";
+            args.base64FileContent = Convert.ToBase64String(Encoding.UTF8.GetBytes("<package><cms.class><ClassName>VelbeTo.Orphan</ClassName><ClassResourceID>999</ClassResourceID></cms.class></package>"));
+            Assert.Equal(string.Empty, SendForSite(SiteB, new ToolkitRequestArguments { Action = MethodNames.ImportRemotePackage, Args = args }));
+
+            var profile = new CompareProfile { SearchDatabaseObjects = false, ObjectFilterOption = CompareProfile.FilterOptions.IncludeOnlyListed, ObjectList = new List<string> { "cms.role" } };
+            var list = Json.Deserialize<RequestResponseCompareList>(SendForSite(SiteB, new ToolkitRequestArguments { Action = MethodNames.GetKenticoObjects, Profile = profile }));
+            Assert.Contains(list.CompareList, o => o.Name == "Editors");
+            Assert.Contains(list.SkippedList, s => s.Name == "velbeto.orphan" && s.Reason.EndsWith("is not installed on this site"));
+        }
+
+        [Fact]
         public void AnObjectsParentAndAParentWithItsChildrenComeBackByTypeAndIdOrCodeName()
         {
             var profile = new CompareProfile { SearchDatabaseObjects = false };
