@@ -1027,15 +1027,15 @@ namespace VelbeTo.Core
             {
                 // The name is embedded in a quoted SQL literal, so single quotes are doubled
                 // first. For example O'Brien becomes O''Brien.
-                specifiedObject = string.Format(@"OBJECT_NAME(parent_object_id) = '{0}' OR ", objectName.Replace("'", "''"));
-                appendToWhereClause = ") OR [o].[parent_object_id] IN (SELECT [object_id] FROM [sys].[objects] WHERE [object_#].[is_ms_shipped] = 0";
+                specifiedObject = string.Format(@"OBJECT_NAME([o].[object_id]) = '{0}' AND ", objectName.Replace("'", "''"));
+                appendToWhereClause = ") AND ([o].[parent_object_id] = 0 OR [o].[parent_object_id] IN (SELECT [object_id] FROM [sys].[objects] WHERE [is_ms_shipped] = 0)";
             }
 
 
             // Builds the query for user-defined database objects, skipping shipped system objects.
             // With no name it lists every object whose type is in the fixed list. With a name, {0}
-            // also matches objects whose parent has that name, and {1} adds a further OR condition
-            // on the parent, which closes the opening bracket early. The joins to sysobjects and
+            // keeps only the object of that name, and {1}, after closing the bracket, keeps it only
+            // when it has no parent or a parent that is not shipped. The joins to sysobjects and
             // syscomments mean objects without a syscomments row are not returned.
             string sqlCall = string.Format(@"
                SELECT rocheck, [o].[name], [o].[type], [o].[parent_object_id], [parents].[type] AS [parenttype], DATALENGTH(comp_data) AS [comp_data]
