@@ -206,10 +206,10 @@ namespace VelbeTo.Core
                     {
                         while (reader.Read())
                         {
-                            // Both columns are read with GetString, so the query must return
-                            // string columns, with IDs cast to text. A duplicate first column
-                            // throws ArgumentException.
-                            this.KeyValuePairs.Add(reader.GetString(0), reader.GetString(1));
+                            // Both columns are read as text, so integer IDs and GUIDs become
+                            // their string form. A duplicate first column throws
+                            // ArgumentException.
+                            this.KeyValuePairs.Add(reader[0].ToString(), reader[1].ToString());
                         }
                     }
                 }
