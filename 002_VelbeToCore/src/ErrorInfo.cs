@@ -341,6 +341,7 @@ namespace VelbeTo.Core
                             // An uninitialized payload carries only the raw inputs, so
                             // classification is rerun locally.
                             this.OriginalException = loadedErrorInfo.OriginalException;
+                            this.OriginalErrorText = loadedErrorInfo.OriginalErrorText;
                             this.ErrorCode = loadedErrorInfo.ErrorCode;
                             this.UpdateProperties();
 

@@ -68,6 +68,16 @@ namespace VelbeTo.Tests
         }
 
         [Fact]
+        public void AnErrorPayloadNotYetClassifiedIsClassifiedByItsOwnText()
+        {
+            var error = new ErrorInfo();
+            error.LoadPossibleJson("{\"Component\":4,\"ErrorCode\":0,\"IsCriticalError\":false,\"Initialized\":false,\"OriginalErrorText\":\"The operation has timed out\"}");
+
+            Assert.Equal(ErrorCode.OperationHasTimedOut, error.ErrorCode);
+            Assert.Equal("The operation has timed out", error.OriginalErrorText);
+        }
+
+        [Fact]
         public void AnEncryptedSettingIsStoredEncryptedAndReadBackPlain()
         {
             SettingsUtility.SetEncryptedSettingKey("VelbeToTestSecret", "Serial-1234");
