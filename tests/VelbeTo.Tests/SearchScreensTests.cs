@@ -99,6 +99,8 @@ namespace VelbeTo.Tests
             Assert.Contains("Search Terms: glad", details.Text);
             Assert.Contains("Site " + SiteB + " Object Welcome e-mail", details.Text);
             Assert.Contains("We are <b>glad</b> you came.", details.Html);
+            // Its content-tree link passes the site's URL to its script as a string.
+            Assert.Contains("openRemoteDocumentName('" + SiteB + "')", HttpUtility.HtmlDecode(details.Html));
 
             // Terms with brackets: the page type's display name, which its form definition follows.
             page.Post(Search("Page (menu item)", NoSqlFilter), button: "btnRunFilterWithoutSave");

@@ -94,6 +94,7 @@ namespace VelbeTo.Tools.Search.UI
             litRegularRemoteUrl.Text = HTMLHelper.HTMLEncode(ToolkitSiteUrl);
             litRegularObjType.Text = HTMLHelper.HTMLEncode(cachedObjectInfo.Display) ?? string.Empty;
             litDescriptiveObjName.Text = HTMLHelper.HTMLEncode(cachedObjectInfo.Name) ?? string.Empty;
+            Extras = HTMLHelper.HTMLEncode(ScriptHelper.GetString(Extras));
             var revertToDocumentTabIfExists = "<a href='#;' onclick='openRemoteDocumentName({0});passElementInformation();return false;'>(revert to Content Tree)</a>";
             if (litWorkflowStepColumns.Text == string.Empty)
             {
