@@ -24,6 +24,8 @@ namespace VelbeTo.Tests
             string name = "Site B " + Guid.NewGuid().ToString("N").Substring(0, 6);
             var page = CreateSitePointingAtB(name);
             Assert.Contains("objectid=", page.Url);
+            // The agent control's start-up script names its key panel by the id the page gives it.
+            Assert.Contains("$('#" + Regex.Match(page.Html, "id=\"([^\"]*pnlTokenEncrypted)\"").Groups[1].Value + "')", page.Html);
 
             page.Post(button: "btnCheckVersion");
             Assert.Contains(Tools.Common.UI.Constants.SVC_VER_OK, page.Text);

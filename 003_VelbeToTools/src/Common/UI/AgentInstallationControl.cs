@@ -103,22 +103,20 @@ namespace VelbeTo.Tools.Common.UI
             base.OnPreRender(e);
 
             string svcVersionString = string.Empty;
-            // Throws if the agent URL field value is null; an existing URL in edit mode marks the
-            // agent as connected.
-            if (!String.IsNullOrEmpty(this.Form.GetFieldValue(Constants.AGENT_URL).ToString()) && ToolkitHelper.ObjectFormIsEdit())
+            // An existing URL in edit mode marks the agent as connected.
+            if (!String.IsNullOrEmpty(this.Form.GetFieldValue(Constants.AGENT_URL)?.ToString()) && ToolkitHelper.ObjectFormIsEdit())
             {
                 svcVersionString = Constants.VER_CONNECTED;
             }
 
             ScriptHelper.RegisterLoader(this.Page, null);
-            // The script targets fixed client IDs, so it only works when the generated IDs match
-            // exactly.
+            // The script targets the client IDs the page gives this control's elements.
             CMS.Helpers.ScriptHelper.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "CallReady",
                     Constants.JQUERY_READY +
                         "app.api.route.get('version', { agentUrl: '" + svcVersionString + "' }, function (json) {" +
-                        "$('#ctl13_chkCredentialValidationTemp').css({ 'display': 'none' });" +
-                        "if (json && json.success) { $('#ctl13_bjl361_pnlPasswordEncrypted').css({ 'display': 'block' }); } " +
-                        "else { $('#ctl13_ltlCheckVersion').html(app.utils.getErrorInfo(json)); $('#ctl13_chkCredentialValidationTemp').css({ 'display': 'block' });  }" +
+                        "$('#" + this.ClientID + "_chkCredentialValidationTemp').css({ 'display': 'none' });" +
+                        "if (json && json.success) { $('#" + pnlPasswordEncrypted.ClientID + "').css({ 'display': 'block' }); } " +
+                        "else { $('#" + ltlCheckVersion.ClientID + "').html(app.utils.getErrorInfo(json)); $('#" + this.ClientID + "_chkCredentialValidationTemp').css({ 'display': 'block' });  }" +
                     "});", true);
         }
 
@@ -131,7 +129,7 @@ namespace VelbeTo.Tools.Common.UI
         protected void btnCheckVersion_Click1(object sender, EventArgs e)
         {
             //if form is a valid URI
-            string url = this.Form.GetFieldValue(Constants.AGENT_URL).ToString();
+            string url = this.Form.GetFieldValue(Constants.AGENT_URL)?.ToString();
             // Only absolute URLs are checked against the agent.
             if (System.Uri.IsWellFormedUriString(url, UriKind.Absolute))
             {
@@ -163,6 +161,7 @@ namespace VelbeTo.Tools.Common.UI
                         string inputError = string.Format("<b>Version Mismatch. Version on service " +
                                             "does not match version expected ({0}). Update service version to match to continue.</b>", serviceVersionNeeded);
                         ShowError(inputError);
+                        return;
                     }
                     else
                     {
@@ -175,8 +174,7 @@ namespace VelbeTo.Tools.Common.UI
                 }
 
                
-                // This also runs after a mismatch, so the credentials button stays enabled either
-                // way.
+                // Only a matching version enables the credentials button.
                 btnSubmitCredentials.Enabled = true;
                 btnSubmitCredentials.CssClass = Constants.OK;
 
