@@ -234,7 +234,7 @@ namespace VelbeTo.Tools.Common.CustomControls
                     }
                     else
                     {
-                        rowsBuilder.AppendFormat("<th{0}>{1}</th>", objCol1.headerValue ?? objCol1.columnName, objCol1.css);
+                        rowsBuilder.AppendFormat("<th>{0}</th>", objCol1.headerValue ?? objCol1.columnName);
                     }
                 }
 
