@@ -212,12 +212,13 @@ namespace VelbeTo.Core
                 objType = objectTypeInfo.ObjectType.ToLower();
                 // The per-type list is cached for 30 minutes under a key built from the object
                 // type name; only when the cache is empty or expired is the list rebuilt below.
+                List<string> passedIn = colsThatCanBeDiff;
                 using (var ch = new CachedSection<List<string>>(ref colsThatCanBeDiff, 30, true, null, "SetColumnsThatCanBeDifferent|" + objectTypeInfo.ObjectType))
                 {
                     if (ch.LoadData) // aka UPDATE CACHE
                     {
-                        // Both lists are rebuilt from scratch on a cache miss, so anything the
-                        // caller passed in is discarded in that case.
+                        // Both lists are rebuilt from scratch on a cache miss, so nothing the
+                        // caller passed in enters the cache.
                         colsThatCanBeDiff = new List<string>();
                         colsThatCanBeDiffEndsWith = new List<string>();
 
@@ -304,9 +305,10 @@ namespace VelbeTo.Core
                         ch.Data = colsThatCanBeDiff.ConvertAll(p => p.ToLower()).GroupBy(p => p).Select(p => p.First()).ToList(); // group by removes any duplicates
                     }
 
-                    // colsThatCanBeDiff is replaced by a copy of the cached list, while
-                    // colsThatCanBeDiffEndsWith keeps what the caller passed in.
-                    colsThatCanBeDiff = new List<string>(ch.Data);
+                    // colsThatCanBeDiff becomes a copy of the cached list with what the caller passed
+                    // in (a page type's own fields), lower-cased; colsThatCanBeDiffEndsWith keeps
+                    // what the caller passed in.
+                    colsThatCanBeDiff = ch.Data.Union(passedIn.ConvertAll(p => p.ToLower())).ToList();
                 }
             }
 

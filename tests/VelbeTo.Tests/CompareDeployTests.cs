@@ -165,6 +165,15 @@ namespace VelbeTo.Tests
         }
 
         [Fact]
+        public void TheDetailsDialogOfAPageLetsItsPageTypesFieldsDiffer()
+        {
+            var results = Results();
+            results.Post(new Dictionary<string, string> { ["gridIdentical$chkShowIdentical"] = "on" }, eventTarget: "gridIdentical$chkShowIdentical");
+            var details = results.Get(results.ViewUrl("/Home"));
+            Assert.Matches("<ConfigTag LeftName='MenuItemName'[^>]*AllowDifference='ClickableArea'", details.Html);
+        }
+
+        [Fact]
         public void TheDetailsDialogShowsTheColumnsOfAnObjectFromBothSites()
         {
             var results = Results();
