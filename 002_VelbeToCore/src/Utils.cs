@@ -328,7 +328,7 @@ namespace VelbeTo.Core
             // the cache and apply to this call only.
             if (objectTypeInfo != null && profile.UseColumnFilter && profile.ColumnExcludeList != null && profile.ColumnExcludeList.Count > 0) {
                 // plain column names without an object type (dupes get filtered later)
-                colsThatCanBeDiff.AddRange(profile.ColumnExcludeList.Where(p => !p.Contains(":")));
+                colsThatCanBeDiff.AddRange(profile.ColumnExcludeList.Where(p => !p.Contains(":")).Select(p => p.ToLower()));
 
                 // pull out specific type/column name pairs
                 List<string> objectAndColumnPairs = profile.ColumnExcludeList.Where(p => p.Contains(":")).ToList();
@@ -341,9 +341,9 @@ namespace VelbeTo.Core
                     var tupleList = objectAndColumnPairs.Select(p => p.Split(':')).Select(p => new Tuple<string, string>(p[0].ToLower(), p[1]));
                     if (tupleList != null)
                     {
-                        // Columns added from the profile are not lower-cased here, so mixed-case
-                        // names will not match in ColumnMustBeIdentical.
-                        colsThatCanBeDiff.AddRange(tupleList.Where(p => p.Item1 == objType).Select(p => p.Item2));
+                        // Columns added from the profile are lower-cased, as ColumnMustBeIdentical
+                        // compares them with the lower-cased column name.
+                        colsThatCanBeDiff.AddRange(tupleList.Where(p => p.Item1 == objType).Select(p => p.Item2.ToLower()));
                     }
                 }
             }

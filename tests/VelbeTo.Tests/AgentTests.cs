@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using VelbeTo.Core;
 using Xunit;
@@ -82,6 +83,17 @@ namespace VelbeTo.Tests
             var list = Json.Deserialize<RequestResponseCompareList>(SendForSite(SiteA, new ToolkitRequestArguments { Action = MethodNames.GetKenticoObjects, Profile = profile }));
             Assert.Contains(list.CompareList, o => o.Name == "Editors");
             Assert.All(list.CompareList, o => Assert.Equal("cms.role", o.Type));
+        }
+
+        [Fact]
+        public void AColumnTheProfileExcludesByItsNameNoLongerTellsTheSitesApart()
+        {
+            // The e-mail template "Welcome" differs between the sites in its text only.
+            var profile = new CompareProfile { SearchDatabaseObjects = false, ObjectFilterOption = CompareProfile.FilterOptions.IncludeOnlyListed, ObjectList = new List<string> { "cms.emailtemplate" },
+                UseColumnFilter = true, ColumnExcludeList = new List<string> { "EmailTemplateText" } };
+            string Hash(string site) => Json.Deserialize<RequestResponseCompareList>(SendForSite(site, new ToolkitRequestArguments { Action = MethodNames.GetKenticoObjects, Profile = profile }))
+                .CompareList.Single(o => o.Name == "Welcome").Hash;
+            Assert.Equal(Hash(SiteA), Hash(SiteB));
         }
 
         [Fact]
