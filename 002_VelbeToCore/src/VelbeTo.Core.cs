@@ -181,9 +181,9 @@ namespace VelbeTo.Core
             if (profile.IgnoreDatabaseCreateDiffs)
             {
                 // The lookahead skips text already followed by OR, so "CREATE PROCEDURE" becomes
-                // "CREATE ORPROCEDURE" while "CREATE OR ALTER" stays as it is; both sides are
-                // rewritten alike, so the hashes still line up.
-                ss = Regex.Replace(ss, @"CREATE\s+(?!OR)", "CREATE OR", RegexOptions.IgnoreCase);
+                // "CREATE OR ALTER PROCEDURE" while "CREATE OR ALTER" stays as it is; both sides are
+                // rewritten alike, so the hashes line up.
+                ss = Regex.Replace(ss, @"CREATE\s+(?!OR)", "CREATE OR ALTER ", RegexOptions.IgnoreCase);
             }
             if (profile.IgnoreDatabaseDboSchema)
             {

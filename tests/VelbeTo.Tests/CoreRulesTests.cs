@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Security.Cryptography;
 using CMS.DataEngine;
 using VelbeTo.Core;
@@ -45,6 +46,23 @@ namespace VelbeTo.Tests
             Assert.Equal(new[] { "alpha", "beta" }, copy.SearchTerms);
             copy.SetSearchTerms("gamma");
             Assert.NotEqual(profile.ToHash(), copy.ToHash());
+        }
+
+        [Fact]
+        public void IgnoringCreateDifferencesHashesACreateAndACreateOrAlterOfOneProcedureAlike()
+        {
+            var table = new DataTable();
+            foreach (string column in new[] { "ObjectType", "Name", "FullName", "ParentName", "LastModified", "Code" }) table.Columns.Add(column);
+            table.Rows.Add("P", "GetOne", "dbo.GetOne", "dbo", "", "CREATE PROCEDURE GetOne AS SELECT 1");
+            table.Rows.Add("P", "GetOne", "dbo.GetOne", "dbo", "", "CREATE OR ALTER PROCEDURE GetOne AS SELECT 1");
+            var profile = new CompareProfile { IgnoreDatabaseCreateDiffs = true };
+            using (var reader = table.CreateDataReader())
+            {
+                reader.Read();
+                string create = new CompareObjectDatabaseInfo(reader, profile).Hash;
+                reader.Read();
+                Assert.Equal(create, new CompareObjectDatabaseInfo(reader, profile).Hash);
+            }
         }
 
         [Theory]
