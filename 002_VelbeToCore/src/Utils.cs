@@ -523,8 +523,8 @@ namespace VelbeTo.Core
 
                     }
 
-                    // form names
-                    storeProperties.RemoveAll(p => p.Key.Contains(DataSnapshot.OBJPROPERTYNAMEFORMFIELDS));
+                    // form names (only this form's earlier list is replaced; other forms keep theirs)
+                    storeProperties.RemoveAll(p => p.Key == string.Format("{0}." + DataSnapshot.OBJPROPERTYNAMEFORMFIELDS, formObjType));
 
                     // form names (not value, but rather the values in this form and their object-property names - above values are individual entries but this is simply listing what the object properties are in this form)...
                     storeProperties.Add(FormatXmlIntoKeyValue(string.Format("{0}." + DataSnapshot.OBJPROPERTYNAMEFORMFIELDS, formObjType), allFieldsJoined.TrimEnd()));

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Security.Cryptography;
 using CMS.DataEngine;
 using VelbeTo.Core;
@@ -63,6 +64,16 @@ namespace VelbeTo.Tests
                 reader.Read();
                 Assert.Equal(create, new CompareObjectDatabaseInfo(reader, profile).Hash);
             }
+        }
+
+        [Fact]
+        public void CustomTableItemDataKeepsTheFieldListOfEachForm()
+        {
+            string xml = "<data><form-info object-type=\"faq.one\"><form-field-info object-property=\"Question\" is-lookup=\"false\"><value lang=\"en\">Why?</value></form-field-info></form-info>"
+                + "<form-info object-type=\"faq.two\"><form-field-info object-property=\"Answer\" is-lookup=\"false\"><value lang=\"en\">Because.</value></form-field-info></form-info></data>";
+            var keys = Utils.ConvertXmlIntoProperties(DataSnapshot.CUSTOMTABLE_ITEMDATA, xml, new CompareProfile()).Select(p => p.Key).ToList();
+            Assert.Contains("faq.one.FormFieldNames", keys);
+            Assert.Contains("faq.two.FormFieldNames", keys);
         }
 
         [Theory]
