@@ -985,9 +985,8 @@ namespace VelbeTo.Core
         public static string GetRootApplicationUrl(HttpContext context)
         {
             HttpRequest req = context.Request;
-            // Removing the path from the absolute URI leaves the scheme, host, port and any query
-            // string.
-            return req.Url.AbsoluteUri.Replace(req.Url.AbsolutePath, string.Empty);
+            // The absolute URI without its path: the scheme, host, port and any query string.
+            return req.Url.GetLeftPart(UriPartial.Authority) + req.Url.Query;
         }
 
         public static string GetRootApplicationFolderPath(HttpContext context)

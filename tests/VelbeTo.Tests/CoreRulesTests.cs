@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Web;
 using CMS.DataEngine;
 using VelbeTo.Core;
 using VelbeTo.Core.Enums;
@@ -74,6 +75,13 @@ namespace VelbeTo.Tests
             var keys = Utils.ConvertXmlIntoProperties(DataSnapshot.CUSTOMTABLE_ITEMDATA, xml, new CompareProfile()).Select(p => p.Key).ToList();
             Assert.Contains("faq.one.FormFieldNames", keys);
             Assert.Contains("faq.two.FormFieldNames", keys);
+        }
+
+        [Fact]
+        public void TheRootUrlOfARequestToTheSiteRootKeepsItsSlashes()
+        {
+            var context = new HttpContext(new HttpRequest(string.Empty, "http://127.0.0.1:8081/", string.Empty), new HttpResponse(null));
+            Assert.Equal("http://127.0.0.1:8081", Utils.GetRootApplicationUrl(context));
         }
 
         [Theory]
