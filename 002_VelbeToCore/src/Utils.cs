@@ -704,9 +704,10 @@ namespace VelbeTo.Core
 
         public static string StandardizeNewLines(string text)
         {
-            // Real CR/LF pairs, escaped "\r\n" text and double-escaped text all become one newline
-            // form, so the same content stored with different escaping compares equal.
-            text = Regex.Replace(text, @"\r\n|\r", Environment.NewLine);
+            // Real CR/LF pairs, lone CRs and LFs, escaped "\r\n" text and double-escaped text all
+            // become one newline form, so the same content stored with different escaping compares
+            // equal.
+            text = Regex.Replace(text, @"\r\n|\r|\n", Environment.NewLine);
             text = Regex.Replace(text, @"\\r\\n|\\r", Environment.NewLine);
             text = Regex.Replace(text, @"\\\\r\\\\n|\\\\r", Environment.NewLine);
             return Regex.Replace(text, Environment.NewLine, "\r\n");
