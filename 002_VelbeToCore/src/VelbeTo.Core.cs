@@ -402,9 +402,8 @@ namespace VelbeTo.Core
                 } 
 				else
                 {
-                    // FullText is null when loadFullText is false, and Length then throws; that is
-                    // caught below.
-                    Size = FullText.Length;
+                    // FullText is null when loadFullText is false; Size is then 0.
+                    Size = FullText?.Length ?? 0;
                 }
                 if (!loadFullText)
                 {

@@ -97,6 +97,17 @@ namespace VelbeTo.Tests
         }
 
         [Fact]
+        public void AnObjectListForASearchReportsNoFileAsNotLoaded()
+        {
+            // A list carries no text, so its files cannot be matched to the terms; none is reported as unreadable.
+            var profile = new CompareProfile { RequestFrom = CompareProfile.ToolkitModule.Search, SearchDatabaseObjects = false, ObjectFilterOption = CompareProfile.FilterOptions.IncludeOnlyListed,
+                SearchFileSystem = true, FolderList = new List<string> { "web.config" } };
+            profile.SetSearchTerms("config");
+            var list = Json.Deserialize<RequestResponseCompareList>(SendForSite(SiteA, new ToolkitRequestArguments { Action = MethodNames.GetKenticoObjects, Profile = profile }));
+            Assert.DoesNotContain(list.CompareList, o => o.FullText != null && o.FullText.Contains("File Could Not Be Loaded"));
+        }
+
+        [Fact]
         public void AnObjectsParentAndAParentWithItsChildrenComeBackByTypeAndIdOrCodeName()
         {
             var profile = new CompareProfile { SearchDatabaseObjects = false };
