@@ -696,6 +696,8 @@ namespace VelbeTo.Core {
             ObjectList = new List<string>();
 
             UseDateTimeFilter = false;
+            DateTimeFrom = DateTime.MinValue;
+            DateTimeTo = DateTime.MinValue;
 
             UseKeywordFilter = false;
             KeywordList = new List<string>();
@@ -827,8 +829,8 @@ namespace VelbeTo.Core {
                 // every boolean form field below.
                 UseDateTimeFilter = useDateTime.ToString() == "true";
             }
-            // DateTime.MinValue means "not supplied". Reset does not assign the dates, so a
-            // missing date keeps whatever value the field already held.
+            // DateTime.MinValue means "not supplied". Reset sets both dates to it, so a missing
+            // date stays unset.
             if (fromDate != DateTime.MinValue) {
                 DateTimeFrom = fromDate;
             }
