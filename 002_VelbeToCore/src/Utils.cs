@@ -212,12 +212,13 @@ namespace VelbeTo.Core
                 objType = objectTypeInfo.ObjectType.ToLower();
                 // The per-type list is cached for 30 minutes under a key built from the object
                 // type name; only when the cache is empty or expired is the list rebuilt below.
+                List<string> passedIn = colsThatCanBeDiff;
                 using (var ch = new CachedSection<List<string>>(ref colsThatCanBeDiff, 30, true, null, "SetColumnsThatCanBeDifferent|" + objectTypeInfo.ObjectType))
                 {
                     if (ch.LoadData) // aka UPDATE CACHE
                     {
-                        // Both lists are rebuilt from scratch on a cache miss, so anything the
-                        // caller passed in is discarded in that case.
+                        // Both lists are rebuilt from scratch on a cache miss, so nothing the
+                        // caller passed in enters the cache.
                         colsThatCanBeDiff = new List<string>();
                         colsThatCanBeDiffEndsWith = new List<string>();
 
@@ -304,9 +305,10 @@ namespace VelbeTo.Core
                         ch.Data = colsThatCanBeDiff.ConvertAll(p => p.ToLower()).GroupBy(p => p).Select(p => p.First()).ToList(); // group by removes any duplicates
                     }
 
-                    // colsThatCanBeDiff is replaced by a copy of the cached list, while
-                    // colsThatCanBeDiffEndsWith keeps what the caller passed in.
-                    colsThatCanBeDiff = new List<string>(ch.Data);
+                    // colsThatCanBeDiff becomes a copy of the cached list with what the caller passed
+                    // in (a page type's own fields), lower-cased; colsThatCanBeDiffEndsWith keeps
+                    // what the caller passed in.
+                    colsThatCanBeDiff = ch.Data.Union(passedIn.ConvertAll(p => p.ToLower())).ToList();
                 }
             }
 
@@ -326,7 +328,7 @@ namespace VelbeTo.Core
             // the cache and apply to this call only.
             if (objectTypeInfo != null && profile.UseColumnFilter && profile.ColumnExcludeList != null && profile.ColumnExcludeList.Count > 0) {
                 // plain column names without an object type (dupes get filtered later)
-                colsThatCanBeDiff.AddRange(profile.ColumnExcludeList.Where(p => !p.Contains(":")));
+                colsThatCanBeDiff.AddRange(profile.ColumnExcludeList.Where(p => !p.Contains(":")).Select(p => p.ToLower()));
 
                 // pull out specific type/column name pairs
                 List<string> objectAndColumnPairs = profile.ColumnExcludeList.Where(p => p.Contains(":")).ToList();
@@ -339,9 +341,9 @@ namespace VelbeTo.Core
                     var tupleList = objectAndColumnPairs.Select(p => p.Split(':')).Select(p => new Tuple<string, string>(p[0].ToLower(), p[1]));
                     if (tupleList != null)
                     {
-                        // Columns added from the profile are not lower-cased here, so mixed-case
-                        // names will not match in ColumnMustBeIdentical.
-                        colsThatCanBeDiff.AddRange(tupleList.Where(p => p.Item1 == objType).Select(p => p.Item2));
+                        // Columns added from the profile are lower-cased, as ColumnMustBeIdentical
+                        // compares them with the lower-cased column name.
+                        colsThatCanBeDiff.AddRange(tupleList.Where(p => p.Item1 == objType).Select(p => p.Item2.ToLower()));
                     }
                 }
             }
@@ -521,8 +523,8 @@ namespace VelbeTo.Core
 
                     }
 
-                    // form names
-                    storeProperties.RemoveAll(p => p.Key.Contains(DataSnapshot.OBJPROPERTYNAMEFORMFIELDS));
+                    // form names (only this form's earlier list is replaced; other forms keep theirs)
+                    storeProperties.RemoveAll(p => p.Key == string.Format("{0}." + DataSnapshot.OBJPROPERTYNAMEFORMFIELDS, formObjType));
 
                     // form names (not value, but rather the values in this form and their object-property names - above values are individual entries but this is simply listing what the object properties are in this form)...
                     storeProperties.Add(FormatXmlIntoKeyValue(string.Format("{0}." + DataSnapshot.OBJPROPERTYNAMEFORMFIELDS, formObjType), allFieldsJoined.TrimEnd()));
@@ -702,9 +704,10 @@ namespace VelbeTo.Core
 
         public static string StandardizeNewLines(string text)
         {
-            // Real CR/LF pairs, escaped "\r\n" text and double-escaped text all become one newline
-            // form, so the same content stored with different escaping compares equal.
-            text = Regex.Replace(text, @"\r\n|\r", Environment.NewLine);
+            // Real CR/LF pairs, lone CRs and LFs, escaped "\r\n" text and double-escaped text all
+            // become one newline form, so the same content stored with different escaping compares
+            // equal.
+            text = Regex.Replace(text, @"\r\n|\r|\n", Environment.NewLine);
             text = Regex.Replace(text, @"\\r\\n|\\r", Environment.NewLine);
             text = Regex.Replace(text, @"\\\\r\\\\n|\\\\r", Environment.NewLine);
             return Regex.Replace(text, Environment.NewLine, "\r\n");
@@ -983,9 +986,8 @@ namespace VelbeTo.Core
         public static string GetRootApplicationUrl(HttpContext context)
         {
             HttpRequest req = context.Request;
-            // Removing the path from the absolute URI leaves the scheme, host, port and any query
-            // string.
-            return req.Url.AbsoluteUri.Replace(req.Url.AbsolutePath, string.Empty);
+            // The absolute URI without its path: the scheme, host, port and any query string.
+            return req.Url.GetLeftPart(UriPartial.Authority) + req.Url.Query;
         }
 
         public static string GetRootApplicationFolderPath(HttpContext context)

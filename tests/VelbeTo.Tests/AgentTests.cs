@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using VelbeTo.Core;
 using Xunit;
@@ -97,6 +98,28 @@ namespace VelbeTo.Tests
             var list = Json.Deserialize<RequestResponseCompareList>(SendForSite(SiteB, new ToolkitRequestArguments { Action = MethodNames.GetKenticoObjects, Profile = profile }));
             Assert.Contains(list.CompareList, o => o.Name == "Editors");
             Assert.Contains(list.SkippedList, s => s.Name == "velbeto.orphan" && s.Reason.EndsWith("is not installed on this site"));
+        }
+
+        [Fact]
+        public void AColumnTheProfileExcludesByItsNameNoLongerTellsTheSitesApart()
+        {
+            // The e-mail template "Welcome" differs between the sites in its text only.
+            var profile = new CompareProfile { SearchDatabaseObjects = false, ObjectFilterOption = CompareProfile.FilterOptions.IncludeOnlyListed, ObjectList = new List<string> { "cms.emailtemplate" },
+                UseColumnFilter = true, ColumnExcludeList = new List<string> { "EmailTemplateText" } };
+            string Hash(string site) => Json.Deserialize<RequestResponseCompareList>(SendForSite(site, new ToolkitRequestArguments { Action = MethodNames.GetKenticoObjects, Profile = profile }))
+                .CompareList.Single(o => o.Name == "Welcome").Hash;
+            Assert.Equal(Hash(SiteA), Hash(SiteB));
+        }
+
+        [Fact]
+        public void AnObjectListForASearchReportsNoFileAsNotLoaded()
+        {
+            // A list carries no text, so its files cannot be matched to the terms; none is reported as unreadable.
+            var profile = new CompareProfile { RequestFrom = CompareProfile.ToolkitModule.Search, SearchDatabaseObjects = false, ObjectFilterOption = CompareProfile.FilterOptions.IncludeOnlyListed,
+                SearchFileSystem = true, FolderList = new List<string> { "web.config" } };
+            profile.SetSearchTerms("config");
+            var list = Json.Deserialize<RequestResponseCompareList>(SendForSite(SiteA, new ToolkitRequestArguments { Action = MethodNames.GetKenticoObjects, Profile = profile }));
+            Assert.DoesNotContain(list.CompareList, o => o.FullText != null && o.FullText.Contains("File Could Not Be Loaded"));
         }
 
         [Fact]

@@ -1,5 +1,8 @@
 using System;
+using System.Data;
+using System.Linq;
 using System.Security.Cryptography;
+using System.Web;
 using CMS.DataEngine;
 using VelbeTo.Core;
 using VelbeTo.Core.Enums;
@@ -45,6 +48,40 @@ namespace VelbeTo.Tests
             Assert.Equal(new[] { "alpha", "beta" }, copy.SearchTerms);
             copy.SetSearchTerms("gamma");
             Assert.NotEqual(profile.ToHash(), copy.ToHash());
+        }
+
+        [Fact]
+        public void IgnoringCreateDifferencesHashesACreateAndACreateOrAlterOfOneProcedureAlike()
+        {
+            var table = new DataTable();
+            foreach (string column in new[] { "ObjectType", "Name", "FullName", "ParentName", "LastModified", "Code" }) table.Columns.Add(column);
+            table.Rows.Add("P", "GetOne", "dbo.GetOne", "dbo", "", "CREATE PROCEDURE GetOne AS SELECT 1");
+            table.Rows.Add("P", "GetOne", "dbo.GetOne", "dbo", "", "CREATE OR ALTER PROCEDURE GetOne AS SELECT 1");
+            var profile = new CompareProfile { IgnoreDatabaseCreateDiffs = true };
+            using (var reader = table.CreateDataReader())
+            {
+                reader.Read();
+                string create = new CompareObjectDatabaseInfo(reader, profile).Hash;
+                reader.Read();
+                Assert.Equal(create, new CompareObjectDatabaseInfo(reader, profile).Hash);
+            }
+        }
+
+        [Fact]
+        public void CustomTableItemDataKeepsTheFieldListOfEachForm()
+        {
+            string xml = "<data><form-info object-type=\"faq.one\"><form-field-info object-property=\"Question\" is-lookup=\"false\"><value lang=\"en\">Why?</value></form-field-info></form-info>"
+                + "<form-info object-type=\"faq.two\"><form-field-info object-property=\"Answer\" is-lookup=\"false\"><value lang=\"en\">Because.</value></form-field-info></form-info></data>";
+            var keys = Utils.ConvertXmlIntoProperties(DataSnapshot.CUSTOMTABLE_ITEMDATA, xml, new CompareProfile()).Select(p => p.Key).ToList();
+            Assert.Contains("faq.one.FormFieldNames", keys);
+            Assert.Contains("faq.two.FormFieldNames", keys);
+        }
+
+        [Fact]
+        public void TheRootUrlOfARequestToTheSiteRootKeepsItsSlashes()
+        {
+            var context = new HttpContext(new HttpRequest(string.Empty, "http://127.0.0.1:8081/", string.Empty), new HttpResponse(null));
+            Assert.Equal("http://127.0.0.1:8081", Utils.GetRootApplicationUrl(context));
         }
 
         [Theory]
