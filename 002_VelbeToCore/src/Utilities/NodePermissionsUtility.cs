@@ -18,15 +18,14 @@ namespace VelbeTo.Core.Utilities {
         /// </summary>
         /// <param name="aclItemInfoText">The AclItemInfo string.</param>
         public static string ProcessAclItemText(string aclItemInfoText) {
-            aclItemInfoText = ReplacePermissionNumbersWithText(aclItemInfoText, NodePermissionsAllowedText);
+            aclItemInfoText = ReplacePermissionNumbersWithText(aclItemInfoText.Replace(NodePermissionsDeniedText, "Forbidden="), NodePermissionsAllowedText);
 
             return aclItemInfoText
-                .Replace(NodePermissionsDeniedText, "Forbidden=")
                 .Replace("NodePermissionsAllowedText", "Allowed=");
         }
 
         private static string ReplacePermissionNumbersWithText(string resultString, string findString) {
-            var regex = new Regex(findString);
+            var regex = new Regex("(" + findString + @"|Forbidden=)(\d+)");
             var allowedMatches = regex.Matches(resultString);
 
             if (allowedMatches.Count > 0) {
@@ -80,15 +79,15 @@ namespace VelbeTo.Core.Utilities {
             }
 
             if (IsPermissionNumberIncludedInOtherPermissionNumber(permissionNumber, NodePermissionsEnum.Create)) {
-                permissionTextList.Add("Delete");
+                permissionTextList.Add("Create");
             }
 
             if (IsPermissionNumberIncludedInOtherPermissionNumber(permissionNumber, NodePermissionsEnum.Delete)) {
-                permissionTextList.Add("CreateSpecific");
+                permissionTextList.Add("Delete");
             }
 
             if (IsPermissionNumberIncludedInOtherPermissionNumber(permissionNumber, NodePermissionsEnum.Destroy)) {
-                permissionTextList.Add("CreateChild");
+                permissionTextList.Add("Destroy");
             }
 
             if (IsPermissionNumberIncludedInOtherPermissionNumber(permissionNumber, NodePermissionsEnum.ExploreTree)) {
@@ -96,7 +95,7 @@ namespace VelbeTo.Core.Utilities {
             }
 
             if (IsPermissionNumberIncludedInOtherPermissionNumber(permissionNumber, NodePermissionsEnum.ModifyPermissions)) {
-                permissionTextList.Add("Destroy");
+                permissionTextList.Add("ModifyPermissions");
             }
 
             // A value with none of the checked bits set gives an empty string.
