@@ -56,7 +56,7 @@ namespace VelbeTo.Core.Utilities
                 // Content-Type and Accept must go through their properties, since Headers.Add
                 // rejects these restricted headers; SetHeaderValue removes them before the rest
                 // are added. The caller's collection is changed.
-                SetHeaderValue(request, additionalHeaders, HttpRequestHeader.ContentType.ToString());
+                SetHeaderValue(request, additionalHeaders, "Content-Type");
                 SetHeaderValue(request, additionalHeaders, HttpRequestHeader.Accept.ToString());
                 request.Headers.Add(additionalHeaders);
             }
