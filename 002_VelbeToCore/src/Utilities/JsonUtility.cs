@@ -61,7 +61,7 @@ namespace VelbeTo.Core.Utilities
                 {
                     sb.AppendFormat(@"""{0}"" : ""{1}""",
                                 key,
-                                HttpUtility.JavaScriptStringEncode(value, true));
+                                HttpUtility.JavaScriptStringEncode(value));
                 }
 
                 count++;
