@@ -99,8 +99,9 @@ namespace VelbeTo.Core.Utilities {
                     client.Headers.Add(HttpRequestHeader.Authorization, authorizationHeaderValue);
                 }
 
-                // DownloadString decodes with the client's Encoding setting, which is not set
-                // here. A non-success status throws.
+                // Without a charset in the response, DownloadString decodes with the client's
+                // Encoding, UTF-8 as in Post. A non-success status throws.
+                client.Encoding = Encoding.UTF8;
                 result = client.DownloadString(url);                
 
             }
