@@ -109,9 +109,9 @@ namespace VelbeTo.Core
                 return returnValue;
             }
 
-            // A -1 build or revision, or any non-numeric part, fails TryParse, so the result falls
-            // back to 0.0.
-            if (Version.TryParse(string.Format("{0}.{1}.{2}.{3}", major, minor, build, revision), out returnValue))
+            // A -1 build or revision (a version created with fewer parts) is left out; any
+            // non-numeric part fails TryParse, so the result falls back to 0.0.
+            if (Version.TryParse(string.Join(".", Array.FindAll(new[] { major, minor, build, revision }, part => part != "-1")), out returnValue))
             {
                 return returnValue;
             }

@@ -15,7 +15,7 @@ namespace VelbeTo.Core.Abstractions
         string ArchiveName { get; set; }
 
         /// <summary>
-        /// Serialized for transport through VersionConverter, so incomplete versions arrive as 0.0.
+        /// Serialized for transport through VersionConverter.
         /// </summary>
         Version Version { get; set; }
 
