@@ -136,8 +136,8 @@ namespace VelbeTo.Core
                 return formattableArg.ToString(format, formatProvider);
             }
 
-            // A null arg throws here.
-            return arg.ToString();
+            // A null arg gives an empty string, as string.Format writes for null items.
+            return arg?.ToString() ?? string.Empty;
         }
     }
 }
