@@ -83,15 +83,12 @@ namespace VelbeTo.Core.Models
                     TaskInfoProvider.SetTaskInfo(taskInfo);
                 }
 
+                this.IsInstalled = true;
             }
             catch (Exception ex)
             {
                 EventLogProvider.LogException(this.GetType().Name, "INSTALL", ex, SiteContext.CurrentSiteID, "Unable to install Kentico scheduler task", (LoggingPolicy)null);
             }
-
-            // This runs after the catch as well, so IsInstalled becomes true even when
-            // registration threw. A failure then shows only in the event log.
-            this.IsInstalled = true;
         }
     }
 }
