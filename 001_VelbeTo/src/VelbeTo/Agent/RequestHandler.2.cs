@@ -215,7 +215,7 @@ namespace VelbeTo.Agent
                 foreach (ISynchronizationTask task in tasksList)
                 {
                     StagingTaskInfo sti = (StagingTaskInfo)task;
-                    return RunStagingTask(stagingServerId, toolkitObjectType, sti);
+                    strInfo += RunStagingTask(stagingServerId, toolkitObjectType, sti);
                 }
             }
             return strInfo;
