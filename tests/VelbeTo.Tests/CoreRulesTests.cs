@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Specialized;
 using System.Security.Cryptography;
+using System.Web.Script.Serialization;
 using CMS.DataEngine;
 using VelbeTo.Core;
 using VelbeTo.Core.Enums;
@@ -54,6 +56,40 @@ namespace VelbeTo.Tests
         public void FileSizesFormatWithTheLowerCaseFormatTheCallersUse(long size, string expected)
         {
             Assert.Equal(expected, string.Format(new FileSizeFormatProvider(), "{0:fs}", size));
+        }
+
+        [Fact]
+        public void ANullItemWithoutTheFileSizeFormatIsWrittenEmpty()
+        {
+            Assert.Equal("|2.00KB", string.Format(new FileSizeFormatProvider(), "{0}|{1:fs}", null, 2048L));
+        }
+
+        [Fact]
+        public void AVersionOfTwoPartsSurvivesJson()
+        {
+            var serializer = new JavaScriptSerializer();
+            serializer.RegisterConverters(new[] { new VersionConverter() });
+            Assert.Equal(new Version(12, 0), serializer.Deserialize<Version>(serializer.Serialize(new Version(12, 0))));
+        }
+
+        [Fact]
+        public void AclPermissionNumbersReadAsTheirNames()
+        {
+            Assert.Equal("Allowed=Read, Create, Delete Forbidden=ModifyPermissions", NodePermissionsUtility.ProcessAclItemText("Allowed=13 Denied=64"));
+        }
+
+        [Fact]
+        public void ParametersBecomeAFlatJsonObject()
+        {
+            Assert.Equal(@"{""serial"" : ""AB-1""}", JsonUtility.ConvertToJson(new NameValueCollection { { "serial", "AB-1" } }));
+        }
+
+        [Fact]
+        public void APostWithAContentTypeHeaderReachesTheAgent()
+        {
+            string body = CryptoHelper.Encrypt("{\"Action\":\"GetVersion\"}", CryptoHelper.GetGlobalBaseKey());
+            var response = HttpWebRequestUtility.Post(ExampleSites.SiteA + "/" + ToolkitServices.ToolkitServicesPath, body, additionalHeaders: new NameValueCollection { { "Content-Type", "text/plain" } });
+            Assert.Contains("Value", CryptoHelper.Decrypt(HttpWebRequestUtility.GetDataFromResponse(response), CryptoHelper.GetGlobalBaseKey()));
         }
 
         [Theory]
