@@ -135,7 +135,7 @@ namespace VelbeTo.Tools
 
             string localVersion = errorInfo.ComponentVersion.ToString().Replace(".0.", ".X.");
             // Argument order matters: {5} is the header and {1} the site URL, which is used twice.
-            return string.Format("{5}<a href='{1}'>{0}</a><br/>Current Version:  <strong>{2}</strong> Recommend Version: <strong>{3}</strong> to get latest release on {1}<br>{4}", new object[]{siteInfo.ToolkitSiteDisplayName, siteInfo.ToolkitSiteUrl, version, localVersion, betterVersion, errorHeader}); 
+            return string.Format("{5}<a href='{1}'>{0}</a><br/>Current Version:  <strong>{3}</strong> Recommend Version: <strong>{2}</strong> to get latest release on {1}<br>{4}", new object[]{siteInfo?.ToolkitSiteDisplayName, siteInfo?.ToolkitSiteUrl, version, localVersion, betterVersion, errorHeader}); 
         }
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace VelbeTo.Tools
             if (links.Count == 1)
             {
                 agentInstallationPackage = links.SingleOrDefault().ToString();
-                downloadLink = string.Format("<p><a href=\"{0}\">Download the BelnoVel Kentico Agent</a> and install the package on <a href=\"{1}\">{1}</a> to upgrade to the latest release.</p>", agentInstallationPackage, siteInfo.ToolkitSiteUrl); 
+                downloadLink = string.Format("<p><a href=\"{0}\">Download the BelnoVel Kentico Agent</a> and install the package on <a href=\"{1}\">{1}</a> to upgrade to the latest release.</p>", agentInstallationPackage, siteInfo?.ToolkitSiteUrl); 
             }
             else
             {
@@ -197,7 +197,7 @@ namespace VelbeTo.Tools
             // The base path is concatenated before formatting, so braces in the resolved URL would
             // break string.Format; LocalPortalUrl is not escaped.
             return string.Format("<br/><a href='" + UrlHelper.ResolveUrl("~/") + "BelnoVelKenticoAgentUpdateStep.aspx?SiteGUID={0}&KenticoVersion={1}&Version={2}&LocalPortalUrl={3}' target='BelnoVelKenticoAgentUpdateStep' >Click on this link to run the update</a> or open the link in a new tab to see detailed instruction on performing the update manually.<br/>", new object[]{ 
-                System.Uri.EscapeUriString(siteInfo.ToolkitSiteGUID.ToString()), System.Uri.EscapeUriString(betterVersion), System.Uri.EscapeUriString(errorInfo.ComponentVersion.ToString()), siteInfo.ToolkitSiteUrl });
+                System.Uri.EscapeUriString(siteInfo?.ToolkitSiteGUID.ToString() ?? string.Empty), System.Uri.EscapeUriString(betterVersion), System.Uri.EscapeUriString(errorInfo.ComponentVersion.ToString()), siteInfo?.ToolkitSiteUrl });
         }
 
         private static string GetInstallationPackageFilenameOrNothing(string kenticoVersion)

@@ -419,7 +419,7 @@ namespace VelbeTo.Tools
                         if (FormatOutputWithATag)
                         {
                             //Look for a version from Known Kentico Versions first
-                            string desiredKenticoVersion = knownKenticoVersions.FirstOrDefault(k => k == file.Nameparts[9]);
+                            string desiredKenticoVersion = knownKenticoVersions.FirstOrDefault(k => k == file.Nameparts[5]);
                             if (desiredKenticoVersion != null)
                             {
                                 retValue.Add("<div class='text-headline-small margin-top'>" + desiredKenticoVersion + "</div>");

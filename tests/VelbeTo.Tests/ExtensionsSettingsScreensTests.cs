@@ -66,6 +66,9 @@ namespace VelbeTo.Tests
             Assert.Matches("Sample extension</div>.*NONE</div></td><td ><div[^>]*>1\\.0\\.0<", available);
             Assert.Contains("Reporting extension", available);
             Assert.Contains("Unsupported on&nbsp;12.0", available);
+            // An extension with no downloads yet is listed as unsupported; of two downloads for one version, the first is offered.
+            Assert.Contains("Announced extension", available);
+            Assert.Contains("data-url=\"" + SiteA + "/ExtensionRepository/Packages/VelbeTo.Mirrored_1.1.0_Kentico_12.0.xml\"", list.Html);
             // Header texts are the resource strings, not their keys
             Assert.Contains("<th class=\"\" ><span>Version</span></th>", list.Html);
             // The install buttons carry the repository's package; the list's script opens the installer with them.
@@ -177,14 +180,14 @@ namespace VelbeTo.Tests
 
         /// <summary>
         /// A toolkit site's agent on this machine that records the requests it is sent (decrypted with the global
-        /// key) and answers each with an empty reply, the agent's "done".
+        /// key) and answers each with an empty reply, the agent's "done", or with the given reply (as errors come).
         /// </summary>
-        private sealed class RecordingAgent : IDisposable
+        internal sealed class RecordingAgent : IDisposable
         {
             private readonly HttpListener listener = new HttpListener();
             private readonly List<Dictionary<string, object>> requests = new List<Dictionary<string, object>>();
 
-            public RecordingAgent()
+            public RecordingAgent(string reply = null)
             {
                 var probe = new TcpListener(IPAddress.Loopback, 0);
                 probe.Start();
@@ -201,8 +204,8 @@ namespace VelbeTo.Tests
                         try { context = listener.GetContext(); } catch (Exception) { return; }
                         string body = new StreamReader(context.Request.InputStream).ReadToEnd();
                         lock (requests) requests.Add(Json.Deserialize<Dictionary<string, object>>(CryptoHelper.Decrypt(body, CryptoHelper.GetGlobalBaseKey())));
-                        byte[] reply = System.Text.Encoding.UTF8.GetBytes(CryptoHelper.Encrypt(CompressionHelper.Compress(string.Empty), CryptoHelper.GetGlobalBaseKey()));
-                        context.Response.OutputStream.Write(reply, 0, reply.Length);
+                        byte[] bytes = System.Text.Encoding.UTF8.GetBytes(CryptoHelper.Encrypt(reply ?? CompressionHelper.Compress(string.Empty), CryptoHelper.GetGlobalBaseKey()));
+                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                         context.Response.Close();
                     }
                 });

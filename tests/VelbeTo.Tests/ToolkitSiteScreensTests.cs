@@ -25,7 +25,13 @@ namespace VelbeTo.Tests
             var page = CreateSitePointingAtB(name);
             Assert.Contains("objectid=", page.Url);
 
+            // An agent package in the download folder is listed by the check, which still finds the agent.
+            string package = Path.Combine(WebRoot(SiteA), "App_Data/CMSModules/VelbeTo.Tools/AgentDownloads",
+                "Install_Toolkit_Build_" + VersionInfo.GetComponentVersion(VersionInfo.Component.Tool) + "_Kentico_10.1.zip");
+            Directory.CreateDirectory(Path.GetDirectoryName(package));
+            File.WriteAllText(package, string.Empty);
             page.Post(button: "btnCheckVersion");
+            File.Delete(package);
             Assert.Contains(Tools.Common.UI.Constants.SVC_VER_OK, page.Text);
 
             page.Post(new Dictionary<string, string> { ["txtCredentialsUsername"] = "administrator", ["txtCredentialsPassword"] = "admin-a" }, button: "btnSubmitCredentials");
@@ -49,6 +55,19 @@ namespace VelbeTo.Tests
             // Saved without a key, the site offers the agent check again.
             edit.Post(button: "btnOK");
             Assert.Contains("btnCheckVersion", new PageClient().Get(page.Url).Html);
+        }
+
+        [Fact]
+        public void TheAgentCheckShowsAnOutdatedAgentsVersionAsCurrentAndTheNeededOneAsRecommended()
+        {
+            var outdated = new ErrorInfo(VersionInfo.Component.Agent, new Version(1, 2, 3, 4), "12.0", ErrorCode.NotUpToDate);
+            using (var agent = new ExtensionsSettingsScreensTests.RecordingAgent(Tools.ToolkitHelper.ErrorInfoToJson(outdated)))
+            {
+                var page = new PageClient().Get(SiteA + "/Admin/ToolkitSiteEdit.aspx");
+                page.Post(new Dictionary<string, string> { ["ToolkitSiteDisplayName$txt"] = "Outdated " + Guid.NewGuid().ToString("N").Substring(0, 6), ["ToolkitSiteUrl$txt"] = agent.Url }, button: "btnOK");
+                page.Post(button: "btnCheckVersion");
+                Assert.Contains("Current Version: 1.2.3.4 Recommend Version: " + VersionInfo.GetComponentVersion(VersionInfo.Component.Agent), page.Text);
+            }
         }
 
         [Fact]
