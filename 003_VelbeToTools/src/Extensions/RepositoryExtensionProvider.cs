@@ -147,9 +147,9 @@ namespace VelbeTo.Tools.Extensions
         private static string DoGetDownloadLinkByVersionOrDefault(string kVersion, List<Download> downloads)
         {
 
-            return (from entra in downloads
+            return (from entra in downloads ?? new List<Download>()
                     where entra.Version.Equals(kVersion)
-                    select entra.Url).SingleOrDefault();
+                    select entra.Url).FirstOrDefault();
         }
 
         private static void DoCheckAssemblyInfo(RepositoryExtension extension)
