@@ -27,7 +27,7 @@ namespace VelbeTo.Tools
         /// <summary>
         /// Type information.
         /// </summary>
-        public static ObjectTypeInfo TYPEINFO = new ObjectTypeInfo(typeof(ToolkitGroupInfoProvider), OBJECT_TYPE, "VelbeTo.ToolkitGroup", "ToolkitGroupID", null, "ToolkitGroupGUID", null, "ToolkitGroupName", null, null, null, null)
+        public static ObjectTypeInfo TYPEINFO = new ObjectTypeInfo(typeof(ToolkitGroupInfoProvider), OBJECT_TYPE, "VelbeTo.ToolkitGroup", "ToolkitGroupID", null, "ToolkitGroupGUID", "ToolkitGroupName", "ToolkitGroupName", null, null, null, null)
         {
             ModuleName = "VelbeTo",
             TouchCacheDependencies = true,
