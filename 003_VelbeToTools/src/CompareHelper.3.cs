@@ -265,9 +265,8 @@ namespace VelbeTo.Tools
                 compareList = GetCompareListFromRemoteSite(sourceSiteInfo, parentAndChildProfile);
                 if (compareList != null && compareList.CompareList != null && compareList.CompareList.Count > 0)
                 {
-                    // This alias path comparison is case-sensitive against the lowercased name, so
-                    // a page whose stored path contains capitals does not match.
-                    compareList.CompareList = compareList.CompareList.Where(x => x.Name.Equals(localObjectName)).ToList();
+                    // The alias path is compared ignoring case, as the name is lowercased.
+                    compareList.CompareList = compareList.CompareList.Where(x => x.Name.Equals(localObjectName, StringComparison.OrdinalIgnoreCase)).ToList();
                     if (compareList.CompareList.Count == 1)
                     {
                         return compareList.CompareList[0];

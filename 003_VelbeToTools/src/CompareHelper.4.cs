@@ -311,9 +311,9 @@ namespace VelbeTo.Tools
             // asked.
             var gr = PostProcessResponse(MethodBase.GetCurrentMethod().Name, sourceSiteInfo, request, jsonResult, url);
 
-            // make sure there are props to work with
+            // make sure there are props to work with; without them the source's check is not valid
             if(gr.Properties == null)
-                gr.Properties = new System.Dynamic.ExpandoObject();
+                gr.Properties = DynamicJson.ToExpando(new Dictionary<string, object> { ["IsValid"] = false });
 
             // Both branches return gr unchanged apart from IsValid, so callers must read ResultID
             // themselves. For ResultID above zero or exactly -2 the final IsValid is true only

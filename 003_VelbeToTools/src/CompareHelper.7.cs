@@ -106,7 +106,7 @@ namespace VelbeTo.Tools
                 password = deploymentSettings.WindowsPassword
             };
 
-            return WrapErrorWithSite(ToolkitHelper.GetJsonFromRemoteSite(siteInfo, args), BuildNumber.DatabaseCompareInformation);
+            return WrapErrorWithSite(ToolkitHelper.GetJsonFromRemoteSite(siteInfo, args), BuildNumber.FileIssue);
         }
 
         /// <summary>

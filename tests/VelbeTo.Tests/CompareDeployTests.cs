@@ -6,7 +6,9 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
+using System.Web.UI.WebControls;
 using VelbeTo.Core;
+using VelbeTo.Tools;
 using Xunit;
 using static VelbeTo.Tests.ExampleSites;
 using static VelbeTo.Tests.CompareResultsTests;
@@ -162,6 +164,22 @@ namespace VelbeTo.Tests
             Assert.Contains("Confirm the backups before you go on.", wizard.Text);
             Assert.Contains("Step 2 of 5: Backups", wizard.Text);
             Assert.False(File.Exists(Path.Combine(WebRoot(SiteB), file)));
+        }
+
+        [Fact]
+        public void TheReportExplainsASkippedDependencyWhoseParentHasNoResultYet()
+        {
+            var items = new List<DeploymentObjectInfo>
+            {
+                new DeploymentObjectInfo { Type = "cms.role", FullCodeName = "Editors", Order = 1 },
+                new DeploymentObjectInfo { Type = "cms.userrole", FullCodeName = "Editors.jane", Order = 2, IsDependencyItem = true,
+                    ParentType = "cms.role", ParentCode = "Editors", DeploymentResult = "Transfer Not Performed" }
+            };
+            var objects = new Literal();
+
+            Tools.UI.DeploymentReportHelper.AddItemsToReport(false, true, "Add", "Objects", items, items, objects, new Literal(), new Literal(), new Literal(), new Literal());
+
+            Assert.Contains("its dependency item <b>cms.role :: Editors</b> is only being installed on the target.<br />The dependency object <b>cms.role :: Editors</b> was: ", objects.Text);
         }
 
         [Fact]

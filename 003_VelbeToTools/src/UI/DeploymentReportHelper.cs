@@ -125,7 +125,7 @@ namespace VelbeTo.Tools.UI
                             // The result is lowercased before the prefix test, so the Unchanged
                             // constant must be lowercase to match. In that case the child simply
                             // repeats the parent's result.
-                            if (objectDependency.DeploymentResult.ToLower().StartsWith(DataWrappers.DeploymentResultConsts.Unchanged))
+                            if ((objectDependency.DeploymentResult ?? string.Empty).ToLower().StartsWith(DataWrappers.DeploymentResultConsts.Unchanged))
                             {
                                 coi.DeploymentResult = objectDependency.DeploymentResult;
                             }
