@@ -280,10 +280,8 @@ namespace VelbeTo.Tools
             // swallowed, so telemetry never throws into the calling page.
             try //no user to check permissions on telemetry so just log exception here.
             {
-                // Directory.Exists, not File.Exists, is what is called, so this flag is true only
-                // when a directory with this name exists under the application root; a plain file
-                // of that name leaves it false.
-                bool newInstallFlag = Directory.Exists(PathUtility.MapPath("~/bhw-install1.html"));
+                // The flag is true when the install marker file exists under the application root.
+                bool newInstallFlag = File.Exists(PathUtility.MapPath("~/bhw-install1.html"));
 
                 // These common fields are added last, so they overwrite any same-named member a
                 // caller put on the parameters object.

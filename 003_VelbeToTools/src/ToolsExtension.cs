@@ -24,7 +24,7 @@ namespace VelbeTo.Tools
             FileDependencies = new List<IFileDependency>() {
                 new FileDependency(){Source = "UIforms/ToolkitSiteInfo.cs", Target = "ExtendedControls/ToolkitSiteInfo.cs"},
                 new FileDependency(){Source = "UIforms/ToolkitSiteInfoProvider.cs", Target = "ExtendedControls/ToolkitSiteInfo.cs"},
-                new FileDependency(){Source = "UIforms/ToolkitSiteListExtender.cs", Target = "ExtendedControls/ToolkitSiteInfo.cs"},
+                new FileDependency(){Source = "UIforms/ToolkitSiteListExtender.cs", Target = "UIforms/ToolkitSiteListExtender.cs"},
                 new FileDependency(){Source = "ExtendedControls/ToolkitSiteNewEditExtender.cs", Target = "UIforms/ToolkitSiteNewEditExtender.cs"},
                 new FileDependency(){Source = "ExtendedControls/ToolkitSiteNewEditExtender.ascx", Target = "UIforms/ToolkitSiteNewEditExtender.ascx"},
                 new FileDependency(){Source = "UIforms/ToolkitUIGridHelper.cs", Target = "UIforms/UIGridHelper/ToolkitUIGridHelper.cs" },

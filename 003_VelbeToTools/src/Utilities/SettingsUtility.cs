@@ -143,9 +143,8 @@ namespace VelbeTo.Tools.Utilities
                 somethingSet = Assign(defaultSetting, nameof(SettingsKeyInfo.KeyType), type) || somethingSet;
                 somethingSet = Assign(defaultSetting, nameof(SettingsKeyInfo.KeyDescription), description) || somethingSet;
                 somethingSet = Assign(defaultSetting, nameof(SettingsKeyInfo.KeyIsCustom), true) || somethingSet;
-                // KeyValue is assigned defaultValue on every call, so an existing key's value is
-                // replaced whenever it differs.
-                somethingSet = Assign(defaultSetting, nameof(SettingsKeyInfo.KeyValue), defaultValue) || somethingSet;
+                // KeyValue takes defaultValue only on a new key, so an existing key keeps its value.
+                somethingSet = (createdNew && Assign(defaultSetting, nameof(SettingsKeyInfo.KeyValue), defaultValue)) || somethingSet;
                 somethingSet = Assign(defaultSetting, nameof(SettingsKeyInfo.KeyIsGlobal), isGlobal) || somethingSet;
                 somethingSet = Assign(defaultSetting, nameof(SettingsKeyInfo.KeyIsHidden), isHidden) || somethingSet;
                 somethingSet = Assign(defaultSetting, nameof(SettingsKeyInfo.KeyExplanationText), explanationText) || somethingSet;

@@ -394,10 +394,16 @@ namespace VelbeTo.Tools.Infrastructure.Services
             var output = string.Empty;
             try
             {
-                return await ServiceUrl.AppendPathSegment(path, false)
+                var request = ServiceUrl.AppendPathSegment(path, false)
                     .WithOAuthBearerToken(bearerToken)
-                    .WithTimeout(5)
-                    .GetStringAsync();
+                    .WithTimeout(5);
+
+                if (payload != null)
+                {
+                    request = request.SetQueryParams(payload);
+                }
+
+                return await request.GetStringAsync();
             }
             catch (Exception)
             {
@@ -514,19 +520,21 @@ namespace VelbeTo.Tools.Infrastructure.Services
         }
 
         /// <summary>
-        /// A catch here triggers one retry, and a second failure is ignored silently.
+        /// A catch here triggers one retry, which re-authenticates first, and a second failure is
+        /// ignored silently.
         /// </summary>
         public void Post(string path, object payload, bool isRetry = false)
         {
             EnsureSiteContext();
 
-            var bearerToken = GetApiUserToken(false);
+            var bearerToken = GetApiUserToken(isRetry);
             try
             {
                 ServiceUrl.AppendPathSegment(path, false)
                     .WithOAuthBearerToken(bearerToken)
                     .WithTimeout(5)
-                    .PostJsonAsync(payload);
+                    .PostJsonAsync(payload)
+                    .Wait();
             }
             catch (Exception)
             {
