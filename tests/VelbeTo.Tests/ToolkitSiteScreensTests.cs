@@ -60,13 +60,20 @@ namespace VelbeTo.Tests
         [Fact]
         public void TheAgentCheckShowsAnOutdatedAgentsVersionAsCurrentAndTheNeededOneAsRecommended()
         {
-            var outdated = new ErrorInfo(VersionInfo.Component.Agent, new Version(1, 2, 3, 4), "12.0", ErrorCode.NotUpToDate);
+            // The one agent package for the site's Kentico version is offered for download.
+            var outdated = new ErrorInfo(VersionInfo.Component.Agent, new Version(1, 2, 3, 4), "10.1.5", ErrorCode.NotUpToDate);
+            string package = Path.Combine(WebRoot(SiteA), "App_Data/CMSModules/VelbeTo.Tools/AgentDownloads",
+                "Install_Toolkit_Build_" + VersionInfo.GetComponentVersion(VersionInfo.Component.Tool) + "_Kentico_10.1.zip");
+            Directory.CreateDirectory(Path.GetDirectoryName(package));
+            File.WriteAllText(package, string.Empty);
             using (var agent = new ExtensionsSettingsScreensTests.RecordingAgent(Tools.ToolkitHelper.ErrorInfoToJson(outdated)))
             {
                 var page = new PageClient().Get(SiteA + "/Admin/ToolkitSiteEdit.aspx");
                 page.Post(new Dictionary<string, string> { ["ToolkitSiteDisplayName$txt"] = "Outdated " + Guid.NewGuid().ToString("N").Substring(0, 6), ["ToolkitSiteUrl$txt"] = agent.Url }, button: "btnOK");
                 page.Post(button: "btnCheckVersion");
+                File.Delete(package);
                 Assert.Contains("Current Version: 1.2.3.4 Recommend Version: " + VersionInfo.GetComponentVersion(VersionInfo.Component.Agent), page.Text);
+                Assert.Contains("Download the BelnoVel Kentico Agent", page.Text);
             }
         }
 
