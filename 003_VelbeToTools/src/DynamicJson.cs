@@ -58,8 +58,8 @@ namespace VelbeTo.Tools
 
         /// <summary>
         /// Nested dictionaries and non-empty ArrayLists are converted recursively; an empty
-        /// ArrayList is stored as is. Any other string that parses as a date becomes a DateTime,
-        /// so a string such as "2020-01-05" comes back as a DateTime and not as a string.
+        /// ArrayList is stored as is. Any other value whose text parses as a date becomes a
+        /// DateTime, so a string such as "2020-01-05" comes back as a DateTime and not as a string.
         /// </summary>
         private static ExpandoObject ExpandoToExpando(IDictionary<string, object> dictionary, ExpandoObject newExpando)
         {
@@ -85,7 +85,7 @@ namespace VelbeTo.Tools
                 object convertedValue = item.Value;
 
                 DateTime testDate = new DateTime();
-                if (convertedValue is string && DateTime.TryParse(convertedValue.ToString(), out testDate))
+                if (convertedValue != null && DateTime.TryParse(convertedValue.ToString(), out testDate))
                 {
                     convertedValue = testDate;
                 }
@@ -160,7 +160,7 @@ namespace VelbeTo.Tools
             }
 
             /// <summary>
-            /// Any date, or string that parses as one, is rewritten as "d MMM yyyy @ ", so 5 January
+            /// Any value whose text parses as a date is rewritten as "d MMM yyyy @ ", so 5 January
             /// 2020 is sent as "5 Jan 2020 @ " and the time of day is dropped. Null and empty
             /// values pass through untouched.
             /// </summary>
@@ -176,7 +176,7 @@ namespace VelbeTo.Tools
                     if (val != null && !String.IsNullOrEmpty(val.ToString()))
                     {
                         DateTime testDate = new DateTime();
-                        if ((val is string || val is DateTime) && DateTime.TryParse(val.ToString(), out testDate))
+                        if (DateTime.TryParse(val.ToString(), out testDate))
                         {
                             val = testDate.ToString("d MMM yyyy") + " @ ";
                         }

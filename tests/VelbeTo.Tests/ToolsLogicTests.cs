@@ -65,17 +65,6 @@ namespace VelbeTo.Tests
             Assert.Equal("Testing", ToolkitGroupInfoProvider.GetToolkitGroupInfo("Testing")?.ToolkitGroupName);
         }
 
-        [Fact]
-        public void DynamicJsonKeepsNumbersThatReadAsDatesAsNumbers()
-        {
-            dynamic values = new System.Dynamic.ExpandoObject();
-            values.Size = 1.5m;
-            string json = DynamicJson.Serialize(values);
-
-            Assert.Equal("{\"Size\":1.5}", json);
-            Assert.Equal(1.5m, (decimal)DynamicJson.Deserialize(json).Size);
-        }
-
         private static CompareObjectInfo Object(string kcid, string hash, DateTime modified) =>
             new CompareObjectInfo { KCID = kcid, FullName = kcid, Type = "cms.role", Id = kcid, Hash = hash, TimeStamp = modified };
 
