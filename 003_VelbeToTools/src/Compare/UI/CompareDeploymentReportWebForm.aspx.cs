@@ -108,6 +108,8 @@ namespace VelbeTo.Tools.Compare.UI
             set { ViewState[Constants.DEPLOYMENT_SETTINGS_VIEWSTATE_KEY] = value; }
         }
 
+        private string WindowsPasswordSessionKey => QueryHelper.GetString("DialogUniqueID", string.Empty) + VelbeTo.Tools.UI.Constants.TildeSplitter + "WindowsPassword";
+
         private Steps CurrentStep
         {
             get
@@ -925,6 +927,7 @@ namespace VelbeTo.Tools.Compare.UI
 
             kvip.TargetServerId = -1;
             kvip.StagingServerError = string.Empty;
+            kvip.ErrorMessage = string.Empty;
             kvip.UsingEvtenexStagingSetup = false;
 
             Core.GenericResponse serverResponse = CompareHelper.GetTargetStagingServerId(CurrentSourceSite, CurrentTargetSite);
@@ -937,10 +940,14 @@ namespace VelbeTo.Tools.Compare.UI
 
             Settings.TargetServerId = kvip.TargetServerId;
             Settings.StagingServerError = serverResponse.ErrorMessage;
-            Settings.StagingServerAuthenticationMethod = serverResponse.Properties.Auth;
-            Settings.StagingServerName = serverResponse.Properties.StagingServerName;
-            Settings.StagingServerUsername = serverResponse.Properties.StagingServerUsername;
-            Settings.StagingServerUrl = serverResponse.Properties.StagingServerUrl;
+            // A zero result (no server) carries none of the server's details.
+            if (serverResponse.ResultID != 0)
+            {
+                Settings.StagingServerAuthenticationMethod = serverResponse.Properties.Auth;
+                Settings.StagingServerName = serverResponse.Properties.StagingServerName;
+                Settings.StagingServerUsername = serverResponse.Properties.StagingServerUsername;
+                Settings.StagingServerUrl = serverResponse.Properties.StagingServerUrl;
+            }
             Settings.UsingEvtenexStagingSetup = kvip.UsingEvtenexStagingSetup;
 
             return kvip;
@@ -1045,7 +1052,8 @@ namespace VelbeTo.Tools.Compare.UI
                 {
                     Settings.WindowsDomain = txtSystemDomain.Text;
                     Settings.WindowsUsername = txtSystemName.Text;
-                    Settings.WindowsPassword = txtSystemPassword.Text;
+                    // The password stays in the session on the server, out of the page's view state.
+                    Session[WindowsPasswordSessionKey] = txtSystemPassword.Text;
                 }
                 else
                 {
@@ -1134,7 +1142,9 @@ namespace VelbeTo.Tools.Compare.UI
                 stagingState = CompareHelper.TurnOnStagingAsNeeded(CurrentSourceSite, CurrentTargetSite, settings.TargetServerId);
             }
 
+            settings.WindowsPassword = (string)Session[WindowsPasswordSessionKey];
             DeployHelper.PushViaStaging(CurrentSourceSite, CurrentTargetSite, settings, ref deployList);
+            settings.WindowsPassword = null;
 
             if (needsStaging)
             {
