@@ -20,10 +20,10 @@ namespace VelbeTo.Tests
     /// </summary>
     public class CompareDeployTests
     {
-        /// <summary>Runs the compare and returns the results page.</summary>
-        private static PageClient Results()
+        /// <summary>Runs the compare (of site A and site B, or of site A and site B at that address) and returns the results page.</summary>
+        private static PageClient Results(string rightUrl = null)
         {
-            var page = OpenNewProject();
+            var page = OpenNewProject(rightUrl);
             page.Post(NoSqlFilter, button: "btnRunFilterWithoutSave");
             Assert.DoesNotContain("alert-error", page.Html);
             return page;
@@ -165,10 +165,37 @@ namespace VelbeTo.Tests
         }
 
         [Fact]
+        public void TheWizardShowsTheStagingErrorWhenTheTargetAcceptsNoStagingAndSiteAHasNoServerForIt()
+        {
+            dynamic args = new ExpandoObject();
+            args.runAsAnotherUser = false;
+            args.domain = args.username = args.password = "";
+            string Package(bool enabled) => Convert.ToBase64String(Encoding.UTF8.GetBytes("<package><cms.settingskey><KeyName>CMSStagingServiceEnabled</KeyName><KeyValue>" + enabled + "</KeyValue></cms.settingskey></package>"));
+            args.base64FileContent = Package(false);
+            Assert.Equal(string.Empty, SendForSite(SiteB, new ToolkitRequestArguments { Action = MethodNames.ImportRemotePackage, Args = args }));
+            try
+            {
+                // Site B by another name of this machine, for which site A has no staging server.
+                var results = Results(SiteB.Replace("127.0.0.1", "localhost"));
+                string[] row = Row(Grid(results.Html, "gridMissingRight"), "Welcome");
+                var wizard = OpenWizard(results, row[0] + "~" + row[1] + "**~Welcome**~Welcome");
+                Assert.Equal(200, (int)wizard.Status);
+                wizard.Post(button: "btnNext");
+                Assert.Contains("The target site does not accept staging tasks", wizard.Text);
+            }
+            finally
+            {
+                args.base64FileContent = Package(true);
+                SendForSite(SiteB, new ToolkitRequestArguments { Action = MethodNames.ImportRemotePackage, Args = args });
+            }
+        }
+
+        [Fact]
         public void TheDetailsDialogShowsTheColumnsOfAnObjectFromBothSites()
         {
             var results = Results();
-            var details = results.Get(results.ViewUrl("Welcome"));
+            string url = results.ViewUrl("Welcome");
+            var details = results.Get(url);
 
             Assert.Equal(200, (int)details.Status);
             Assert.Contains("Page Comparison: Welcome (cms.emailtemplate)", details.Text);
@@ -184,6 +211,11 @@ namespace VelbeTo.Tests
             Assert.Matches("<ConfigTag LeftName='EmailTemplateName' LeftValue='Welcome' RightName='EmailTemplateName' RightValue='Welcome'[^>]*IsDifferent='Same'", details.Html);
             Assert.Contains(Regex.Matches(details.Html, "<script src=\"([^\"]*WebResource.axd[^\"]*)\"").Cast<Match>(),
                 m => new PageClient().Get(new Uri(new Uri(details.Url), HttpUtility.HtmlDecode(m.Groups[1].Value)).ToString()).Html.Contains("getElementsByTagName('ConfigTag')"));
+
+            // Opened with no object of either site: the dialog says that neither has one.
+            details.Get(Regex.Replace(url, "ObjectId=\\d*", "ObjectId="));
+            Assert.Equal(200, (int)details.Status);
+            Assert.Contains("Neither environment has information for this object type.", details.Text);
         }
     }
 }

@@ -36,12 +36,13 @@ namespace VelbeTo.Tests
         }
 
         /// <summary>
-        /// Creates a compare project of the two toolkit sites on the project form and opens its results page from
-        /// its URL, with the project's GUID from the project list; returns the client on the results page.
+        /// Creates a compare project of the two toolkit sites (or of site A and a new toolkit site of site B at that
+        /// address) on the project form and opens its results page from its URL, with the project's GUID from the
+        /// project list; returns the client on the results page.
         /// </summary>
-        internal static PageClient OpenNewProject()
+        internal static PageClient OpenNewProject(string rightUrl = null)
         {
-            string[] names = sites.Value;
+            string[] names = rightUrl == null ? sites.Value : new[] { sites.Value[0], CreateToolkitSite("Compare right " + Guid.NewGuid().ToString("N").Substring(0, 6), rightUrl, "admin-b") };
             string name = "Project " + Guid.NewGuid().ToString("N").Substring(0, 6);
             var form = new PageClient().Get(SiteA + "/Admin/CompareProjectEdit.aspx");
             string Option(string field, string text) => Regex.Match(
@@ -187,6 +188,13 @@ namespace VelbeTo.Tests
             {
                 Assert.Equal(field.Value, shown[again.FieldName(field.Key)]);
             }
+
+            // Chosen on a page that still lists it after it was deleted, the saved configuration gives way to --New--.
+            var other = OpenNewProject();
+            var configurations = new PageClient().Get(SiteA + "/Admin/CompareConfigurations.aspx");
+            configurations.Post(eventTarget: "gridConfigurations", eventArgument: "delete|" + Regex.Match(configurations.Html, "delete\\|(\\d+)(?:(?!</tr>).)*" + name, RegexOptions.Singleline).Groups[1].Value);
+            other.Post(new Dictionary<string, string> { ["drpSavedConfigurations"] = saved }, eventTarget: other.FieldName("drpSavedConfigurations"));
+            Assert.Contains("<option selected=\"selected\" value=\"" + Guid.Empty + "\">--New--</option>", other.Html);
         }
 
         [Fact]

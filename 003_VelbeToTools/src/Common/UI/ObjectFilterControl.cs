@@ -487,7 +487,7 @@ namespace VelbeTo.Tools.Common.UI
         /// <summary>
         /// Rebuilds the saved-configuration list sorted by display name, with "--New--"
         /// (Guid.Empty) first. The stored GUID is updated only when selectedGuid exists; otherwise
-        /// the previous value is selected.
+        /// the previous value is selected, or "--New--" when that is not in the list either.
         /// </summary>
         private void InitializeDropDownsSavedConfigurations(Guid selectedGuid)
         {
@@ -511,6 +511,10 @@ namespace VelbeTo.Tools.Common.UI
             drpSavedConfigurations.Items.Insert(0, new System.Web.UI.WebControls.ListItem("--New--", System.Guid.Empty.ToString()));
 
             // Select only the proper ID, since it might have not been found...
+            if (drpSavedConfigurations.Items.FindByValue(this.CompareConfigurationSavedGuid.ToString()) == null)
+            {
+                CompareConfigurationSavedGuid = Guid.Empty;
+            }
             drpSavedConfigurations.SelectedValue = this.CompareConfigurationSavedGuid.ToString();
         }
 

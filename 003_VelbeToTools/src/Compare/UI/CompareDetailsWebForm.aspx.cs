@@ -218,7 +218,7 @@ function SetCurrentTab() {window[" + ScriptHelper.GetString(objType + "SetCurren
 
             this.PageTitle.TitleText = string.Format("{0} Comparison: {1} ({2})",
                 objectProperValuePrefix,
-                (left_coi != null ? left_coi.FullName : right_coi.FullName),
+                (left_coi ?? right_coi)?.FullName,
                 serverAlias);
 
             this.lReferences.Text += "</table>";
