@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Web;
 using VelbeTo.Core;
 using Xunit;
 using static VelbeTo.Tests.ExampleSites;
@@ -118,6 +119,11 @@ namespace VelbeTo.Tests
             Assert.Contains("INCLUDING:All Objects. Page Options: Page Types: 'cms.menuitem'. Custom Table Data,", row);
             Assert.Contains("EXCLUDING:Objects: 'cms.user' | 'cms.role'.", row);
             Assert.DoesNotContain("%0A", row);
+
+            // A configuration saved on a results page with braces in a keyword shows them as they are.
+            string name = "Braces " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            CompareResultsTests.OpenNewProject().Post(new Dictionary<string, string> { ["drpIncludePageType$drp"] = "true", ["txtFilterBizFormFormDisplayName"] = "{%currentuser%}", ["hdnShouldSaveProfile"] = "1", ["hdnSaveCompareConfigurationDisplayName"] = name });
+            Assert.Contains("Keywords: '\\{%currentuser%}\\'", HttpUtility.HtmlDecode(Row(new PageClient().Get(SiteA + "/Admin/CompareConfigurations.aspx"), name)).Replace("%0A", ""));
 
             string guid = Regex.Match(row, "edit\\|([0-9a-f-]{36})").Groups[1].Value;
             list.Post(eventTarget: "gridConfigurations", eventArgument: "edit|" + guid);

@@ -35,7 +35,7 @@ namespace VelbeTo.Tools.Compare
                     // The profile is parsed and then serialized again. Each comma, brace and
                     // closing brace gets a %0A break marker, and carriage returns become spaces
                     // for display in the grid.
-                    return Utils.GetCompareProfileFromJson(parameter.ToString()).ToString().Replace(@",""", @",%0A""").Replace(@"{""", @",%0A""").Replace(@"}", @",%0A""").Replace("\r", " ");
+                    return Utils.GetCompareProfileFromJson(parameter.ToString()).ToString().Replace(@",""", @",%0A""").Replace(@"{""", @"{%0A""").Replace(@"}", @"%0A}").Replace("\r", " ");
                 }
                 return parameter;
             }
