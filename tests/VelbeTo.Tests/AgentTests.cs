@@ -88,11 +88,7 @@ namespace VelbeTo.Tests
         [Fact]
         public void AClassWhoseResourceIsMissingIsSkippedAsNotInstalledAndTheListComesBack()
         {
-            dynamic args = new ExpandoObject();
-            args.runAsAnotherUser = false;
-            args.domain = args.username = args.password = "";
-            args.base64FileContent = Convert.ToBase64String(Encoding.UTF8.GetBytes("<package><cms.class><ClassName>VelbeTo.Orphan</ClassName><ClassResourceID>999</ClassResourceID></cms.class></package>"));
-            Assert.Equal(string.Empty, SendForSite(SiteB, new ToolkitRequestArguments { Action = MethodNames.ImportRemotePackage, Args = args }));
+            Assert.Equal(string.Empty, ImportPackage(SiteB, "<package><cms.class><ClassName>VelbeTo.Orphan</ClassName><ClassResourceID>999</ClassResourceID></cms.class></package>"));
 
             var profile = new CompareProfile { SearchDatabaseObjects = false, ObjectFilterOption = CompareProfile.FilterOptions.IncludeOnlyListed, ObjectList = new List<string> { "cms.role" } };
             var list = Json.Deserialize<RequestResponseCompareList>(SendForSite(SiteB, new ToolkitRequestArguments { Action = MethodNames.GetKenticoObjects, Profile = profile }));
@@ -163,12 +159,8 @@ namespace VelbeTo.Tests
         {
             string roleName = "Imported" + Guid.NewGuid().ToString("N").Substring(0, 8);
             string package = "<package><cms.role><RoleName>" + roleName + "</RoleName><RoleDisplayName>Imported role</RoleDisplayName><SiteID>1</SiteID></cms.role></package>";
-            dynamic args = new ExpandoObject();
-            args.runAsAnotherUser = false;
-            args.domain = args.username = args.password = "";
-            args.base64FileContent = Convert.ToBase64String(Encoding.UTF8.GetBytes(package));
 
-            Assert.Equal(string.Empty, SendForSite(SiteA, new ToolkitRequestArguments { Action = MethodNames.ImportRemotePackage, Args = args }));
+            Assert.Equal(string.Empty, ImportPackage(SiteA, package));
 
             // The imported role is now the one a staging deployment of that name finds on site A.
             dynamic check = new ExpandoObject();

@@ -73,12 +73,8 @@ namespace VelbeTo.Tests
             // A role and a page of their own on site A only (imported through the agent, as AgentTests does), so that the seeded ones stay.
             string roleName = "Deployed" + Guid.NewGuid().ToString("N").Substring(0, 8);
             string pagePath = "/" + roleName;
-            dynamic args = new ExpandoObject();
-            args.runAsAnotherUser = false;
-            args.domain = args.username = args.password = "";
-            args.base64FileContent = Convert.ToBase64String(Encoding.UTF8.GetBytes("<package><cms.role><RoleName>" + roleName + "</RoleName><RoleDisplayName>Deployed role</RoleDisplayName><SiteID>1</SiteID></cms.role>"
+            Assert.Equal(string.Empty, ImportPackage(SiteA, "<package><cms.role><RoleName>" + roleName + "</RoleName><RoleDisplayName>Deployed role</RoleDisplayName><SiteID>1</SiteID></cms.role>"
                 + "<cms.document><ClassName>CMS.MenuItem</ClassName><NodeAliasPath>" + pagePath + "</NodeAliasPath><NodeLevel>1</NodeLevel><DocumentName>Deployed page</DocumentName><DocumentCulture>en-US</DocumentCulture><NodeSiteID>1</NodeSiteID></cms.document></package>"));
-            Assert.Equal(string.Empty, SendForSite(SiteA, new ToolkitRequestArguments { Action = MethodNames.ImportRemotePackage, Args = args }));
             StagingState(false);
 
             var results = Results();
@@ -194,12 +190,8 @@ namespace VelbeTo.Tests
         [Fact]
         public void TheWizardShowsTheStagingErrorWhenTheTargetAcceptsNoStagingAndSiteAHasNoServerForIt()
         {
-            dynamic args = new ExpandoObject();
-            args.runAsAnotherUser = false;
-            args.domain = args.username = args.password = "";
-            string Package(bool enabled) => Convert.ToBase64String(Encoding.UTF8.GetBytes("<package><cms.settingskey><KeyName>CMSStagingServiceEnabled</KeyName><KeyValue>" + enabled + "</KeyValue></cms.settingskey></package>"));
-            args.base64FileContent = Package(false);
-            Assert.Equal(string.Empty, SendForSite(SiteB, new ToolkitRequestArguments { Action = MethodNames.ImportRemotePackage, Args = args }));
+            string Package(bool enabled) => "<package><cms.settingskey><KeyName>CMSStagingServiceEnabled</KeyName><KeyValue>" + enabled + "</KeyValue></cms.settingskey></package>";
+            Assert.Equal(string.Empty, ImportPackage(SiteB, Package(false)));
             try
             {
                 // Site B by another name of this machine, for which site A has no staging server.
@@ -212,8 +204,7 @@ namespace VelbeTo.Tests
             }
             finally
             {
-                args.base64FileContent = Package(true);
-                SendForSite(SiteB, new ToolkitRequestArguments { Action = MethodNames.ImportRemotePackage, Args = args });
+                ImportPackage(SiteB, Package(true));
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Dynamic;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -43,6 +44,16 @@ namespace VelbeTo.Tests
         /// <summary>A reply encrypted with the global key only: the version replies and errors.</summary>
         public static string SendGlobal(string site, ToolkitRequestArguments args) =>
             CryptoHelper.Decrypt(Send(site, args), CryptoHelper.GetGlobalBaseKey());
+
+        /// <summary>Sends a package (its XML) to the site's agent to import, as the importer does; returns the agent's reply.</summary>
+        public static string ImportPackage(string site, string package)
+        {
+            dynamic args = new ExpandoObject();
+            args.runAsAnotherUser = false;
+            args.domain = args.username = args.password = "";
+            args.base64FileContent = Convert.ToBase64String(Encoding.UTF8.GetBytes(package));
+            return SendForSite(site, new ToolkitRequestArguments { Action = MethodNames.ImportRemotePackage, Args = args });
+        }
 
         private static readonly Dictionary<string, string> keys = new Dictionary<string, string>();
 

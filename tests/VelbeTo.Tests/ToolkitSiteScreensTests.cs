@@ -18,6 +18,16 @@ namespace VelbeTo.Tests
             return page.Post(new Dictionary<string, string> { ["ToolkitSiteDisplayName$txt"] = name, ["ToolkitSiteUrl$txt"] = SiteB }, button: "btnOK");
         }
 
+        /// <summary>Puts an (empty) agent package for Kentico 10.1 in site A's download folder; returns its path.</summary>
+        private static string PutAgentPackage()
+        {
+            string package = Path.Combine(WebRoot(SiteA), "App_Data/CMSModules/VelbeTo.Tools/AgentDownloads",
+                "Install_Toolkit_Build_" + VersionInfo.GetComponentVersion(VersionInfo.Component.Tool) + "_Kentico_10.1.zip");
+            Directory.CreateDirectory(Path.GetDirectoryName(package));
+            File.WriteAllText(package, string.Empty);
+            return package;
+        }
+
         [Fact]
         public void ASiteIsCreatedItsAgentCheckedItsKeyTakenWithAdminCredentialsOnlyAndReset()
         {
@@ -28,10 +38,7 @@ namespace VelbeTo.Tests
             Assert.Contains("$('#" + Regex.Match(page.Html, "id=\"([^\"]*pnlTokenEncrypted)\"").Groups[1].Value + "')", page.Html);
 
             // An agent package in the download folder is listed by the check, which still finds the agent.
-            string package = Path.Combine(WebRoot(SiteA), "App_Data/CMSModules/VelbeTo.Tools/AgentDownloads",
-                "Install_Toolkit_Build_" + VersionInfo.GetComponentVersion(VersionInfo.Component.Tool) + "_Kentico_10.1.zip");
-            Directory.CreateDirectory(Path.GetDirectoryName(package));
-            File.WriteAllText(package, string.Empty);
+            string package = PutAgentPackage();
             page.Post(button: "btnCheckVersion");
             File.Delete(package);
             Assert.Contains(Tools.Common.UI.Constants.SVC_VER_OK, page.Text);
@@ -64,10 +71,7 @@ namespace VelbeTo.Tests
         {
             // The one agent package for the site's Kentico version is offered for download.
             var outdated = new ErrorInfo(VersionInfo.Component.Agent, new Version(1, 2, 3, 4), "10.1.5", ErrorCode.NotUpToDate);
-            string package = Path.Combine(WebRoot(SiteA), "App_Data/CMSModules/VelbeTo.Tools/AgentDownloads",
-                "Install_Toolkit_Build_" + VersionInfo.GetComponentVersion(VersionInfo.Component.Tool) + "_Kentico_10.1.zip");
-            Directory.CreateDirectory(Path.GetDirectoryName(package));
-            File.WriteAllText(package, string.Empty);
+            string package = PutAgentPackage();
             using (var agent = new ExtensionsSettingsScreensTests.RecordingAgent(Tools.ToolkitHelper.ErrorInfoToJson(outdated)))
             {
                 var page = new PageClient().Get(SiteA + "/Admin/ToolkitSiteEdit.aspx");
