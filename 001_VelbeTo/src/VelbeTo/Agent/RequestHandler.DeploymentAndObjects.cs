@@ -195,7 +195,7 @@ namespace VelbeTo.Agent
 
         private static void GetListOfObjects(HttpContext context, ToolkitRequestArguments requestArgs)
         {
-            RequestResponseCompareList objectReponse = CompareObjectInfoProvider.GetCompareObjects(requestArgs.Profile, false);
+            RequestResponseCompareList objectResponse = CompareObjectInfoProvider.GetCompareObjects(requestArgs.Profile, false);
 
             StringBuilder json = new StringBuilder(10000);
             json.Append('{');
@@ -204,11 +204,11 @@ namespace VelbeTo.Agent
             json.AppendFormat("\"Version\":\"{0}\",", VersionInfo.GetComponentVersion(VersionInfo.Component.Agent));
 
             // Check for error
-            if (objectReponse != null)
+            if (objectResponse != null)
             {
-                json.Append(SerializeLargeList("CompareList", objectReponse.CompareList));
+                json.Append(SerializeLargeList("CompareList", objectResponse.CompareList));
                 json.Append(',');
-                json.Append(SerializeLargeList("SkippedList", objectReponse.SkippedList));
+                json.Append(SerializeLargeList("SkippedList", objectResponse.SkippedList));
             }
             else
             {
