@@ -311,25 +311,23 @@ namespace VelbeTo.Agent
         {
             context.Response.ContentType = "application/json";
 
-            string src = output;
-
             // Compress data
             if (isCompressed)
             {
-                src = CompressionHelper.Compress(src);
+                output = CompressionHelper.Compress(output);
             }
 
             // Encrypt with global base key, combine with local encryption key
             if (isEncrypted)
             {
-                src = CryptoHelper.Encrypt(src, CryptoHelper.GetGlobalBaseKey() + CryptoHelper.GetLocalSiteKey());
+                output = CryptoHelper.Encrypt(output, CryptoHelper.GetGlobalBaseKey() + CryptoHelper.GetLocalSiteKey());
             }
             else
             {
-                src = CryptoHelper.Encrypt(src, CryptoHelper.GetGlobalBaseKey());
+                output = CryptoHelper.Encrypt(output, CryptoHelper.GetGlobalBaseKey());
             }
 
-            context.Response.Write(src);
+            context.Response.Write(output);
         }
 
     }

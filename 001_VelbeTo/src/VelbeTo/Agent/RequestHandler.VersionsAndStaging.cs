@@ -130,10 +130,8 @@ namespace VelbeTo.Agent
                     }
                     else
                     {
-                        int intNodeId = objectId;
-
                         // Load the data
-                        TreeNode node = new TreeProvider().SelectSingleDocument(intNodeId);
+                        TreeNode node = new TreeProvider().SelectSingleDocument(objectId);
 
                         if (node != null)
                         {
