@@ -66,13 +66,11 @@ namespace VelbeTo.Core.Models
         /// </summary>
         public virtual string Get(SiteInfo site = null)
         {
-            ToolkitSettingsKey ths = this;
-
-            if (ths.IsEncrypted)
+            if (IsEncrypted)
             {
-                return SettingsUtility.GetEncryptedSettingKey(ths.CodeName, site == null ? null : (SiteInfoIdentifier)site.SiteID);
+                return SettingsUtility.GetEncryptedSettingKey(CodeName, site == null ? null : (SiteInfoIdentifier)site.SiteID);
             }
-            return KenticoVersionHelper.SettingsHelper.GetValue(ths.CodeName, site == null ? null : (SiteInfoIdentifier)site.SiteID);
+            return KenticoVersionHelper.SettingsHelper.GetValue(CodeName, site == null ? null : (SiteInfoIdentifier)site.SiteID);
         }
 
         /// <summary>
@@ -81,14 +79,12 @@ namespace VelbeTo.Core.Models
         /// </summary>
         public virtual void Set(string value, SiteInfo site = null)
         {
-            ToolkitSettingsKey ths = this;
-
-            if (ths.IsEncrypted)
+            if (IsEncrypted)
             {
-                SettingsUtility.SetEncryptedSettingKey(ths.CodeName, value, site == null ? null : (SiteInfoIdentifier)site.SiteID);
+                SettingsUtility.SetEncryptedSettingKey(CodeName, value, site == null ? null : (SiteInfoIdentifier)site.SiteID);
                 return;
             }
-            KenticoVersionHelper.SettingsHelper.SetValue(ths.CodeName, value, site == null ? null : (SiteInfoIdentifier)site.SiteID);
+            KenticoVersionHelper.SettingsHelper.SetValue(CodeName, value, site == null ? null : (SiteInfoIdentifier)site.SiteID);
         }
 
         public bool IsInstalled { get; set; }
