@@ -42,7 +42,7 @@ namespace VelbeTo.Core
             DataSnapshot.CLASS_PAGETEMPLATE_LAYOUT, DataSnapshot.CLASS_PAGETEMPLATE_CSS
         };
 
-        static string[] ObjectTypesConvertedToProperties = new string[] {
+        static string[] ColumnsNamesConvertedToProperties = new string[] {
             DataSnapshot.CUSTOMTABLE_ITEMDATA
         };
 
@@ -537,11 +537,11 @@ namespace VelbeTo.Core
             return storeProperties;
         }
 
-        private static string ConvertRegexMatchesToString(string regexMatch, string xmlText, string delimiter = "\r\n")
+        private static string ConvertRegexMatchesToString(string pattern, string xmlText, string delimiter = "\r\n")
         {
-            IEnumerable<string> galleryGUIDs = Regex.Matches(xmlText, regexMatch).Cast<Match>().Select(p => p.Value.Trim().Trim('\"'));
-            string galleryGUIDString = string.Join(delimiter, galleryGUIDs);
-            return galleryGUIDString;
+            IEnumerable<string> matches = Regex.Matches(xmlText, pattern).Cast<Match>().Select(p => p.Value.Trim().Trim('\"'));
+            string matchesJoined = string.Join(delimiter, matches);
+            return matchesJoined;
         }
 
         public static CompareProfile GetCompareProfileFromJson(string Json)
@@ -588,7 +588,7 @@ namespace VelbeTo.Core
 
         public static bool ColumnXmlShouldBeConvertedToProperties(string columnName)
         {
-            return ObjectTypesConvertedToProperties.Contains(columnName);
+            return ColumnsNamesConvertedToProperties.Contains(columnName);
         }
 
         /// <summary>
@@ -648,38 +648,38 @@ namespace VelbeTo.Core
             return columnXml;
         }
 
-        private static void SortXmlNodes(string objectType, XElement parentElement)
+        private static void SortXmlNodes(string columnName, XElement parentElement)
         {
             // Only the column types listed for sorting are reordered; any other column keeps its
             // node order.
-            if (!ColumnsNamesTableXMLForSorting.Contains(objectType))
+            if (!ColumnsNamesTableXMLForSorting.Contains(columnName))
             {
                 return;
             }
 
-            if (objectType == DataSnapshot.CUSTOMTABLE_ITEMDATA && (parentElement.Name == "form-field-info" || parentElement.Name == "FormInfo"))
+            if (columnName == DataSnapshot.CUSTOMTABLE_ITEMDATA && (parentElement.Name == "form-field-info" || parentElement.Name == "FormInfo"))
             {
                 // Ordering by lang makes value nodes written in different language orders compare
                 // equal; nodes without lang sort first as null.
                 parentElement.ReplaceNodes(parentElement.Elements("value").OrderBy(e => (string)e.Attribute("lang")));
             }
-            else if (objectType == DataSnapshot.CLASS_LAYOUT && parentElement.Name == "cms-layout")
+            else if (columnName == DataSnapshot.CLASS_LAYOUT && parentElement.Name == "cms-layout")
             {
                 parentElement.ReplaceNodes(parentElement.Elements("layout-widget").OrderBy(e => (string)e.Attribute("lang")));
             }
-            else if ((objectType == DataSnapshot.CLASS_TRANSFORM_ASCX || objectType == DataSnapshot.CLASS_PAGETEMPLATE_CSS) && parentElement.Name == "datasources")
+            else if ((columnName == DataSnapshot.CLASS_TRANSFORM_ASCX || columnName == DataSnapshot.CLASS_PAGETEMPLATE_CSS) && parentElement.Name == "datasources")
             {
                 parentElement.ReplaceNodes(parentElement.Elements().OrderBy(e => (string)e.Attribute("id")));
             }
-            else if (objectType == DataSnapshot.CLASS_PAGETEMPLATE_LAYOUT && parentElement.Name == "cms-pageLayout")
+            else if (columnName == DataSnapshot.CLASS_PAGETEMPLATE_LAYOUT && parentElement.Name == "cms-pageLayout")
             {
                 parentElement.ReplaceNodes(parentElement.Elements().OrderBy(e => (string)e.Attribute("object-type")));
             }
-            else if (objectType == DataSnapshot.CLASS_FORMDEFINITION && parentElement.Name == "system-table")
+            else if (columnName == DataSnapshot.CLASS_FORMDEFINITION && parentElement.Name == "system-table")
             {
                 parentElement.ReplaceNodes(parentElement.Elements().OrderBy(e => (string)e.Attribute("lang")));
             }
-            else if (objectType == DataSnapshot.CLASS_TRANSFORM_ASCX || objectType == DataSnapshot.CLASS_PAGETEMPLATE_CSS)
+            else if (columnName == DataSnapshot.CLASS_TRANSFORM_ASCX || columnName == DataSnapshot.CLASS_PAGETEMPLATE_CSS)
             {
                 if (parentElement.Name == "local-alias" || parentElement.Name == "FormInfo")
                 {
@@ -691,7 +691,7 @@ namespace VelbeTo.Core
             // also sorted.
             foreach (var tableColumn in parentElement.Elements())
             {
-                SortXmlNodes(objectType, tableColumn);
+                SortXmlNodes(columnName, tableColumn);
             }
         }
 
@@ -798,7 +798,7 @@ namespace VelbeTo.Core
             // second-to-last and third-to-last names are compared.
             if (list != null && list.Count >= 5)
             {
-                string sb = string.Empty;
+                string prefix = string.Empty;
                 var objTypeShortest = list.OrderBy(p => p.Length).First();
 
                 int lastLine = list.Count - 1;
@@ -812,14 +812,14 @@ namespace VelbeTo.Core
                     }
                     else
                     {
-                        sb += list[0][i];
+                        prefix += list[0][i];
                     }
                 }
 
                 // Prefixes shorter than four characters are treated as no prefix.
-                if (sb.Length >= 4)
+                if (prefix.Length >= 4)
                 {
-                    return sb;
+                    return prefix;
                 }
             }
 
