@@ -540,8 +540,7 @@ namespace VelbeTo.Core
         private static string ConvertRegexMatchesToString(string pattern, string xmlText, string delimiter = "\r\n")
         {
             IEnumerable<string> matches = Regex.Matches(xmlText, pattern).Cast<Match>().Select(p => p.Value.Trim().Trim('\"'));
-            string matchesJoined = string.Join(delimiter, matches);
-            return matchesJoined;
+            return string.Join(delimiter, matches);
         }
 
         public static CompareProfile GetCompareProfileFromJson(string Json)
@@ -644,8 +643,7 @@ namespace VelbeTo.Core
                 attributes.Sort((x, y) => x.Name.LocalName.CompareTo(y.Name.LocalName));
                 element.Add(attributes);
             }
-            columnXml = doc.ToString();
-            return columnXml;
+            return doc.ToString();
         }
 
         private static void SortXmlNodes(string columnName, XElement parentElement)

@@ -53,7 +53,7 @@ namespace VelbeTo.Core
             serialized["Build"] = version.Build;
             serialized["Revision"] = version.Revision;
 
-            return (IDictionary < string, object >)serialized;
+            return serialized;
         }
 
         /// <summary>
