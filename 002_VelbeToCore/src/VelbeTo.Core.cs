@@ -333,9 +333,9 @@ namespace VelbeTo.Core
                                 // Needs a live HttpContext, so this branch fails outside a web
                                 // request and ends up in the catch below.
                                 var curRequest = HttpContext.Current.Request;
-                                var uj = new UriBuilder(curRequest.Url.Scheme, curRequest.Url.Host, curRequest.Url.Port);
+                                var siteUri = new UriBuilder(curRequest.Url.Scheme, curRequest.Url.Host, curRequest.Url.Port);
                                 linkOut = fileInfo.FullName.Replace(HttpRuntime.AppDomainAppPath, string.Empty).Replace('\\', '/');
-                                linkOut = "javascript:popUpWindow('" + HttpUtility.JavaScriptStringEncode(uj + linkOut) + "','" + HttpUtility.JavaScriptStringEncode(linkOut) + "',600, 500,'no','yes');";
+                                linkOut = "javascript:popUpWindow('" + HttpUtility.JavaScriptStringEncode(siteUri + linkOut) + "','" + HttpUtility.JavaScriptStringEncode(linkOut) + "',600, 500,'no','yes');";
                             }
                             // Base64 takes precedence over the image and binary checks; it reads
                             // the whole file into memory a second time.
