@@ -139,7 +139,7 @@ namespace VelbeTo.Tools
             return;
         }
 
-        private static string PushViaRegularWebService(ToolkitSiteInfo sourceSiteInfo, ToolkitSiteInfo targetSiteInfo, string demoObjectId, string demoObjectType, DeploymentSettings deploySettings)
+        private static string PushViaRegularWebService(ToolkitSiteInfo sourceSiteInfo, ToolkitSiteInfo targetSiteInfo, string objectId, string objectType, DeploymentSettings deploySettings)
         {
             CompareProfile profile = new CompareProfile();
             profile.SetProfileToReturnOriginalObject();
@@ -147,7 +147,7 @@ namespace VelbeTo.Tools
 
             try
             {
-                CompareObjectInfo leftObject = CompareHelper.GetObjectDetails(sourceSiteInfo.ToolkitSiteGUID, demoObjectType, demoObjectId, profile, true);
+                CompareObjectInfo leftObject = CompareHelper.GetObjectDetails(sourceSiteInfo.ToolkitSiteGUID, objectType, objectId, profile, true);
                 
                 if (leftObject == null || leftObject.Hash == null)
                 {
@@ -162,15 +162,15 @@ namespace VelbeTo.Tools
                var columnList = ColumnInfoProvider.GetColumns(leftObject.FullText, new List<string>(), new List<string>());
 
                 // The file's content comes back base64-encoded inside the full text's <pre> block.
-                string x = System.Text.RegularExpressions.Regex.Match(leftObject.FullText, "<pre>(.*?)</pre>", System.Text.RegularExpressions.RegexOptions.Singleline).Groups[1].Value;
+                string base64FileContent = System.Text.RegularExpressions.Regex.Match(leftObject.FullText, "<pre>(.*?)</pre>", System.Text.RegularExpressions.RegexOptions.Singleline).Groups[1].Value;
                 string text = GetValueFromColumnList(columnList, "TEXT");
                 
-                if (string.IsNullOrEmpty(x) && !text.StartsWith("1f8b08000000000000"))
+                if (string.IsNullOrEmpty(base64FileContent) && !text.StartsWith("1f8b08000000000000"))
                 {
                     return "This item appears to be deleted on source server.  Deployment is unnecessary.";
                 }
 
-                string deploymentResult = CompareHelper.DeployFileObject(targetSiteInfo, demoObjectId, x, deploySettings);
+                string deploymentResult = CompareHelper.DeployFileObject(targetSiteInfo, objectId, base64FileContent, deploySettings);
 
                 if (!string.IsNullOrEmpty(deploymentResult))
                 {
@@ -192,18 +192,18 @@ namespace VelbeTo.Tools
             return "Deployment succeeded.";
         }
 
-        private static string GetValueFromColumnList(List<ColumnInfo> columnList, string p)
+        private static string GetValueFromColumnList(List<ColumnInfo> columnList, string columnName)
         {
-            var binaryColumn = columnList.SingleOrDefault(c => c.Name == p);
-            string b = string.Empty;
-            if (binaryColumn != null)
+            var column = columnList.SingleOrDefault(c => c.Name == columnName);
+            string value = string.Empty;
+            if (column != null)
             {
-                b = binaryColumn.Value.ToString();
+                value = column.Value.ToString();
             }
-            return b;
+            return value;
         }
 
-        private static string PushViaRegularWebService(ToolkitSiteInfo sourceSiteInfo, ToolkitSiteInfo targetSiteInfo, string objectGuid, string objectType)
+        private static string PushViaRegularWebService(ToolkitSiteInfo sourceSiteInfo, ToolkitSiteInfo targetSiteInfo, string objectId, string objectType)
         { 
             CompareProfile profile = new CompareProfile();
             profile.SetProfileToReturnOriginalObject();
@@ -217,7 +217,7 @@ namespace VelbeTo.Tools
 
             try
             {
-                CompareObjectInfo leftObject = CompareHelper.GetObjectDetails(sourceSiteInfo.ToolkitSiteGUID, objectType, objectGuid, profile, true);
+                CompareObjectInfo leftObject = CompareHelper.GetObjectDetails(sourceSiteInfo.ToolkitSiteGUID, objectType, objectId, profile, true);
 
                 if (leftObject == null || leftObject.Hash == null)
                 {
@@ -236,20 +236,20 @@ namespace VelbeTo.Tools
                 }
 
                 string commandText = string.Empty;
-                string objGuid = objectType.ToLower();
+                string lowerObjectType = objectType.ToLower();
                 string objId = leftObject.Id.ToLower().Replace("velbeto_local_", string.Empty);
                 int objIdValue;
                 int.TryParse(objId, out objIdValue);
 
-                if (objGuid.Contains("report_guid"))
+                if (lowerObjectType.Contains("report_guid"))
                 {
                     commandText = string.Format("UPDATE Reporting_Report SET BinaryDataVersion = BinaryDataVersion + 1 WHERE ReportID = {0}", objIdValue);
                 }
-                else if (objGuid.Contains("transformation_guid"))
+                else if (lowerObjectType.Contains("transformation_guid"))
                 {
                     commandText = string.Format("UPDATE CMS_Transformation SET TransformationGuid = NEWID() WHERE TransformationID = {0}", objIdValue);
                 }
-                else if (objGuid.Contains("_guid"))
+                else if (lowerObjectType.Contains("_guid"))
                 {
                     commandText = string.Format("UPDATE CMS_DataClass SET ClassGUID = NEWID() WHERE ClassID = {0}", objIdValue);
                 }
@@ -268,7 +268,7 @@ namespace VelbeTo.Tools
                 return "Deployment Error: " + deploymentResult;
             }
             
-            CompareObjectInfo rightObject = CompareHelper.GetObjectDetails(targetSiteInfo.ToolkitSiteGUID, objectType, objectGuid, profile, true);
+            CompareObjectInfo rightObject = CompareHelper.GetObjectDetails(targetSiteInfo.ToolkitSiteGUID, objectType, objectId, profile, true);
 
             if (rightObject == null || rightObject.Hash == null)
             {
