@@ -192,10 +192,10 @@ namespace VelbeTo.Tools.Compare.UI
             mpeError = (Panel)Common.UI.ControlHelper.FindControlRecursive(Page, "mpeError");
             litMpeBody = (Literal)Common.UI.ControlHelper.FindControlRecursive(Page, "litMpeBody");
 
-            traChooseCredentials();
+            FindCredentialControls();
         }
 
-        private void traChooseCredentials()
+        private void FindCredentialControls()
         {
             pnlDifferentUser = (Panel)Common.UI.ControlHelper.FindControlRecursive(Page, "pnlDifferentUser");
             radFileDeploymentMethod = (RadioButtonList)Common.UI.ControlHelper.FindControlRecursive(Page, "radFileDeploymentMethod");
@@ -738,39 +738,39 @@ namespace VelbeTo.Tools.Compare.UI
 
         private string ProcessRepeater(Repeater rep)
         {
-            var someList = (List<DeploymentObjectInfo>)ViewState["diffReportData"];
-            var supportedPlus = CompareHelper.GetTypesThatNeedParents(getOnlyOldWayOfCoding: false);
+            var dependencyList = (List<DeploymentObjectInfo>)ViewState["diffReportData"];
+            var typesThatNeedParents = CompareHelper.GetTypesThatNeedParents(getOnlyOldWayOfCoding: false);
             string errorMessage = string.Empty;
 
-            foreach (RepeaterItem td in rep.Items)
+            foreach (RepeaterItem repeaterItem in rep.Items)
             {
-                if (td.ItemType == ListItemType.Item || td.ItemType == ListItemType.AlternatingItem)
+                if (repeaterItem.ItemType == ListItemType.Item || repeaterItem.ItemType == ListItemType.AlternatingItem)
                 {
-                    HtmlTableRow ck = (HtmlTableRow)td.FindControl("hidProperties");
-                    if (ck == null)
+                    HtmlTableRow row = (HtmlTableRow)repeaterItem.FindControl("hidProperties");
+                    if (row == null)
                     {
-                        ck = (HtmlTableRow)td.FindControl("hidNoGridNoCheckboxPropagation");
+                        row = (HtmlTableRow)repeaterItem.FindControl("hidNoGridNoCheckboxPropagation");
                     }
 
-                    CheckBox cb = (CheckBox)td.FindControl("cbTurnOffDependency");
-                    bool didPass = ((HtmlTableCell)td.FindControl("__cb")).InnerText.ToLower().Contains(Constants.FAIL_DEPENDENCY);
+                    CheckBox cb = (CheckBox)repeaterItem.FindControl("cbTurnOffDependency");
+                    bool isFailedDependency = ((HtmlTableCell)repeaterItem.FindControl("__cb")).InnerText.ToLower().Contains(Constants.FAIL_DEPENDENCY);
 
                     bool found = false;
-                    if (ck != null)
+                    if (row != null)
                     {
-                        string type = ck.Attributes["data-type"].ToString();
-                        string fullName = ck.Attributes["data-fullname"].ToString();
-                        string kcid = ck.Attributes["data-kcid"].ToString();
+                        string type = row.Attributes["data-type"].ToString();
+                        string fullName = row.Attributes["data-fullname"].ToString();
+                        string kcid = row.Attributes["data-kcid"].ToString();
 
-                        DeploymentObjectInfo obj = GetParentChild(someList, type, fullName, kcid);
+                        DeploymentObjectInfo obj = GetParentChild(dependencyList, type, fullName, kcid);
                         if (obj != null)
                         {
                             diffReportData.RemoveAll(item => item.Type == type && item.FullCodeName == fullName);
 
-                            obj.IncludedOriginally = didPass;
+                            obj.IncludedOriginally = isFailedDependency;
                             obj.ToolkitDependencyAction = Core.Enums.ToolkitDependencyAction.Skipped;
 
-                            var isSupported = !supportedPlus.Contains(obj.ShortType);
+                            var isSupported = !typesThatNeedParents.Contains(obj.ShortType);
                             var errorResult = string.Empty;
 
                             if (cb != null && cb.Checked)
@@ -786,7 +786,7 @@ namespace VelbeTo.Tools.Compare.UI
                                 }
                                 obj.DeploymentResult = string.Empty;
                             }
-                            else if (didPass)
+                            else if (isFailedDependency)
                             {
                                 found = true;
                                 obj.ToolkitDependencyAction = Core.Enums.ToolkitDependencyAction.Failed;
@@ -805,7 +805,7 @@ namespace VelbeTo.Tools.Compare.UI
                         }
                     }
 
-                    Repeater repNest = (Repeater)td.FindControl("dlLeft");
+                    Repeater repNest = (Repeater)repeaterItem.FindControl("dlLeft");
                     if (repNest != null)
                     {
                         errorMessage += ProcessRepeater(repNest);
@@ -865,7 +865,7 @@ namespace VelbeTo.Tools.Compare.UI
                 const string appendHTMLChk = "<input type=\"checkbox\" checked=\"checked\" disabled=\"disabled\" />";
                 const string appendHTMLClearGap = "<span style=\"height:16px; display:inline-block; width:40px;\"></span>";
 
-                bool breakLoop = (HtmlTableRow)e.Item.FindControl("hidProperties") != null;
+                bool hasPropertiesRow = (HtmlTableRow)e.Item.FindControl("hidProperties") != null;
                 HtmlTableCell __cb = (HtmlTableCell)e.Item.FindControl("__cb");
                 HtmlTableCell __cbck = (HtmlTableCell)e.Item.FindControl("__cbck");
                 HtmlTableCell labelCell = (HtmlTableCell)e.Item.FindControl("__compareResults");
@@ -891,7 +891,7 @@ namespace VelbeTo.Tools.Compare.UI
                     __cb.InnerHtml = appendHTMLClearGap;
                 }
 
-                if (breakLoop) //Hide the repeater item
+                if (hasPropertiesRow) //Hide the repeater item
                 {
                     __cbck.InnerHtml = string.Empty;
                 }
@@ -913,32 +913,32 @@ namespace VelbeTo.Tools.Compare.UI
         {
             Settings.FileDeploymentTempFolder = Core.Utils.GetTemporaryDeployFolderName();
 
-            dynamic kvip = GetTargetStagingServer();
-            if (kvip.TargetServerId < 0)
+            dynamic targetServer = GetTargetStagingServer();
+            if (targetServer.TargetServerId < 0)
             {
-                litDiffCompleteNoAutoDepError.Text = kvip.ErrorMessage;
+                litDiffCompleteNoAutoDepError.Text = targetServer.ErrorMessage;
                 pnlDiffCompleteNoAutoDepError.Visible = true;
             }
         }
 
         private dynamic GetTargetStagingServer()
         {
-            dynamic kvip = new ExpandoObject();
+            dynamic targetServer = new ExpandoObject();
 
-            kvip.TargetServerId = -1;
-            kvip.StagingServerError = string.Empty;
-            kvip.ErrorMessage = string.Empty;
-            kvip.UsingEvtenexStagingSetup = false;
+            targetServer.TargetServerId = -1;
+            targetServer.StagingServerError = string.Empty;
+            targetServer.ErrorMessage = string.Empty;
+            targetServer.UsingEvtenexStagingSetup = false;
 
             Core.GenericResponse serverResponse = CompareHelper.GetTargetStagingServerId(CurrentSourceSite, CurrentTargetSite);
             if (serverResponse.ResultID != 0)
             {
-                kvip.ErrorMessage = serverResponse.ErrorMessage;
-                kvip.TargetServerId = serverResponse.ResultID;
-                kvip.UsingEvtenexStagingSetup = serverResponse.Properties.UsingEvtenexStagingSetup;
+                targetServer.ErrorMessage = serverResponse.ErrorMessage;
+                targetServer.TargetServerId = serverResponse.ResultID;
+                targetServer.UsingEvtenexStagingSetup = serverResponse.Properties.UsingEvtenexStagingSetup;
             }
 
-            Settings.TargetServerId = kvip.TargetServerId;
+            Settings.TargetServerId = targetServer.TargetServerId;
             Settings.StagingServerError = serverResponse.ErrorMessage;
             // A zero result (no server) carries none of the server's details.
             if (serverResponse.ResultID != 0)
@@ -948,9 +948,9 @@ namespace VelbeTo.Tools.Compare.UI
                 Settings.StagingServerUsername = serverResponse.Properties.StagingServerUsername;
                 Settings.StagingServerUrl = serverResponse.Properties.StagingServerUrl;
             }
-            Settings.UsingEvtenexStagingSetup = kvip.UsingEvtenexStagingSetup;
+            Settings.UsingEvtenexStagingSetup = targetServer.UsingEvtenexStagingSetup;
 
-            return kvip;
+            return targetServer;
         }
 
         private void LoadDeploymentMethod()
@@ -1179,7 +1179,7 @@ namespace VelbeTo.Tools.Compare.UI
         protected void radFileDeploymentMethod_SelectedIndexChanged(object sender, EventArgs e)
         {
             //Overide incase people hit back and forth
-            traChooseCredentials();
+            FindCredentialControls();
 
             //Show only if it's the right selected value
             pnlDifferentUser.Visible = (radFileDeploymentMethod.SelectedValue == "Other");
