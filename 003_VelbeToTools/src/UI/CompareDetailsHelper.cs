@@ -12,7 +12,7 @@ namespace VelbeTo.Tools.UI
 		/// <summary>
 		/// Loads data out of DB (or remote server) using column info objects
 		/// </summary>
-		public static void LoadColumnDataFromRemoteServer( string sideName, out List<ColumnInfo> columns, out CompareObjectInfo coi, out string siteUrl, Guid siteGuid, String objectId, String objectType, CompareProfile profile, List<string> colsThatCanBeDiff, List<string> colsThatCanBeDiffBeginWith, bool getExtraCompareColumns = false )
+		public static void LoadColumnDataFromRemoteServer( string sideName, out List<ColumnInfo> columns, out CompareObjectInfo coi, out string siteUrl, Guid siteGuid, String objectId, String objectType, CompareProfile profile, List<string> colsThatCanBeDiff, List<string> colsThatCanBeDiffEndsWith, bool getExtraCompareColumns = false )
     {
       columns = null;
       coi = null;
@@ -23,7 +23,7 @@ namespace VelbeTo.Tools.UI
         ToolkitSiteInfo sciTarget = ToolkitSiteInfoProvider.GetToolkitSiteInfo( siteGuid );
         coi = CompareHelper.GetObjectDetails( siteGuid, objectType, objectId, profile, true );
 
-        columns = ColumnInfoProvider.GetColumns( coi.FullText, colsThatCanBeDiff, colsThatCanBeDiffBeginWith );
+        columns = ColumnInfoProvider.GetColumns( coi.FullText, colsThatCanBeDiff, colsThatCanBeDiffEndsWith );
         siteUrl = sciTarget.ToolkitSiteUrl;
 
         if ( getExtraCompareColumns )

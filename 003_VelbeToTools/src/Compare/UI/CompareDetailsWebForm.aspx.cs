@@ -110,11 +110,11 @@ function SetCurrentTab() {window[" + ScriptHelper.GetString(objType + "SetCurren
             // for this profile and alias. They are then shared by both side loads, so left and
             // right are judged by the same column rules.
             List<string> canBeDifferentColumnsDifferenceAllowed = new List<string>();
-            List<string> principal_canBeDifferentColumnsByValue = new List<string>();
+            List<string> canBeDifferentColumnsEndsWith = new List<string>();
             Utils.SetColumnsThatCanBeDifferent(
                 profile, serverAlias,
                 ref canBeDifferentColumnsDifferenceAllowed,
-                ref principal_canBeDifferentColumnsByValue,
+                ref canBeDifferentColumnsEndsWith,
                 false);
 
             List<ColumnInfo> left_columnList = null;
@@ -159,7 +159,7 @@ function SetCurrentTab() {window[" + ScriptHelper.GetString(objType + "SetCurren
                                     serverAlias,
                                     profile,
                                     canBeDifferentColumnsDifferenceAllowed,
-                                    principal_canBeDifferentColumnsByValue,
+                                    canBeDifferentColumnsEndsWith,
                                     appendHistoryCode_ToComments);
 
             CompareDetailsHelper.LoadColumnDataFromRemoteServer(
@@ -172,7 +172,7 @@ function SetCurrentTab() {window[" + ScriptHelper.GetString(objType + "SetCurren
                                     serverAlias,
                                     profile,
                                     canBeDifferentColumnsDifferenceAllowed,
-                                    principal_canBeDifferentColumnsByValue,
+                                    canBeDifferentColumnsEndsWith,
                                     appendHistoryCode_ToComments);
 
             #endregion
@@ -251,7 +251,7 @@ function SetCurrentTab() {window[" + ScriptHelper.GetString(objType + "SetCurren
 
 
 
-        private void SetHeader(CompareObjectInfo coi, string combinedType, string versionHistoryCode)
+        private void SetHeader(CompareObjectInfo coi, string combinedType, string siteUrl)
         {
             // A side with no object info leaves the header untouched, so the other side's values
             // stay in place.
@@ -260,18 +260,18 @@ function SetCurrentTab() {window[" + ScriptHelper.GetString(objType + "SetCurren
             this.lDesignModelName.Text = HTMLHelper.HTMLEncode(combinedType);
             this.lLastModified.Text = HTMLHelper.HTMLEncode(coi.Display) as string ?? string.Empty;
             this.lMemberstats.Text = HTMLHelper.HTMLEncode(coi.Name) as string ?? string.Empty;
-            string versionHistoryCodeText = "<br />Site: {0}";
+            string siteUrlText = "<br />Site: {0}";
 
             if (this.lMembership.Text == string.Empty)
             {
-                this.lMembership.Text = string.Format(versionHistoryCodeText, versionHistoryCode);
+                this.lMembership.Text = string.Format(siteUrlText, siteUrl);
             }
             else
             {
-                // The code from this call goes after the text already stored, so the sites are
+                // The URL from this call goes after the text already stored, so the sites are
                 // listed left, then right, as the columns are.
-                lMembership.Text = string.Format("{1}" + versionHistoryCodeText,
-                                                    versionHistoryCode,
+                lMembership.Text = string.Format("{1}" + siteUrlText,
+                                                    siteUrl,
                                                     this.lMembership.Text);
             }
         }
