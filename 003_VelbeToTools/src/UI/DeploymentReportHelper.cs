@@ -319,16 +319,16 @@ namespace VelbeTo.Tools.UI
 
                         // An unrecognised field name keeps "Data Disposition" with no source or
                         // target id set.
-                        var SCReportAction = "Data Disposition";
+                        var reportAction = "Data Disposition";
                         if (QueryStringFieldName == QueryStringParam.QSDataRowExport)
                         {
-                            SCReportAction = "Data Disposition";
+                            reportAction = "Data Disposition";
                             coi.SourceId = toolkitType[1];
                             coi.TargetId = string.Empty;
                         }
                         else if (QueryStringFieldName == QueryStringParam.QSDataRowCopy)
                         {
-                            SCReportAction = "Selective Copy";
+                            reportAction = "Selective Copy";
                             // A copy sets ids only when both source and target are present.
                             if (toolkitType.Length == 3)
                             {
@@ -338,12 +338,12 @@ namespace VelbeTo.Tools.UI
                         }
                         else if (QueryStringFieldName == QueryStringParam.QSDataRowImport)
                         {
-                            SCReportAction = "Data Import";
+                            reportAction = "Data Import";
                             coi.SourceId = string.Empty;
                             coi.TargetId = toolkitType[1];
                         }
-                        coi.SetStagingTaskType(SCReportAction);
-                        coi.SetToolkitAction(SCReportAction);
+                        coi.SetStagingTaskType(reportAction);
+                        coi.SetToolkitAction(reportAction);
                         coi.SetParentInfo();
 
                         // Order counts only lines that produced an item, so it runs 0, 1, 2, … in
