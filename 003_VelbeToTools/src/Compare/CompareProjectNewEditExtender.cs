@@ -99,7 +99,7 @@ namespace VelbeTo.Tools.Compare
             }
             
         }
-        private void SetupPageButtonHeaderAction(string localizationKey, string uniqueNameSource, ButtonStyle buttonStyle)
+        private void SetupPageButtonHeaderAction(string localizationKey, string redirectUrl, ButtonStyle buttonStyle)
         {
             // The cast throws if the host page is not a CMSUIPage.
             var editPage = (CMSUIPage)Control.Page;
@@ -107,7 +107,7 @@ namespace VelbeTo.Tools.Compare
             var action = new HeaderAction
             {
                 Text = ResHelper.GetString(localizationKey),
-                RedirectUrl = uniqueNameSource,
+                RedirectUrl = redirectUrl,
                 ButtonStyle = buttonStyle,
             };
 
