@@ -12,22 +12,20 @@ namespace VelbeTo.Tools
     {
         public static List<DeploymentObjectInfo> SortObjectList(List<DeploymentObjectInfo> listOfObjects)
         {
-            var retList = listOfObjects.OrderBy(x => (int)x.ToolkitObjectType)                                        // 1) Sort by toolkit object type first
+            return listOfObjects.OrderBy(x => (int)x.ToolkitObjectType)                                                // 1) Sort by toolkit object type first
                                         .ThenBy(x => (int)x.ToolkitAction)                                             // 2) Then sort by toolkit action
                                         .ThenBy(x => (int)x.ToolkitDependencyAction)                                   // 3) Then sort by dependency action
                                         .ThenByDescending(x => x.DeploymentOrder)                                      // 4) Then sort by deployment order
                                                    .ThenBy(x => x.SourceId.PadLeft(20, '0'))                           // 5) Then sort by Source Id
                                                    .ThenBy(x => x.TargetId.PadLeft(20, '0'))                           // 6) Then sort by Target Id
                                                    .ToList();
-            return retList;
         }
 
         public static DeploymentObjectInfo GetParentItemFromList(List<DeploymentObjectInfo> itemList, DeploymentObjectInfo item)
         {
             var parentTypes = CompareHelper.GetPossibleParentTypes(false);
             Func<DeploymentObjectInfo, bool> predicate = x => (x.Display == item.ParentCode && parentTypes.Contains(x.Type));
-            DeploymentObjectInfo retItem = itemList.Where(predicate).FirstOrDefault();
-            return retItem;
+            return itemList.Where(predicate).FirstOrDefault();
         }
 
         public static void PushViaStaging(ToolkitSiteInfo sourceSiteInfo, ToolkitSiteInfo targetSiteInfo, DeploymentSettings deploymentSettings, ref List<DeploymentObjectInfo> listOfObjects)

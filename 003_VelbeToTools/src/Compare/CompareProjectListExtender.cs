@@ -326,8 +326,7 @@ namespace VelbeTo.Tools.Compare
 					{
 						// The fallback text is followed by the raw value, so the unresolved ID
 						// stays visible in the grid.
-						var str = ToolkitConstants.MsgCompareProjectsGridBlankValueSite + ValidationHelper.GetString(parameter, string.Empty);
-						return str;
+						return ToolkitConstants.MsgCompareProjectsGridBlankValueSite + ValidationHelper.GetString(parameter, string.Empty);
 					}
 				case ToolkitConstants.ToolkitGroupId:
 					// parameter.ToString() throws if the value is null; only an empty string gets
@@ -345,8 +344,7 @@ namespace VelbeTo.Tools.Compare
 					}
 					catch (Exception)
 					{
-						var str = ToolkitConstants.MsgCompareProjectsGridBlankValueGroup + ValidationHelper.GetString(parameter, string.Empty);
-						return str;
+						return ToolkitConstants.MsgCompareProjectsGridBlankValueGroup + ValidationHelper.GetString(parameter, string.Empty);
 					}
 			}
 			

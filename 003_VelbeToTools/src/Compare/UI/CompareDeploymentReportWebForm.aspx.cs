@@ -254,9 +254,7 @@ namespace VelbeTo.Tools.Compare.UI
             //Always Hide h2 but show individual as needed
             FinalReportWrapper.Visible = false;
 
-            Steps step = CurrentStep;
-
-            switch (step)
+            switch (CurrentStep)
             {
                 case Steps.Summary:
                     LoadSummary(false);
