@@ -863,7 +863,7 @@ namespace VelbeTo.Tools.Compare.UI
                 const string appendHTMLChk = "<input type=\"checkbox\" checked=\"checked\" disabled=\"disabled\" />";
                 const string appendHTMLClearGap = "<span style=\"height:16px; display:inline-block; width:40px;\"></span>";
 
-                bool hasPropertiesRow = (HtmlTableRow)e.Item.FindControl("hidProperties") != null;
+                bool hasPropertiesRow = e.Item.FindControl("hidProperties") != null;
                 HtmlTableCell __cb = (HtmlTableCell)e.Item.FindControl("__cb");
                 HtmlTableCell __cbck = (HtmlTableCell)e.Item.FindControl("__cbck");
                 HtmlTableCell labelCell = (HtmlTableCell)e.Item.FindControl("__compareResults");

@@ -258,8 +258,8 @@ function SetCurrentTab() {window[" + ScriptHelper.GetString(objType + "SetCurren
             if (coi == null) { return; }
 
             this.lDesignModelName.Text = HTMLHelper.HTMLEncode(combinedType);
-            this.lLastModified.Text = HTMLHelper.HTMLEncode(coi.Display) as string ?? string.Empty;
-            this.lMemberstats.Text = HTMLHelper.HTMLEncode(coi.Name) as string ?? string.Empty;
+            this.lLastModified.Text = HTMLHelper.HTMLEncode(coi.Display) ?? string.Empty;
+            this.lMemberstats.Text = HTMLHelper.HTMLEncode(coi.Name) ?? string.Empty;
             string siteUrlText = "<br />Site: {0}";
 
             if (this.lMembership.Text == string.Empty)
