@@ -12,22 +12,20 @@ namespace VelbeTo.Tools
     {
         public static List<DeploymentObjectInfo> SortObjectList(List<DeploymentObjectInfo> listOfObjects)
         {
-            var retList = listOfObjects.OrderBy(x => (int)x.ToolkitObjectType)                                        // 1) Sort by toolkit object type first
+            return listOfObjects.OrderBy(x => (int)x.ToolkitObjectType)                                                // 1) Sort by toolkit object type first
                                         .ThenBy(x => (int)x.ToolkitAction)                                             // 2) Then sort by toolkit action
                                         .ThenBy(x => (int)x.ToolkitDependencyAction)                                   // 3) Then sort by dependency action
                                         .ThenByDescending(x => x.DeploymentOrder)                                      // 4) Then sort by deployment order
                                                    .ThenBy(x => x.SourceId.PadLeft(20, '0'))                           // 5) Then sort by Source Id
                                                    .ThenBy(x => x.TargetId.PadLeft(20, '0'))                           // 6) Then sort by Target Id
                                                    .ToList();
-            return retList;
         }
 
         public static DeploymentObjectInfo GetParentItemFromList(List<DeploymentObjectInfo> itemList, DeploymentObjectInfo item)
         {
             var parentTypes = CompareHelper.GetPossibleParentTypes(false);
             Func<DeploymentObjectInfo, bool> predicate = x => (x.Display == item.ParentCode && parentTypes.Contains(x.Type));
-            DeploymentObjectInfo retItem = itemList.Where(predicate).FirstOrDefault();
-            return retItem;
+            return itemList.Where(predicate).FirstOrDefault();
         }
 
         public static void PushViaStaging(ToolkitSiteInfo sourceSiteInfo, ToolkitSiteInfo targetSiteInfo, DeploymentSettings deploymentSettings, ref List<DeploymentObjectInfo> listOfObjects)
@@ -139,7 +137,7 @@ namespace VelbeTo.Tools
             return;
         }
 
-        private static string PushViaRegularWebService(ToolkitSiteInfo sourceSiteInfo, ToolkitSiteInfo targetSiteInfo, string demoObjectId, string demoObjectType, DeploymentSettings deploySettings)
+        private static string PushViaRegularWebService(ToolkitSiteInfo sourceSiteInfo, ToolkitSiteInfo targetSiteInfo, string objectId, string objectType, DeploymentSettings deploySettings)
         {
             CompareProfile profile = new CompareProfile();
             profile.SetProfileToReturnOriginalObject();
@@ -147,7 +145,7 @@ namespace VelbeTo.Tools
 
             try
             {
-                CompareObjectInfo leftObject = CompareHelper.GetObjectDetails(sourceSiteInfo.ToolkitSiteGUID, demoObjectType, demoObjectId, profile, true);
+                CompareObjectInfo leftObject = CompareHelper.GetObjectDetails(sourceSiteInfo.ToolkitSiteGUID, objectType, objectId, profile, true);
                 
                 if (leftObject == null || leftObject.Hash == null)
                 {
@@ -162,15 +160,15 @@ namespace VelbeTo.Tools
                var columnList = ColumnInfoProvider.GetColumns(leftObject.FullText, new List<string>(), new List<string>());
 
                 // The file's content comes back base64-encoded inside the full text's <pre> block.
-                string x = System.Text.RegularExpressions.Regex.Match(leftObject.FullText, "<pre>(.*?)</pre>", System.Text.RegularExpressions.RegexOptions.Singleline).Groups[1].Value;
+                string base64FileContent = System.Text.RegularExpressions.Regex.Match(leftObject.FullText, "<pre>(.*?)</pre>", System.Text.RegularExpressions.RegexOptions.Singleline).Groups[1].Value;
                 string text = GetValueFromColumnList(columnList, "TEXT");
                 
-                if (string.IsNullOrEmpty(x) && !text.StartsWith("1f8b08000000000000"))
+                if (string.IsNullOrEmpty(base64FileContent) && !text.StartsWith("1f8b08000000000000"))
                 {
                     return "This item appears to be deleted on source server.  Deployment is unnecessary.";
                 }
 
-                string deploymentResult = CompareHelper.DeployFileObject(targetSiteInfo, demoObjectId, x, deploySettings);
+                string deploymentResult = CompareHelper.DeployFileObject(targetSiteInfo, objectId, base64FileContent, deploySettings);
 
                 if (!string.IsNullOrEmpty(deploymentResult))
                 {
@@ -192,18 +190,18 @@ namespace VelbeTo.Tools
             return "Deployment succeeded.";
         }
 
-        private static string GetValueFromColumnList(List<ColumnInfo> columnList, string p)
+        private static string GetValueFromColumnList(List<ColumnInfo> columnList, string columnName)
         {
-            var binaryColumn = columnList.SingleOrDefault(c => c.Name == p);
-            string b = string.Empty;
-            if (binaryColumn != null)
+            var column = columnList.SingleOrDefault(c => c.Name == columnName);
+            string value = string.Empty;
+            if (column != null)
             {
-                b = binaryColumn.Value.ToString();
+                value = column.Value.ToString();
             }
-            return b;
+            return value;
         }
 
-        private static string PushViaRegularWebService(ToolkitSiteInfo sourceSiteInfo, ToolkitSiteInfo targetSiteInfo, string objectGuid, string objectType)
+        private static string PushViaRegularWebService(ToolkitSiteInfo sourceSiteInfo, ToolkitSiteInfo targetSiteInfo, string objectId, string objectType)
         { 
             CompareProfile profile = new CompareProfile();
             profile.SetProfileToReturnOriginalObject();
@@ -217,7 +215,7 @@ namespace VelbeTo.Tools
 
             try
             {
-                CompareObjectInfo leftObject = CompareHelper.GetObjectDetails(sourceSiteInfo.ToolkitSiteGUID, objectType, objectGuid, profile, true);
+                CompareObjectInfo leftObject = CompareHelper.GetObjectDetails(sourceSiteInfo.ToolkitSiteGUID, objectType, objectId, profile, true);
 
                 if (leftObject == null || leftObject.Hash == null)
                 {
@@ -236,20 +234,20 @@ namespace VelbeTo.Tools
                 }
 
                 string commandText = string.Empty;
-                string objGuid = objectType.ToLower();
+                string lowerObjectType = objectType.ToLower();
                 string objId = leftObject.Id.ToLower().Replace("velbeto_local_", string.Empty);
                 int objIdValue;
                 int.TryParse(objId, out objIdValue);
 
-                if (objGuid.Contains("report_guid"))
+                if (lowerObjectType.Contains("report_guid"))
                 {
                     commandText = string.Format("UPDATE Reporting_Report SET BinaryDataVersion = BinaryDataVersion + 1 WHERE ReportID = {0}", objIdValue);
                 }
-                else if (objGuid.Contains("transformation_guid"))
+                else if (lowerObjectType.Contains("transformation_guid"))
                 {
                     commandText = string.Format("UPDATE CMS_Transformation SET TransformationGuid = NEWID() WHERE TransformationID = {0}", objIdValue);
                 }
-                else if (objGuid.Contains("_guid"))
+                else if (lowerObjectType.Contains("_guid"))
                 {
                     commandText = string.Format("UPDATE CMS_DataClass SET ClassGUID = NEWID() WHERE ClassID = {0}", objIdValue);
                 }
@@ -268,7 +266,7 @@ namespace VelbeTo.Tools
                 return "Deployment Error: " + deploymentResult;
             }
             
-            CompareObjectInfo rightObject = CompareHelper.GetObjectDetails(targetSiteInfo.ToolkitSiteGUID, objectType, objectGuid, profile, true);
+            CompareObjectInfo rightObject = CompareHelper.GetObjectDetails(targetSiteInfo.ToolkitSiteGUID, objectType, objectId, profile, true);
 
             if (rightObject == null || rightObject.Hash == null)
             {
