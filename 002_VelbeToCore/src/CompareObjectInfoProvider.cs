@@ -285,13 +285,13 @@ namespace VelbeTo.Core
             List<ObjectCodeLookupInfo> IdCodeList;
             GetIdCodeLookup(out IdCodeList, string.Empty);
 
-            CompareObjectInfo editTreeTreeNode = CompareObjectInfo.CreateInstance(foundInfo.Parent, profile, IdCodeList, false, string.Empty);
-            if (editTreeTreeNode == null)
+            CompareObjectInfo compareObject = CompareObjectInfo.CreateInstance(foundInfo.Parent, profile, IdCodeList, false, string.Empty);
+            if (compareObject == null)
             {
                 return null;
             }
 
-            return editTreeTreeNode;
+            return compareObject;
         }
 
 
@@ -327,10 +327,10 @@ namespace VelbeTo.Core
 
         private static void EvaluateChildObject(BaseInfo childInfo, List<CompareObjectInfo> returnList, CompareProfile profile, List<ObjectCodeLookupInfo> IdCodeList)
         {
-            CompareObjectInfo editTreeTreeNode = CompareObjectInfo.CreateInstance(childInfo, profile, IdCodeList, false, string.Empty);
-            if (editTreeTreeNode != null)
+            CompareObjectInfo compareObject = CompareObjectInfo.CreateInstance(childInfo, profile, IdCodeList, false, string.Empty);
+            if (compareObject != null)
             {
-                returnList.Add(editTreeTreeNode);
+                returnList.Add(compareObject);
             }
         }
 
@@ -477,10 +477,10 @@ namespace VelbeTo.Core
 
                         foreach (TreeNode treeNode in query)
                         {
-                            CompareObjectInfo editTreeTreeNode = CompareObjectInfo.CreateInstance(treeNode, profile, IdCodeList, loadFullText, "NodeAliasPath");
-                            if (editTreeTreeNode != null)
+                            CompareObjectInfo compareObject = CompareObjectInfo.CreateInstance(treeNode, profile, IdCodeList, loadFullText, "NodeAliasPath");
+                            if (compareObject != null)
                             {
-                                returnList.Add(editTreeTreeNode);
+                                returnList.Add(compareObject);
                             }
                         }
                     }
@@ -514,10 +514,10 @@ namespace VelbeTo.Core
                         List<CustomTableItem> typedResult = GetContent(classFound.ClassName, 100);
                         foreach (CustomTableItem dataItem in typedResult)
                         {
-                            CompareObjectInfo editTreeTreeNode = CompareObjectInfo.CreateInstance(dataItem, profile, IdCodeList, loadFullText, string.Empty);
-                            if (editTreeTreeNode != null)
+                            CompareObjectInfo compareObject = CompareObjectInfo.CreateInstance(dataItem, profile, IdCodeList, loadFullText, string.Empty);
+                            if (compareObject != null)
                             {
-                                returnList.Add(editTreeTreeNode);
+                                returnList.Add(compareObject);
                             }
                         }
                     }
