@@ -808,9 +808,9 @@ namespace VelbeTo.Core
             // With no include or exclude folders, every file is kept. With only exclude folders,
             // files are kept unless they match one. With include folders, a file must match one
             // and must not match any exclude folder.
-            bool checkFolders = (profile.FolderList.Count == 0 && profile.FolderExcludeList.Count == 0) ? true : false;
+            bool noFolderFilters = (profile.FolderList.Count == 0 && profile.FolderExcludeList.Count == 0) ? true : false;
 
-            bool includeByDefault = checkFolders;
+            bool includeByDefault = noFolderFilters;
             if ((profile.FolderList.Count == 0) && (profile.FolderExcludeList.Count > 0))
             {
                 includeByDefault = true;
@@ -823,7 +823,7 @@ namespace VelbeTo.Core
                 bool includeThisArtifact = includeByDefault;
 
                 #region "Check user defined include folder list"
-                if (!checkFolders)
+                if (!noFolderFilters)
                 {
                     //Layer-1 check: Compare against user defined Include list
                     string tmpFileLower = fileFound.Replace(HttpRuntime.AppDomainAppPath, string.Empty).ToLower();
