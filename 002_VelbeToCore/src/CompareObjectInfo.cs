@@ -64,7 +64,7 @@ namespace VelbeTo.Core
                 this._generalizedObject = objectInfo.Generalized;
 
                 this.Type = this._generalizedObject.TypeInfo.ObjectType;
-                this.Id = this.GetColumnValueToLower(this._generalizedObject.TypeInfo.IDColumn, string.Empty).ToString();
+                this.Id = this.GetColumnStringValue(this._generalizedObject.TypeInfo.IDColumn, string.Empty).ToString();
 
                 string siteCodeName = string.Empty;
 
@@ -72,7 +72,7 @@ namespace VelbeTo.Core
                 // getters below return their default for it.
                 if ( !String.IsNullOrEmpty(this._generalizedObject.TypeInfo.SiteIDColumn) && this._generalizedObject.TypeInfo.SiteIDColumn != "Transactional")
                 {
-                    siteCodeName = this.GetColumnValueToLower(this._generalizedObject.TypeInfo.SiteIDColumn, string.Empty).ToString();
+                    siteCodeName = this.GetColumnStringValue(this._generalizedObject.TypeInfo.SiteIDColumn, string.Empty).ToString();
 
                     if ( siteCodeName != string.Empty)
                     {
@@ -111,8 +111,8 @@ namespace VelbeTo.Core
                             // A field whose name ends in SITECODENAME falls back to the enum name
                             // as its default, so an unreadable site field still leaves a
                             // recognisable token instead of an empty one.
-                            string fieldSuffix = fieldName.EndsWith("SITECODENAME") ? ObjectCodeLookupInfo.CodeFieldEnum.SITECODENAME.ToString() : string.Empty;
-                            string rawFieldValue = this.GetColumnValueToLower(fieldName, fieldSuffix).ToString();
+                            string fieldDefault = fieldName.EndsWith("SITECODENAME") ? ObjectCodeLookupInfo.CodeFieldEnum.SITECODENAME.ToString() : string.Empty;
+                            string rawFieldValue = this.GetColumnStringValue(fieldName, fieldDefault).ToString();
 
                             if (coreReplace)
                             {
@@ -202,7 +202,7 @@ namespace VelbeTo.Core
                 // retrieve Guid value if it exists
                 if (this._generalizedObject.TypeInfo != null && this._generalizedObject.TypeInfo.GUIDColumn != null)
                 {
-                    dynamic tempGuid = this.GetColumnValueToLower(this._generalizedObject.TypeInfo.GUIDColumn, string.Empty);
+                    dynamic tempGuid = this.GetColumnStringValue(this._generalizedObject.TypeInfo.GUIDColumn, string.Empty);
 
                     if (tempGuid != null)
                     {
@@ -234,19 +234,19 @@ namespace VelbeTo.Core
         /// Returns the string value of a field in the underlying BizObject object.
         /// </summary>
         /// <param name="prop">The field name.</param>
-        /// <param name="suffix">The value returned when the field cannot be read.</param>
-        /// <returns>The value retrieved from the BizObject field, or the suffix value when the field cannot be read.</returns>
-        private object GetColumnValueToLower(string prop, string suffix = "")
+        /// <param name="defaultValue">The value returned when the field cannot be read.</param>
+        /// <returns>The value retrieved from the BizObject field, or the default value when the field cannot be read.</returns>
+        private object GetColumnStringValue(string prop, string defaultValue = "")
         {
             // guard for empty case
             if ( this._bizObject == null || prop == null || prop == "Transactional" )
             {
                 // Every unreadable case returns the caller's fallback, so callers can call
                 // ToString without a null check.
-                return suffix;
+                return defaultValue;
             }
 
-            return this._bizObject.GetStringValue(prop, suffix);
+            return this._bizObject.GetStringValue(prop, defaultValue);
         }
 
         /// <summary>
