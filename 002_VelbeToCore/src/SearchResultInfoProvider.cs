@@ -38,7 +38,7 @@ namespace VelbeTo.Core
         /// Adds at most one hit. An exact phrase match comes first; otherwise every term must
         /// appear, which counts as "(And)".
         /// </summary>
-        private static void AddToResults(ref List<SearchResultInfo> results, string[] prevSearchTerms, string typeFilter, DateTime timestamp, string fieldName, string filedDisplayName, string serializedObject, string fullname, string objectId)
+        private static void AddToResults(ref List<SearchResultInfo> results, string[] terms, string objectType, DateTime timestamp, string fieldName, string filedDisplayName, string serializedObject, string fullname, string objectId)
         {
             // Empty or blank source data can never match.
             if (String.IsNullOrWhiteSpace(serializedObject))
@@ -48,28 +48,28 @@ namespace VelbeTo.Core
 
             SearchResultInfo result = null;
             bool found = false;
-            string searchTerms = prevSearchTerms.Join(" ");
+            string searchTerms = terms.Join(" ");
 
             int startIndex = serializedObject.IndexOf(searchTerms, 0, StringComparison.CurrentCultureIgnoreCase);
             if (startIndex >= 0)
             {
-                result = GetResultIfFound("(Exact)", fieldName, filedDisplayName, serializedObject, startIndex, prevSearchTerms);
+                result = GetResultIfFound("(Exact)", fieldName, filedDisplayName, serializedObject, startIndex, terms);
             }
             else
             {
-                startIndex = serializedObject.IndexOf(prevSearchTerms[0], 0, StringComparison.CurrentCultureIgnoreCase);
+                startIndex = serializedObject.IndexOf(terms[0], 0, StringComparison.CurrentCultureIgnoreCase);
                 if (startIndex >= 0)
                 {
                     found = true;
-                    if (prevSearchTerms.Length > 1)
+                    if (terms.Length > 1)
                     {
                         // Same search as on the line above, so startIndex2 equals the first term's
                         // position.
-                        int startIndex2 = serializedObject.IndexOf(prevSearchTerms[0], 0, StringComparison.CurrentCultureIgnoreCase);
+                        int startIndex2 = serializedObject.IndexOf(terms[0], 0, StringComparison.CurrentCultureIgnoreCase);
                         if (startIndex2 >= 0)
                         {
                             found = true;
-                            foreach (string term in prevSearchTerms)
+                            foreach (string term in terms)
                             {
                                 // After this loop startIndex holds the last term's position. The
                                 // "(And)" excerpt uses startIndex2 instead.
@@ -81,13 +81,13 @@ namespace VelbeTo.Core
                             }
                             if (found)
                             {
-                                result = GetResultIfFound("(And)", fieldName, filedDisplayName, serializedObject, startIndex2, prevSearchTerms);
+                                result = GetResultIfFound("(And)", fieldName, filedDisplayName, serializedObject, startIndex2, terms);
                             }
                         }
                     }
                     else
                     {
-                        result = GetResultIfFound("(Exact)", fieldName, filedDisplayName, serializedObject, startIndex, prevSearchTerms);
+                        result = GetResultIfFound("(Exact)", fieldName, filedDisplayName, serializedObject, startIndex, terms);
                     }
                 }
                 else
@@ -99,7 +99,7 @@ namespace VelbeTo.Core
             if (result != null)
             {
                 result.ID = objectId;
-                result.Type = typeFilter;
+                result.Type = objectType;
                 result.Name = fieldName;
                 result.FullName = (fullname != null ? fullname : filedDisplayName);
                 result.Display = filedDisplayName;
@@ -112,7 +112,7 @@ namespace VelbeTo.Core
         /// Builds a hit and its weight. The excerpt starts 10 characters before the match and runs
         /// up to 200 characters, clipped to the end of the text.
         /// </summary>
-        private static SearchResultInfo GetResultIfFound(string typeFoundText, string fieldName, string fullname, string serializedObject, int startIndex, string[] prevSearchTerms)
+        private static SearchResultInfo GetResultIfFound(string typeFoundText, string fieldName, string fullname, string serializedObject, int startIndex, string[] terms)
         {
             int newStart = startIndex - 10;
             if (newStart < 0)
@@ -126,8 +126,8 @@ namespace VelbeTo.Core
             }
 
             // Terms are escaped so that characters with regex meaning are matched literally.
-            string searchTerm = Regex.Escape(prevSearchTerms[0]);
-            string searchTerms = Regex.Escape(prevSearchTerms.Join(" "));
+            string searchTerm = Regex.Escape(terms[0]);
+            string searchTerms = Regex.Escape(terms.Join(" "));
             // count is the number of occurrences of the first term only, and it multiplies the
             // final weight.
             int count = Regex.Matches(serializedObject, searchTerm, RegexOptions.IgnoreCase).Count;
@@ -144,13 +144,13 @@ namespace VelbeTo.Core
                 resultWeight = 100 + (Regex.Matches(serializedObject, "«" + searchTerm + "«", RegexOptions.IgnoreCase).Count * 150);
             }
 
-            if (prevSearchTerms.Length > 1)
+            if (terms.Length > 1)
             {
                 // With more than one term, the phrase adds 10000 per match (30000 when wrapped in
                 // «…«), and the terms joined with no spaces add 1000 (3000 when wrapped).
                 resultWeight += (Regex.Matches(serializedObject, searchTerms, RegexOptions.IgnoreCase).Count * 10000) + (Regex.Matches(serializedObject, "«" + searchTerms + "«", RegexOptions.IgnoreCase).Count * 30000);
 
-                string allSearchTerms = Regex.Escape(prevSearchTerms.Join(""));
+                string allSearchTerms = Regex.Escape(terms.Join(""));
                 resultWeight += (Regex.Matches(serializedObject, allSearchTerms, RegexOptions.IgnoreCase).Count * 1000) + (Regex.Matches(serializedObject, "«" + allSearchTerms + "«", RegexOptions.IgnoreCase).Count * 3000);
             }
 
