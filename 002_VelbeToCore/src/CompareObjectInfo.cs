@@ -707,9 +707,7 @@ namespace VelbeTo.Core
                 // differ only in that segment hash the same. Every occurrence of that text in the
                 // value is replaced, not just that one position. A value with no such segment, or
                 // an empty one, stays as it is.
-                string taskData = taskDataArr.Length > 1 && taskDataArr[1] != string.Empty ? columnValue.Replace(taskDataArr[1], "0000000000000") : columnValue;
-
-                return taskData;
+                return taskDataArr.Length > 1 && taskDataArr[1] != string.Empty ? columnValue.Replace(taskDataArr[1], "0000000000000") : columnValue;
             }
 
             return columnValue;

@@ -85,8 +85,7 @@ namespace VelbeTo.Core
 
         public static RequestResponseCompareList GetCompareObjects()
         {
-            CompareProfile profile = new CompareProfile();
-            return GetCompareObjects(profile);
+            return GetCompareObjects(new CompareProfile());
         }
 
 
@@ -788,8 +787,7 @@ namespace VelbeTo.Core
                 {
                     foreach (DataRow row in ds.Tables[0].Rows)
                     {
-                        CustomTableItem cti = CustomTableItemProvider.GetItem(ValidationHelper.GetInteger(row[0], 0), className);
-                        returnList.Add(cti);
+                        returnList.Add(CustomTableItemProvider.GetItem(ValidationHelper.GetInteger(row[0], 0), className));
                     }
                 }
             }

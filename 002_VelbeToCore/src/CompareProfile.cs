@@ -1424,9 +1424,7 @@ namespace VelbeTo.Core {
             // option stays in the output.
             string searchOptions = options.ToString().TrimStart(new[] { ' ', ',' });
 
-            var output = String.Format("INCLUDING:{0} EXCLUDING:{1} SEARCHING:{2}", includeOptions, excludeOptions, searchOptions);
-
-            return output;
+            return String.Format("INCLUDING:{0} EXCLUDING:{1} SEARCHING:{2}", includeOptions, excludeOptions, searchOptions);
 
         } // END ToString() method
 
