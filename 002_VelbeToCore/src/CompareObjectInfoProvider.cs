@@ -85,8 +85,7 @@ namespace VelbeTo.Core
 
         public static RequestResponseCompareList GetCompareObjects()
         {
-            CompareProfile profile = new CompareProfile();
-            return GetCompareObjects(profile);
+            return GetCompareObjects(new CompareProfile());
         }
 
 
@@ -285,13 +284,13 @@ namespace VelbeTo.Core
             List<ObjectCodeLookupInfo> IdCodeList;
             GetIdCodeLookup(out IdCodeList, string.Empty);
 
-            CompareObjectInfo editTreeTreeNode = CompareObjectInfo.CreateInstance(foundInfo.Parent, profile, IdCodeList, false, string.Empty);
-            if (editTreeTreeNode == null)
+            CompareObjectInfo compareObject = CompareObjectInfo.CreateInstance(foundInfo.Parent, profile, IdCodeList, false, string.Empty);
+            if (compareObject == null)
             {
                 return null;
             }
 
-            return editTreeTreeNode;
+            return compareObject;
         }
 
 
@@ -327,10 +326,10 @@ namespace VelbeTo.Core
 
         private static void EvaluateChildObject(BaseInfo childInfo, List<CompareObjectInfo> returnList, CompareProfile profile, List<ObjectCodeLookupInfo> IdCodeList)
         {
-            CompareObjectInfo editTreeTreeNode = CompareObjectInfo.CreateInstance(childInfo, profile, IdCodeList, false, string.Empty);
-            if (editTreeTreeNode != null)
+            CompareObjectInfo compareObject = CompareObjectInfo.CreateInstance(childInfo, profile, IdCodeList, false, string.Empty);
+            if (compareObject != null)
             {
-                returnList.Add(editTreeTreeNode);
+                returnList.Add(compareObject);
             }
         }
 
@@ -477,10 +476,10 @@ namespace VelbeTo.Core
 
                         foreach (TreeNode treeNode in query)
                         {
-                            CompareObjectInfo editTreeTreeNode = CompareObjectInfo.CreateInstance(treeNode, profile, IdCodeList, loadFullText, "NodeAliasPath");
-                            if (editTreeTreeNode != null)
+                            CompareObjectInfo compareObject = CompareObjectInfo.CreateInstance(treeNode, profile, IdCodeList, loadFullText, "NodeAliasPath");
+                            if (compareObject != null)
                             {
-                                returnList.Add(editTreeTreeNode);
+                                returnList.Add(compareObject);
                             }
                         }
                     }
@@ -514,10 +513,10 @@ namespace VelbeTo.Core
                         List<CustomTableItem> typedResult = GetContent(classFound.ClassName, 100);
                         foreach (CustomTableItem dataItem in typedResult)
                         {
-                            CompareObjectInfo editTreeTreeNode = CompareObjectInfo.CreateInstance(dataItem, profile, IdCodeList, loadFullText, string.Empty);
-                            if (editTreeTreeNode != null)
+                            CompareObjectInfo compareObject = CompareObjectInfo.CreateInstance(dataItem, profile, IdCodeList, loadFullText, string.Empty);
+                            if (compareObject != null)
                             {
-                                returnList.Add(editTreeTreeNode);
+                                returnList.Add(compareObject);
                             }
                         }
                     }
@@ -788,8 +787,7 @@ namespace VelbeTo.Core
                 {
                     foreach (DataRow row in ds.Tables[0].Rows)
                     {
-                        CustomTableItem cti = CustomTableItemProvider.GetItem(ValidationHelper.GetInteger(row[0], 0), className);
-                        returnList.Add(cti);
+                        returnList.Add(CustomTableItemProvider.GetItem(ValidationHelper.GetInteger(row[0], 0), className));
                     }
                 }
             }
@@ -808,9 +806,9 @@ namespace VelbeTo.Core
             // With no include or exclude folders, every file is kept. With only exclude folders,
             // files are kept unless they match one. With include folders, a file must match one
             // and must not match any exclude folder.
-            bool checkFolders = (profile.FolderList.Count == 0 && profile.FolderExcludeList.Count == 0) ? true : false;
+            bool noFolderFilters = (profile.FolderList.Count == 0 && profile.FolderExcludeList.Count == 0) ? true : false;
 
-            bool includeByDefault = checkFolders;
+            bool includeByDefault = noFolderFilters;
             if ((profile.FolderList.Count == 0) && (profile.FolderExcludeList.Count > 0))
             {
                 includeByDefault = true;
@@ -823,7 +821,7 @@ namespace VelbeTo.Core
                 bool includeThisArtifact = includeByDefault;
 
                 #region "Check user defined include folder list"
-                if (!checkFolders)
+                if (!noFolderFilters)
                 {
                     //Layer-1 check: Compare against user defined Include list
                     string tmpFileLower = fileFound.Replace(HttpRuntime.AppDomainAppPath, string.Empty).ToLower();
