@@ -63,11 +63,11 @@ namespace VelbeTo.Tools.Extensions
 
                             if (response.Extensions != null)
                             {
-                                response.Extensions.ForEach(delegate (RepositoryExtension entraxtension)
+                                response.Extensions.ForEach(delegate (RepositoryExtension candidate)
                                 {
-                                    if (entraxtension.Code == code && entraxtension.Version == version)
+                                    if (candidate.Code == code && candidate.Version == version)
                                     {
-                                        extension = entraxtension;
+                                        extension = candidate;
                                     }
                                 });
                             }
@@ -133,13 +133,13 @@ namespace VelbeTo.Tools.Extensions
                 className = "primary";
             }
 
-            string exlaxtionData = string.Empty;
+            string slidesData = string.Empty;
             if (re.Slides != null && re.Slides.Count > 0)
             {
-                exlaxtionData = string.Join(";", re.Slides);
+                slidesData = string.Join(";", re.Slides);
             }
 
-            re.Button = string.Format("<div class=\"pull-right\"><button class=\"btn {1}\" data-toggle=\"modal\" data-target=\"#extImportModal\" data-url=\"{0}\" data-name=\"{4}\" data-localversion=\"{5}\" data-version=\"{6}\" data-slides=\"{7}\">{2}</button></div><button class=\"btn {1} btn-small\"  data-toggle=\"modal\" data-target=\"#extImportModal\" data-url=\"{0}\" data-name=\"{4}\" data-localversion=\"{5}\" data-version=\"{6}\" data-slides=\"{7}\">{2}</button>", re.DownloadUrl, className, text, className, re.Name.Replace('"', '\''), re.LocalVersion, re.Version, exlaxtionData);
+            re.Button = string.Format("<div class=\"pull-right\"><button class=\"btn {1}\" data-toggle=\"modal\" data-target=\"#extImportModal\" data-url=\"{0}\" data-name=\"{4}\" data-localversion=\"{5}\" data-version=\"{6}\" data-slides=\"{7}\">{2}</button></div><button class=\"btn {1} btn-small\"  data-toggle=\"modal\" data-target=\"#extImportModal\" data-url=\"{0}\" data-name=\"{4}\" data-localversion=\"{5}\" data-version=\"{6}\" data-slides=\"{7}\">{2}</button>", re.DownloadUrl, className, text, className, re.Name.Replace('"', '\''), re.LocalVersion, re.Version, slidesData);
 
             return re;
         }
@@ -147,9 +147,9 @@ namespace VelbeTo.Tools.Extensions
         private static string DoGetDownloadLinkByVersionOrDefault(string kVersion, List<Download> downloads)
         {
 
-            return (from entra in downloads ?? new List<Download>()
-                    where entra.Version.Equals(kVersion)
-                    select entra.Url).FirstOrDefault();
+            return (from download in downloads ?? new List<Download>()
+                    where download.Version.Equals(kVersion)
+                    select download.Url).FirstOrDefault();
         }
 
         private static void DoCheckAssemblyInfo(RepositoryExtension extension)
@@ -170,12 +170,12 @@ namespace VelbeTo.Tools.Extensions
 
         private static Assembly GetAssemblyByName(String assemblyName)
         {
-            return AppDomain.CurrentDomain.GetAssemblies().Where(entra => entra.FullName.Contains(assemblyName)).SingleOrDefault();
+            return AppDomain.CurrentDomain.GetAssemblies().Where(assembly => assembly.FullName.Contains(assemblyName)).SingleOrDefault();
         }
 
         private static Boolean DoCheckAssemblyExists(String filePath)
         {
-            return AppDomain.CurrentDomain.GetAssemblies().Where(entra => entra.FullName.Contains(filePath)).SingleOrDefault() != null;
+            return AppDomain.CurrentDomain.GetAssemblies().Where(assembly => assembly.FullName.Contains(filePath)).SingleOrDefault() != null;
         }
 
         public static void SetDisplayNameField(RepositoryExtension extension)

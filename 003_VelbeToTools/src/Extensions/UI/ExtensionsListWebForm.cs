@@ -268,14 +268,14 @@ namespace VelbeTo.Tools.Extensions.UI
         private void LoadAvailableList()
         {
             // The available grid has the same columns as the installed grid.
-            var installedExtensionsColumns = new List<ToolkitGridColumnInfo>();
-            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "Name", HeaderText = GetString("general.name") });
-            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "Description", HeaderText = GetString("devtools_export_objectoptions_description"), CssClass = "text-left" });
-            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "LocalVersion", HeaderText = GetString("Kentico.LogSubmit_CommentPlaceHolderVersion") });
-            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "Version", HeaderText = GetString("Kentico.LogSubmit_CommentPlaceHolderVersion") });
-            installedExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "Button", HeaderText = string.Empty, ColumnType = "Actions" });
+            var availableExtensionsColumns = new List<ToolkitGridColumnInfo>();
+            availableExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "Name", HeaderText = GetString("general.name") });
+            availableExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "Description", HeaderText = GetString("devtools_export_objectoptions_description"), CssClass = "text-left" });
+            availableExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "LocalVersion", HeaderText = GetString("Kentico.LogSubmit_CommentPlaceHolderVersion") });
+            availableExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "Version", HeaderText = GetString("Kentico.LogSubmit_CommentPlaceHolderVersion") });
+            availableExtensionsColumns.Add(new ToolkitGridColumnInfo() { FieldName = "Button", HeaderText = string.Empty, ColumnType = "Actions" });
 
-            _availableExtensionList.LoadGrid(_fullList.Where(e => !e.Installed).ToList(), installedExtensionsColumns);
+            _availableExtensionList.LoadGrid(_fullList.Where(e => !e.Installed).ToList(), availableExtensionsColumns);
 
         }
 
