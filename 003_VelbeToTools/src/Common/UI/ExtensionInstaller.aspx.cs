@@ -37,7 +37,7 @@ namespace VelbeTo.Tools.Common.UI
         /// <summary>
         /// The value of the Package Name
         /// </summary>
-        private string _ID = "";
+        private string _extensionName = "";
 
         /// <summary>
         /// The TextBox containing the Login name
@@ -82,12 +82,12 @@ namespace VelbeTo.Tools.Common.UI
         /// <summary>
         /// The literal containing the remote site legend
         /// </summary>
-        private Literal _packV;
+        private Literal _ltlPackageSite;
 
         /// <summary>
         /// The literal containing the version caption
         /// </summary>
-        private Literal _cSiteU;
+        private Literal _ltlVersionCaption;
 
         /// <summary>
         /// The literal containing the package version legend
@@ -97,7 +97,7 @@ namespace VelbeTo.Tools.Common.UI
         /// <summary>
         /// The literal containing the package URL legend
         /// </summary>
-        private Literal _formName;
+        private Literal _ltlPackageName;
 
         #endregion "Fields"
 
@@ -126,7 +126,7 @@ namespace VelbeTo.Tools.Common.UI
         /// <summary>
         /// Gets or sets the value of the path of the exported module package .
         /// </summary>
-        private string PackageName
+        private string PackageUrl
         {
             get
             {
@@ -167,10 +167,10 @@ namespace VelbeTo.Tools.Common.UI
 
             // literals
             _dwnlVersion = (Literal)ControlHelper.FindControlRecursive(this.Page, DwnlVersion);
-            _packV = (Literal)ControlHelper.FindControlRecursive(this.Page, PackVersion);
-            _cSiteU = (Literal)ControlHelper.FindControlRecursive(this.Page, CurrentSiteU);
+            _ltlPackageSite = (Literal)ControlHelper.FindControlRecursive(this.Page, LtlPackageSite);
+            _ltlVersionCaption = (Literal)ControlHelper.FindControlRecursive(this.Page, LtlVersionCaption);
             _currentV = (Literal)ControlHelper.FindControlRecursive(this.Page, CurrentModVersion);
-            _formName = (Literal)ControlHelper.FindControlRecursive(this.Page, FormName);
+            _ltlPackageName = (Literal)ControlHelper.FindControlRecursive(this.Page, LtlPackageName);
         }
 
         #endregion Initialization
@@ -222,10 +222,10 @@ namespace VelbeTo.Tools.Common.UI
                 RepositoryExtension remoteModule = RepositoryExtensionProvider.GetRepositoryExtension(remoteModuleID, _version);
                 if (remoteModule != null)
                 {
-                    PackageName = remoteModule.DownloadUrl;
+                    PackageUrl = remoteModule.DownloadUrl;
 
                     _localVersion = remoteModule.LocalVersion;
-                    _ID = remoteModule.Name;
+                    _extensionName = remoteModule.Name;
 
                 }
                 else
@@ -242,7 +242,7 @@ namespace VelbeTo.Tools.Common.UI
             else
             {
                 // Package URL
-                PackageName = QueryHelper.GetString("downloadUrl", string.Empty);
+                PackageUrl = QueryHelper.GetString("downloadUrl", string.Empty);
 
                 // Set the local version and the version of the remote package
                 _localVersion = QueryHelper.GetString("packageVersion", DefaultVersion);
@@ -252,7 +252,7 @@ namespace VelbeTo.Tools.Common.UI
                 _packageType = QueryHelper.GetString("packageName", DefaultPackageName);
 
                 // Package Name
-                _ID = QueryHelper.GetString("image", string.Empty);
+                _extensionName = QueryHelper.GetString("image", string.Empty);
             }
 
             #endregion "Setup fields based on query string values"
@@ -298,23 +298,23 @@ namespace VelbeTo.Tools.Common.UI
                 return false;
             }
 
-            _packV.Text = string.Format(FormatRemoteLocalUrl, CurrentSite.ToolkitSiteDisplayName, CurrentSite.ToolkitSiteUrl);
+            _ltlPackageSite.Text = string.Format(FormatRemoteLocalUrl, CurrentSite.ToolkitSiteDisplayName, CurrentSite.ToolkitSiteUrl);
 
             // Account for autoUpgrade
             if (_packageType.ToLower() == "autoupgrade")
             {
-                _cSiteU.Text = NewVersionLegend;
+                _ltlVersionCaption.Text = NewVersionLegend;
                 _currentV.Text = HTMLHelper.HTMLEncode(_version);
-                _dwnlVersion.Text = FormNameLegend + HTMLHelper.HTMLEncode(_ID) + LegendLineBreak;
+                _dwnlVersion.Text = UpgradeOfLegend + HTMLHelper.HTMLEncode(_extensionName) + LegendLineBreak;
             }
             else
             {
-                _cSiteU.Text = ModVersionExportLegend;
+                _ltlVersionCaption.Text = ModVersionExportLegend;
                 _currentV.Text = HTMLHelper.HTMLEncode(_localVersion + " (Exported from KX v" + _version + ")");
-                _dwnlVersion.Text = FormatDisplayModule_Full + HTMLHelper.HTMLEncode(_ID) + LegendLineBreak;
+                _dwnlVersion.Text = FormatDisplayModule_Full + HTMLHelper.HTMLEncode(_extensionName) + LegendLineBreak;
             }
 
-            _formName.Text = string.Format(FormatDisplayPackageName_Full, HTMLHelper.HTMLEncode(PackageName));
+            _ltlPackageName.Text = string.Format(FormatDisplayPackageName_Full, HTMLHelper.HTMLEncode(PackageUrl));
 
             #endregion "Get the display properties"
             
@@ -342,7 +342,7 @@ namespace VelbeTo.Tools.Common.UI
                 }
             }
 
-            returnValue = CompareHelper.ImportRemotePackage(CurrentSite, linkedCredentialsExists, _txtDomain.Text, _txtLogin.Text, _txtPassword.Text, PackageName);
+            returnValue = CompareHelper.ImportRemotePackage(CurrentSite, linkedCredentialsExists, _txtDomain.Text, _txtLogin.Text, _txtPassword.Text, PackageUrl);
             if (!string.IsNullOrEmpty(returnValue))
             {
                 string headerErrorMessage = AutoDownloadError + CurrentSite.ToolkitSiteUrl;

@@ -19,10 +19,10 @@ namespace VelbeTo.Tools.Common.UI
         internal const string PanelAutoUpdate = "pnlAutoUpdate";
         internal const string PnlLinkDownload = "pnlLinkDownload";
         internal const string DwnlVersion = "ltlDownloadVersion";
-        internal const string PackVersion = "ltlPackageSite";
-        internal const string CurrentSiteU = "ltlVersionCaption";
+        internal const string LtlPackageSite = "ltlPackageSite";
+        internal const string LtlVersionCaption = "ltlVersionCaption";
         internal const string CurrentModVersion = "ltlModuleVersion";
-        internal const string FormName = "ltlPackageName";
+        internal const string LtlPackageName = "ltlPackageName";
 
         // Defaults of the query values
         internal const string DefaultVersion = "12.0";
@@ -35,7 +35,7 @@ namespace VelbeTo.Tools.Common.UI
         /// <summary>{0} the site's name, {1} its URL.</summary>
         internal const string FormatRemoteLocalUrl = "Site: <strong>{0}</strong> ({1})";
         internal const string NewVersionLegend = "New version: ";
-        internal const string FormNameLegend = "Upgrade of ";
+        internal const string UpgradeOfLegend = "Upgrade of ";
         internal const string LegendLineBreak = "<br />";
         internal const string ModVersionExportLegend = "Version: ";
         internal const string FormatDisplayModule_Full = "Extension: ";

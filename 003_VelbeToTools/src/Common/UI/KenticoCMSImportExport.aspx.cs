@@ -55,7 +55,7 @@ namespace VelbeTo.Tools.Common.UI
         /// <summary>
         /// The literal containing the remote site legend
         /// </summary>
-        private Literal _packV;
+        private Literal _ltlPackageSite;
 
         /// <summary>
         /// The literal containing the package name legend
@@ -65,7 +65,7 @@ namespace VelbeTo.Tools.Common.UI
         /// <summary>
         /// The literal containing the package URL legend
         /// </summary>
-        private Literal _formName;
+        private Literal _ltlPackageName;
 
         #endregion "Fields"
 
@@ -134,9 +134,9 @@ namespace VelbeTo.Tools.Common.UI
 
             // literals
             _dwnlVersion = (Literal)ControlHelper.FindControlRecursive(this.Page, DwnlVersion);
-            _packV = (Literal)ControlHelper.FindControlRecursive(this.Page, PackVersion);
+            _ltlPackageSite = (Literal)ControlHelper.FindControlRecursive(this.Page, LtlPackageSite);
             _currentV = (Literal)ControlHelper.FindControlRecursive(this.Page, CurrentModVersion);
-            _formName = (Literal)ControlHelper.FindControlRecursive(this.Page, FormName);
+            _ltlPackageName = (Literal)ControlHelper.FindControlRecursive(this.Page, LtlPackageName);
 
         }
 
@@ -236,9 +236,9 @@ namespace VelbeTo.Tools.Common.UI
                 return false;
             }
 
-            _packV.Text = string.Format(FormatRemoteLocalUrl, CurrentSite.ToolkitSiteDisplayName, CurrentSite.ToolkitSiteUrl);
+            _ltlPackageSite.Text = string.Format(FormatRemoteLocalUrl, CurrentSite.ToolkitSiteDisplayName, CurrentSite.ToolkitSiteUrl);
             _currentV.Text = HTMLHelper.HTMLEncode(packageName);
-            _formName.Text = string.Format(FormatDisplayPackageName_Full, HTMLHelper.HTMLEncode(PackageUrl), HTMLHelper.HTMLEncode(Path.GetFileName(PackageUrl)));
+            _ltlPackageName.Text = string.Format(FormatDisplayPackageName_Full, HTMLHelper.HTMLEncode(PackageUrl), HTMLHelper.HTMLEncode(Path.GetFileName(PackageUrl)));
 
             return true;
 

@@ -16,9 +16,9 @@ namespace VelbeTo.Tools.Common.UI
         private const string BtnClose = ExtensionInstallerControl.BtnClose;
         private const string PanelAutoUpdate = ExtensionInstallerControl.PanelAutoUpdate;
         private const string DwnlVersion = ExtensionInstallerControl.DwnlVersion;
-        private const string PackVersion = ExtensionInstallerControl.PackVersion;
+        private const string LtlPackageSite = ExtensionInstallerControl.LtlPackageSite;
         private const string CurrentModVersion = ExtensionInstallerControl.CurrentModVersion;
-        private const string FormName = ExtensionInstallerControl.FormName;
+        private const string LtlPackageName = ExtensionInstallerControl.LtlPackageName;
 
         private const string DefaultVersion = ExtensionInstallerControl.DefaultVersion;
 
