@@ -29,24 +29,24 @@ namespace VelbeTo.Tools.Common.UI
         bool PostBack_DropDownChanged;
         bool ForceFilterMode;
 
-        private CMS.FormControls.FormEngineUserControl drpIncludeCodeNames;
-        private CMS.FormControls.FormEngineUserControl drpExcludeCodeNames;
-        private CMS.FormControls.FormEngineUserControl drpExcludeObjectType;
-        private CMS.FormControls.FormEngineUserControl drpIncludePageType;
-        private CMS.FormControls.FormEngineUserControl drpExcludeFolders;
-        private CMS.FormControls.FormEngineUserControl drpWithPaths;
-        private CMS.FormControls.FormEngineUserControl drpExcludePaths;
-        private CMS.FormControls.FormEngineUserControl drpExcludeFieldsContents;
-        private System.Web.UI.WebControls.TextBox txtFilterBizFormSiteName;
-        private System.Web.UI.WebControls.TextBox txtFilterBizFormName;
-        private System.Web.UI.WebControls.TextBox txtFilterBizFormFormDisplayName;
-        private System.Web.UI.WebControls.TextBox txtFilterBizFormFormComponentName;
-        private System.Web.UI.WebControls.TextBox txtFilterBizFormFormCodeName;
-        private System.Web.UI.WebControls.TextBox txtFilterBizFormFormFieldDisplayName;
-        private System.Web.UI.WebControls.TextBox txtFilterBizFormFormFieldName;
+        private CMS.FormControls.FormEngineUserControl drpUseDateTimeFilter;
+        private CMS.FormControls.FormEngineUserControl drpObjectFilterOption;
+        private CMS.FormControls.FormEngineUserControl drpSearchFileSystem;
+        private CMS.FormControls.FormEngineUserControl drpUseKeywordFilter;
+        private CMS.FormControls.FormEngineUserControl drpUseColumnFilter;
+        private CMS.FormControls.FormEngineUserControl drpSearchDatabaseObjects;
+        private CMS.FormControls.FormEngineUserControl drpSearchPages;
+        private CMS.FormControls.FormEngineUserControl drpSearchCustomTableData;
+        private System.Web.UI.WebControls.TextBox txtFolderList;
+        private System.Web.UI.WebControls.TextBox txtFolderExcludeList;
+        private System.Web.UI.WebControls.TextBox txtKeywordList;
+        private System.Web.UI.WebControls.TextBox txtKeywordExcludeList;
+        private System.Web.UI.WebControls.TextBox txtColumnExcludeList;
+        private System.Web.UI.WebControls.TextBox txtPageNodeAliasPathIncludeList;
+        private System.Web.UI.WebControls.TextBox txtPageNodeAliasPathExcludeList;
         private CMS.ExtendedControls.DateTimePicker txtDateTimeFrom;
         private CMS.ExtendedControls.DateTimePicker txtDateTimeTo;
-        private System.Web.UI.WebControls.DropDownList drpVersionHistory;
+        private System.Web.UI.WebControls.DropDownList drpPageMaximumNodeLevel;
         private System.Web.UI.WebControls.CheckBox chkTrimValues;
         private System.Web.UI.WebControls.CheckBox chkIgnoreNewLineDifferences;
         private System.Web.UI.WebControls.CheckBox chkIgnoreWhitespace;
@@ -63,9 +63,9 @@ namespace VelbeTo.Tools.Common.UI
         private System.Web.UI.WebControls.CheckBox chkExcludeObjectsACLs;
         private System.Web.UI.WebControls.CheckBox chkExcludeObjectsSiteAssociations;
         private System.Web.UI.WebControls.CheckBox chkExcludeObjectsVelbeTo;
-        private VelbeTo.Tools.Common.CustomControls.CustomListBox drpSites;
-        private VelbeTo.Tools.Common.CustomControls.CustomListBox drpExcludeSites;
-        private VelbeTo.Tools.Common.CustomControls.CustomListBox drpCultures;
+        private VelbeTo.Tools.Common.CustomControls.CustomListBox lstObjectList;
+        private VelbeTo.Tools.Common.CustomControls.CustomListBox lstPageTypeIncludeList;
+        private VelbeTo.Tools.Common.CustomControls.CustomListBox lstPageTypeExcludeList;
         private System.Web.UI.WebControls.DropDownList drpSavedConfigurations;
         private System.Web.UI.WebControls.HiddenField hdnProfileID;
         private System.Web.UI.WebControls.HiddenField hdnShouldSaveProfile;
@@ -149,24 +149,24 @@ namespace VelbeTo.Tools.Common.UI
         /// </summary>
         public void FindControls()
         {
-            drpIncludeCodeNames = (FormEngineUserControl)this.FindControl("drpIncludeCodeNames");
-            drpExcludeCodeNames = (FormEngineUserControl)this.FindControl("drpExcludeCodeNames");
-            drpExcludeObjectType = (FormEngineUserControl)this.FindControl("drpExcludeObjectType");
-            drpIncludePageType = (FormEngineUserControl)this.FindControl("drpIncludePageType");
-            drpExcludeFolders = (FormEngineUserControl)this.FindControl("drpExcludeFolders");
-            drpWithPaths = (FormEngineUserControl)this.FindControl("drpWithPaths");
-            drpExcludePaths = (FormEngineUserControl)this.FindControl("drpExcludePaths");
-            drpExcludeFieldsContents = (FormEngineUserControl)this.FindControl("drpExcludeFieldsContents");
-            txtFilterBizFormSiteName = (TextBox)this.FindControl("txtFilterBizFormSiteName");
-            txtFilterBizFormName = (TextBox)this.FindControl("txtFilterBizFormName");
-            txtFilterBizFormFormDisplayName = (TextBox)this.FindControl("txtFilterBizFormFormDisplayName");
-            txtFilterBizFormFormComponentName = (TextBox)this.FindControl("txtFilterBizFormFormComponentName");
-            txtFilterBizFormFormCodeName = (TextBox)this.FindControl("txtFilterBizFormFormCodeName");
-            txtFilterBizFormFormFieldDisplayName = (TextBox)this.FindControl("txtFilterBizFormFormFieldDisplayName");
-            txtFilterBizFormFormFieldName = (TextBox)this.FindControl("txtFilterBizFormFormFieldName");
+            drpUseDateTimeFilter = (FormEngineUserControl)this.FindControl("drpIncludeCodeNames");
+            drpObjectFilterOption = (FormEngineUserControl)this.FindControl("drpExcludeCodeNames");
+            drpSearchFileSystem = (FormEngineUserControl)this.FindControl("drpExcludeObjectType");
+            drpUseKeywordFilter = (FormEngineUserControl)this.FindControl("drpIncludePageType");
+            drpUseColumnFilter = (FormEngineUserControl)this.FindControl("drpExcludeFolders");
+            drpSearchDatabaseObjects = (FormEngineUserControl)this.FindControl("drpWithPaths");
+            drpSearchPages = (FormEngineUserControl)this.FindControl("drpExcludePaths");
+            drpSearchCustomTableData = (FormEngineUserControl)this.FindControl("drpExcludeFieldsContents");
+            txtFolderList = (TextBox)this.FindControl("txtFilterBizFormSiteName");
+            txtFolderExcludeList = (TextBox)this.FindControl("txtFilterBizFormName");
+            txtKeywordList = (TextBox)this.FindControl("txtFilterBizFormFormDisplayName");
+            txtKeywordExcludeList = (TextBox)this.FindControl("txtFilterBizFormFormComponentName");
+            txtColumnExcludeList = (TextBox)this.FindControl("txtFilterBizFormFormCodeName");
+            txtPageNodeAliasPathIncludeList = (TextBox)this.FindControl("txtFilterBizFormFormFieldDisplayName");
+            txtPageNodeAliasPathExcludeList = (TextBox)this.FindControl("txtFilterBizFormFormFieldName");
             txtDateTimeFrom = (DateTimePicker)this.FindControl("txtDateTimeFrom");
             txtDateTimeTo = (DateTimePicker)this.FindControl("txtDateTimeTo");
-            drpVersionHistory = (DropDownList)this.FindControl("drpVersionHistory");
+            drpPageMaximumNodeLevel = (DropDownList)this.FindControl("drpVersionHistory");
             chkTrimValues = (CheckBox)this.FindControl("cbTrimValues");
             chkIgnoreNewLineDifferences = (CheckBox)this.FindControl("cbIgnoreNewLineDifferences");
             chkIgnoreWhitespace = (CheckBox)this.FindControl("cbIgnoreWhitespace");
@@ -197,11 +197,11 @@ namespace VelbeTo.Tools.Common.UI
         {
             // Looks up again only when at least one list is unbound; then all three are refreshed
             // together.
-            if (drpSites == null || drpExcludeSites == null || drpCultures == null)
+            if (lstObjectList == null || lstPageTypeIncludeList == null || lstPageTypeExcludeList == null)
             {
-                drpSites = (CustomListBox)this.FindControl("drpSites");
-                drpExcludeSites = (CustomListBox)this.FindControl("drpExcludeSites");
-                drpCultures = (CustomListBox)this.FindControl("drpCultures");
+                lstObjectList = (CustomListBox)this.FindControl("drpSites");
+                lstPageTypeIncludeList = (CustomListBox)this.FindControl("drpExcludeSites");
+                lstPageTypeExcludeList = (CustomListBox)this.FindControl("drpCultures");
             }
         }
 
@@ -252,9 +252,9 @@ namespace VelbeTo.Tools.Common.UI
             // The object list is filled from the object-type data and the page-type include and
             // exclude lists from the page-type data. A stored key only stays selected if it matches
             // an item value in lower case.
-            InitializeLists(drpSites, objectTypeList, Profile.GetStringValue("ObjectList").Replace('\n', '|'), excludedTypes);
-            InitializeLists(drpExcludeSites, pageTypeList, Profile.GetStringValue("PageTypeIncludeList").Replace('\n', '|'), null);
-            InitializeLists(drpCultures, pageTypeList, Profile.GetStringValue("PageTypeExcludeList").Replace('\n', '|'), null);
+            InitializeLists(lstObjectList, objectTypeList, Profile.GetStringValue("ObjectList").Replace('\n', '|'), excludedTypes);
+            InitializeLists(lstPageTypeIncludeList, pageTypeList, Profile.GetStringValue("PageTypeIncludeList").Replace('\n', '|'), null);
+            InitializeLists(lstPageTypeExcludeList, pageTypeList, Profile.GetStringValue("PageTypeExcludeList").Replace('\n', '|'), null);
         }
 
         /// <summary>
@@ -276,16 +276,16 @@ namespace VelbeTo.Tools.Common.UI
             // GUID is not among the stored configurations.
             InitializeDropDownsSavedConfigurations(CompareConfigurationSavedGuid);
 
-            InitializeFilterUserControl(drpIncludeCodeNames, new string[] { "Included Filenames", "Contains filter entered using EnableSpecificFilesFilter mode. Files with exact file names." });
-            InitializeFilterUserControl(drpExcludeCodeNames, new string[] { "Excluded Filenames", "Contains filter entered using EnableSpecificFilesFilter mode. Files with exact file names.", "CompareObjectFilterExcludeFileTextBox.aspx or CompareObjectFilterExcludeFolderTextBox.aspx", "DropDown files" });
-            InitializeFilterUserControl(drpExcludeObjectType, new string[] { "Excluded Object Types", "Contains filter entered using exclude object types mode" });
-            InitializeFilterUserControl(drpIncludePageType, new string[] { "Included Page Type", "Contains filter entered using include page types mode" });
-            InitializeFilterUserControl(drpExcludeFolders, new string[] { "Excluded Filenames / Folder Names", "Relative path filter root to wwwroot" });
-            InitializeFilterUserControl(drpWithPaths, new string[] { "Paths", "Relative path filter root to wwwroot" });
-            InitializeFilterUserControl(drpExcludePaths, new string[] { "Excluded Paths", "These file paths will be excluded from all comparisons that compare files or folders." });
-            InitializeFilterUserControl(drpExcludeFieldsContents, new string[] { "Excluded Field Contents", "Field contents that are ignored in comparisons." });
+            InitializeFilterUserControl(drpUseDateTimeFilter, new string[] { "Included Filenames", "Contains filter entered using EnableSpecificFilesFilter mode. Files with exact file names." });
+            InitializeFilterUserControl(drpObjectFilterOption, new string[] { "Excluded Filenames", "Contains filter entered using EnableSpecificFilesFilter mode. Files with exact file names.", "CompareObjectFilterExcludeFileTextBox.aspx or CompareObjectFilterExcludeFolderTextBox.aspx", "DropDown files" });
+            InitializeFilterUserControl(drpSearchFileSystem, new string[] { "Excluded Object Types", "Contains filter entered using exclude object types mode" });
+            InitializeFilterUserControl(drpUseKeywordFilter, new string[] { "Included Page Type", "Contains filter entered using include page types mode" });
+            InitializeFilterUserControl(drpUseColumnFilter, new string[] { "Excluded Filenames / Folder Names", "Relative path filter root to wwwroot" });
+            InitializeFilterUserControl(drpSearchDatabaseObjects, new string[] { "Paths", "Relative path filter root to wwwroot" });
+            InitializeFilterUserControl(drpSearchPages, new string[] { "Excluded Paths", "These file paths will be excluded from all comparisons that compare files or folders." });
+            InitializeFilterUserControl(drpSearchCustomTableData, new string[] { "Excluded Field Contents", "Field contents that are ignored in comparisons." });
 
-            drpIncludeCodeNames.Value = Profile.GetStringValue("UseDateTimeFilter");
+            drpUseDateTimeFilter.Value = Profile.GetStringValue("UseDateTimeFilter");
             // An unset date (DateTime.MinValue) leaves the picker empty instead of showing the
             // lowest possible date.
             if (Profile.DateTimeFrom.ToLocalTime() != DateTime.MinValue)
@@ -297,26 +297,26 @@ namespace VelbeTo.Tools.Common.UI
                 txtDateTimeTo.SelectedDateTime = Profile.DateTimeTo.ToLocalTime();
             }
 
-            drpExcludeObjectType.Value = Profile.GetStringValue("DoFolderSearch");
-            txtFilterBizFormSiteName.Text = Profile.GetStringValue("FolderList");
-            txtFilterBizFormName.Text = Profile.GetStringValue("FolderExcludeList");
-            drpIncludePageType.Value = Profile.GetStringValue("UseKeywordFilter");
-            txtFilterBizFormFormDisplayName.Text = Profile.GetStringValue("KeywordList");
-            txtFilterBizFormFormComponentName.Text = Profile.GetStringValue("KeywordExcludeList");
-            drpExcludeFolders.Value = Profile.GetStringValue("DoColumnFilter");
-            txtFilterBizFormFormCodeName.Text = Profile.GetStringValue("ColumnExcludeList");
-            drpExcludeCodeNames.Value = Profile.GetStringValue("ObjectFilterOption");
+            drpSearchFileSystem.Value = Profile.GetStringValue("DoFolderSearch");
+            txtFolderList.Text = Profile.GetStringValue("FolderList");
+            txtFolderExcludeList.Text = Profile.GetStringValue("FolderExcludeList");
+            drpUseKeywordFilter.Value = Profile.GetStringValue("UseKeywordFilter");
+            txtKeywordList.Text = Profile.GetStringValue("KeywordList");
+            txtKeywordExcludeList.Text = Profile.GetStringValue("KeywordExcludeList");
+            drpUseColumnFilter.Value = Profile.GetStringValue("DoColumnFilter");
+            txtColumnExcludeList.Text = Profile.GetStringValue("ColumnExcludeList");
+            drpObjectFilterOption.Value = Profile.GetStringValue("ObjectFilterOption");
             // Must run after FindControls, and after the profile has been replaced, so the list
             // selections come from the loaded configuration.
             InitializeDropdownsWithRemoteSiteInformation();
-            txtFilterBizFormFormFieldDisplayName.Text = Profile.GetStringValue("PageNodeAliasPathIncludeList");
-            txtFilterBizFormFormFieldName.Text = Profile.GetStringValue("PageNodeAliasPathExcludeList");
+            txtPageNodeAliasPathIncludeList.Text = Profile.GetStringValue("PageNodeAliasPathIncludeList");
+            txtPageNodeAliasPathExcludeList.Text = Profile.GetStringValue("PageNodeAliasPathExcludeList");
             // SelectedValue throws if the stored option is not among the drop-down items, so a
             // saved value that does not match an item breaks initialization.
-            drpVersionHistory.SelectedValue = Profile.GetStringValue("PageMaximumNodeLevel");
-            drpWithPaths.Value = Profile.GetStringValue("DoDatabaseSearch");
-            drpExcludePaths.Value = Profile.GetStringValue("DoPageSearch");
-            drpExcludeFieldsContents.Value = Profile.GetStringValue("DoCustomTableDataSearch");
+            drpPageMaximumNodeLevel.SelectedValue = Profile.GetStringValue("PageMaximumNodeLevel");
+            drpSearchDatabaseObjects.Value = Profile.GetStringValue("DoDatabaseSearch");
+            drpSearchPages.Value = Profile.GetStringValue("DoPageSearch");
+            drpSearchCustomTableData.Value = Profile.GetStringValue("DoCustomTableDataSearch");
 
             chkTrimValues.Checked = Profile.TrimValues;
             chkIgnoreNewLineDifferences.Checked = Profile.IgnoreNewLineDifferences;
@@ -411,27 +411,27 @@ namespace VelbeTo.Tools.Common.UI
         {
             FindControls();
             Profile.SetValuesFromFilterForm(
-                 drpExcludeCodeNames.Value
-                , this.GetSelectedString(ref drpSites, "|")
-                , drpIncludeCodeNames.Value
+                 drpObjectFilterOption.Value
+                , this.GetSelectedString(ref lstObjectList, "|")
+                , drpUseDateTimeFilter.Value
                 , txtDateTimeFrom.SelectedDateTime
                 , txtDateTimeTo.SelectedDateTime
-                , drpExcludeObjectType.Value
-                , txtFilterBizFormSiteName.Text
-                , txtFilterBizFormName.Text
-                , drpIncludePageType.Value
-                , txtFilterBizFormFormDisplayName.Text
-                , txtFilterBizFormFormComponentName.Text
-                , drpWithPaths.Value
-                , drpExcludePaths.Value
-                , this.GetSelectedString(ref drpExcludeSites, "|")
-                , this.GetSelectedString(ref drpCultures, "|")
-                , txtFilterBizFormFormFieldDisplayName.Text
-                , txtFilterBizFormFormFieldName.Text
-                , drpVersionHistory.Text
-                , drpExcludeFieldsContents.Value
-                , drpExcludeFolders.Value
-                , txtFilterBizFormFormCodeName.Text
+                , drpSearchFileSystem.Value
+                , txtFolderList.Text
+                , txtFolderExcludeList.Text
+                , drpUseKeywordFilter.Value
+                , txtKeywordList.Text
+                , txtKeywordExcludeList.Text
+                , drpSearchDatabaseObjects.Value
+                , drpSearchPages.Value
+                , this.GetSelectedString(ref lstPageTypeIncludeList, "|")
+                , this.GetSelectedString(ref lstPageTypeExcludeList, "|")
+                , txtPageNodeAliasPathIncludeList.Text
+                , txtPageNodeAliasPathExcludeList.Text
+                , drpPageMaximumNodeLevel.Text
+                , drpSearchCustomTableData.Value
+                , drpUseColumnFilter.Value
+                , txtColumnExcludeList.Text
             );
             Profile.TrimValues = chkTrimValues.Checked;
             Profile.IgnoreNewLineDifferences = chkIgnoreNewLineDifferences.Checked;
