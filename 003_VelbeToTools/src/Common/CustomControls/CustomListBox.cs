@@ -27,12 +27,12 @@ namespace VelbeTo.Tools.Common.CustomControls
             int current = 1;
             foreach (ListItem li in this.Items)
             {
-                int current2 = 0;
+                int attributeIndex = 0;
                 // Each attribute is stored as a two-element key/value pair; an item with no
                 // attributes gets an empty array.
                 string[][] attributes = new string[li.Attributes.Count][];
                 foreach (string skey in li.Attributes.Keys)
-                    attributes[current2++] = new string[2] { skey, li.Attributes[skey] };
+                    attributes[attributeIndex++] = new string[2] { skey, li.Attributes[skey] };
                 // Every item gets a slot, even one without attributes, to keep the index aligned
                 // with the item order.
                 allStates[current++] = attributes;

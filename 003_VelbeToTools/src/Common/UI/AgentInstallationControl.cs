@@ -138,11 +138,11 @@ namespace VelbeTo.Tools.Common.UI
                     String.Join(Constants.TOOLKIT_AGENT_SERVICE_PREFIX, ToolkitHelper.GetAgentInstallationPackages(true, string.Empty).ToArray());
                 string serviceVersionFound = AgentInstallation.CheckVersion(url);
 
-                System.Version serviceVersionNeededAsVersion = null;
+                System.Version serviceVersionFoundAsVersion = null;
                 // A result that does not parse as a version is taken to be an error message and is
                 // shown as is.
-                System.Version.TryParse(serviceVersionFound, out serviceVersionNeededAsVersion);
-                if (serviceVersionNeededAsVersion == null)
+                System.Version.TryParse(serviceVersionFound, out serviceVersionFoundAsVersion);
+                if (serviceVersionFoundAsVersion == null)
                 {
                     ShowError(serviceVersionFound);
                     return;
@@ -153,8 +153,8 @@ namespace VelbeTo.Tools.Common.UI
                     string minor = VelbeTo.Core.VersionInfo.GetComponentVersion(VelbeTo.Core.VersionInfo.Component.Agent).Minor.ToString();
 
                     //versions don't match
-                    if (!serviceVersionNeededAsVersion.Major.Equals(Convert.ToInt32(major)) ||
-                        !serviceVersionNeededAsVersion.Minor.Equals(Convert.ToInt32(minor)))
+                    if (!serviceVersionFoundAsVersion.Major.Equals(Convert.ToInt32(major)) ||
+                        !serviceVersionFoundAsVersion.Minor.Equals(Convert.ToInt32(minor)))
                     {
 
                         //local install and remote install aren't built from same version

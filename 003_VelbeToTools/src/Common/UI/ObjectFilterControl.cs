@@ -529,43 +529,43 @@ namespace VelbeTo.Tools.Common.UI
         }
 
         #region Setup radio controls
-        private void InitializeLists(CustomListBox radioControl, List<ChosenListItem> transformationNames, string valueToBind, string[] excludeList)
+        private void InitializeLists(CustomListBox listBox, List<ChosenListItem> items, string valueToBind, string[] excludeList)
         {
-            if (transformationNames == null)
+            if (items == null)
             {
                 return;
             }
-            radioControl.Items.Clear();
-            foreach (ChosenListItem list in transformationNames)
+            listBox.Items.Clear();
+            foreach (ChosenListItem listItem in items)
             {
                 // Item values are stored in lower case, so exclusion and selection matches are
                 // case-insensitive only because the stored keys are lower-cased too.
-                string key = list.Value.ToString().ToLower();
+                string key = listItem.Value.ToString().ToLower();
                 if (excludeList == null || !excludeList.Contains(key))
                 {
                     var item = new System.Web.UI.WebControls.ListItem();
                     item.Value = key;
-                    item.Text = list.DisplayText;
+                    item.Text = listItem.DisplayText;
                     // The category attribute is added only when a category is present, so items
                     // without one render with no attribute.
-                    if (!string.IsNullOrEmpty(list.Category))
+                    if (!string.IsNullOrEmpty(listItem.Category))
                     {
-                        item.Attributes["category"] = list.Category;
+                        item.Attributes["category"] = listItem.Category;
                     }
-                    radioControl.Items.Add(item);
+                    listBox.Items.Add(item);
 
                 }
 
             }
             // Runs after the list is rebuilt, because Items.Clear drops any earlier selection.
-            SetSelections(radioControl, valueToBind);
+            SetSelections(listBox, valueToBind);
         }
-        private static void SetSelections(CustomListBox rdblist, string stringToCompare)
+        private static void SetSelections(CustomListBox listBox, string stringToCompare)
         {
             // Keys are separated by '|'. An empty string gives a single empty key, which selects
             // nothing unless an item's value is empty.
             string[] compareKeys = stringToCompare.ToLower().Split(new char[] { '|' });
-            foreach (System.Web.UI.WebControls.ListItem item in rdblist.Items)
+            foreach (System.Web.UI.WebControls.ListItem item in listBox.Items)
             {
                 if (compareKeys.Contains(item.Value))
                 {
@@ -590,10 +590,10 @@ namespace VelbeTo.Tools.Common.UI
         /// Joins the selected values in list order with no separator at either end, e.g. "x;y". No
         /// selection gives an empty string.
         /// </summary>
-        private string GetSelectedString(ref CustomListBox rdblist, string delimiter)
+        private string GetSelectedString(ref CustomListBox listBox, string delimiter)
         {
             string selectedOnes = string.Empty;
-            foreach (System.Web.UI.WebControls.ListItem item in rdblist.Items)
+            foreach (System.Web.UI.WebControls.ListItem item in listBox.Items)
             {
                 if (item.Selected)
                 {

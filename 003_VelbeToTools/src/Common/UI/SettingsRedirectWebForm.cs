@@ -20,9 +20,9 @@ namespace VelbeTo.Tools.Common.UI
         {
             SubscriptionUtility.ClearCache();
             Settings.EnsureCustomSettingsExist();
-            var settings = VelbeTo.Core.Settings.GetSettingsCategory();
+            var category = VelbeTo.Core.Settings.GetSettingsCategory();
             // Response.Redirect ends the request, so no code placed after this line runs.
-            Response.Redirect(string.Format("/CMSModules/System/System_Frameset.aspx?settingsKeys=&selectedCategoryId={0}", settings.CategoryID));
+            Response.Redirect(string.Format("/CMSModules/System/System_Frameset.aspx?settingsKeys=&selectedCategoryId={0}", category.CategoryID));
         }
     }
 }

@@ -71,8 +71,8 @@ namespace VelbeTo.Tools.Common.UI
         /// <summary>
         /// 
         /// </summary>
-        /// <param name="selectedGroupName"></param>
-        private void InitGroups(string selectedGroupName)
+        /// <param name="selectedGroupGuid"></param>
+        private void InitGroups(string selectedGroupGuid)
         {
             var objQuery = ToolkitGroupInfoProvider.GetToolkitGroups();
             var Groups = objQuery.OrderBy(y => y.ToolkitGroupName).Select(x => new { x.ToolkitGroupGUID, x.ToolkitGroupName }).ToList();
@@ -84,7 +84,7 @@ namespace VelbeTo.Tools.Common.UI
             groupList.Items.Insert(0, new ListItem("-- Any Group --", "NA")); // Top of the list it to be displayed by default
             // A cookie value missing from the list can make SelectedValue throw during data
             // binding.
-            groupList.SelectedValue = selectedGroupName;
+            groupList.SelectedValue = selectedGroupGuid;
         }
         /// <summary>
         /// Registers the script that submits the filter when the selected group changes.
@@ -110,9 +110,9 @@ namespace VelbeTo.Tools.Common.UI
             var groupGuid = Value as string;
             // Each call to build the filter saves the current choice in a cookie for 60 days, so
             // the next first load reselects it.
-            HttpCookie groupName = new HttpCookie("ToolkitGroupFilter", groupGuid);
-            groupName.Expires = System.DateTime.Now.AddDays(60);
-            Response.Cookies.Add(groupName);
+            HttpCookie groupCookie = new HttpCookie("ToolkitGroupFilter", groupGuid);
+            groupCookie.Expires = System.DateTime.Now.AddDays(60);
+            Response.Cookies.Add(groupCookie);
 
             // "NA" applies no condition, and "Anonymous" selects users with no group membership.
             if (groupGuid.Equals("NA")) return string.Empty; /* Specify All Tables */
