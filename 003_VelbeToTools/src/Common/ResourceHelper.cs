@@ -98,10 +98,9 @@ namespace VelbeTo.Tools.Common
         /// <param name="resourceInfo">Resource Class Information. </param>
         private static void ClientRegisterJavascript(ClientScriptManager scriptManager, string resourceInfo)
         {
-            Type controlHelperType = typeof(ResourceHelper);
             // The path is used both as the registration key and as the script URL, so each path is
             // included once.
-            scriptManager.RegisterClientScriptInclude(controlHelperType, resourceInfo, resourceInfo);
+            scriptManager.RegisterClientScriptInclude(typeof(ResourceHelper), resourceInfo, resourceInfo);
         }
 
 
@@ -131,11 +130,10 @@ namespace VelbeTo.Tools.Common
         /// <param name="resourceInfo">Resource Class Information. </param>
         private static void ClientRegisterCss(ClientScriptManager scriptManager, string resourceInfo)
         {
-            Type controlHelperType = typeof(ResourceHelper);
             // The given path is used directly as the link target, with no web resource lookup.
             var resourcePath = ControlConstants.LINK_REL + resourceInfo + ControlConstants.R_TAG_CSS;
 
-            scriptManager.RegisterClientScriptBlock(controlHelperType, ControlConstants.RESOURCE_BEGIN + resourceInfo, resourcePath, false);
+            scriptManager.RegisterClientScriptBlock(typeof(ResourceHelper), ControlConstants.RESOURCE_BEGIN + resourceInfo, resourcePath, false);
         }
 
         /// <summary>
@@ -146,10 +144,9 @@ namespace VelbeTo.Tools.Common
         /// <param name="cssBlock">The CSS block.</param>
         public static void RegisterCssBlock(ClientScriptManager scriptManager, string uniqueName, string cssBlock)
         {
-            Type controlHelperType = typeof(ResourceHelper);
             // The STYLE_BEGIN prefix keeps these keys apart from stylesheet link keys; reusing a
             // uniqueName drops the later block.
-            scriptManager.RegisterClientScriptBlock(controlHelperType, ControlConstants.STYLE_BEGIN + uniqueName,
+            scriptManager.RegisterClientScriptBlock(typeof(ResourceHelper), ControlConstants.STYLE_BEGIN + uniqueName,
                    ControlConstants.S_TAG_CSS  + cssBlock + ControlConstants.S_TAG_CSS_END, false);
         }
 

@@ -465,7 +465,7 @@ namespace VelbeTo.Tools.Common.UI
                     // Configurations are matched by exact, case-sensitive display name. A match is
                     // overwritten; if none matches, a new record is created. An empty name always
                     // creates a new record with an empty name.
-                    info = (CompareConfigurationInfo)CompareConfigurationInfoProvider.GetCompareConfigurations().FirstOrDefault(info_search
+                    info = CompareConfigurationInfoProvider.GetCompareConfigurations().FirstOrDefault(info_search
                         => info_search.CompareConfigurationDisplayName == hdnSaveCompareConfigurationDisplayName.Value);
                 }
 
@@ -663,9 +663,7 @@ namespace VelbeTo.Tools.Common.UI
             }
             else
             {
-                string key = SiteGuids.Select(x => x.ToString()).Aggregate((current, next) => current + "|" + next);
-
-                return key;
+                return SiteGuids.Select(x => x.ToString()).Aggregate((current, next) => current + "|" + next);
             }
         }
         protected string GenerateContainsNote(string ObjectName, bool Multiple = true, string ClassName = "")
