@@ -153,8 +153,7 @@ namespace VelbeTo.Tools
                 return json;
             }
 
-            var formattedError = JSon.ErrorStart + errorCode + JSon.ErrorMiddle + json;
-            return formattedError;
+            return JSon.ErrorStart + errorCode + JSon.ErrorMiddle + json;
         }
 
         /// <summary>

@@ -119,10 +119,9 @@ namespace VelbeTo.Tools
         /// </summary>
         public static dynamic GetParentChildList_Deprecated(ToolkitSiteInfo sourceSiteInfo, ToolkitSiteInfo targetSiteInfo, VelbeTo.Core.CompareProfile profile, string type, string objectName, List<DeploymentObjectInfo> originalDeploymentList)
         {
-            var localObjectName = objectName;
             // The parent name is lowercased, so later comparisons against it must ignore case or
             // the lowercased value must be stored with the same casing.
-            var parentName = GetParentNameFromObjectName(localObjectName).ToLower();
+            var parentName = GetParentNameFromObjectName(objectName).ToLower();
 
             // get base profile for settings
             VelbeTo.Core.CompareProfile parentAndChildProfile;
@@ -197,8 +196,8 @@ namespace VelbeTo.Tools
             else
             {
                 // filter out this objects from the parent search
-                sourceCompareList.CompareList = sourceCompareList.CompareList.Where(x => !x.Name.Equals(localObjectName)).ToList();
-                destinationCompareList.CompareList = destinationCompareList.CompareList.Where(x => !x.Name.Equals(localObjectName)).ToList();
+                sourceCompareList.CompareList = sourceCompareList.CompareList.Where(x => !x.Name.Equals(objectName)).ToList();
+                destinationCompareList.CompareList = destinationCompareList.CompareList.Where(x => !x.Name.Equals(objectName)).ToList();
             }
 
             dynamic parentChildObject = new ExpandoObject();        

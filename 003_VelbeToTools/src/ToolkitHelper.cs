@@ -114,14 +114,13 @@ namespace VelbeTo.Tools
         public static string GetErrorMessage(ToolkitSiteInfo siteInfo, string originalErrorText)
         {
             //Check to see if this was stored as an ErrorInfo class
-            string callbackErrorText = originalErrorText;
             ErrorInfo errorInfo = new ErrorInfo();
-            errorInfo.LoadPossibleJson(callbackErrorText);
+            errorInfo.LoadPossibleJson(originalErrorText);
             if (errorInfo.IsError)
             {
                 return ErrorInfoHelper.GetUserErrorMessage(errorInfo, siteInfo);
             }
-            return $"Error for site {siteInfo.ToolkitSiteDisplayName}: {callbackErrorText}";
+            return $"Error for site {siteInfo.ToolkitSiteDisplayName}: {originalErrorText}";
         }
 
         /// <summary>

@@ -44,8 +44,7 @@ namespace VelbeTo.Tools
         {
             // Opens a div that GetFooter closes; every header must be followed by exactly one
             // footer.
-            var str = @"<div class=""BSResultsMaster"" id=""BSGridMaster" + GridId + @""">";
-            return str;
+            return @"<div class=""BSResultsMaster"" id=""BSGridMaster" + GridId + @""">";
         }
 
         public static string GetFooter(string MaxResultsMessage)
@@ -53,27 +52,23 @@ namespace VelbeTo.Tools
             var appendExcludeSearch = GetExcludeSearch();
             // The final "</div>" closes the master div from GetHeader; MaxResultsMessage is
             // inserted as raw HTML.
-            var str = @"<div id=""BSMaxResults"">" + MaxResultsMessage + "</div>" + appendExcludeSearch + "</div>";
-            return str;
+            return @"<div id=""BSMaxResults"">" + MaxResultsMessage + "</div>" + appendExcludeSearch + "</div>";
         }
 
         public static string GetViewButton()
         {
             // type="submit" makes the button post the enclosing form.
-            var btn = @"<button title=""View"" class=""action-btn searchViewButton"" type=""submit""></button>";
-            return btn;
+            return @"<button title=""View"" class=""action-btn searchViewButton"" type=""submit""></button>";
         }
 
         public static string GetExcludeButton()
         {
-            var btn = @"<button title=""Exclude"" class=""action-btn excludeButton"" type=""submit""></button>";
-            return btn;
+            return @"<button title=""Exclude"" class=""action-btn excludeButton"" type=""submit""></button>";
         }
 
         private static string GetExcludeSearch()
         {
-            var excludeOut = @"<div id=""BSTableExclude""><div><div>Exclude</div><div>Columns</div><div class=""excludedItems""></div></div></div>";
-            return excludeOut;
+            return @"<div id=""BSTableExclude""><div><div>Exclude</div><div>Columns</div><div class=""excludedItems""></div></div></div>";
         }
         #endregion
         
