@@ -57,17 +57,17 @@ namespace VelbeTo.Tools
                         }
                         else
                         {
-                            return WrapErrorWithSite(DeploymentErrorMessages.DownloadedPackageEmpty, BuildNumber.FileIssue);
+                            return WrapErrorWithSite(DeploymentErrorMessages.DownloadedPackageEmpty, DeploymentErrorCodes.FileIssue);
                         }
                     }
                 }
                 catch (WebException)
                 {
-                    return WrapErrorWithSite(String.Format(DeploymentErrorMessages.ProblemAccessingUrl, urlToCheck), BuildNumber.FileIssue);
+                    return WrapErrorWithSite(String.Format(DeploymentErrorMessages.ProblemAccessingUrl, urlToCheck), DeploymentErrorCodes.FileIssue);
                 }
                 catch (Exception ex)
                 {
-                    return WrapErrorWithSite(String.Format(DeploymentErrorMessages.ProblemDownloadingPackage, ex), BuildNumber.FileIssue);
+                    return WrapErrorWithSite(String.Format(DeploymentErrorMessages.ProblemDownloadingPackage, ex), DeploymentErrorCodes.FileIssue);
                 }
             }
             else
@@ -76,14 +76,14 @@ namespace VelbeTo.Tools
 
                 if (!File.Exists(fullFilePathToZip))
                 {
-                    return WrapErrorWithSite(String.Format(DeploymentErrorMessages.CouldNotLocatePackage, fullFilePathToZip), BuildNumber.CompareFiles);
+                    return WrapErrorWithSite(String.Format(DeploymentErrorMessages.CouldNotLocatePackage, fullFilePathToZip), DeploymentErrorCodes.CompareFiles);
                 }
 
                 packageArgs.base64FileContent = Utils.ConvertFileToBase64(fullFilePathToZip);
             }
             // The remote response goes through WrapErrorWithSite. An already wrapped error passes
             // through unchanged, and any other non-empty text is prefixed with the error code.
-            return WrapErrorWithSite(ToolkitHelper.GetJsonFromRemoteSite(siteInfo, args), BuildNumber.CompareFiles);
+            return WrapErrorWithSite(ToolkitHelper.GetJsonFromRemoteSite(siteInfo, args), DeploymentErrorCodes.CompareFiles);
         }
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace VelbeTo.Tools
                 password = deploymentSettings.WindowsPassword
             };
 
-            return WrapErrorWithSite(ToolkitHelper.GetJsonFromRemoteSite(siteInfo, args), BuildNumber.FileIssue);
+            return WrapErrorWithSite(ToolkitHelper.GetJsonFromRemoteSite(siteInfo, args), DeploymentErrorCodes.FileIssue);
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace VelbeTo.Tools
 
             ToolkitRequestArguments args = new ToolkitRequestArguments { Action = MethodNames.DeployDatabaseObject, AdditionalInfoString1 = sqlText };
 
-            return WrapErrorWithSite(ToolkitHelper.GetJsonFromRemoteSite(targetSiteInfo, args), BuildNumber.DatabaseCompareInformation);
+            return WrapErrorWithSite(ToolkitHelper.GetJsonFromRemoteSite(targetSiteInfo, args), DeploymentErrorCodes.DatabaseCompareInformation);
         }
 
         /// <summary>
@@ -135,7 +135,7 @@ namespace VelbeTo.Tools
                 AdditionalInfoString1 = stagingServerId.ToString()
             };
 
-            return WrapErrorWithSite(ToolkitHelper.GetJsonFromRemoteSite(sourceSiteInfo, args), BuildNumber.StagingTask);
+            return WrapErrorWithSite(ToolkitHelper.GetJsonFromRemoteSite(sourceSiteInfo, args), DeploymentErrorCodes.StagingTask);
         }
 
         /// <summary>

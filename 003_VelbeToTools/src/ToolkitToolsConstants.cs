@@ -39,7 +39,7 @@ namespace VelbeTo.Tools
     }
 
     /// <summary>The error codes a wrapped remote error carries.</summary>
-    public static class BuildNumber
+    public static class DeploymentErrorCodes
     {
         public const string FileIssue = "FileIssue";
         public const string CompareFiles = "CompareFiles";
