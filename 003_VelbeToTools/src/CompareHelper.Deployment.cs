@@ -215,7 +215,7 @@ namespace VelbeTo.Tools
 
         public static string FormatServerDescription(ToolkitSiteInfo comparesiteInfo)
         {
-            return String.Format(ToolkitStrings.CompareHelper.__serverdescription, comparesiteInfo.ToolkitSiteDisplayName, comparesiteInfo.ToolkitSiteUrl);
+            return String.Format(ToolkitStrings.CompareHelper.ServerDescription, comparesiteInfo.ToolkitSiteDisplayName, comparesiteInfo.ToolkitSiteUrl);
         }
     }
 }

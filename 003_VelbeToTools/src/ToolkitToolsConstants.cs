@@ -97,7 +97,7 @@ namespace VelbeTo.Tools
         public static class CompareHelper
         {
             /// <summary>{0} the site's display name, {1} its URL.</summary>
-            public const string __serverdescription = "{0} ({1})";
+            public const string ServerDescription = "{0} ({1})";
         }
     }
 }
