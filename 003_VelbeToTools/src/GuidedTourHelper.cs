@@ -37,7 +37,7 @@ namespace VelbeTo.Tools
 
             // Reuse an existing message control so repeated calls in one request add to a single
             // message area instead of creating duplicates.
-            Control _control = ___FindControlById(page, "divGuidedTourMessage");
+            Control _control = FindControlById(page, "divGuidedTourMessage");
             // If a control with this ID exists but is not a LiteralControl, the cast yields null
             // and that null is returned.
             if (_control != null)
@@ -52,13 +52,13 @@ namespace VelbeTo.Tools
 
                 // Containers are tried in order: workbench, then site manager, then views. If none
                 // is found, the control goes into the page's own collection.
-                Control _container = ___FindControlById(page, "divWorkbench");
+                Control _container = FindControlById(page, "divWorkbench");
                 if (_container == null)
-                    _container = ___FindControlById(page, "divSiteManager");
+                    _container = FindControlById(page, "divSiteManager");
                 if (_container == null)
-                    _container = ___FindControlById(page, "divViews");
+                    _container = FindControlById(page, "divViews");
                 if (_container == null)
-                    _container = ___FindControlById(page, "divGuidedTourMessage");
+                    _container = FindControlById(page, "divGuidedTourMessage");
 
                 if (_container != null)
                     _container.Controls.Add(_control);
@@ -73,14 +73,14 @@ namespace VelbeTo.Tools
         /// Depth-first, pre-order search that checks the control itself before its children. It
         /// returns the first match or null, and the parentControl argument must not be null.
         /// </summary>
-        private static Control ___FindControlById(Control parentControl, String id)
+        private static Control FindControlById(Control parentControl, String id)
         {
             if (parentControl.ID == id)
                 return parentControl;
 
             foreach(var control in parentControl.Controls)
             {
-                Control _foundIt = ___FindControlById((Control)control, id);
+                Control _foundIt = FindControlById((Control)control, id);
                 if (_foundIt != null)
                     return _foundIt;
             }            
