@@ -161,7 +161,7 @@ namespace VelbeTo.Tools
         {
             // A remote database failure shows up only as this message text, so it is matched by
             // substring.
-            string NpgsqlExceptionFlag = "ExecuteReader requires an open and available Connection";
+            string DatabaseConnectionExceptionFlag = "ExecuteReader requires an open and available Connection";
             string ToolkitServicesUrl = String.Empty;
 
             if (siteInfo != null)
@@ -246,7 +246,7 @@ namespace VelbeTo.Tools
                         strReturn = CompressionHelper.Decompress(strReturn);
                     }
                 }
-                catch (System.Security.Cryptography.CryptographicException c1)
+                catch (System.Security.Cryptography.CryptographicException decryptionError)
                 {
                     // A reply that fails site-key decryption may be an error the remote site
                     // encrypted with the global key only, for example when it has no site key to
@@ -278,7 +278,7 @@ namespace VelbeTo.Tools
                     }
                     if (attemptedGlobalDecryptionAndItFailed)
                     {
-                        throw c1;
+                        throw decryptionError;
                     }
                 }
 
@@ -296,7 +296,7 @@ namespace VelbeTo.Tools
                 {
                     return ErrorInfoToJson(new ErrorInfo(wex, ErrorCode.NetworkError));
                 }
-                else if (wex.Status == WebExceptionStatus.ProtocolError && wex.Message.Contains(NpgsqlExceptionFlag))
+                else if (wex.Status == WebExceptionStatus.ProtocolError && wex.Message.Contains(DatabaseConnectionExceptionFlag))
                 {
                     if (UseErrorTracking)
                     {
@@ -348,9 +348,9 @@ namespace VelbeTo.Tools
             {
                 if (UseErrorTracking)
                 {
-                    if (err.Message == NpgsqlExceptionFlag)
+                    if (err.Message == DatabaseConnectionExceptionFlag)
                     {
-                        Services.TrackWarning("GetJsonFromRemoteSite - " + NpgsqlExceptionFlag, err, ToolkitServicesUrl);
+                        Services.TrackWarning("GetJsonFromRemoteSite - " + DatabaseConnectionExceptionFlag, err, ToolkitServicesUrl);
                     }
                     else
                     {
