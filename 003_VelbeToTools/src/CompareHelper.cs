@@ -20,10 +20,10 @@ namespace VelbeTo.Tools
         /// </summary>
         public static object CompareSites(ToolkitSiteInfo sourceSiteInfo, ToolkitSiteInfo targetSiteInfo, CompareProfile profile)
         {
-            var list1 = GetCompareListFromRemoteSite(sourceSiteInfo, profile);
-            var list2 = GetCompareListFromRemoteSite(targetSiteInfo, profile);
+            var sourceList = GetCompareListFromRemoteSite(sourceSiteInfo, profile);
+            var targetList = GetCompareListFromRemoteSite(targetSiteInfo, profile);
             // The source list is passed before the target list.
-            return GenerateComparisonLists(profile, list1, list2);
+            return GenerateComparisonLists(profile, sourceList, targetList);
         }
     }
 }

@@ -17,8 +17,8 @@ namespace VelbeTo.Tools
                 var form = (sender as CMS.FormControls.UIForm);
                 if (form.EditedObject is ToolkitSiteInfo)
                 {
-                    var tsv = form.EditedObject as ToolkitSiteInfo;
-                    Services.TrackUsageCommonSaveSite(tsv.ToolkitSiteGUID);
+                    var toolkitSite = form.EditedObject as ToolkitSiteInfo;
+                    Services.TrackUsageCommonSaveSite(toolkitSite.ToolkitSiteGUID);
                 }
             }
         }
