@@ -29,8 +29,8 @@ namespace VelbeTo.Tools
             string remoteVersion = ToolkitHelper.GetRemoteVersion(siteInfo, false, string.Empty);
 
             Version localVersion = VersionInfo.GetComponentVersion(comp);
-            string localKenticoRemoteVerisonAsString = ToolkitHelper.GetRemoteKenticoVersion(siteInfo.ToolkitSiteUrl, true);
-            List<string> downloadLinks = ToolkitHelper.GetAgentInstallationPackages(true, localKenticoRemoteVerisonAsString);
+            string remoteKenticoVersion = ToolkitHelper.GetRemoteKenticoVersion(siteInfo.ToolkitSiteUrl, true);
+            List<string> downloadLinks = ToolkitHelper.GetAgentInstallationPackages(true, remoteKenticoVersion);
 
             //Create Links
 

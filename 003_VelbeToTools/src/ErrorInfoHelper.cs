@@ -89,23 +89,23 @@ namespace VelbeTo.Tools
         /// Only an ErrorInfo without an error or warning is replaced; existing problems are
         /// returned unchanged. An unparsable version string leaves it unchanged too.
         /// </summary>
-        public static ErrorInfo UpdateVersionIssueInformation(ErrorInfo currentErrorInfo, VersionInfo.Component component, string removeComponentVersion, string remoteKenticoVerions)
+        public static ErrorInfo UpdateVersionIssueInformation(ErrorInfo currentErrorInfo, VersionInfo.Component component, string remoteComponentVersion, string remoteKenticoVersion)
         {
             if (!currentErrorInfo.IsError && !currentErrorInfo.IsWarning)
             {
-                Version remoteVersion = VersionInfo.GetComponentVersion(component);
-                Version localVersion;
-                Version.TryParse(removeComponentVersion, out localVersion);
+                Version localVersion = VersionInfo.GetComponentVersion(component);
+                Version remoteVersion;
+                Version.TryParse(remoteComponentVersion, out remoteVersion);
 
-                if (localVersion != null && remoteVersion != null)
+                if (remoteVersion != null && localVersion != null)
                 {
-                    if (localVersion.Major < remoteVersion.Major)
+                    if (remoteVersion.Major < localVersion.Major)
                     {
-                        currentErrorInfo = new ErrorInfo(component, localVersion, remoteKenticoVerions, ErrorCode.VersionOutOfSync);
+                        currentErrorInfo = new ErrorInfo(component, remoteVersion, remoteKenticoVersion, ErrorCode.VersionOutOfSync);
                     }
-                    else if (localVersion.Build < remoteVersion.Build)
+                    else if (remoteVersion.Build < localVersion.Build)
                     {
-                        currentErrorInfo = new ErrorInfo(component, localVersion, remoteKenticoVerions, ErrorCode.NotUpToDate);
+                        currentErrorInfo = new ErrorInfo(component, remoteVersion, remoteKenticoVersion, ErrorCode.NotUpToDate);
                     }
                 }
             }
