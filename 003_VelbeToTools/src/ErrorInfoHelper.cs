@@ -44,7 +44,7 @@ namespace VelbeTo.Tools
             }
             else if (errorInfo.ErrorCode == ErrorCode.CustomModuleErrorOnRemote)
             {
-                userErrorMessage = string.Format("The specified website {0} might have a problem with one of its custom modules. <br/> Please check the Kentico event log or contact us for further investigation", GetKenticoVersion(errorInfo, siteInfo, "Description"));
+                userErrorMessage = string.Format("The specified website {0} might have a problem with one of its custom modules. <br/> Please check the Kentico event log or contact us for further investigation", AppendAgentDownloadLinks(errorInfo, siteInfo, "Description"));
             }
             else if (errorInfo.ErrorCode == ErrorCode.CustomError)
             {
@@ -54,14 +54,14 @@ namespace VelbeTo.Tools
                 // from the local one.
                 if (errorInfo.ComponentVersion != null && !VersionInfo.GetComponentVersion(errorInfo.Component).Equals(errorInfo.ComponentVersion))
                 {
-                    versionMessage = string.Format("<br/>The installation package {0} needs to be updated.", GetKenticoVersion(errorInfo, siteInfo, "Link"));
+                    versionMessage = string.Format("<br/>The installation package {0} needs to be updated.", AppendAgentDownloadLinks(errorInfo, siteInfo, "Link"));
                 }
 
                 userErrorMessage = string.Format("<b>Error:</b> There was an exception: <br/>{0}{1}<br/>", HttpUtility.HtmlEncode(errorInfo.ErrorMessage), versionMessage);
             }
             else
             {
-                userErrorMessage = string.Format("Unknown error code <i>{0}</i>. The following versions of your installation instance was not be in sync or up to date. <br/>{1}", errorInfo.ErrorCode, GetKenticoVersion(errorInfo, siteInfo, "Link"));
+                userErrorMessage = string.Format("Unknown error code <i>{0}</i>. The following versions of your installation instance was not be in sync or up to date. <br/>{1}", errorInfo.ErrorCode, AppendAgentDownloadLinks(errorInfo, siteInfo, "Link"));
             }
 
             if (!string.IsNullOrEmpty(errorInfo.OriginalErrorText))
@@ -130,7 +130,7 @@ namespace VelbeTo.Tools
             //if there is no better version then provide the download links
             if (string.IsNullOrEmpty(betterVersion))
             {
-                betterVersion = GetKenticoVersion(errorInfo, siteInfo, "Link");
+                betterVersion = AppendAgentDownloadLinks(errorInfo, siteInfo, "Link");
             }
 
             string localVersion = errorInfo.ComponentVersion.ToString().Replace(".0.", ".X.");
@@ -143,9 +143,9 @@ namespace VelbeTo.Tools
         /// </summary>
         /// <param name="errorInfo"></param>
         /// <param name="siteInfo"></param>
-        /// <param name="result"></param>
+        /// <param name="text"></param>
         /// <returns></returns>
-        private static string GetKenticoVersion(ErrorInfo errorInfo, ToolkitSiteInfo siteInfo, string result)
+        private static string AppendAgentDownloadLinks(ErrorInfo errorInfo, ToolkitSiteInfo siteInfo, string text)
         {
             List<string> links = ToolkitHelper.GetAgentInstallationPackages(false, errorInfo.KenticoVersion);
 
@@ -169,7 +169,7 @@ namespace VelbeTo.Tools
                 }
             }
 
-            return string.Format("{0}{1}", result, downloadLink);
+            return string.Format("{0}{1}", text, downloadLink);
         }
 
         private static string AddLinkForNotUpToDateInstallationPackage(ErrorInfo errorInfo, ToolkitSiteInfo siteInfo)
